@@ -1,0 +1,11 @@
+using System;
+
+namespace Pelterel.HcaiPms.Client.Enums
+{
+    [Serializable]
+    public enum PAFTypeEnum
+    { 
+        MIG,
+        WAD1OR2,
+    }
+}

@@ -1,0 +1,14 @@
+namespace TextEditorPlus;
+
+public enum IntegratedDropdownTables
+{
+    /// <summary>
+    /// Built-in tables that can back dropdown fields.
+    /// </summary>
+    Province,
+    City,
+    Activity,
+    Product,
+    InjuryCodes,
+    Resources
+}

@@ -1,0 +1,11 @@
+namespace TextEditorPlus;
+
+public enum RunningModeType
+{
+    /// <summary>
+    /// Modes the editor can be started in.
+    /// </summary>
+    Standalone,
+    EditTemplate,
+    ViewTemplate
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+
+namespace CustomElements.Commands
+{
+    /// <summary>
+    /// Labelled command that also carries an icon, typed as object so any content can be used.
+    /// </summary>
+    public class IconModelCommand : LabeledModelCommand
+    {
+        public static readonly DependencyProperty IconProperty = DependencyProperty.Register("Icon", typeof(object), typeof(IconModelCommand));
+        public object Icon
+        {
+            get => GetValue(IconProperty);
+            set => SetValue(IconProperty, value);
+        }
+    }
+}

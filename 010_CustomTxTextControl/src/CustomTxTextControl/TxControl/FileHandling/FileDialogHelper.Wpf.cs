@@ -1,0 +1,15 @@
+namespace CustomTxTextControl.TxControl.FileHandling
+{
+    #region Configuration
+
+    /// <summary>
+    /// Why file handling asks the user for input, such as a PDF user password.
+    /// </summary>
+    public enum UserInputRequestReason
+    {
+        Unknown,
+        PdfUserPassword
+    }
+
+    #endregion
+}

@@ -1,0 +1,17 @@
+namespace TX_Text_Control_Words
+{
+    /// <summary>
+    /// Image formats known to the editor; UNKNOWN covers anything else.
+    /// </summary>
+    public enum ImageType
+    {
+        UNKNOWN,
+        bmp,
+        jpg,
+        gif,
+        tif,
+        png,
+        emf,
+        wmf,
+    }
+}

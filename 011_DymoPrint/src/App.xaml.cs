@@ -1,0 +1,6 @@
+namespace DymoPrint
+{
+    public partial class App : System.Windows.Application
+    {
+    }
+}

@@ -1,0 +1,231 @@
+using EClaimsProcess.Requests;
+using System;
+using System.Linq;
+using System.Reflection;
+using UniversalCommunications;
+using UniversalInfrastructure;
+using UniversalInfrastructure.AbstractLayer;
+using UniversalInfrastructure.Communication;
+using UniversalInfrastructure.Communication.EClaimsProcess;
+using UniversalInfrastructure.Communication.EClaimsProcess.AbstractLayer;
+using UniversalInfrastructure.Communication.ServiceCommand;
+using UniversalInfrastructure.ConfigurationModel;
+
+namespace EClaimsProcess
+{
+    public class Process : AbstractServiceProcess
+    {
+        private readonly string _stoppedErrorMessage;
+
+        public Process(string name, ServiceManager serviceManager) : base(name, serviceManager)
+        {
+            _stoppedErrorMessage = $"The Service Process \"{Name}\" is stopped";
+        }
+
+        /// <summary>
+        /// Commands are processed only after the base process has started.
+        /// </summary>
+        public override void Start(Checkpoint checkpoint, int checkpointTimerInterval)
+        {
+            base.Start(checkpoint, checkpointTimerInterval);
+
+            StartLongOperationManagement();
+        }
+
+        /// <summary>
+        /// The base is stopped first, and only then are incoming commands switched to the
+        /// stopped-error reply.
+        /// </summary>
+        public override void Stop()
+        {
+            base.Stop();
+
+            StopLongOperationManagement();
+        }
+
+        private bool StartLongOperationManagement()
+        {
+            if (ServiceManager.LongOperationManager == null)
+                return false;
+            // Swapping handlers instead of adding one keeps exactly one of the two handlers
+            // attached. Removing a handler that is not attached does nothing, so Start and Stop
+            // can be called in either order.
+            ServiceManager.LongOperationManager.ReceivedClientData -= LongOperationManager_ReceivedClientData_IsNotAlive;
+            ServiceManager.LongOperationManager.ReceivedClientData += LongOperationManager_ReceivedClientData_IsAlive;
+            return true;
+        }
+
+        private bool StopLongOperationManagement()
+        {
+            if (ServiceManager.LongOperationManager == null)
+                return false;
+
+            ServiceManager.LongOperationManager.ReceivedClientData -= LongOperationManager_ReceivedClientData_IsAlive;
+            ServiceManager.LongOperationManager.ReceivedClientData += LongOperationManager_ReceivedClientData_IsNotAlive;
+            return true;
+        }
+
+        private void LongOperationManager_ReceivedClientData_IsAlive(object sender, DeliveryEventArgs e)
+        {
+            // Data for other descriptors belongs to other services on the shared long-operation
+            // manager and is ignored.
+            if (!Communicator.IsEclaimsDescriptor(e.Descriptor))
+                return;
+
+            var submissionDelay = ServerConfiguration.CurrConfig.SubmissionDely;
+            try
+            {
+                // Without the manager that raised the event there is nowhere to send a reply, so
+                // the data is dropped.
+                if (!(sender is ILongOperationManager longOperation))
+                    return;
+
+                //Converting from a Byte Array to an object of Command. GET
+                var tCommand = AbstractProcessCommunicator.GetCommandTypeFromDescriptor(e.Descriptor);
+                // The command type is known only at run time from the descriptor, so the generic
+                // deserializer is closed over that type through reflection. If the method cannot
+                // be found, the message is dropped and the client gets no reply.
+                var miGetCommand = typeof(AbstractProcessCommunicator).GetMethod(nameof(AbstractProcessCommunicator.CommandFromByteArray), BindingFlags.Public | BindingFlags.Static);
+                if (miGetCommand == null)
+                    return;
+                miGetCommand = miGetCommand.MakeGenericMethod(tCommand);
+                var command = miGetCommand.Invoke(null, new object[] { e.Data });
+
+                if (tCommand.GenericTypeArguments.Any())
+                {
+                    // Batches are matched by the name of the generic argument, so only batches of
+                    // RequestCommand are processed. Any other batch is registered as an exception
+                    // and the client gets no reply.
+                    if (tCommand.GenericTypeArguments.First().Name == nameof(RequestCommand))
+                    {
+                        // Each item is executed, echoed back to the client and followed by the
+                        // configured delay before the next one, so a batch of 10 items takes at
+                        // least 10 delays to answer. The thread is blocked for the whole batch.
+                        foreach (var item in ((BatchCommand<RequestCommand>)command).EClaimCommands)
+                        {
+                            //Running EClaim-Action according to command. EXECUTE
+                            RunEClaimAction(item);
+
+                            //Converting EClaim-Command to an Array of Byte
+                            var byteResponse = AbstractProcessCommunicator.CommandToByteArray(item);
+
+                            longOperation.TransmitDataToClient(e.ConnectionId, byteResponse);
+
+                            System.Threading.Thread.Sleep(submissionDelay);
+                        }
+
+                        // A stop command always follows the last item of a batch, including an
+                        // empty batch, so the client knows no more responses are coming for this
+                        // request.
+                        var bytesResponse = AbstractProcessCommunicator.CommandToByteArray(Communicator.CreateStopCommand<RequestCommand>());
+                        longOperation.TransmitDataToClient(e.ConnectionId, bytesResponse);
+                    }
+                    else
+                    {
+                        RegisterException(new Exception($"Operations with BatchCommand<{tCommand.GenericTypeArguments.First().Name}> is not supported"));
+                    }
+                }
+                else
+                {
+                    // A payload that is not an AbstractEClaimCommand becomes null here. The call
+                    // below then throws, and the catch block registers the error.
+                    var aeeccommand = command as AbstractEClaimCommand;
+
+                    //Running EClaim-Action according to command. EXECUTE
+                    RunEClaimAction(aeeccommand);
+
+                    //Converting EClaim-Command to an Array of Byte
+                    var byteResponse = AbstractProcessCommunicator.CommandToByteArray(aeeccommand);
+
+                    longOperation.TransmitDataToClient(e.ConnectionId, byteResponse);
+                }
+            }
+            catch (Exception exc)
+            {
+                // The error is logged and registered but no reply is sent, so the client receives
+                // no response for the failed item or for the rest of the batch.
+                Requests.ChiroPhysioClaimRequest.Log.Error($"LongOperationManager_ReceivedClientData_IsAlive: {exc.Message}");
+                RegisterException(exc);
+            }
+        }
+
+        private void LongOperationManager_ReceivedClientData_IsNotAlive(object sender, DeliveryEventArgs e)
+        {
+            if (!Communicator.IsEclaimsDescriptor(e.Descriptor))
+                return;
+
+            try
+            {
+                if (!(sender is ILongOperationManager longOperation))
+                    return;
+
+                //Converting from a Byte Array to an object of Command. GET
+                var tCommand = AbstractProcessCommunicator.GetCommandTypeFromDescriptor(e.Descriptor);
+                // The payload is read only as the base command type, because the stopped reply
+                // only sets ChannelError and sends the same command back without running it.
+                var command = AbstractProcessCommunicator.CommandFromByteArray<AbstractProcessCommand>(e.Data);
+
+                if (tCommand.GenericTypeArguments.Any())
+                {
+                    if (tCommand.GenericTypeArguments.First().Name == nameof(RequestCommand))
+                    {
+                        // The stopped reply for a batch is a single stop command carrying the
+                        // error, so the client can end the batch without waiting for item
+                        // responses.
+                        var stopCommand = Communicator.CreateStopCommand<RequestCommand>();
+                        stopCommand.ChannelError = new Exception(_stoppedErrorMessage);
+
+                        //Converting EClaim-Command to an Array of Byte
+                        var byteResponse = AbstractProcessCommunicator.CommandToByteArray(stopCommand);
+
+                        longOperation.TransmitDataToClient(e.ConnectionId, byteResponse);
+                    }
+                    else
+                    {
+                        RegisterException(new Exception($"Operations with BatchCommand<{tCommand.GenericTypeArguments.First().Name}> is not supported"));
+                    }
+                }
+                else
+                {
+                    command.ChannelError = new Exception(_stoppedErrorMessage);
+
+                    //Converting EClaim-Command to an Array of Byte
+                    var byteResponse = AbstractProcessCommunicator.CommandToByteArray(command);
+
+                    longOperation.TransmitDataToClient(e.ConnectionId, byteResponse);
+                }
+            }
+            catch (Exception exc)
+            {
+                RegisterException(exc);
+            }
+        }
+
+        private static void RunEClaimAction(AbstractEClaimCommand command)
+        {
+            // Dispatch is by the exact runtime type name. A command type that is not listed,
+            // including a derived type, is sent back unchanged without any action being run.
+            switch (command.GetType().Name)
+            {
+                case nameof(RequestCommand):
+                    ChiroPhysioClaimRequest.RequestChiroPhysio(command as RequestCommand);
+                    break;
+                case nameof(NullifyRequestCommand):
+                    ChiroPhysioClaimRequest.NullifyRequestChiroPhysio(command as NullifyRequestCommand);
+                    break;
+                case nameof(PredeterminationRequestCommand):
+                    ChiroPhysioClaimRequest.PredeterminationRequestChiroPhysio(command as PredeterminationRequestCommand);
+                    break;
+                case nameof(RestoreResponseCommand):
+                    ChiroPhysioClaimRequest.RestoreResponseChiroPhysio(command as RestoreResponseCommand);
+                    break;
+                case nameof(RestoreNullifyResponseCommand):
+                    ChiroPhysioClaimRequest.NullifyRestoreResponseChiroPhysio(command as RestoreNullifyResponseCommand);
+                    break;
+                case nameof(RestorePredeterminationResponseCommand):
+                    ChiroPhysioClaimRequest.PredeterminationRestoreResponseChiroPhysio(command as RestorePredeterminationResponseCommand);
+                    break;
+            }
+        }
+    }
+}

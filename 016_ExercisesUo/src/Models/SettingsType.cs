@@ -1,0 +1,10 @@
+namespace Exercises.Uo.Models
+{
+	public enum SettingsType
+	{
+		/// <summary>
+		/// Names the settings categories.
+		/// </summary>
+		API, Users, Trial
+	}
+}

@@ -1,0 +1,68 @@
+namespace Hcai.ViewModels.Previews
+{
+    using System;
+    using System.Threading.Tasks;
+    using System.Windows;
+    using Pelterel.HcaiPms.Client.Enums;
+    using Client.Base.ViewModels;
+    using DbWork;
+    using Hcai.Models;
+    using Hcai.Report.Model.Form1;
+    using Hcai.ViewModels.AbstractLayer;
+    using Resources;
+
+    /// <summary>
+    /// Printable preview of one Form1 record. The report model is filled off the UI thread.
+    /// </summary>
+    public class PreviewForm1ViewModel : AbstractPreviewViewModel
+    {
+        public static readonly DependencyProperty ReportModelProperty = DependencyProperty.Register(nameof(ReportModel), typeof(ReportForm1), typeof(PreviewForm1ViewModel));
+
+        public ReportForm1 ReportModel
+        {
+            get => (ReportForm1)GetValue(ReportModelProperty);
+            set => SetValue(ReportModelProperty, value);
+        }
+
+        public PreviewForm1ViewModel(Window ownerWindow, ITableOfContentViewModelManager tableOfContentViewModelViewManager, HcaiTableLineItem item, HcaiQueue queue)
+            : base(ownerWindow, tableOfContentViewModelViewManager, item, queue)
+        {
+            TemplatesResourceDictionary = "Previews/OcfForm1PreviewView.xaml";
+            ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
+            // The report loads as soon as the preview is built.
+            Refresh();
+        }
+
+        protected override object GetReportModel() => ReportModel;
+
+        protected override async Task<Exception> OnRefresh(object search)
+        {
+            var task = new Task(() =>
+            {
+                try
+                {
+                    ReportForm1 filledModel;
+                    using (var dbWork = new HcaiDbWork(DbContext))
+                    {
+                        // The as cast yields null if the filled model is not a ReportForm1, and
+                        // the preview then shows no report.
+                        filledModel = dbWork.FillOcfReportModel(Item) as ReportForm1;
+                    }
+                    // ReportModel is a dependency property, so it is set through the dispatcher.
+                    // The template is fetched again after the model arrives.
+                    Dispatcher.BeginInvoke(new Action<ReportForm1>(repModel =>
+                    {
+                        ReportModel = repModel;
+                        ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
+                    }), filledModel);
+                }
+                catch (Exception)
+                {
+                }
+            });
+            task.Start();
+            await task;
+            return task.Exception;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace OnlinePortalInfrastructure
+{
+	public partial class QueryMethods
+	{
+	}
+}

@@ -1,0 +1,256 @@
+using Client.Base.ConfigurationModel;
+using Client.Base.Dialogs;
+using Client.Base.Modules.AbstractLayer;
+using Client.Base.Resources;
+using NLog;
+using System;
+using System.CodeDom.Compiler;
+using System.Collections;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Versioning;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+using Veldenia.Models;
+using ZentaNex.Resources;
+using ZentaNex.ViewModels;
+using CommonData = ZentaNex.Resources.CommonData;
+using Module = Client.Base.ConfigurationModel.Module;
+
+namespace ZentaNex
+{
+  public class App : Application
+  {
+    public static readonly Logger Log = LogManager.GetLogger("App");
+    private const string parameterErrorCaption = "Command parameters Error";
+    private List<Module> _moduleConfigs;
+    private StartDialog _startDialog;
+
+    public GlobalSettings.Module SettingsModule { get; private set; }
+
+    public bool MultiWindowMode { get; } = (ConfigurationManager.AppSettings[nameof (MultiWindowMode)] ?? string.Empty).ToLower() != "false";
+
+    private readonly IEnumerable<AbstractModule> _modules = (IEnumerable<AbstractModule>) new List<AbstractModule>();
+
+    public App()
+    {
+      FrameworkCompatibilityPreferences.KeepTextBoxDisplaySynchronizedWithTextProperty = false;
+      Application.Current.DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(OnDispatcherUnhandledException);
+    }
+
+    private void OnDispatcherUnhandledException(
+      object sender,
+      DispatcherUnhandledExceptionEventArgs dispatcherUnhandledExceptionEventArgs)
+    {
+      Exception exception = dispatcherUnhandledExceptionEventArgs.Exception;
+      App.Log?.Fatal("UnhandledException '" + exception.GetType().Name + "': " + (exception.InnerException ?? exception).ExtendedEfMessage());
+      CommonData.ErrorMessage((exception.InnerException ?? exception).ExtendedEfMessage(), "Unhandled Exception '" + exception.GetType().Name + "'");
+      Application.Current?.Shutdown();
+    }
+
+    public void StartModule(AbstractModule module)
+    {
+      Application.Current.ShutdownMode = ShutdownMode.OnLastWindowClose;
+      ModuleWindow moduleWindow = Application.Current.Windows.OfType<ModuleWindow>().FirstOrDefault<ModuleWindow>((Func<ModuleWindow, bool>) (item => (object) item.ViewModel?.Module == (object) module));
+      if (moduleWindow == null)
+      {
+        moduleWindow = new ModuleWindow();
+        moduleWindow.ViewModel = new ModuleViewModel(moduleWindow, module);
+        ((Window) moduleWindow).Show();
+      }
+      else
+        ((Window) moduleWindow).Activate();
+    }
+
+    private void Application_Startup(object sender, StartupEventArgs e)
+    {
+      List<string> list1 = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
+      list1.RemoveAt(0);
+      bool flag = (ConfigurationManager.AppSettings["HideSplashScreen"] ?? string.Empty).ToLower() != "true";
+      if (list1.Count > 1 & flag)
+      {
+        this._startDialog = new StartDialog();
+        ((Window) this._startDialog).Show();
+      }
+      Task task = new Task(new Action(this.LoginAndStart));
+      task.Start();
+    }
+
+    private void LoginAndStart()
+    {
+      ModuleSection configSection = ConfigurationManager.GetSection("ModuleSettings") as ModuleSection;
+      if (configSection == null)
+        throw new Exception("The <ModuleSettings> section must be assigned in the config file");
+      this._moduleConfigs = configSection.Modules.OfType<Module>().ToList<Module>();
+      List<string> list = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
+      list.RemoveAt(0);
+      if (list.Count == 3)
+      {
+        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault<DbDescription>((Func<DbDescription, bool>) (item => item.ServerName.ToLower() == list[2].ToLower()));
+        if (CommonData.SelectedDbDescription == null)
+        {
+          this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+          {
+            CommonData.ErrorMessage("The ServerName specified as args[2] is not valid", "Command parameters Error");
+            Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+            Application.Current.Shutdown();
+          }), Array.Empty<object>());
+          return;
+        }
+      }
+      if (list.Count >= 4)
+      {
+        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault<DbDescription>((Func<DbDescription, bool>) (item => item.ServerName.ToLower() == list[2].ToLower() && item.DatabaseName.ToLower() == list[3].ToLower()));
+        if (CommonData.SelectedDbDescription == null)
+        {
+          this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+          {
+            CommonData.ErrorMessage("The ServerName or DatabaseName specified as args[2] or args[3] is not valid", "Command parameters Error");
+            Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+            Application.Current.Shutdown();
+          }), Array.Empty<object>());
+          return;
+        }
+      }
+      if (list.Count >= 2)
+      {
+        Exception exception = Client.Base.Resources.CommonData.SetUser(list[0], list[1], (IEnumerable<Module>) this._moduleConfigs, out bool badUserPassword);
+        if (exception != null)
+        {
+          this.Dispatcher.BeginInvoke((Delegate) new Action(() => CommonData.ErrorMessage(exception, 5)), Array.Empty<object>());
+        }
+        else if (CommonData.User == null)
+        {
+          this.Dispatcher.BeginInvoke((Delegate) new Action(() => CommonData.ErrorMessage(badUserPassword ? "Invalid user name or password!" : "You don't have permission to access " + CommonData.AppId + ".", "Access denied")), Array.Empty<object>());
+        }
+      }
+      if (CommonData.User != null)
+        this.Dispatcher.BeginInvoke((Delegate) new Action(this.StartApplication), Array.Empty<object>());
+      else
+        this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+        {
+          this._startDialog?.Stop(Application.Current);
+          this._startDialog = (StartDialog) null;
+          Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+          new LoginDialog(CommonData.AppId, (IEnumerable<Module>) this._moduleConfigs).ShowDialog();
+          if (CommonData.User == null)
+            Application.Current.Shutdown();
+          else
+            this.StartApplication();
+        }), Array.Empty<object>());
+    }
+
+    private void StartApplication()
+    {
+      this.LoadModules();
+      List<Module> list = CommonData.AvailableModules.ToList<Module>();
+      this._startDialog?.Stop(Application.Current);
+      this._startDialog = (StartDialog) null;
+      if (!this._modules.Any<AbstractModule>())
+      {
+        this.Shutdown();
+      }
+      else
+      {
+        List<string> list1 = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
+        if (list1.Count <= 5)
+        {
+          Module startModuleInfo = list.FirstOrDefault<Module>((Func<Module, bool>) (module => module.Name == CommonData.User.EdtDefaultModule)) ?? list.FirstOrDefault<Module>((Func<Module, bool>) (module => module.Name == "HCAI")) ?? list.FirstOrDefault<Module>();
+          AbstractModule startModule = this._modules.FirstOrDefault<AbstractModule>((Func<AbstractModule, bool>) (module => module.Name == startModuleInfo?.Name)) ?? this._modules.FirstOrDefault<AbstractModule>();
+          if (this.MultiWindowMode)
+          {
+            this.StartModule(CommonData.IsUserManagementRequired(startModule?.Name) ? this.SettingsModule : startModule);
+          }
+          else
+          {
+            Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
+            MainWindow mainWindow = new MainWindow();
+            mainWindow.ViewModel = new MainViewModel(mainWindow) { SelectedModule = startModule };
+            Application.Current.MainWindow = (Window) mainWindow;
+            Application.Current.MainWindow.Show();
+          }
+        }
+        else
+        {
+          list1.RemoveRange(0, 5);
+          string methodName = list1[0];
+          MethodInfo methodInfo = this._modules.FirstOrDefault<AbstractModule>((Func<AbstractModule, bool>) (m =>
+          {
+            MemberInfo[] memberInfoArray = m.StartMethodsType.FindMembers(MemberTypes.Method, BindingFlags.Static | BindingFlags.Public, new MemberFilter(App.DelegateToSearchCriteria), (object) methodName);
+            return memberInfoArray != null && memberInfoArray.Length != 0;
+          }))?.StartMethodsType.GetMethod(methodName, BindingFlags.Static | BindingFlags.Public);
+          if (methodInfo == (MethodInfo) null)
+          {
+            CommonData.ErrorMessage("The method \"" + methodName + "\" specified as args[5] is not implemented", "Command parameters Error");
+            Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+            Application.Current.Shutdown();
+          }
+          else
+          {
+            list1.RemoveAt(0);
+            List<object> objectList = new List<object>((IEnumerable<object>) list1);
+            objectList.Insert(0, (object) typeof (MainWindow));
+            try
+            {
+              methodInfo.Invoke((object) null, objectList.ToArray());
+            }
+            catch (TargetInvocationException ex)
+            {
+              CommonData.ErrorMessage(new Exception("The special start method \"" + methodName + "\" throw exception:", (Exception) ex), "The start application error", 8);
+              Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+              Application.Current.Shutdown();
+            }
+            catch (Exception ex)
+            {
+              CommonData.ErrorMessage(new Exception("Parameters of method \"" + methodName + "\" specified as args[6]...arg[n] are wrong", ex), "Command parameters Error", 5);
+              Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+              Application.Current.Shutdown();
+            }
+          }
+        }
+      }
+    }
+
+    private void LoadModules()
+    {
+      this.SettingsModule = new GlobalSettings.Module("Settings");
+      this.SettingsModule.SetDescription("Module settings");
+      ((List<AbstractModule>) (object) AbstractModule.Instances).Remove((AbstractModule) this.SettingsModule);
+      List<AbstractModule> modules = (List<AbstractModule>) this._modules;
+      foreach (Module availableModule in CommonData.AvailableModules)
+      {
+        try
+        {
+          AbstractModule instance = Activator.CreateInstance(Assembly.LoadFrom(availableModule.Assembly).GetType(availableModule.Type), (object) availableModule.Name) as AbstractModule;
+          instance?.SetDescription(availableModule.Description);
+          modules.Add(instance);
+        }
+        catch (Exception ex)
+        {
+          CommonData.ErrorMessage(ex, "Error loading module", 5);
+        }
+      }
+    }
+
+    private static bool DelegateToSearchCriteria(MemberInfo objMemberInfo, object objSearch) => objMemberInfo.Name == objSearch.ToString();
+
+    [DebuggerNonUserCode]
+    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+    public void InitializeComponent() => this.Startup += new StartupEventHandler(this.Application_Startup);
+
+    [STAThread]
+    [DebuggerNonUserCode]
+    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+    public static void Main()
+    {
+      App app = new App();
+      app.InitializeComponent();
+      app.Run();
+    }
+  }
+}

@@ -1,0 +1,20 @@
+using System;
+using UniversalInfrastructure.AbstractLayer;
+
+namespace UniversalInfrastructure.Communication.ExercisesProcess
+{
+    [Serializable]
+    public class ExerciseGetUsersCommand : AbstractExerciseCommand
+    {
+        public byte[] Result { get; set; }
+
+        public ExerciseGetUsersCommand(
+            string entityId,
+            string clmId,
+            int physiotecApiType,
+            string userName,
+            string connectionString,
+            AbstractProcessCommand.Actions action = AbstractProcessCommand.Actions.none)
+            : base(entityId, clmId, physiotecApiType, userName, connectionString, action) { }
+    }
+}

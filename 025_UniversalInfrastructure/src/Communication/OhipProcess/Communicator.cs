@@ -1,0 +1,8 @@
+using UniversalInfrastructure.AbstractLayer;
+
+namespace UniversalInfrastructure.Communication.OhipProcess
+{
+    public class Communicator : AbstractProcessCommunicator
+    {
+    }
+}

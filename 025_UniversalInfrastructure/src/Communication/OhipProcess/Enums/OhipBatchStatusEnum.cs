@@ -1,0 +1,11 @@
+namespace UniversalInfrastructure.Communication.OhipProcess.Enums
+{
+    public enum OhipBatchStatusEnum
+    {
+        None,
+        Queued,
+        Submitted,
+        SubmissionFailed,
+        Delivered
+    }
+}

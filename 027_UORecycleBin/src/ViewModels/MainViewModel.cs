@@ -1,0 +1,165 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using CustomElements.Commands;
+using UO_Recycle_Bin.Models;
+using UO_Recycle_Bin.Resources;
+using UO_Recycle_Bin.ViewModels.AbstractLayer;
+
+namespace UO_Recycle_Bin.ViewModels
+{
+	public class MainViewModel : AbstractViewModel, IViewModelManager
+	{
+		/// <summary>
+		/// The replaced view model is disposed when a new one is set, so only the current view
+		/// holds its resources.
+		/// </summary>
+		public static readonly DependencyProperty CurrentViewModelProperty = DependencyProperty.Register("CurrentViewModel", typeof(AbstractAssociatedViewModel), typeof(MainViewModel), new PropertyMetadata(delegate(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			(e.OldValue as AbstractAssociatedViewModel)?.Dispose();
+		}));
+
+		/// <summary>
+		/// Changing the command model moves the Executed handlers from the old model to the new
+		/// one, so a replaced model no longer drives this view model.
+		/// </summary>
+		public static readonly DependencyProperty ServiceCommandProperty = DependencyProperty.Register("ServiceCommand", typeof(RecycleBinCommandsModel), typeof(MainViewModel), new PropertyMetadata(delegate(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			MainViewModel mainViewModel = d as MainViewModel;
+			if (mainViewModel == null)
+			{
+				return;
+			}
+			RecycleBinCommandsModel recycleBinCommandsModel = e.OldValue as RecycleBinCommandsModel;
+			if (recycleBinCommandsModel != null)
+			{
+				foreach (LabeledModelCommand command in recycleBinCommandsModel.Commands)
+				{
+					command.Executed -= mainViewModel.ValueCommand_Executed;
+				}
+				foreach (IconModelCommand systemCommand in recycleBinCommandsModel.SystemCommands)
+				{
+					systemCommand.Executed -= mainViewModel.SystemCommand_Executed;
+				}
+			}
+			RecycleBinCommandsModel recycleBinCommandsModel2 = e.NewValue as RecycleBinCommandsModel;
+			if (recycleBinCommandsModel2 == null)
+			{
+				return;
+			}
+			foreach (LabeledModelCommand command2 in recycleBinCommandsModel2.Commands)
+			{
+				command2.Executed += mainViewModel.ValueCommand_Executed;
+			}
+			foreach (IconModelCommand systemCommand2 in recycleBinCommandsModel2.SystemCommands)
+			{
+				systemCommand2.Executed += mainViewModel.SystemCommand_Executed;
+			}
+			// Setting the current command here starts the first view. If no item carries the
+			// expected label, the first command is used, and nothing is selected when the list is
+			// empty.
+			if (CommonData.ShowSettingsOnStart)
+			{
+				recycleBinCommandsModel2.CurrentSystemCommand = recycleBinCommandsModel2.SystemCommands.FirstOrDefault((IconModelCommand item) => item.Label.Equals(RecycleBinCommandsModel.SystemOparations.Settings)) ?? recycleBinCommandsModel2.SystemCommands.FirstOrDefault();
+			}
+			else
+			{
+				recycleBinCommandsModel2.CurrentCommand = recycleBinCommandsModel2.Commands.FirstOrDefault((LabeledModelCommand item) => item.Label.Equals(RecycleBinCommandsModel.RecycleBinStatus.DeletedFiles)) ?? recycleBinCommandsModel2.Commands.FirstOrDefault();
+			}
+		}));
+
+		public Window OwnerWindow { get; }
+
+		public AbstractAssociatedViewModel CurrentViewModel
+		{
+			get
+			{
+				return (AbstractAssociatedViewModel)GetValue(CurrentViewModelProperty);
+			}
+			set
+			{
+				SetValue(CurrentViewModelProperty, value);
+			}
+		}
+
+		public RecycleBinCommandsModel ServiceCommand
+		{
+			get
+			{
+				return (RecycleBinCommandsModel)GetValue(ServiceCommandProperty);
+			}
+			set
+			{
+				SetValue(ServiceCommandProperty, value);
+			}
+		}
+
+		public MainViewModel(Window ownerWindow)
+		{
+			OwnerWindow = ownerWindow;
+			// The current view model is disposed on the dispatcher thread when the owner window
+			// closes, because that is the thread that owns the dependency objects.
+			OwnerWindow.Closing += delegate
+			{
+				base.Dispatcher.Invoke(delegate
+				{
+					CurrentViewModel?.Dispose();
+				});
+			};
+			ServiceCommand = new RecycleBinCommandsModel();
+			base.CurrentTemplate = ResourceHelper.GetViewModelTemplate("MainView.xaml", "MainViewTemplate");
+		}
+
+		private bool IsProceedFurtherProcess()
+		{
+			return true;
+		}
+
+		private void ValueCommand_Executed(object sender, DoWorkEventArgs e)
+		{
+			if (!IsProceedFurtherProcess())
+			{
+				base.Dispatcher.BeginInvoke((global::System.Delegate)(Action)delegate
+				{
+					ServiceCommand.CurrentCommand = null;
+				});
+				return;
+			}
+			// Clearing the system selection makes the main commands and the system commands act as
+			// one single selection.
+			ServiceCommand.CurrentSystemCommand = null;
+			switch ((RecycleBinCommandsModel.RecycleBinStatus)e.Argument)
+			{
+			case RecycleBinCommandsModel.RecycleBinStatus.DeletedFiles:
+				// Each selection builds a new view model, and the previous one is disposed through
+				// the property callback.
+				CurrentViewModel = new DeletedFilesViewModel(this);
+				break;
+			}
+		}
+
+		private void SystemCommand_Executed(object sender, DoWorkEventArgs e)
+		{
+			if ((RecycleBinCommandsModel.SystemOparations)ServiceCommand.CurrentSystemCommand.Label == RecycleBinCommandsModel.SystemOparations.Settings && CurrentViewModel != null && CurrentViewModel.State != SettingsViewModelState.ShowingSettingsList)
+			{
+				return;
+			}
+			if (!IsProceedFurtherProcess())
+			{
+				base.Dispatcher.BeginInvoke((global::System.Delegate)(Action)delegate
+				{
+					ServiceCommand.CurrentSystemCommand = ServiceCommand.SystemCommands.FirstOrDefault((IconModelCommand item) => (RecycleBinCommandsModel.SystemOparations)item.Label == RecycleBinCommandsModel.SystemOparations.Settings);
+				});
+				return;
+			}
+			// The main command selection is cleared for the same reason when a system command
+			// runs.
+			ServiceCommand.CurrentCommand = null;
+			if ((RecycleBinCommandsModel.SystemOparations)e.Argument == RecycleBinCommandsModel.SystemOparations.Settings)
+			{
+				CurrentViewModel = new SettingsMenuViewModel(this, null);
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Veldenia.Models
+{
+	/// <summary>
+	/// Adds no members to UserAppointmentOption.
+	/// </summary>
+	public class CancelUserAppointmentOption : UserAppointmentOption
+	{
+	}
+}

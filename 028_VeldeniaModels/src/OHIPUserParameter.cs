@@ -1,0 +1,16 @@
+namespace Veldenia.Models
+{
+    /// <summary>
+    /// This links a user to an OHIP role through RoleId and carries a per-user availability flag.
+    /// </summary>
+    public class OHIPUserParameter : IUserParameter
+    {
+        public int Id { get; set; }
+        public string UserName { get; set; }
+        public int RoleId { get; set; }
+        public bool IsAvailable { get; set; }
+
+        public virtual OHIPUserRole OHIPUserRole { get; set; }
+        public virtual User User { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace ElteBex.Api.Install
+{
+    public class DeletedProgram
+    {
+        [XmlAttribute]
+        [DefaultValue("")]
+        public string Program { get; set; }
+        [XmlAttribute]
+        [DefaultValue(false)]
+        public bool IsServer { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ElteBex.Api.Model
+{
+    public class ServerInfo
+    {
+        public string Name { get; set; }
+    }
+}

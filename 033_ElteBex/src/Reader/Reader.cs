@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Xml.Linq;
+using ElteBex.Xml;
+
+namespace ElteBex.Reader
+{
+    public static class Reader
+    {
+		public static InstallVersionInfo Read(string exeFile)
+		{
+			try
+			{
+				byte[] address = File.ReadAllBytes(exeFile);
+				// Loads the executable's bytes into this process so its embedded Install.xml can
+				// be read.
+				var assembly = Assembly.Load(address);
+                using (Stream mStream = assembly.GetManifestResourceStream("Install.xml"))
+                {
+                    byte[] tmp = new byte[mStream.Length];
+                    mStream.Read(tmp, 0, tmp.Length);
+
+                    // Decodes with the system ANSI code page, not UTF-8.
+                    string str = Encoding.Default.GetString(tmp);
+                    XElement root = XDocument.Parse(str).Root;
+					InstallVersionInfo xmlVersionInfomation = new InstallVersionInfo();
+                    XmlReadingService.InitProperties(xmlVersionInfomation, root);
+                    return xmlVersionInfomation;
+                }
+			}
+			catch (Exception)
+			{
+			}
+			// Every failure, including a missing file or resource, ends here as null.
+			return null;
+		}
+    }
+}
