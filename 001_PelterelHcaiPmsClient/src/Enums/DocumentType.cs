@@ -16,5 +16,12 @@ namespace Pelterel.HcaiPms.Client.Enums
         OCF9,
         Provider,
         AACN,
+        Form1,
+        AccidentBenefitsApplicationForm1 = Form1,
+        Bill,
+        OCF5,
+        OCF6,
+        HCAIElectronicInvoice,
+        HSPIInvoice,
     }    
 }

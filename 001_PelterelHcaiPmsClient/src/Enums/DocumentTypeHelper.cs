@@ -19,7 +19,7 @@ namespace Pelterel.HcaiPms.Client.Enums
         /// <summary>
         /// Inverse of ToLocalString, ignoring case. "form1" and "aacn" both give AACN.
         /// </summary>
-        public static DocumentType FromString(string sOcfType)
+        public static DocumentType FromString(this string sOcfType)
         {
             DocumentType ocfType;
             try
@@ -33,7 +33,7 @@ namespace Pelterel.HcaiPms.Client.Enums
                 {
                     // An unknown name throws ArgumentException, and a null input throws
                     // NullReferenceException. The catch rethrows unchanged.
-                    ocfType = (DocumentType)Enum.Parse(typeof(DocumentType), sOcfType.ToUpper());
+                    ocfType = (DocumentType)Enum.Parse(typeof(DocumentType), sOcfType, true);
                 }
             }
             catch (Exception)

@@ -6,6 +6,8 @@ namespace Pelterel.HcaiPms.Client.Enums
     public enum FlagEnum
     {
         No,
-        Yes
+        Yes,
+        Checked = Yes,
+        Y = Yes
     }   
 }

@@ -6,6 +6,7 @@ namespace Pelterel.HcaiPms.Client.Enums
     public enum GenderEnum
     {
         M,
-        F
+        F,
+        Male = M
     }
 }

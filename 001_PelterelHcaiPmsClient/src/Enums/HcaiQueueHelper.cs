@@ -84,7 +84,7 @@ namespace Pelterel.HcaiPms.Client.Enums
                     HcaiStatus.WithdrawGranted,
                 };
             }
-            // Reached only for values that are not defined in HcaiQueue.
+            // Reached for the queues that hold no status and for undefined values.
             return new HcaiStatus[0];
         }
     }

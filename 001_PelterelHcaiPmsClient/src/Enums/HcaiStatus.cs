@@ -24,6 +24,39 @@ namespace Pelterel.HcaiPms.Client.Enums
         NotApproved,
         PartiallyApproved,
         Approved,
-        DeemedApproved
+        DeemedApproved,
+
+        // Further statuses used by the Hcai module. They come after the stored codes 0 to 15 and
+        // belong to no queue.
+        Documentended,
+        AdjusterApprovedNotWithdraw,
+        AdjusterNotApprovedNotWithdrawn,
+        AdjusterPartialApprovedNotWithdrawn,
+        ReceivedByAdjuster,
+        PartiallyAdjusted,
+        Adjusted,
+        FullyApproved,
+        Received,
+        Urgent,
+        UrgentResponse,
+        Ready,
+        AdjSent,
+        Sent,
+        Reply,
+        Complete,
+        HasReply,
+        ApprovedAsAmended,
+        ForResponse,
+        DocumentApproved,
+        DocumentApprovedwithchanges,
+        FinalAssessment,
+        FinalAssessmentVoid,
+        Partly,
+        NewWaitingConfirmation,
+        Resubmission,
+        CancelledByAdjuster,
+        Accepted,
+        Adjudicated,
+        Rejected
     }
 }

@@ -7,5 +7,11 @@ namespace Pelterel.HcaiPms.Client.Enums
     { 
         MIG,
         WAD1OR2,
+        NotAssigned,
+        Post,
+        AutoInsuranceAct,
+        MOH,
+        // The stored yes answer of a health-plan question is 1.
+        Yes = 1,
     }
 }

@@ -1,0 +1,9 @@
+using System;
+
+namespace Pelterel.HcaiPms.Client.Models
+{
+    [Serializable]
+    public class ProviderLineModel
+    {
+    }
+}
