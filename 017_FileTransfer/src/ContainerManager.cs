@@ -271,10 +271,19 @@ namespace FileTransfer
                 var recycler = GetRecycler();
                 var files = recycler.Get(fileName, relativePath, deleteTimes);
                 // Renumbers restored files that clash with names already in the container before
-                // they are put back.
-                PrepareDeletedFilesWithoutFileId(containerItem, files);
+                // they are put back. That is done on copies, since the bin finds its own entries
+                // by their old paths when they are taken out below.
+                var restoring = files.Select(item => new DeletedFileWrapper(item.ContainerFileName,
+                    new FileUnit(item.FileUnit.RelativePath, item.FileUnit.Content)
+                    {
+                        Attributes = item.FileUnit.Attributes,
+                        CreationTime = item.FileUnit.CreationTime,
+                        LastAccessTime = item.FileUnit.LastAccessTime,
+                        LastWriteTime = item.FileUnit.LastWriteTime
+                    }, item.UserName, item.DeletedTime)).ToArray();
+                PrepareDeletedFilesWithoutFileId(containerItem, restoring);
 
-                var restoreFiles = files.Select(item => item.FileUnit).ToArray();
+                var restoreFiles = restoring.Select(item => item.FileUnit).ToArray();
                 containerItem.Put(restoreFiles);
                 // Taken out of the bin only after Put succeeds, so a failing put leaves the files
                 // recoverable.

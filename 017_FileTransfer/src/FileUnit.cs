@@ -10,6 +10,10 @@ namespace FileTransfer
         
         public byte[] Content { get; private set; }
 
+        public FileUnit(string relativePath) : this(relativePath, null)
+        {
+        }
+
         public FileUnit(string relativePath, byte[] content)
         {
             RelativePath = relativePath;

@@ -112,7 +112,7 @@ namespace FileTransfer
                 case "PingCommand":
                     {
                         var specCommand = (PingCommand)command;
-                        var freeMegaBytes = (int)(GetTotalFreeSpace(_rootPath) / 1048576);
+                        var freeMegaBytes = (int)Math.Min(GetTotalFreeSpace(_rootPath) / 1048576, int.MaxValue);
                         return specCommand.CreateResponse(freeMegaBytes, null);
                     }
 

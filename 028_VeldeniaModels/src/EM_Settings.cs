@@ -70,19 +70,19 @@ namespace Veldenia.Models
             var checkSettings = false;
             switch (type)
             {
-                case SettingsIntegrationType.DirectSMTP:
+                case SettingsIntegrationType.SMTP:
                     checkSettings = !string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password) && !string.IsNullOrEmpty(HostName) && !string.IsNullOrEmpty(FromName);
                     break;
-                case SettingsIntegrationType.MailJet:
+                case SettingsIntegrationType.ElasticEmail:
                     checkSettings = !string.IsNullOrEmpty(ApiKey);
                     break;
                 case SettingsIntegrationType.SendGrid:
                     checkSettings = !string.IsNullOrEmpty(ApiKey) && !string.IsNullOrEmpty(ReplyToForSendGridApi);
                     break;
-                case SettingsIntegrationType.Mailgun:
+                case SettingsIntegrationType.MailGun:
                     checkSettings = !string.IsNullOrEmpty(ApiKey);
                     break;
-                case SettingsIntegrationType.Postmark:
+                case SettingsIntegrationType.PostMark:
                     // Postmark also requires AcceptPostMark to be true, not just filled-in fields.
                     checkSettings = !string.IsNullOrEmpty(FromName) && !string.IsNullOrEmpty(ReplyTo) && AcceptPostMark;
                     break;

@@ -55,7 +55,7 @@ namespace Veldenia.Models
         #endregion
 
         #region compress
-        public static byte[] Compress(byte[] data)
+        public static byte[] Compress(this byte[] data)
         {
             var output = new MemoryStream();
 
@@ -73,7 +73,7 @@ namespace Veldenia.Models
         /// <summary>
         /// Expects raw deflate data without a zlib or gzip header, as Compress produces.
         /// </summary>
-        public static byte[] Decompress(byte[] data)
+        public static byte[] Decompress(this byte[] data)
         {
             var input = new MemoryStream(data);
             var output = new MemoryStream();
@@ -125,7 +125,7 @@ namespace Veldenia.Models
         #endregion
 
         #region base64
-        public static string Base64Encode(string plainText)
+        public static string Base64Encode(this string plainText)
         {
             if (string.IsNullOrEmpty(plainText))
                 return string.Empty;
@@ -136,7 +136,7 @@ namespace Veldenia.Models
         /// <summary>
         /// Malformed Base64 throws FormatException, which is not caught here.
         /// </summary>
-        public static string Base64Decode(string base64EncodedData)
+        public static string Base64Decode(this string base64EncodedData)
         {
             if (string.IsNullOrEmpty(base64EncodedData))
                 return string.Empty;

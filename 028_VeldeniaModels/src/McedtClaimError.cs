@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UniversalCommunications;
 using Veldenia.Models.AbstractLayer;
 
 namespace Veldenia.Models
@@ -52,7 +51,7 @@ namespace Veldenia.Models
         /// Looks up each of the five codes in order and skips empty ones, so the result holds zero
         /// to five entries.
         /// </summary>
-        public List<CodeInfo> GetErrors(UniversalCommunications.UniversalCPR dbContext)
+        public List<CodeInfo> GetErrors(UniversalCPR dbContext)
         {
             var codes = new List<CodeInfo>();
             var erroCodes = new[] { ErrorCode1, ErrorCode2, ErrorCode3, ErrorCode4, ErrorCode5 };
@@ -68,7 +67,7 @@ namespace Veldenia.Models
         /// A null or empty code adds nothing, which lets callers pass all five slots without
         /// checking them first.
         /// </summary>
-        public static void AddClaimErrorCode(List<CodeInfo> list,string errorCode, UniversalCommunications.UniversalCPR dbContext)
+        public static void AddClaimErrorCode(List<CodeInfo> list,string errorCode, UniversalCPR dbContext)
         {
             if (string.IsNullOrEmpty(errorCode))
                 return;

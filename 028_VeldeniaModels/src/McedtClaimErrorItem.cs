@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UniversalCommunications;
 using Veldenia.Models.AbstractLayer;
 
 namespace Veldenia.Models
@@ -41,7 +40,7 @@ namespace Veldenia.Models
         /// </summary>
         /// <param name="dbContext"></param>
         /// <returns></returns>
-        public List<CodeInfo> GetErrors(UniversalCommunications.UniversalCPR dbContext)
+        public List<CodeInfo> GetErrors(UniversalCPR dbContext)
         {
             var codes = new List<CodeInfo>();
 
@@ -59,7 +58,7 @@ namespace Veldenia.Models
         /// </summary>
         /// <param name="dbContext"></param>
         /// <returns></returns>
-        public List<CodeInfo> GetExplanCodes(UniversalCommunications.UniversalCPR dbContext)
+        public List<CodeInfo> GetExplanCodes(UniversalCPR dbContext)
         {
             var codes = new List<CodeInfo>();
             foreach (var error in McedtErrorCodeItems)

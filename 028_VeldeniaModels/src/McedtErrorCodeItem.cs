@@ -1,4 +1,3 @@
-using UniversalCommunications;
 using Veldenia.Models.AbstractLayer;
 
 namespace Veldenia.Models
@@ -21,7 +20,7 @@ namespace Veldenia.Models
         /// </summary>
         /// <param name="dbContext"></param> driving dbContext
         /// <returns></returns>
-        public CodeInfo GetExplanCodeInfo(UniversalCommunications.UniversalCPR dbContext)
+        public CodeInfo GetExplanCodeInfo(UniversalCPR dbContext)
         {
             //Pull the latest description from OhipErrorCodes table
             if (!string.IsNullOrEmpty(ExplanCode))

@@ -10,13 +10,7 @@ using System.Data.Entity.Core.Objects;
 using System.Data.Entity.Infrastructure;
 using System.Linq;
 using System.Threading;
-using ixreTor.Module.Misc;
-using ixreTor.Module.Sql;
-using PW_Ext;
-using UO.Solutions.McedtWrapper;
-using UO.Solutions.RemappingService;
 using System.Security.Cryptography;
-using Api_Ext;
 
 namespace Veldenia.Models
 {

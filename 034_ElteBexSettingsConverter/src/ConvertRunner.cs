@@ -8,7 +8,7 @@ using System.Xml;
 using BackupInfrastructure;
 using BackupInfrastructure.Models;
 using ElteBex.Api.Utils;
-using ElteBex.Api.Visual.Delegates;
+using static ElteBex.Api.Visual.Delegates;
 using Path = System.IO.Path;
 using ElteBex.Api;
 
@@ -139,9 +139,9 @@ namespace ElteBex.SettingsConverter
 		{
 			if (string.IsNullOrEmpty(serverName))
 				return null;
-			// Takes the part after the first directory separator, so "HOST\SQLEXPRESS" gives
+			// Takes the part after the first backslash, so "HOST\SQLEXPRESS" gives
 			// "SQLEXPRESS" and a bare "HOST" gives null.
-			var names = serverName.Split(Path.DirectorySeparatorChar);
+			var names = serverName.Split('\\');
 			return names.Length > 1 ? names[1] : null;
 		}
 

@@ -99,5 +99,9 @@ namespace CustomElements.Controls
             set { SetValue(NavigationCommandProperty, value); }
         }
 
+        public bool IsPreviousEnabled => (bool)GetValue(IsPreviousEnabledProperty);
+
+        public bool IsNextEnabled => (bool)GetValue(IsNextEnabledProperty);
+
     }
 }

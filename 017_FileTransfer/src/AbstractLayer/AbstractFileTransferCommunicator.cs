@@ -2,14 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BaseCommunications.Exceptions;
 using BaseCommunications.TCP.AbstractLayer;
-using BaseInfrastructure.Logger;
-using BaseInfrastructure.Tools.HashTools;
-using FileTransfer.Common;
 using FileTransfer.Interfaces;
-using FileTransfer.Messages.Base;
-using FileTransfer.Messages.Requests;
 
 namespace FileTransfer.AbstractLayer
 {

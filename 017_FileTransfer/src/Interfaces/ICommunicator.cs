@@ -1,6 +1,4 @@
 using System;
-using BaseCommunications.TCP.Interfaces;
-using FileTransfer.Messages.Responses;
 
 namespace FileTransfer.Interfaces
 {

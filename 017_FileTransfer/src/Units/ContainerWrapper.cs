@@ -464,7 +464,10 @@ namespace FileTransfer.Units
         {
             lock (_containerLocker)
             {
+                // Unsaved changes are dropped too, so a later Save or Dispose does not write the
+                // deleted container again.
                 Modified = false;
+                WorkContainerUnit = null;
                 if (IsSingleUnit)
                 {
                     FileService.DeleteFile(ContainerFileName, _logger);
@@ -622,9 +625,9 @@ namespace FileTransfer.Units
                     if(fileInfo == null)
                         continue;
 
-                    // This renames by prefix inside the loaded part, so the result can count every
-                    // matching file in that part, not just the one at index i.
-                    int result = WorkContainerUnit.Rename(searchRelativePath, replaceRelativePath);
+                    // Only this file is renamed in its part, so the next file of the same part is
+                    // still found under its old path and its index entry is updated too.
+                    int result = WorkContainerUnit.Rename(renamedUnits[i].RelativePath, renamedRelativePaths[i]);
 
                     if (result <= 0)
                         continue;

@@ -230,21 +230,22 @@ namespace UniversalCommunications.DataTransferChannel
 
         Exception RegisterOnHost()
         {
-            var registerCommand = new RegisterCommand(_name, unregister: false);
+            var registerCommand = new RegisterCommand(_name, doUnregister: false);
             var response = SendCommandToTcpChannel<RegisterCommand, RegisterResponseCommand>(registerCommand, _networkAddress, _registerPort, _timeout);
-            if (registerCommand.ChannelError == null)
+            var error = registerCommand.ChannelError ?? response.ChannelError;
+            if (error == null)
             {
                 _requestPort = response.RequestPort;
                 _requestDelay = response.RequestInterval;
                 _resultPort = response.ResultPort;
                 _clientId = response.ClientId;
             }
-            return registerCommand.ChannelError;
+            return error;
         }
 
         void UnregisterOnHost()
         {
-            var registerCommand = new RegisterCommand(_name, unregister: true);
+            var registerCommand = new RegisterCommand(_name, doUnregister: true);
             var task = PushCommandToTcpChannelAsync(registerCommand, _networkAddress, _registerPort, _timeout);
         }
 

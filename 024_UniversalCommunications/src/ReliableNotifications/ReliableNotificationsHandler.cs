@@ -122,7 +122,7 @@ namespace UniversalCommunications.ReliableNotifications
                 Clients.Clear();
             }
 
-            _notificationHandlersContainer?.Log.Info($"{nameof(ReliableNotificationsHandler)}[{ObjectId}] disposed.", "Trace");
+            _notificationHandlersContainer?.Log?.Info($"{nameof(ReliableNotificationsHandler)}[{ObjectId}] disposed.", "Trace");
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace UniversalCommunications.ReliableNotifications
                     if (!client.IsActive)
                     {
                         var span = DateTime.Now - client.LastDateTime;
-                        _notificationHandlersContainer.Log.Info($"reactivated UO-client {clientMachineName}:{clientId} [{ObjectId}] after {span:g} lost interval.", "Trace");
+                        _notificationHandlersContainer.Log?.Info($"reactivated UO-client {clientMachineName}:{clientId} [{ObjectId}] after {span:g} lost interval.", "Trace");
 
                         client.IsActive = true;
                         client.LastDateTime = DateTime.Now;
@@ -389,7 +389,7 @@ namespace UniversalCommunications.ReliableNotifications
                 };
                 Clients.Add(client); // Добавляем потенциальные приемники для сигнала.
 
-                _notificationHandlersContainer.Log.Info($"added UO-client {clientMachineName}:{clientId} [{ObjectId}]", "Trace");
+                _notificationHandlersContainer.Log?.Info($"added UO-client {clientMachineName}:{clientId} [{ObjectId}]", "Trace");
             }
         }
 
@@ -416,7 +416,7 @@ namespace UniversalCommunications.ReliableNotifications
                     return;
                 }
 
-                _notificationHandlersContainer.Log.Info($"removed{(lost ? " lost" : " ending")} UO-client {clientMachineName}:{clientId} [{ObjectId}]", "Trace");
+                _notificationHandlersContainer.Log?.Info($"removed{(lost ? " lost" : " ending")} UO-client {clientMachineName}:{clientId} [{ObjectId}]", "Trace");
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Net.Sockets;
 using System.Collections.Generic;
 using BaseCommunications.TCP.AbstractLayer;
-using BaseInfrastructure.Statistics;
 using UniversalCommunications.UniversalTransport.AbstractLayer;
 using static BaseCommunications.TCP.AbstractLayer.AbstractCommunicator;
 

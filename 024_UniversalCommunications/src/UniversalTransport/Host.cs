@@ -157,10 +157,14 @@ namespace UniversalCommunications.UniversalTransport
             this.isListening = false;
 
             this.transportListener.Stop();
+            List<AbstractChannel> openChannels;
             lock (this.channelsContainerLocker)
             {
-                this.channels.ToList().AsParallel().ForAll(item => item.Dispose());
+                openChannels = this.channels.ToList();
             }
+
+            // Disposing removes the channel under channelsContainerLocker, so it runs outside the lock.
+            openChannels.AsParallel().ForAll(item => item.Dispose());
         }
 
         /// <summary>

@@ -60,12 +60,12 @@ namespace UniversalInfrastructure.AbstractLayer
 
         protected TransferResponseCommand UnAliveCommonHandler(TransferCommand command)
         {
-            var commonOhipCommand = AbstractProcessCommunicator.CommandFromByteArray<AbstractOhipCommand>(command.Data);
+            var commonOhipCommand = AbstractProcessCommunicator.CommandFromByteArray<AbstractProcessCommand>(command.Data);
             commonOhipCommand.ChannelError = new Exception(StoppedErrorMessage);
             var response = new TransferResponseCommand(
                 command.ChannelId,
                 command.Descriptor,
-                ChannelBehavior.DisconnectAfterResponse,
+                ChannelBehavior.transmitAndClose,
                 AbstractCommunicator.ObjectToByteArray(commonOhipCommand));
             return response;
         }

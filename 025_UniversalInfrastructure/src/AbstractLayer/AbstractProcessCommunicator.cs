@@ -215,6 +215,14 @@ namespace UniversalInfrastructure.AbstractLayer
 
         #region ByteArrays
 
+        /// <summary>
+        /// The command type a descriptor names; descriptors are the full type names the clients send.
+        /// </summary>
+        public static Type GetCommandTypeFromDescriptor(string descriptor)
+        {
+            return Type.GetType(descriptor, true);
+        }
+
         public static T CommandFromByteArray<T>(byte[] data) where T : AbstractProcessCommand
         {
             var formatter = new BinaryFormatter();

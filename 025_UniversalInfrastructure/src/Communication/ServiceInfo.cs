@@ -60,7 +60,7 @@ namespace UniversalInfrastructure.Communication
 		}
 
 		[Serializable]
-		public enum States { none = 0, running, restarting, stopped, waiting, unknown }
+		public enum States { None = 0, Running, ToBeRestarted, Stoped, Waiting, Unknown }
 	}
 
 	[Serializable]

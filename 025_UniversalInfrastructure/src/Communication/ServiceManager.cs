@@ -23,9 +23,8 @@ namespace UniversalInfrastructure.Communication
 		{
 			Log = new LogManager(serviceName);
 			UniversalTransportManager = new UniversalCommunications.UniversalTransport.Host(
-				serviceBasePort: 48655, 
-				clientPortsRange: UniversalTransportChannelPorts,
-				isServerInitiateConnections: true)
+				port: UniversalTransportHostPort,
+				transportPorts: UniversalTransportChannelPorts)
 			{
 				Log = new WindowsLog("Universal Transport Host", "UO Communications")
 			};
@@ -44,16 +43,16 @@ namespace UniversalInfrastructure.Communication
 				Log = new WindowsLog("Notification Host", "UO Communications")
 			};
 			ReliableNotificationManager = new UniversalCommunications.ReliableNotifications.Host(
-				serviceBasePort: 48663, 
-				clientPortsRange: NotificationHandlerPorts, 
-				timeConnectionStabilizationTimeout: 8000)
+				port: ReliableNotificationsHostPort,
+				notificationPorts: NotificationHandlerPorts,
+				checkInterval: NotificationsHostCheckInterval)
 			{
 				Log = new WindowsLog("Notification Host", "UO Communications")
 			};
 			LockingManager = new UniversalCommunications.Locking.Host(
-				serviceBasePort: 48662, 
-				serverLockTime: 5000, 
-				timeConnectionTimeout: 10000)
+				port: LockingHostPort,
+				checkInterval: LockerCheckInterval,
+				lockingLifetimeInterval: LockingLifetimeInterval)
 			{
 				Log = new WindowsLog("Locking Host", "UO Communications")
 			};

@@ -35,7 +35,7 @@ namespace UniversalInfrastructure.ConfigurationModel
                 // OfType keeps only the entries of this Assembly type, which is the configuration
                 // element, not System.Reflection.Assembly. Other element types are dropped
                 // silently.
-                return assemblies.Assemblies.OfType<UniversalInfrastructure.ConfigurationManagment.Assembly>().ToArray();
+                return assemblies?.Assemblies.OfType<Assembly>().ToArray() ?? new Assembly[0];
             }
         }
 
@@ -56,7 +56,7 @@ namespace UniversalInfrastructure.ConfigurationModel
 
                     // OfType keeps only Process elements. The result may be empty but is never
                     // null once assigned.
-                    _processes = processes.Processes.OfType<UniversalInfrastructure.ConfigurationManagment.Process>().ToArray();
+                    _processes = processes?.Processes.OfType<Process>().ToArray() ?? new Process[0];
                 }
                 return _processes;
             }

@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using ElteBex.Api.Model;
 using ElteBex.Api.Utils;
-using ElteBex.Api.Visual.Delegates;
+using static ElteBex.Api.Visual.Delegates;
 
 namespace ElteBex.Api.DbWork
 {

@@ -6,7 +6,7 @@ using System.Net.Sockets;
 using System.Net;
 using ElteBex.Api.Model;
 using ElteBex.Api.Utils;
-using ElteBex.Api.Visual.Delegates;
+using static ElteBex.Api.Visual.Delegates;
 using Microsoft.Win32;
 using System.IO;
 
@@ -85,7 +85,7 @@ namespace ElteBex.Api.DbWork
         private static List<DatabaseInfo> GetAllUoDatabases(bool withUserSet, bool allLike, Add2Log cbAdd2Log)
         {  // шукаємо на тих серверах, які запущено
             var nsrvs = GetServerList().Where(s => UpdateUtils.IsStartedSqlServer(UpdateUtils.GetSqlServerInstanceName(s.Name), cbAdd2Log)).ToArray();
-            return GetAllUoDatabases(nsrvs, withUserSet, allLike);
+            return GetAllUoDatabases(nsrvs, withUserSet, allLike, cbAdd2Log);
         }
 
         public static List<DatabaseInfo> GetAllUoDatabases(ServerInfo[] srvList, bool withUserSet, bool allLike, Add2Log cbAdd2Log = null)

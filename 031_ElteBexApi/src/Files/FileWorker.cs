@@ -7,7 +7,7 @@ namespace ElteBex.Api.Files
     using System.IO;
     using ElteBex.Api.Install;
     using ElteBex.Api.Utils;
-    using ElteBex.Api.Visual.Delegates;
+    using static ElteBex.Api.Visual.Delegates;
 
     /// <summary>
     /// Compares the installed tree (UniversalCprPath) with the unpacked package, then moves changed
@@ -114,7 +114,7 @@ namespace ElteBex.Api.Files
                             // A changed log, text or type library file, or one in SkipFiles, is
                             // left in place rather than overwritten.
                             info.Status = equal
-                                                 ? StatusFile.Processed
+                                                 ? StatusFile.Equal
                                                  : (purefilename.ToLower().EndsWith(".tlb") ||
                                                     purefilename.ToLower().EndsWith(".log4net") ||
                                                     purefilename.ToLower().EndsWith(".log") ||

@@ -116,7 +116,7 @@ namespace ElteBex.Api.Install
             var mainScript = new MainScript();
             XmlReadingService.InitProperties(mainScript, nRoot); // inizia a scorrere le properties
                                                                  // cerca le liste in tutti i subroot, ogni lista ha l'elemento xml source (liste di property) e l'elemento dove metterle
-            var eListDatas = XmlHelper.ElementByLocalName(nRoot, "ListDatas");
+            var eListDatas = XmlHelper.ElementByLocalName(nRoot, "ListDatas", false);
             if (eListDatas != null)
             {
                 foreach (var eSource in XmlHelper.ElementsByLocalName(eListDatas, "Source"))
@@ -126,7 +126,7 @@ namespace ElteBex.Api.Install
                     mainScript.ListDatas.Add(source);
                 }
             }
-            var eListSqls = XmlHelper.ElementByLocalName(nRoot, "ListSqls");
+            var eListSqls = XmlHelper.ElementByLocalName(nRoot, "ListSqls", false);
             if (eListSqls != null)
             {
                 foreach (var eSource in XmlHelper.ElementsByLocalName(eListSqls, "Source"))
@@ -136,7 +136,7 @@ namespace ElteBex.Api.Install
                     mainScript.ListSqls.Add(source);
                 }
             }
-            var eListTemps = XmlHelper.ElementByLocalName(nRoot, "ListTemps");
+            var eListTemps = XmlHelper.ElementByLocalName(nRoot, "ListTemps", false);
             if (eListTemps != null)
             {
                 foreach (var eSource in XmlHelper.ElementsByLocalName(eListTemps, "Source"))
@@ -146,7 +146,7 @@ namespace ElteBex.Api.Install
                     mainScript.ListTemps.Add(source);
                 }
             }
-            var eListSources = XmlHelper.ElementByLocalName(nRoot, "ListSources");
+            var eListSources = XmlHelper.ElementByLocalName(nRoot, "ListSources", false);
             if (eListSources != null)
             {
                 foreach (var eSource in XmlHelper.ElementsByLocalName(eListSources, "Source"))
@@ -156,7 +156,7 @@ namespace ElteBex.Api.Install
                     mainScript.ListSources.Add(source);
                 }
             }
-            var eListSystems = XmlHelper.ElementByLocalName(nRoot, "ListSystems");
+            var eListSystems = XmlHelper.ElementByLocalName(nRoot, "ListSystems", false);
             if (eListSystems != null)
             {
                 foreach (var eSource in XmlHelper.ElementsByLocalName(eListSystems, "Source"))
@@ -166,7 +166,7 @@ namespace ElteBex.Api.Install
                     mainScript.ListSystems.Add(source);
                 }
             }
-            var eListSystemFiles = XmlHelper.ElementByLocalName(nRoot, "ListSystemFiles");
+            var eListSystemFiles = XmlHelper.ElementByLocalName(nRoot, "ListSystemFiles", false);
             if (eListSystemFiles != null)
             {
                 foreach (var eSource in XmlHelper.ElementsByLocalName(eListSystemFiles, "Target"))
@@ -176,7 +176,7 @@ namespace ElteBex.Api.Install
                     mainScript.ListSystemFiles.Add(source);
                 }
             }
-            var eInstallDelete = XmlHelper.ElementByLocalName(nRoot, "InstallDelete");
+            var eInstallDelete = XmlHelper.ElementByLocalName(nRoot, "InstallDelete", false);
             if (eInstallDelete != null)
             {
                 // Delete entries are read from "Icon" child elements under "InstallDelete",
@@ -188,7 +188,7 @@ namespace ElteBex.Api.Install
                     mainScript.InstallDeletes.Add(source);
                 }
             }
-            var eIcons = XmlHelper.ElementByLocalName(nRoot, "Icons");
+            var eIcons = XmlHelper.ElementByLocalName(nRoot, "Icons", false);
             if (eIcons != null)
             {
                 foreach (var eSource in XmlHelper.ElementsByLocalName(eIcons, "Icon"))
@@ -198,11 +198,11 @@ namespace ElteBex.Api.Install
                     mainScript.Icons.Add(source);
                 }
             }
-            var eFirewall = XmlHelper.ElementByLocalName(nRoot, "Firewall");
+            var eFirewall = XmlHelper.ElementByLocalName(nRoot, "Firewall", false);
             if (eFirewall != null)
             {
 
-                var eLdeletePort = XmlHelper.ElementByLocalName(eFirewall, "DeletePorts");
+                var eLdeletePort = XmlHelper.ElementByLocalName(eFirewall, "DeletePorts", false);
                 if (eLdeletePort != null)
                 {
                     foreach (var ePort in XmlHelper.ElementsByLocalName(eLdeletePort, "Port"))
@@ -212,7 +212,7 @@ namespace ElteBex.Api.Install
                         mainScript.Firewall.DeletePorts.Add(source);
                     }
                 }
-                var eLallowedPort = XmlHelper.ElementByLocalName(eFirewall, "AllowedPorts");
+                var eLallowedPort = XmlHelper.ElementByLocalName(eFirewall, "AllowedPorts", false);
                 if (eLallowedPort != null)
                 {
                     foreach (var ePort in XmlHelper.ElementsByLocalName(eLallowedPort, "Port"))
@@ -223,7 +223,7 @@ namespace ElteBex.Api.Install
                     }
                 }
 
-                var eLdelete = XmlHelper.ElementByLocalName(eFirewall, "DeletePrograms");
+                var eLdelete = XmlHelper.ElementByLocalName(eFirewall, "DeletePrograms", false);
                 if (eLdelete != null)
                 {
                     foreach (var eProgram in XmlHelper.ElementsByLocalName(eLdelete, "Program"))
@@ -234,7 +234,7 @@ namespace ElteBex.Api.Install
                     }
                 }
 
-                var eLallowed = XmlHelper.ElementByLocalName(eFirewall, "AllowedPrograms");
+                var eLallowed = XmlHelper.ElementByLocalName(eFirewall, "AllowedPrograms", false);
                 if (eLallowed != null)
                 {
                     foreach (var eProgram in XmlHelper.ElementsByLocalName(eLallowed, "Program"))
@@ -245,7 +245,7 @@ namespace ElteBex.Api.Install
                     }
                 }
             }
-            var eRuns = XmlHelper.ElementByLocalName(nRoot, "Runs");
+            var eRuns = XmlHelper.ElementByLocalName(nRoot, "Runs", false);
             if (eRuns != null)
             {
                 foreach (var eSource in XmlHelper.ElementsByLocalName(eRuns, "Run"))
@@ -255,7 +255,7 @@ namespace ElteBex.Api.Install
                     mainScript.Runs.Add(source);
                 }
             }
-            var eAssemblies = XmlHelper.ElementByLocalName(nRoot, "Assemblies");
+            var eAssemblies = XmlHelper.ElementByLocalName(nRoot, "Assemblies", false);
             // With no Assemblies element the script returns here. Every section read after it must
             // stay inside the Assemblies element.
             if (eAssemblies == null)
@@ -263,7 +263,7 @@ namespace ElteBex.Api.Install
                 return mainScript;
             }
             // regsvr
-            var eLdll1 = XmlHelper.ElementByLocalName(eAssemblies, "regsvr32");
+            var eLdll1 = XmlHelper.ElementByLocalName(eAssemblies, "regsvr32", false);
             if (eLdll1 != null)
             {
                 foreach (var eDll in XmlHelper.ElementsByLocalName(eLdll1, "dll"))
@@ -281,7 +281,7 @@ namespace ElteBex.Api.Install
                 }
             }
             // regasm
-            var eLdll2 = XmlHelper.ElementByLocalName(eAssemblies, "Register");
+            var eLdll2 = XmlHelper.ElementByLocalName(eAssemblies, "Register", false);
             if (eLdll2 != null)
             {
                 foreach (var eDll in XmlHelper.ElementsByLocalName(eLdll2, "Assembly"))
@@ -293,7 +293,7 @@ namespace ElteBex.Api.Install
                 }
             }
             // gacutils
-            var eLdll3 = XmlHelper.ElementByLocalName(eAssemblies, "gacutil");
+            var eLdll3 = XmlHelper.ElementByLocalName(eAssemblies, "gacutil", false);
             // A missing gacutil section ends the read here. Any section added later must not be
             // placed after this point.
             if (eLdll3 == null)
@@ -909,7 +909,7 @@ namespace ElteBex.Api.Install
                     var nextPathSource = Path.Combine(pathSource, dir.Name);
                     var nextDstPath = Path.Combine(dstPath, dir.Name);
                     // recursive
-                    MakeDescriptSources4Path(desc, nextPathSource, nextDstPath, withSubdirs, isServer);
+                    MakeDescriptSources4Path(desc, nextPathSource, nextDstPath, withSubdirs, isServer, register);
                 }
             }
             // A folder with no files and no walked subfolders is recorded as an empty directory.

@@ -17,7 +17,7 @@ using Microsoft.VisualBasic.Devices;
 
 using ElteBex.Api.Install;
 using ElteBex.Api.Install.FileDesc;
-using ElteBex.Api.Visual.Delegates;
+using static ElteBex.Api.Visual.Delegates;
 
 using FileInfo = System.IO.FileInfo;
 
@@ -104,9 +104,9 @@ namespace ElteBex.Api.Utils
                 case 15:
                     return "2019";
                 case 16:
-                    return "2021";
+                    return "2022";
                 case 17:
-                    return "2023";
+                    return "2025";
                 case 18:
                     return "2025";
                 default:

@@ -5,6 +5,14 @@ namespace UniversalInfrastructure.Communication.EClaimsProcess
     public class Communicator : AbstractProcessCommunicator
     {
         /// <summary>
+        /// True for the descriptor of an e-claim command or of a batch of them.
+        /// </summary>
+        public static bool IsEclaimsDescriptor(string descriptor)
+        {
+            return descriptor != null && descriptor.Contains(typeof(RequestCommand).Namespace + ".");
+        }
+
+        /// <summary>
         /// Builds an e-claim command by matching the simple name of T against the six known command
         /// types. Any other T, including a new subclass not added here, gets null back rather than
         /// an exception.

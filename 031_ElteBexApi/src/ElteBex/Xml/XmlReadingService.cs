@@ -82,11 +82,7 @@ namespace ElteBex.Xml
                     // and both fall back to the default.
                     if (string.IsNullOrEmpty(val))
                     {
-                        // The fallback ignores the property's own type: info.GetType() is the
-                        // reflection type, which is not a value type, so this yields null. A null
-                        // assigned to a value-type property makes SetValue throw, and the method
-                        // then returns false.
-                        value = deffv != null ? deffv.Value : info.GetType().GetDefaultValue();
+                        value = deffv != null ? deffv.Value : info.PropertyType.GetDefaultValue();
                     }
                     else
                     {
@@ -96,7 +92,7 @@ namespace ElteBex.Xml
                         }
                         catch (Exception)
                         {
-                            value = deffv != null ? deffv.Value : info.GetType().GetDefaultValue();
+                            value = deffv != null ? deffv.Value : info.PropertyType.GetDefaultValue();
                         }
                     }
                     info.SetValue(item, value, null);

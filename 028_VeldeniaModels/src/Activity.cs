@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+
+namespace Veldenia.Models
+{
+    public class Activity
+    {
+        public Activity()
+        {
+            this.ActivityOnlineTags = new HashSet<ActivityOnlineTag>();
+        }
+
+        public string activity_id { get; set; }
+        public int Id { get; set; }
+        public string activity_name { get; set; }
+        public string activity_duration { get; set; }
+        public string activity_type { get; set; }
+        public string color { get; set; }
+        public int? active_activity { get; set; }
+        public int? equipment_req { get; set; }
+        public int? facility_req { get; set; }
+        public int? provider_req { get; set; }
+        public double? privateFee { get; set; }
+        public double? ehcFee { get; set; }
+        public double? mvaFee { get; set; }
+        public int? AllowToBookOnline { get; set; }
+        public string OnlineDisplayName { get; set; }
+        public bool? HideFee { get; set; }
+        public bool? HideDuration { get; set; }
+        public DateTime? Duration { get; set; }
+
+        public virtual ICollection<ActivityOnlineTag> ActivityOnlineTags { get; set; }
+    }
+}

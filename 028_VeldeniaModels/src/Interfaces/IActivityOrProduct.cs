@@ -1,0 +1,6 @@
+namespace Veldenia.Models
+{
+    public interface IActivityOrProduct
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Veldenia.Models
+{
+    public interface IOhipServiceCodeGroup
+    {
+        string GroupName { get; }
+        string SubgroupName { get; }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Data.Entity.Infrastructure;
+using System.Linq;
+using Veldenia.Models;
+using Xunit;
+
+namespace Veldenia.Models.Tests
+{
+    public class ModelTests
+    {
+        // Nothing here opens a connection: EF loads the EdtModel resources and translates queries.
+        private static UniversalCPR Open() => UniversalCPR.Open("127.0.0.1", "UniversalCPR");
+
+        [Fact]
+        public void EveryDbSetIsMappedToItsTable()
+        {
+            using (var db = Open())
+            {
+                var workspace = ((IObjectContextAdapter)db).ObjectContext.MetadataWorkspace;
+                var sets = typeof(UniversalCPR).GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.Name.StartsWith("DbSet")).ToList();
+                Assert.Equal(176, sets.Count);
+                foreach (var set in sets)
+                {
+                    var sql = ((IQueryable)set.GetValue(db)).ToString();
+                    Assert.Contains("[dbo].[" + set.PropertyType.GetGenericArguments()[0].Name + "]", sql);
+                }
+                Assert.True(workspace.GetItems<EntityType>(DataSpace.CSpace).Count == sets.Count);
+            }
+        }
+
+        [Fact]
+        public void BookingQueriesFollowTheNavigations()
+        {
+            using (var db = Open())
+            {
+                var sql = db.Schedule_Book.Where(b => b.client_id == 5).Select(b => new { b.Activity.activity_name, b.Resource.resource_name, b.Client.last_name }).ToString();
+                Assert.Contains("[dbo].[Activity]", sql);
+                Assert.Contains("[dbo].[Resource]", sql);
+                Assert.Contains("[dbo].[Client]", sql);
+            }
+        }
+
+        [Fact]
+        public void ConnectionHelpersReadTheBuiltString()
+        {
+            using (var db = Open())
+            {
+                Assert.Equal("127.0.0.1", db.GetServerName());
+                Assert.Equal("UniversalCPR", db.GetDatabaseName());
+            }
+        }
+    }
+}
