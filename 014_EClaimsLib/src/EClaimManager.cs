@@ -8,13 +8,12 @@ using System.Xml.Linq;
 using UniversalInfrastructure;
 using UniversalInfrastructure.Communication.EClaimsProcess;
 using UniversalInfrastructure.ConfigurationModel;
-using UniversalInfrastructure.DataModel;
 
 namespace EClaimsLib
 {
     public class EClaimManager
     {
-        private static readonly Logger Log = LogManager.GetLogger("EClaims");
+        private static readonly NLog.Logger Log = LogManager.GetLogger("EClaims");
 
         #region Fields and constants
         const string requestElementName = "acknowledgement";

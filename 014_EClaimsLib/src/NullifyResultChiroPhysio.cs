@@ -1,5 +1,5 @@
 using NLog;
-using eClaimsAPI.Api;
+using static eClaimsAPI.Api;
 using EClaimsLib.Model;
 
 namespace EClaimsLib

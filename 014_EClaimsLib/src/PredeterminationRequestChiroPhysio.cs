@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using eClaimsAPI.Api;
+using static eClaimsAPI.Api;
 using EClaimsLib.Model;
 using NLog;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using eClaimsAPI.Api;
+using static eClaimsAPI.Api;
 using EClaimsLib.Model;
 
 namespace EClaimsLib

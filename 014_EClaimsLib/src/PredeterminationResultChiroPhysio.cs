@@ -1,4 +1,4 @@
-using eClaimsAPI.Api;
+using static eClaimsAPI.Api;
 using EClaimsLib.Model;
 using EClaimsLib.Model.Predetermination;
 using System;

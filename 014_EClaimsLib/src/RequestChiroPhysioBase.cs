@@ -1,6 +1,6 @@
 using System;
 using EClaimsLib.Model;
-using eClaimsAPI.Api;
+using static eClaimsAPI.Api;
 
 namespace EClaimsLib
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using eClaimsAPI.Api;
+using static eClaimsAPI.Api;
 using EClaimsLib.Model;
 using UniversalInfrastructure.Communication.EClaimsProcess;
 

@@ -8,7 +8,6 @@ using UniversalInfrastructure.AbstractLayer;
 using UniversalInfrastructure.Communication;
 using UniversalInfrastructure.Communication.EClaimsProcess;
 using UniversalInfrastructure.Communication.EClaimsProcess.AbstractLayer;
-using UniversalInfrastructure.Communication.ServiceCommand;
 using UniversalInfrastructure.ConfigurationModel;
 
 namespace EClaimsProcess
@@ -101,7 +100,7 @@ namespace EClaimsProcess
                         // Each item is executed, echoed back to the client and followed by the
                         // configured delay before the next one, so a batch of 10 items takes at
                         // least 10 delays to answer. The thread is blocked for the whole batch.
-                        foreach (var item in ((BatchCommand<RequestCommand>)command).EClaimCommands)
+                        foreach (var item in ((BatchCommand<RequestCommand>)command).Commands)
                         {
                             //Running EClaim-Action according to command. EXECUTE
                             RunEClaimAction(item);

@@ -168,6 +168,9 @@ namespace UniversalService
             Log?.Trace(" LockingManager Stop()");
             ((UniversalCommunications.Locking.Host) serviceManager.LockingManager).Stop();
 
+            Log?.Trace(" ReliableNotificationManager Stop()");
+            ((UniversalCommunications.ReliableNotifications.Host) serviceManager.ReliableNotificationManager).Stop();
+
             Log?.Trace(" FileTransferHost Stop()");
             serviceManager.FileTransferHost.Stop();
 
@@ -197,6 +200,7 @@ namespace UniversalService
             ((UniversalCommunications.UniversalTransport.Host) serviceManager.UniversalTransportManager).Stop();
             ((UniversalCommunications.Notifications.Host) serviceManager.NotificationManager).Stop();
             ((UniversalCommunications.Locking.Host) serviceManager.LockingManager).Stop();
+            ((UniversalCommunications.ReliableNotifications.Host) serviceManager.ReliableNotificationManager).Stop();
 
             if (_queryTimer != null)
             {
@@ -215,7 +219,7 @@ namespace UniversalService
         {
             var serviceInfoSerialized = AbstractCommunicator.ObjectToByteArray(serviceInfo);
 
-            return new TransferResponseCommand(command.ChannelId, command.Descriptor, ChannelBehavior.Hold,
+            return new TransferResponseCommand(command.ChannelId, command.Descriptor, ChannelBehavior.transmitAndResponse,
                 serviceInfoSerialized);
         }
 
@@ -276,7 +280,7 @@ namespace UniversalService
                 task?.Start();
             }
 
-            return null;
+            return new TransferResponseCommand(command.ChannelId, command.Descriptor, ChannelBehavior.transmitAndResponse, null);
         }
 
         private TransferResponseCommand GetErrorsHandler(TransferCommand command)
@@ -286,7 +290,7 @@ namespace UniversalService
 
             var errorsSerialized = AbstractCommunicator.ObjectToByteArray(errors.ToList());
 
-            return new TransferResponseCommand(command.ChannelId, command.Descriptor, ChannelBehavior.Hold,
+            return new TransferResponseCommand(command.ChannelId, command.Descriptor, ChannelBehavior.transmitAndResponse,
                 errorsSerialized);
         }
 

@@ -1,4 +1,4 @@
-using eClaimsAPI.Api;
+using static eClaimsAPI.Api;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -12,10 +12,8 @@ using UniversalInfrastructure.Communication.EClaimsProcess.AbstractLayer;
 
 using Veldenia.Models;
 using System.Data.Entity;          // Действия с Entity Framework (ибо), Database, DBContext
-using Veldenia.Models.Enumerations.DatabaseModel;
 using System.Data;                 // Действия с СУБД
 using UniversalInfrastructure;     // TPath
-using UniversalInfrastructure.Reflection;     // Manager
 
 
 namespace EClaimsProcess.Requests
@@ -38,7 +36,7 @@ namespace EClaimsProcess.Requests
             int step = 0;
             try
             {
-                step = 1; ChiroPhysioClaimRequest proc = new ChiroPhysioClaimRequest(command.InvoiceId, command.CurrentMessageId, command.ClientMachineName, command.UserName, command.ConnectionString, requestNullify: true, restoreResponse: true, nullifyReason: command.NullifyReason);
+                step = 1; ChiroPhysioClaimRequest proc = new ChiroPhysioClaimRequest(command.InvoiceId, command.CurrentMessageId, command.ClientMachineName, command.UserName, command.ConnectionString, isInvoice: true, isRestoreResponse: true, nullifyReason: command.NullifyReason);
                 step = 2; if (proc.LastException != null) throw proc.LastException;
 
                 // Получаем модель запроса на аннулирование
@@ -84,7 +82,7 @@ namespace EClaimsProcess.Requests
             try
             {
                 // The step is still 0 here, so a constructor failure is logged as step 0.
-                ChiroPhysioClaimRequest proc = new ChiroPhysioClaimRequest(command.InvoiceId, command.CurrentMessageId, command.ClientMachineName, command.UserName, command.ConnectionString, requestNullify: false, restoreResponse: true, nullifyReason: null);
+                ChiroPhysioClaimRequest proc = new ChiroPhysioClaimRequest(command.InvoiceId, command.CurrentMessageId, command.ClientMachineName, command.UserName, command.ConnectionString, isInvoice: false, isRestoreResponse: true, nullifyReason: null);
                 step = 1; if (proc.LastException != null) throw proc.LastException;
 
                 // Получаем модель запроса на Predetermination

@@ -4,10 +4,8 @@ using System;
 using System.Linq;
 using EClaimsLib;
 using UniversalInfrastructure.ConfigurationModel;
-using UniversalInfrastructure.Logger;
 using System.Linq.Expressions;
 using Veldenia.Models;
-using EClaimsLib.Utilities;
 using EClaimsLib.Model;
 
 #endregion
@@ -275,7 +273,7 @@ namespace EClaimsProcess.Requests
 					// The first service code is taken that matches both the item code and this
 					// module's group type. The chain then reads its group's system code. The same
 					// value is reused below as the product or procedure code system.
-					serviceCodeGroupCode = cpr.ServiceCodes.FirstOrDefault(code => code.ServiceCode1 == itemDetail.ItemServiceCode && code.ServiceCodesGroup.Type == this.eClaimsModuleName).ServiceCodesGroup.EClaimsSystemCode.CodeValue;
+					serviceCodeGroupCode = cpr.ServiceCodes.FirstOrDefault(code => code.ServiceCode1 == itemDetail.ItemServiceCode && code.ServiceCodesGroup.Type == eClaimsModuleName).ServiceCodesGroup.EClaimsSystemCode.CodeValue;
 					invoiceItem.TD.SUBMITTED_PRODUCT_SERVICE_CODE_CD_SYS__LineItems.Add(invoiceItem.LineItemNumber, serviceCodeGroupCode);
 				}
 				double gstRate = itemDetail.GST ?? 0;

@@ -259,9 +259,9 @@ namespace EClaimsProcess.Requests
 
             // All() returns true on an empty sequence, so an empty item list is reported as
             // services only.
-            if (OcfFGoodsAndServices.All(d => d.ItemCategory == DispatchData.INVOICE_ITEM_CATEGORY__SERVICE))
+            if (OcfFGoodsAndServices.All(d => d.ItemCategory == EClaimItemCategory.Service))
                 DispatchData.INVOICE_TYPE_CD = DispatchData.INVOICE_TYPE_CD__ServicesOnly;
-            else if (OcfFGoodsAndServices.All(d=> d.ItemCategory == DispatchData.INVOICE_ITEM_CATEGORY__PRODUCT))
+            else if (OcfFGoodsAndServices.All(d=> d.ItemCategory == EClaimItemCategory.Product))
                 DispatchData.INVOICE_TYPE_CD = DispatchData.INVOICE_TYPE_CD__ProductsOnly;
             else DispatchData.INVOICE_TYPE_CD = DispatchData.INVOICE_TYPE_CD__ProductsAndServices;
 

@@ -1,7 +1,6 @@
 using EClaimsLib;
 using System;
 using System.Linq;
-using UniversalInfrastructure.Model;
 using UniversalInfrastructure.ConfigurationModel;
 using EClaimsLib.Model;
 

@@ -3,12 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using EClaimsLib.Extensions;
 using EClaimsLib.Model;
 using NLog;
 using Veldenia.Models;
-using EClaimsLib.Utilities;
-using Veldenia.Models.Constants;
 using System.Data.SqlClient;
 
 namespace EClaimsProcess.Requests

@@ -8,11 +8,7 @@ using System.Text;
 using UniversalInfrastructure.Communication.EClaimsProcess;
 using UniversalInfrastructure.Communication.EClaimsProcess.AbstractLayer;
 using NLog;
-using EClaimsLib.Model.ChiroPhysio.Request;
 using UniversalInfrastructure.AbstractLayer;
-using Veldenia.Models.ExternalModels;
-using EClaimsLib.Model.ChiroPhysio.Response;
-using EClaimsLib.Model.Common;
 using System.Data.Entity;
 
 namespace EClaimsProcess.Requests
@@ -46,7 +42,6 @@ namespace EClaimsProcess.Requests
 
         public const string PolicyHolder = "POLHOLD";
 
-        public static readonly Logger Log = LogManager.GetCurrentClassLogger();
         public InvoceGeneralInfo Invoice { get; private set; }
         public Business_Center Facility { get; private set; }
         public Third_Party Insurance { get; private set; }
