@@ -2,5 +2,6 @@ namespace Veldenia.Models
 {
     public interface IUserRole
     {
+        string UserRole { get; }
     }
 }

@@ -1,3 +1,4 @@
+using ElteBex.Api;
 using ElteBex.Xml;
 using System;
 using System.IO;

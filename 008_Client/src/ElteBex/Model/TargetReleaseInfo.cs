@@ -1,4 +1,5 @@
 using ElteBex.Api.Utils;
+using ElteBex.Api;
 using ElteBex.Xml;
 using System;
 using System.IO;

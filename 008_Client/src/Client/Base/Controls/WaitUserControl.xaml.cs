@@ -39,10 +39,10 @@ namespace Client.Base.Controls {
                 return;
 
             if (value) {
-                storyboard.Begin();
+                storyboard.Begin(this, true);
             }
             else {
-                storyboard.Remove();
+                storyboard.Remove(this);
             }
         }
 

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using UniversalInfrastructure.ConfigurationManagment;
-using ElteBex.Xml;
+using XmlWritingService = ElteBex.Xml.XmlWritingService;
 
 namespace Client.Base.Utils
 {
@@ -39,13 +39,13 @@ namespace Client.Base.Utils
         {
             var root = LoadDocument();
 
-            var userNode = root.ElementByLocalName(_user);
+            var userNode = root.ElementByLocalName(_user, false);
             if (userNode == null) return new List<DataGridColumnInfo>();
 
-            var modelNode = userNode.ElementByLocalName(_nameModel);
+            var modelNode = userNode.ElementByLocalName(_nameModel, false);
             if (modelNode == null) return new List<DataGridColumnInfo>();
 
-            var template = modelNode.ElementByLocalName(_dataTemplateKey);
+            var template = modelNode.ElementByLocalName(_dataTemplateKey, false);
             if (template == null) return new List<DataGridColumnInfo>();
 
             try
@@ -82,7 +82,7 @@ namespace Client.Base.Utils
                 // are kept whatever their order.
                 columns = columns.Where(c => !c.Visible || c.Order >= 0).ToList();
                 var root = LoadDocument();
-                var userNode = root.ElementByLocalName(_user);
+                var userNode = root.ElementByLocalName(_user, false);
                 if (userNode == null)
                 {
                     // Nodes are only created when there is something to store, so an empty list
@@ -94,7 +94,7 @@ namespace Client.Base.Utils
                     root.Add(userNode);
                 }
 
-                var modelNode = userNode.ElementByLocalName(_nameModel);
+                var modelNode = userNode.ElementByLocalName(_nameModel, false);
                 if (modelNode == null)
                 {
                     if (!columns.Any())
@@ -104,7 +104,7 @@ namespace Client.Base.Utils
                     userNode.Add(modelNode);
                 }
 
-                var oldLayoutNode = modelNode.ElementByLocalName(_dataTemplateKey);
+                var oldLayoutNode = modelNode.ElementByLocalName(_dataTemplateKey, false);
                 if (oldLayoutNode == null)
                 {
                     if (!columns.Any())

@@ -152,7 +152,7 @@ namespace Client.Base.ViewModels.AbstractLayer
 
                 if (_generalLogCategory == GeneralLogManager.LogCategories.Review)
                 {
-                    LogAction = "red";
+                    LogAction = "read";
                 }
 
                 if (_generalLogCategory == GeneralLogManager.LogCategories.PollRequest)

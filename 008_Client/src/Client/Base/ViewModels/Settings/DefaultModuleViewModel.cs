@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using BaseInfrastructure.Interfaces;
 using Client.Base.Resources;
 using Client.Base.ViewModels.AbstractLayer;
 using Veldenia.Models;
