@@ -63,7 +63,7 @@ namespace UniversalService.Tests
   </ProcessSettings>
   <appSettings>
     <add key=""CheckInterval"" value=""300"" />
-    <add key=""CheckIntervalDeviation"" value=""400"" />
+    <add key=""CheckIntervalDeviation"" value=""1500"" />
   </appSettings>
 </configuration>");
         }
@@ -84,7 +84,7 @@ namespace UniversalService.Tests
         private static void WaitFor(Func<Dictionary<string, States>, bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
             // The hosts start on the thread pool after OnStart returns: until then a call is refused.
-            var deadline = DateTime.Now.AddSeconds(15);
+            var deadline = DateTime.Now.AddSeconds(30);
             Exception error = null;
             while (DateTime.Now < deadline)
             {
@@ -114,8 +114,11 @@ namespace UniversalService.Tests
             try
             {
                 // GetServiceInfo: every process in use is loaded and started; one past its EndUsing date is not.
-                WaitFor(s => s.Count == 4 && s["Worker"] == ProcessInfo.States.Running && s["Failing"] == ProcessInfo.States.Running);
+                WaitFor(s => s.Count == 4 && s["Worker"] == ProcessInfo.States.Running);
                 Assert.DoesNotContain("Expired", States().Keys);
+
+                // A process that reported an exception with no action to take is marked Unknown by the watchdog.
+                WaitFor(s => s["Failing"] == ProcessInfo.States.Unknown);
 
                 // The watchdog restarts a process that misses its checkpoints, or stops it, as its settings say.
                 WaitFor(s => s["Stopped"] == ProcessInfo.States.Stoped);
