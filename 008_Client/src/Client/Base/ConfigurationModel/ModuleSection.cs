@@ -19,10 +19,17 @@ namespace Client.Base.ConfigurationModel
         protected override object GetElementKey(ConfigurationElement element) => ((Module)element).Name;
     }
 
+    /// <summary>
+    /// A module entry; a program that is its own single module makes one in code: new Module { Name = ".." }.
+    /// </summary>
     public class Module : ConfigurationElement
     {
         [ConfigurationProperty("Name", IsRequired = true, IsKey = true)]
-        public string Name => (string)this["Name"];
+        public string Name
+        {
+            get => (string)this["Name"];
+            set => this["Name"] = value;
+        }
 
         [ConfigurationProperty("Assembly", IsRequired = true)]
         public string Assembly => (string)this["Assembly"];

@@ -63,5 +63,15 @@ namespace Client.Base.Models
             modificationListener?.NotifyByInternalNotificationCommand();
             return result;
         }
+
+        /// <summary>
+        /// Saves, then tells the other clients through the given notification command.
+        /// </summary>
+        public int SaveChanges(ModificationListener modificationListener, NotificationCommand notificationCommand)
+        {
+            var result = SaveChanges();
+            modificationListener?.Notify(notificationCommand);
+            return result;
+        }
     }
 }

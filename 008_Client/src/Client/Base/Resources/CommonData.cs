@@ -141,9 +141,13 @@ namespace Client.Base.Resources
         /// Asks the service of the selected server for its version; a newer one is written for the
         /// updater and announced. A forced update (5 revisions or more behind) ends the program.
         /// </summary>
-        public static bool CheckNewVersion()
+        public static bool CheckNewVersion() => CheckNewVersion(SelectedDbDescription?.ServerName);
+
+        /// <summary>
+        /// As above for the given SQL server; an empty name lets the checker take the only known one.
+        /// </summary>
+        public static bool CheckNewVersion(string sqlServer)
         {
-            var sqlServer = SelectedDbDescription?.ServerName;
             if (!UpdateChecker.CheckNewVersion(ref sqlServer, out var targetReleaseInfo, out var forcibly))
                 return false;
             targetReleaseInfo.Write();

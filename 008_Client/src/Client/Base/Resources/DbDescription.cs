@@ -34,6 +34,11 @@ namespace Client.Base.Resources
         public string ConnectionString => UniversalCPR.BuildConnectionString(ServerName, string.IsNullOrEmpty(DatabaseName) ? ConfigurationHelper.DefaultDataBaseName : DatabaseName);
 
         /// <summary>
+        /// The plain SQL Server part of ConnectionString, for code that is not Entity Framework.
+        /// </summary>
+        public string SqlConnectionString => new System.Data.Entity.Core.EntityClient.EntityConnectionStringBuilder(ConnectionString).ProviderConnectionString;
+
+        /// <summary>
         /// Each non-empty line holds six tab-separated fields: default flag, server, IP address,
         /// server version, database, display name. A flag that does not parse counts as false.
         /// </summary>

@@ -1,18 +1,11 @@
-using System.Windows;
-using System.Windows.Threading;
-
 namespace Client.Base.ViewModels
 {
     /// <summary>
-    /// The host of a table of contents page (a shell window's view model or a wrapper page): it
-    /// gives the page its window, its template folder and the refresh calls.
+    /// The host of a table of contents page (a shell window's view model, a hyperlink menu or a
+    /// wrapper page): it gives the page its window, its template folder and the refresh calls.
+    /// Any such host can also host a hyperlink menu, hence the shared members.
     /// </summary>
-    public interface ITableOfContentViewModelManager
+    public interface ITableOfContentViewModelManager : IHyperlinkMenuViewModelManager
     {
-        Window OwnerWindow { get; }
-        string ViewTemplateAddress { get; }
-        void RefreshLists();
-        void RefreshDocumentCounter();
-        Dispatcher Dispatcher { get; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
 using Client.Base.Models;
@@ -10,14 +11,17 @@ using CustomElements.Validation.Management;
 
 namespace Client.Base.Dialogs.AbstractLayer
 {
-    public enum DialogState { idle, busy }
-
     /// <summary>
     /// Base of the dialog windows: own validation group, Save (enabled while there are no errors)
     /// and Discard commands, and an own database context opened on demand.
     /// </summary>
     public abstract class AbstractDialog : Window, IValidationGroupContainer
     {
+        /// <summary>
+        /// Nested, so dialogs name it as DialogState or AbstractDialog.DialogState.
+        /// </summary>
+        public enum DialogState { idle, busy }
+
         private static int _instanceNumber;
         private UniversalCPRContext _dbContext;
 
@@ -74,6 +78,30 @@ namespace Client.Base.Dialogs.AbstractLayer
                 CommonData.ErrorMessage(ex, 5);
             }
         }
+
+        /// <summary>
+        /// Busy while OnRefresh loads; an error it returns or throws is shown.
+        /// </summary>
+        protected async Task Refresh(object search = null)
+        {
+            State = DialogState.busy;
+            try
+            {
+                var exception = await OnRefresh(search);
+                if (exception != null)
+                    CommonData.ErrorMessage(exception, "Retrieving Data Error");
+            }
+            catch (Exception ex)
+            {
+                CommonData.ErrorMessage(ex, "Refresh Data Error");
+            }
+            finally
+            {
+                State = DialogState.idle;
+            }
+        }
+
+        protected virtual Task<Exception> OnRefresh(object search) => Task.FromResult<Exception>(null);
 
         protected virtual void OnSave(object commandParameter, DialogState currentState) { }
 

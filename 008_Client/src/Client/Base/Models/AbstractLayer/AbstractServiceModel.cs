@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using System.Windows;
 using CustomElements.Commands;
 
 namespace Client.Base.Models.AbstractLayer
@@ -9,7 +10,7 @@ namespace Client.Base.Models.AbstractLayer
     /// <summary>
     /// The command bar of a module: its page commands and system commands, with the selected one.
     /// </summary>
-    public abstract class AbstractServiceModel : INotifyPropertyChanged
+    public abstract class AbstractServiceModel : DependencyObject, INotifyPropertyChanged
     {
         private LabeledModelCommand _currentCommand;
         private LabeledModelCommand _currentSystemCommand;
@@ -18,7 +19,12 @@ namespace Client.Base.Models.AbstractLayer
 
         public ObservableCollection<LabeledModelCommand> Commands { get; } = new ObservableCollection<LabeledModelCommand>();
 
-        public ObservableCollection<LabeledModelCommand> SystemCommands { get; } = new ObservableCollection<LabeledModelCommand>();
+        public ObservableCollection<IconModelCommand> SystemCommands { get; } = new ObservableCollection<IconModelCommand>();
+
+        /// <summary>
+        /// The module's "create new" commands (a new document of each kind), shown by the shell beside the page commands.
+        /// </summary>
+        public ObservableCollection<LabeledModelCommand> CreateCommands { get; } = new ObservableCollection<LabeledModelCommand>();
 
         /// <summary>
         /// Selecting a command executes it, with its Label as the argument.
