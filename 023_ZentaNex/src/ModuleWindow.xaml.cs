@@ -35,6 +35,9 @@ namespace ZentaNex
             InitializeComponent();
 
             Closed += new EventHandler(OnClosed);
+            // Unsaved changes are only discarded when the user agrees; a closed window releases its module.
+            Closing += (sender, e) => e.Cancel = !(ViewModel?.IsProceedFurtherProcess() ?? true);
+            Closed += (sender, e) => ViewModel?.Dispose();
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace UniversalCommunications
         /// -- Domain top level consist of 2 or more labels splitted by . and last one have 2-4 valid characters (a-zA-Z)
         /// -- Leading and trailing white spaces are considered part of the address
         /// </summary>
-        static public bool ValidateEmail(string email)
+        static public bool ValidateEmail(this string email)
         {
             // проверка на NUll
             if (string.IsNullOrEmpty(email))

@@ -25,9 +25,14 @@ namespace Veldenia.Models
         public double? mvaFee { get; set; }
         public int? AllowToBookOnline { get; set; }
         public string OnlineDisplayName { get; set; }
-        public bool? HideFee { get; set; }
-        public bool? HideDuration { get; set; }
-        public DateTime? Duration { get; set; }
+        public bool HideFee { get; set; }
+        public bool HideDuration { get; set; }
+
+        /// <summary>
+        /// activity_duration read as a TimeSpan ("00:45"); zero when it is empty.
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public TimeSpan Duration => string.IsNullOrEmpty(activity_duration) ? TimeSpan.Zero : TimeSpan.Parse(activity_duration);
 
         public virtual ICollection<ActivityOnlineTag> ActivityOnlineTags { get; set; }
     }

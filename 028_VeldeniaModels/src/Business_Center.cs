@@ -14,7 +14,7 @@ namespace Veldenia.Models
         public string WebID { get; set; }
         public string EZ { get; set; }
         public string LZ { get; set; }
-        public string ReleaseDate { get; set; }
+        public DateTime? ReleaseDate { get; set; }
         public string Address { get; set; }
         public string City { get; set; }
         public string Province { get; set; }

@@ -112,6 +112,22 @@ namespace Veldenia.Models
                 return $"{staff_name}{regType}{regNo}";
             }
         }
+        /// <summary>
+        /// status value of a resource in use.
+        /// </summary>
+        public enum ResourceStatus
+        {
+            Active = 1
+        }
+
+        /// <summary>
+        /// AllowToOnline value of a resource shown to the online booking.
+        /// </summary>
+        public enum AllowToOnlineType
+        {
+            Show = 1
+        }
+
         [NotMapped]
         public TimeSpan BufferTimeAfter
         {

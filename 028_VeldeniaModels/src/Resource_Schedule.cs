@@ -17,6 +17,9 @@ namespace Veldenia.Models
 		public DateTime? break_end_time { get; set; }
 		public string resource_id { get; set; }
 		public string assigned_res_id { get; set; }
+		public bool Is24Hours { get; set; }
+		public double? shift_length { get; set; }
+		public bool scheduled_to_work { get; set; }
 		public virtual Resource Resource { get; set; }
 	}
 }

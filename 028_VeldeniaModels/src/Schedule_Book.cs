@@ -27,5 +27,13 @@ namespace Veldenia.Models
         public virtual Activity Activity { get; set; }
         public virtual Resource Resource { get; set; }
         public virtual Client Client { get; set; }
+
+        /// <summary>
+        /// status values the online booking tests by name (2 is a cancelled booking, as Enums.AptStatus.Canceled).
+        /// </summary>
+        public enum BookStatus
+        {
+            CancelledR = 2
+        }
     }
 }

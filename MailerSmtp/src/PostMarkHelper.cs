@@ -1,6 +1,6 @@
 namespace MailerSmtp
 {
-    public static class PostMarkHelper
+    public static partial class PostMarkHelper
     {
         /// <summary>
         /// The account token of the mail service, set by the service at start from its configuration.

@@ -224,7 +224,14 @@ namespace CustomTxTextControl
         tableFormulas,
         tableGridLines,
         tableProperties,
-        changeTableProperties
+        changeTableProperties,
+        linkPermission,
+        pagePermission,
+        fileClose,
+        fileCloseAll,
+        setShowParagraphMarks,
+        setShowHiddenText,
+        tablePaste
     }
 
 }

@@ -10,7 +10,6 @@ namespace CustomTxTextControl
     using System.Windows.Controls;
     using System.Windows.Threading;
     using CustomElements.Commands;
-    using CustomElements.Helpers;
     using CustomTxTextControl;
     using CustomTxTextControl.Models;
     using TXTextControl;

@@ -1,8 +1,6 @@
-using Client.Base.Commands.AbstractLayer;
-using Client.Base.Commands.Utilities;
+using Client.Base.Models.AbstractLayer;
 using Client.Base.Modules.AbstractLayer;
 using Client.Base.ViewModels.AbstractLayer;
-using Client.Base.ViewModels.General;
 using Client.Base.ViewModels.Settings;
 using CustomElements;
 using CustomElements.Commands;
@@ -29,7 +27,7 @@ namespace ZentaNex.GlobalSettings
                 if (_currentViewModel == value)
                     return;
                 _currentViewModel = value;
-                RaisePropertyChanged();
+                NotifyPropertyChanged();
             }
         }
         private AbstractViewModel _currentViewModel = null;
@@ -84,12 +82,12 @@ namespace ZentaNex.GlobalSettings
             if (viewModelManager is null)
                 return true;
 
-            // With no page open yet, or a page still in the PARTLY state, there is nothing to lose
-            // and the switch goes ahead without asking.
+            // With no page open yet, or a page in the idle state, there is nothing to lose and the
+            // switch goes ahead without asking.
             if ((CurrentViewModel as GlobalSettingsWrapperViewModel)?.CurrentViewModel is null)
                 return true;
 
-            if ((CurrentViewModel as GlobalSettingsWrapperViewModel)?.CurrentViewModel?.State == Client.Base.ViewModels.AbstractLayer.TableOfContentsViewModel.ViewModelState.PARTLY)
+            if ((CurrentViewModel as GlobalSettingsWrapperViewModel)?.CurrentViewModel?.State == Client.Base.ViewModels.AbstractLayer.TableOfContentsViewModel.ViewModelState.idle)
                 return true;
 
             // The user is asked to discard changes; any answer but Yes keeps the current page.

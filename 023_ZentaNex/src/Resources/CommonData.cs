@@ -129,7 +129,7 @@ namespace ZentaNex.Resources
             // code tables is empty.
             get
             {
-                using (var context = new ZenneFenContext())
+                using (var context = new UniversalCPRContext())
                 {
                     return (User.UserName == "sa" || User.UserName == "admin")
                         && (!context.Business_Center.Any()
@@ -172,7 +172,7 @@ namespace ZentaNex.Resources
             // module name. Any exception is shown to the user and gives false.
             try
             {
-                using (var context = new ZenneFenContext())
+                using (var context = new UniversalCPRContext())
                 {
                     switch (moduleName)
                     {

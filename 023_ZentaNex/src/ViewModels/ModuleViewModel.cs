@@ -128,7 +128,7 @@ namespace ZentaNex.ViewModels
 
         /// <summary>
         /// Returns true when nothing blocks leaving: either no table of contents sits under a
-        /// hyperlink menu, or it is in the Default state. In any other state the user is asked, and
+        /// hyperlink menu, or it is in the idle state. In any other state the user is asked, and
         /// only Yes lets the caller proceed.
         /// </summary>
         public bool IsProceedFurtherProcess()
@@ -137,7 +137,7 @@ namespace ZentaNex.ViewModels
             {
                 return true;
             }
-            if (current.State == TableOfContentsViewModel.ViewModelState.Default)
+            if (current.State == TableOfContentsViewModel.ViewModelState.idle)
             {
                 return true;
             }

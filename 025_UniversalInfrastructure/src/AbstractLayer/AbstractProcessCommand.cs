@@ -8,7 +8,9 @@ namespace UniversalInfrastructure.AbstractLayer
         public enum Actions
         {
             none,
-            stopWaiting
+            stopWaiting,
+            Submit,
+            HcaiOverwriteReply
         }
 
 

@@ -26,6 +26,6 @@ namespace UniversalInfrastructure.Communication
 	{
 		public Dictionary<string, Actions> ProcessCommands { get; } = new Dictionary<string, Actions>();
 
-		public enum Actions { Start, Stop, Restart, Undefined }
+		public enum Actions { Start, Stop, Restart, Undefined, Execute, ProcessException }
 	}
 }

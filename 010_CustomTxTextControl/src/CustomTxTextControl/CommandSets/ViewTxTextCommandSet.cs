@@ -33,8 +33,8 @@ namespace CustomTxTextControl.CommandSets
 
             // Nothing here detaches commands, so any the base set already attached stay enabled.
             SetAttachedCommands(
-                attach: true,
-                commands: new TxTextControlActions[] {
+                isAttached: true,
+                actions: new TxTextControlActions[] {
                     TxTextControlActions.openFile,
                     TxTextControlActions.print,
                     TxTextControlActions.toolbar,

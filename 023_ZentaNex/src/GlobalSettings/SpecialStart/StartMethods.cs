@@ -1,6 +1,4 @@
 using CustomElements.Commands;
-using ZentaNex.ViewModels.General;
-using ZentaNex.Windows.General;
 
 namespace ZentaNex.GlobalSettings.SpecialStart
 {

@@ -16,6 +16,11 @@ namespace UniversalInfrastructure.Communication.UoServerProcess
         public int OldStatus { get; }
         public int NewStatus { get; set; }
 
+        /// <summary>
+        /// The service sent an HCAI answer back for this document.
+        /// </summary>
+        public bool IsResult => Result != null;
+
 
         public HcaiAdjusterResponseDocCommand(long ocfId, string ocfType, int oldStatus, string computerName,
                                               string userName, string connectionString, Actions action = Actions.none)

@@ -14,6 +14,11 @@ namespace UniversalInfrastructure.Communication.UoServerProcess
         public string OcfType { get; }
         public string ComputerName { get; }
 
+        /// <summary>
+        /// No exception and no HCAI answer: the service could not log in to HCAI for this document.
+        /// </summary>
+        public static bool IsLoginException(HcaiOverwriteReplyDocCommand command) => string.IsNullOrEmpty(command.ExceptionMessage) && command.Result == null;
+
 
         public HcaiOverwriteReplyDocCommand(long ocfId, string ocfType, string computerName,
                                           string userName, string connectionString, Actions action = Actions.none)

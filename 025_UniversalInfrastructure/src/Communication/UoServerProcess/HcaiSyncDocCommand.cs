@@ -17,6 +17,11 @@ namespace UniversalInfrastructure.Communication.UoServerProcess
         public int NewStatus { get; set; }
         public bool IsChanged { get; set; }
 
+        /// <summary>
+        /// The service failed on this document with an exception of its own.
+        /// </summary>
+        public bool IsFault => !string.IsNullOrEmpty(ExceptionMessage);
+
 
         public HcaiSyncDocCommand(long ocfId, string ocfType, int oldStatus, string computerName,
                                               string userName, string connectionString, Actions action = Actions.none)

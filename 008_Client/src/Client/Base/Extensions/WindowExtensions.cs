@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
 using Client.Base.Windows;
 
@@ -14,7 +15,12 @@ namespace Client.Base.Extensions
         /// </summary>
         public static SeparateWindow CreateSeparateWindow(this Window ownerWindow, Func<SeparateWindow, AbstractViewModel> createViewModel)
         {
-            var window = new SeparateWindow { PreviousWindow = ownerWindow, Icon = ownerWindow?.Icon };
+            var window = new SeparateWindow
+            {
+                PreviousWindow = ownerWindow,
+                Icon = ownerWindow?.Icon,
+                OwnerModule = (ownerWindow as SeparateWindow)?.OwnerModule ?? (ownerWindow as IModuleViewModelContainer)?.ModuleViewModel?.Module
+            };
             var viewModel = createViewModel(window);
             if (viewModel == null)
             {

@@ -33,6 +33,11 @@ namespace Client.Base.Windows
 
         public Window PreviousWindow { get; set; }
 
+        /// <summary>
+        /// The module whose window opened this one (taken over from the owner window).
+        /// </summary>
+        public Modules.AbstractLayer.AbstractModule OwnerModule { get; set; }
+
         public AbstractViewModel ViewModel
         {
             get => (AbstractViewModel)GetValue(ViewModelProperty);

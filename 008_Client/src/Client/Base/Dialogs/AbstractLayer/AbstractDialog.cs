@@ -43,6 +43,16 @@ namespace Client.Base.Dialogs.AbstractLayer
 
         public UniversalCPRContext DbContext => _dbContext ?? (_dbContext = new UniversalCPRContext());
 
+        /// <summary>
+        /// Disposes the context (a load still running stops at its next Disposing check); the next
+        /// use opens a new one.
+        /// </summary>
+        protected void ResetDbContext()
+        {
+            _dbContext?.Dispose();
+            _dbContext = null;
+        }
+
         public NamedModelCommand SaveCommand { get; } = new NamedModelCommand { Name = "Save" };
 
         public NamedModelCommand DiscardCommand { get; } = new NamedModelCommand { Name = "Discard" };

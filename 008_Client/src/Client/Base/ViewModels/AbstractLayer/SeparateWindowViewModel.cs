@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Client.Base.Models;
 using Client.Base.Resources;
+using Client.Base.Windows;
 using CustomElements.Commands;
 using UniversalCommunications.Notifications;
 
@@ -30,6 +31,11 @@ namespace Client.Base.ViewModels.AbstractLayer
             if (ownerWindow != null)
                 ownerWindow.Closing += OnOwnerWindowClosing;
         }
+
+        /// <summary>
+        /// The SeparateWindow this page is shown in (null when it is shown elsewhere).
+        /// </summary>
+        public new SeparateWindow OwnerWindow => base.OwnerWindow as SeparateWindow;
 
         public string WindowTitle
         {
@@ -67,8 +73,8 @@ namespace Client.Base.ViewModels.AbstractLayer
 
         public override void Dispose()
         {
-            if (OwnerWindow != null)
-                OwnerWindow.Closing -= OnOwnerWindowClosing;
+            if (base.OwnerWindow != null)
+                base.OwnerWindow.Closing -= OnOwnerWindowClosing;
             base.Dispose();
         }
 
@@ -89,5 +95,10 @@ namespace Client.Base.ViewModels.AbstractLayer
                     listener.Notify(Guid.NewGuid().ToString(), CommonData.CreateDocumentId(ChargesObjectType, caseId), Environment.MachineName, userName, CommonData.AppId);
             });
         }
+
+        /// <summary>
+        /// Same notice when the invoice gives its charges back (call it before they are unlinked).
+        /// </summary>
+        public static void SendAboutChargesIsUnInvoiced(UniversalCPRContext dbContext, double invoiceId) => SendAboutChargesIsInvoiced(dbContext, invoiceId);
     }
 }
