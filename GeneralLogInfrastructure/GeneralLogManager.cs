@@ -13,7 +13,7 @@ namespace GeneralLogInfrastructure
         public enum LogCategories
         {
             None, Add, Edit, Delete, ReActivate, Restore, Review, PollRequest,
-            AddNew, Administration, Change, Create, Modified, SIGN, Success, TableOfContent, UserAction, Warning, eClaim, eClaimInfo
+            AddNew, Administration, Change, Create, Modified, SIGN, Success, TableOfContent, UserAction, Warning, eClaim, eClaimInfo, SIGN_IN_OUT
         }
 
         public const string LogObjectId = "eGeneralLog";

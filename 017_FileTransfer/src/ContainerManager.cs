@@ -234,7 +234,8 @@ namespace FileTransfer
                 {
                     // Files are copied to the recycle bin before the container delete so they are
                     // not lost; all share one DeletedTime per call.
-                    var deletedFiles = containerItem.Get(relativePath, true).Select(item => new DeletedFileWrapper(fileName, item, userName, DateTime.Now)).ToArray();
+                    var deletedTime = DateTime.Now;
+                    var deletedFiles = containerItem.Get(relativePath, true).Select(item => new DeletedFileWrapper(fileName, item, userName, deletedTime)).ToArray();
                     if(deletedFiles.Any())
                         GetRecycler().Put(deletedFiles);
                 }

@@ -1,8 +1,6 @@
-using Pelterel.HcaiPms.Api.Results.OCF;
 using Pelterel.HcaiPms.Client.Models.Uo;
 using Client.Base.ViewModels.AbstractLayer;
 using CustomElements.Commands;
-using CustomElements.Notification;
 using Hcai.Models;
 using Hcai.Resources;
 using Hcai.SpecialStart;
@@ -167,7 +165,7 @@ namespace Hcai
 				return true;
 			}
 
-			if (currentViewModel.CurrentViewModel.State == TableOfContentsViewModel.ViewModelState.Read)
+			if (currentViewModel.CurrentViewModel.State == TableOfContentsViewModel.ViewModelState.idle)
 			{
 				return true;
 			}
@@ -212,7 +210,7 @@ namespace Hcai
 			{
 				if ((CurrentViewModel as HyperlinkMenuViewModel)?.CurrentViewModel != null)
 				{
-					if (((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.Read)
+					if (((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.idle)
 					{
 						return;
 					}
@@ -226,7 +224,7 @@ namespace Hcai
 			}
 			if ((CurrentViewModel as HyperlinkMenuViewModel)?.CurrentViewModel != null)
 			{
-				if (((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.Read)
+				if (((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.idle)
 				{
 					((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.DiscardCommand.Execute(null);
 				}

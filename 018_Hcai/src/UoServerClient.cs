@@ -108,7 +108,7 @@ namespace Hcai
 
                 if (String.IsNullOrEmpty(c.ExceptionMessage))
                 {
-                    return c.Result != null ? c.Result.ObjectFromByteArray() as StatusResponceOcf : null;
+                    return c.Result != null ? AbstractCommunicator.ObjectFromByteArray(c.Result) as StatusResponceOcf : null;
                 }
                 else
                 {
@@ -147,7 +147,7 @@ namespace Hcai
 
                 if (String.IsNullOrEmpty(c.ExceptionMessage))
                 {
-                    return c.Result != null ? c.Result.ObjectFromByteArray() as StatusResponceOcf : null;
+                    return c.Result != null ? AbstractCommunicator.ObjectFromByteArray(c.Result) as StatusResponceOcf : null;
                 }
                 else
                 {
@@ -185,7 +185,7 @@ namespace Hcai
 
                 if (String.IsNullOrEmpty(c.ExceptionMessage))
                 {
-                    return c.Result != null ? c.Result.ObjectFromByteArray() as OCFMapReturnType : null;
+                    return c.Result != null ? AbstractCommunicator.ObjectFromByteArray(c.Result) as OCFMapReturnType : null;
                 }
                 else
                 {
@@ -224,7 +224,7 @@ namespace Hcai
 
                 if (String.IsNullOrEmpty(c.ExceptionMessage))
                 {
-                    return c.Result != null ? c.Result.ObjectFromByteArray() as OCFMapReturnType : null;
+                    return c.Result != null ? AbstractCommunicator.ObjectFromByteArray(c.Result) as OCFMapReturnType : null;
                 }
                 else
                 {

@@ -7,7 +7,6 @@ using NodaTime;
 using OnlinePortalInfrastructure.Helpers;
 using OnlinePortalInfrastructure.Models;
 using Veldenia.Models;
-using Veldenia.Models.StoredProcedures;
 using UniversalInfrastructure;
 using UniversalInfrastructure.AbstractLayer;
 using UniversalInfrastructure.Communication.UoServerProcess;

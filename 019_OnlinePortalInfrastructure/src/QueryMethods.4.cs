@@ -5,6 +5,7 @@ using System.Linq;
 using System.Data.Entity;
 using System.Globalization;
 using OnlinePortalInfrastructure.Models;
+using Calendar = OnlinePortalInfrastructure.Models.Calendar;
 using Veldenia.Models;
 
 namespace OnlinePortalInfrastructure

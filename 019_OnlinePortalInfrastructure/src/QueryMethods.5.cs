@@ -12,10 +12,10 @@ namespace OnlinePortalInfrastructure
         {
             var search = searchParam?.ToLower() ?? string.Empty;
             // Every client row is loaded into memory before filtering, so the text match runs in
-            // .NET, not in SQL. A search shorter than 3 characters matches every non-deleted
+            // .NET, not in SQL. A search shorter than 3 characters matches every
             // client.
             var clientIds = dbContext.Clients.ToArray()
-                .Where(c => c.is_deleted == 0 && (search.Length < 3|| (!string.IsNullOrEmpty(c.email)&&c.email.ToLower().Contains(search))|| c.first_name.ToLower().Contains(search)|| c.last_name.ToLower().Contains(search)|| c.cell_phone.ToLower().Contains(search)))
+                .Where(c => search.Length < 3|| (!string.IsNullOrEmpty(c.Email)&&c.Email.ToLower().Contains(search))|| c.first_name.ToLower().Contains(search)|| c.last_name.ToLower().Contains(search)|| (c.MobilePhone ?? "").ToLower().Contains(search))
                 .Select(c => (int)c.client_id).ToArray();
 
             // With no matching client, the schedule query is skipped and an empty array is
@@ -30,21 +30,7 @@ namespace OnlinePortalInfrastructure
                     s.Client != null &&
                     clientIds.Any(id => id == s.client_id) &&
                     s.app_date >= (Nullable<DateTime>)DateEventCheck).ToArray()
-                .Select(s => new Event()
-                {
-                    id = (int)s.s_id,
-                    resourceId = s.Resource.Id,
-                    clientId = s.client_id.Value,
-                    title = $"{s.Client.first_name?.Trim()} {s.Client.last_name?.Trim()}",
-                    dtStart = s.app_date!=null? s.app_date.Value.Add(TimeSpan.Parse(s.start_time)):DateTime.MinValue,
-                    dtEnd = s.app_date != null ? s.app_date.Value.Add(TimeSpan.Parse(s.end_time)) : DateTime.MaxValue,
-                    status = s.status,
-                    canceled = s.is_canceled == 1,
-                    isDeleted = s.is_deleted == 1,
-                    note = s.note,
-                    linkKey = s.link_key == Guid.Empty? null:s.link_key.ToString(),
-                    delta = bc.DeltaTimeForPassRecords
-                }).OrderBy(v=> v.dtStart).ToArray();
+                .Select(s => FillEvent(s, bc.MinTimeInterval)).Where(v => v != null).OrderBy(v=> v.dtStart).ToArray();
         }
         /// <summary>
         /// A slot counts as free only if it reappears among the slots computed for the whole

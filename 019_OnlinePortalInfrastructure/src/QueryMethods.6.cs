@@ -14,7 +14,7 @@ namespace OnlinePortalInfrastructure
         /// Returns the free slots of one calendar between lFrom and lTo (Unix times), each of the
         /// requested length; an empty array when the range is already past.
         /// </summary>
-        private static TimeSlot[] AvailableProviderSlots(UniversalCPR dbContext, long lFrom, long lTo, long lDuration, int calendarId, bool isProvider, bool searchMode, int? excludeEvenId = null)
+        private static TimeSlot[] AvailableProviderSlots(UniversalCPR dbContext, long lFrom, long lTo, long lDuration, int calendarId, bool isProvider = false, bool searchMode = false, int? excludeEvenId = null)
         {
             var result = new List<TimeSlot>();
             var dtFrom = lFrom.FromUnixDateTime();
@@ -88,7 +88,7 @@ namespace OnlinePortalInfrastructure
                 .Select(sb => new TimeSlot
                                  {
                                      dtStart = sb.app_date.Value.Add(sb.app_start_time.Value.TimeOfDay),
-                                     dtEnd = sb.app_date.Value.Add(sb.app_end_time.Value.TimeOfDay).Add(resource.BufferTimeBefore),
+                                     dtEnd = sb.app_date.Value.Add(sb.app_end_time.Value.TimeOfDay).Add(resource.BufferTimeAfter),
                                  })
                 .Where(ts => ts.Intersects(allRange))
                 .ToArray();

@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Globalization;
 using System.Linq;
 using OnlinePortalInfrastructure.Models;
+using Calendar = OnlinePortalInfrastructure.Models.Calendar;
 using Veldenia.Models;
 
 // ReSharper disable once CheckNamespace

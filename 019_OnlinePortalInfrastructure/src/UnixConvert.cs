@@ -65,7 +65,7 @@ namespace OnlinePortalInfrastructure
             return result;
         }
 
-        public static string FromHexColor(string color)
+        public static string FromHexColor(this string color)
         {
             var clUpper = color?.Replace("#", "") ?? string.Empty;
             // Returns the decimal form of 0xff0000, matching the default in ToHexColor.

@@ -147,7 +147,7 @@ namespace UO_Recycle_Bin
                         // dialog closes, since no other window may be open by then.
                         Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
 
-                        new LoginDialog().ShowDialog();
+                        new Dialogs.LoginDialog().ShowDialog();
                         if (CommonData.User == null)
                         {
                             Application.Current.Shutdown();

@@ -25,6 +25,7 @@ namespace UO_Recycle_Bin
 		{
 			InitializeComponent();
 			ViewModelManager = new MainViewModel(this);
+			DataContext = ViewModelManager;
 		}
 
 		[DebuggerNonUserCode]

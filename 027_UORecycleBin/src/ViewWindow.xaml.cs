@@ -115,12 +115,12 @@ namespace UO_Recycle_Bin
 				break;
 			}
 			ViewTxTextCommandSet viewTxTextCommandSet = new ViewTxTextCommandSet();
-			ModelCommand obj = viewTxTextCommandSet[CustomTxTextControl.TxTextControlActions.NewDocument];
+			ModelCommand obj = viewTxTextCommandSet[CustomTxTextControl.TxTextControlActions.openFile];
 			obj.IsEnabled = false;
 			CommandSet = viewTxTextCommandSet;
 			base.Dispatcher.BeginInvoke(DispatcherPriority.Loaded, (global::System.Delegate)(Action)delegate
 			{
-				CommandSet[CustomTxTextControl.TxTextControlActions.NewDocument].Execute(fullFileName);
+				CommandSet[CustomTxTextControl.TxTextControlActions.openFile].Execute(fullFileName);
 			});
 		}
 

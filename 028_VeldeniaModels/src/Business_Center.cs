@@ -6,7 +6,7 @@ namespace Veldenia.Models
     /// <summary>
     /// The clinic (one row). As a payee of an eClaim it stands beside the registered providers.
     /// </summary>
-    public class Business_Center : ICompanyOrProvider
+    public class Business_Center : ICompanyOrProvider, System.ComponentModel.INotifyPropertyChanged
     {
         public int BusinessID { get; set; }
         public string BusinessName { get; set; }
@@ -53,6 +53,21 @@ namespace Veldenia.Models
 
         [NotMapped]
         public string FacilityWarning { get; set; }
+        /// <summary>
+        /// eClaimsIsAvailableDefaultUser with a change notice for the settings screen.
+        /// </summary>
+        [NotMapped]
+        public bool NotifyeClaimsIsAvailableDefaultUser
+        {
+            get => eClaimsIsAvailableDefaultUser;
+            set
+            {
+                eClaimsIsAvailableDefaultUser = value;
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(NotifyeClaimsIsAvailableDefaultUser)));
+            }
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         [NotMapped]
         public string CompanyOrProviderName => BusinessName;
         [NotMapped]

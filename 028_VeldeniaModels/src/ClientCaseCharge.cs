@@ -13,6 +13,15 @@ namespace Veldenia.Models
     /// </summary>
     public class ClientCaseCharge : AbstractEntity, ICloneable
     {
+        /// <summary>
+        /// BilledToStatus values: 0 while the charge is on no invoice, 1 once an invoice bills it.
+        /// </summary>
+        public enum ChargeStatus : short
+        {
+            Accepted = 0,
+            Billed = 1
+        }
+
         public const string OhipCaseType = "OHIP";
         public const string OhipItemCategory = "Activity";
         public const string OhipItemType = "Treatment";

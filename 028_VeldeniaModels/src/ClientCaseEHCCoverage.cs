@@ -8,6 +8,14 @@ namespace Veldenia.Models
     /// </summary>
     public class ClientCaseEHCCoverage
     {
+        /// <summary>
+        /// Status values; 1 is an active coverage.
+        /// </summary>
+        public enum CoverageStatus : byte
+        {
+            Active = 1
+        }
+
         public decimal RecordID { get; set; }
         public string CaseID { get; set; }
         public double? YearStart { get; set; }

@@ -2,7 +2,7 @@ using System;
 
 namespace Veldenia.Models
 {
-    public class EClaimsEHCInvoice
+    public partial class EClaimsEHCInvoice : AbstractLayer.AbstractEntity
     {
         public double InvoiceID { get; set; }
         public string MessageId { get; set; }

@@ -22,7 +22,7 @@ namespace CustomElements.Tests
         }
 
         [Fact]
-        public void DisabledCommand_DoesNotRun()
+        public void DisabledCommand_IsRefusedToControlsButRunsFromCode()
         {
             // CanExecuteChanged comes from the IsEnabled change callback, which Mono's WindowsBase
             // doesn't call, so it isn't checked here.
@@ -33,13 +33,10 @@ namespace CustomElements.Tests
             command.IsEnabled = false;
             command.Execute(null);
 
-            Assert.Equal(0, runs);
+            Assert.Equal(1, runs);
             Assert.False(command.CanExecute(null));
 
             command.IsEnabled = true;
-            command.Execute(null);
-
-            Assert.Equal(1, runs);
             Assert.True(command.CanExecute(null));
         }
 

@@ -59,7 +59,7 @@ namespace BroadcastServiceLib.Agents
                 Dictionary<DeliveryType, string> dch = new Dictionary<DeliveryType, string>
                 {
                     {DeliveryType.Email, string.Empty},
-                    {DeliveryType.Sms, string.Empty}
+                    {DeliveryType.SMS, string.Empty}
                 };
 
                 // The error maps are static and shared by every agent instance, so existing

@@ -13,6 +13,8 @@ using MailerSmtp.Utils;
 using Newtonsoft.Json;
 using RestSharp;
 using RestSharp.Authenticators;
+using SendGrid;
+using SendGridAPI = SendGrid.Helpers.Mail;
 
 namespace BroadcastServiceLib.POCO
 {
@@ -205,7 +207,7 @@ namespace BroadcastServiceLib.POCO
                     return false;
                 }
 
-                var commonInfo = JsonConvert.DeserializeObject<MailgunApiHelpers.AccountInfo>(response.Content);
+                var commonInfo = JsonConvert.DeserializeObject<ApiHelpers.MailgunApiHelpers.AccountInfo>(response.Content);
                 // Valid only when the domain listing has at least one domain in state "active"; an
                 // empty or unparsed reply fails with "No active account".
                 var workAccount = commonInfo?.items.FirstOrDefault(account => account.state == "active");
@@ -259,7 +261,7 @@ namespace BroadcastServiceLib.POCO
                     return new SendResult { Error = "Something wrong. Please, try later." };
                 }
 
-                var commonInfo = JsonConvert.DeserializeObject<MailgunApiHelpers.AccountInfo>(response.Content);
+                var commonInfo = JsonConvert.DeserializeObject<ApiHelpers.MailgunApiHelpers.AccountInfo>(response.Content);
                 var workAccount = commonInfo?.items.FirstOrDefault(account => account.state == "active");
 
                 if (workAccount != null)

@@ -55,7 +55,7 @@ namespace BroadcastServiceLib.POCO
                     case SettingsIntegrationType.SendGrid:
                         result = await ApiMailer.SendViaSendGrid(settings.ReplyToForSendGridApi, settings.ApiKey, subject, body, to, attachments);
                         break;
-                    case SettingsIntegrationType.MailGump:
+                    case SettingsIntegrationType.MailGun:
                         result = ApiMailer.SendViaMailGump(settings.ApiKey, subject, body, to, attachments);
                         break;
                     case SettingsIntegrationType.PostMark:
@@ -287,7 +287,7 @@ namespace BroadcastServiceLib.POCO
                             result.IsSuccess = account != null &&
                                 (status == AccountSendStatus.Free || status == AccountSendStatus.Active || status == AccountSendStatus.ActiveExpires);
                             break;
-                        case SettingsIntegrationType.MailGump:
+                        case SettingsIntegrationType.MailGun:
                             result.IsSuccess = ApiMailer.ValidateMailGump(settings.ApiKey, out error);
                             break;
                     }
@@ -454,7 +454,7 @@ namespace BroadcastServiceLib.POCO
         /// A cheaper check: it only provisions when no token is stored. Otherwise it reports
         /// whether each stream id is present, without calling PostMark.
         /// </summary>
-        public static (bool, bool) CheckPostMark(UniversalCPR dbContext, EM_Settings settings, out string error)
+        public static (bool useForBroadcast, bool useForSystem) CheckPostMark(UniversalCPR dbContext, EM_Settings settings, out string error)
         {
             error = null;
             if (settings.IntegrationMethod != $"{SettingsIntegrationType.PostMark}")

@@ -7,8 +7,8 @@ using System.Windows.Input;
 namespace CustomElements.Commands
 {
     /// <summary>
-    /// Bindable command for view models: Execute raises Executed with the parameter as e.Argument
-    /// while IsEnabled is true.
+    /// Bindable command for view models: Execute raises Executed with the parameter as e.Argument.
+    /// IsEnabled only tells the bound controls (CanExecute); code may still execute a disabled command.
     /// </summary>
     public class ModelCommand : DependencyObject, ICommand
     {
@@ -31,8 +31,6 @@ namespace CustomElements.Commands
 
         public void Execute(object parameter)
         {
-            if (!IsEnabled) return;
-
             Executed?.Invoke(this, new DoWorkEventArgs(parameter));
         }
 

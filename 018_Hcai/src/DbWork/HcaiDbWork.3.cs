@@ -4,23 +4,15 @@ using System.Data.Entity;
 using System.Linq;
 using System.Net.Sockets;
 using System.Resources;
-using Pelterel.HcaiPms.Api;
-using Pelterel.HcaiPms.Api.Ocf18v2;
 using Pelterel.HcaiPms.Client.Enums;
 using Pelterel.HcaiPms.Client.Models;
 using Pelterel.HcaiPms.Client.Models.AR;
-using Pelterel.HcaiPms.Client.Models.Common;
-using Pelterel.HcaiPms.Client.Models.Ocf18v2;
-using Pelterel.HcaiPms.Client.Models.Validation;
 using Hcai.Models;
 using Hcai.Resources;
 using Hcai.Utils;
 using Veldenia.Models;
 using Client.Base.Models;
 using Hcai.Report.Model.Common;
-using Pelterel.HcaiPms.Client.Models.Ocf22;
-using Pelterel.HcaiPms.Client.Models.Ocf23;
-using Pelterel.HcaiPms.Client.Models.PreAuthApproved;
 
 namespace Hcai.DbWork
 {

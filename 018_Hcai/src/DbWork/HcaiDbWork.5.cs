@@ -7,26 +7,13 @@ using System.Windows;
 using System.Xml.XPath;
 using System.Xml.Xsl;
 using CustomElements;
-using Hcai.BusinessLayer;
-using Hcai.Helpers;
 using Hcai.Models;
-using Hcai.Properties;
 using Hcai.ViewModels;
-using Hcai.Views;
 using Pelterel.HcaiPms.Client.Enums;
 using Pelterel.HcaiPms.Client.Models.Answer;
-using Pelterel.HcaiPms.Client.Models.AR.OCF21a.OCF21ANewTransmit;
 using Pelterel.HcaiPms.Client.Models.AR;
-using Pelterel.HcaiPms.Client.ModuleMessaging;
-using Pelterel.HcaiPms.Api.DataContracts.Hcai.Communications;
-using Pelterel.HcaiPms.Api.Hcai;
-using Alert = WpfCustomMessageBox.CustomMessageBox;
-using Button = CustomElements.Button;
-using Client.Base.Helpers;
+using Alert = WPFCustomMessageBox.CustomMessageBox;
 using Client.Base.Models;
-using ReportLib.Model.Data;
-using UniversalInfrastructureProxyLib.Controller;
-using Pelterel.HcaiPms.Client.Models.Account.Surdao;
 using Veldenia.Models;
 
 namespace Hcai.DbWork
@@ -202,7 +189,7 @@ namespace Hcai.DbWork
             miMaster.ApprovedAmt = null;
             // With an HCAI number the invoice stays at status 1, as submitted. Without one it goes
             // back to status 0 and loses its sent date, as if it had never been sent.
-            miMaster.InvoiceStatus = (short?)(!string.IsNullOrEmpty(hcaiNumber)? 1:0);
+            miMaster.InvoiceStatus = (short)(!string.IsNullOrEmpty(hcaiNumber)? 1:0);
             if (string.IsNullOrEmpty(hcaiNumber))
             {
                 miMaster.InvoiceSentDate = null;

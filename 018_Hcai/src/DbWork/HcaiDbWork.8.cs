@@ -5,16 +5,12 @@ using System.Windows;
 using System.Xml.Serialization;
 using System.Windows.Controls;
 
-using Pelterel.HcaiPms.Api;
 using Pelterel.HcaiPms.Client.Models.AR;
-using Pelterel.HcaiPms.Client.Models.OCF18;
-using Pelterel.HcaiPms.Client.Models.OCF21b;
 using Pelterel.HcaiPms.Client.Models.Answer;
 using Pelterel.HcaiPms.Client.Enums;
 using Hcai.Models;
 
 using Veldenia.Models;
-using Veldenia.Models.Lookups;
 
 using Client.Base.Models;
 
@@ -22,7 +18,6 @@ using Stimulsoft.Report;
 
 using GeneralLogInfrastructure;
 
-using Reporter;
 using Microsoft.Win32;
 
 namespace Hcai.DbWork
@@ -89,7 +84,7 @@ namespace Hcai.DbWork
             // The OCF21C totals are read through the OCF21b totals type. This cast throws if the
             // reply carries a different totals object.
             invoice.ApprovedAmt =
-                submissionAccepted ? ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
+                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
             // if attachment not sent right now, need resend later
             if (invoice.InvoiceSentDate == null)
             {
@@ -100,7 +95,7 @@ namespace Hcai.DbWork
 
             mva.HCAIDocumentNumber = reply.HCAI_Document_Number;
             mva.MOHTotalApprovedLineCost =
-                submissionAccepted ? reply.OtherInsuranceAmountsOCF21C.MOH.LineCost : 0;
+                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.MOH.LineCost : 0;
             mva.MOHTotalApprovedReasonCode =
                 reply.OtherInsuranceAmountsOCF21C.MOH.Reason.ReasonCode;
             mva.MOHTotalApprovedReasonCodeDesc =
@@ -108,7 +103,7 @@ namespace Hcai.DbWork
             mva.MOHTotalApprovedReasonCodeDescOther =
                 reply.OtherInsuranceAmountsOCF21C.MOH.Reason.OtherReasonCodeDesc;
             mva.EHC1TotalApprovedLineCost =
-                submissionAccepted ? reply.OtherInsuranceAmountsOCF21C.Insurer1.LineCost : 0;
+                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.Insurer1.LineCost : 0;
             mva.EHC1TotalApprovedReasonCode =
                 reply.OtherInsuranceAmountsOCF21C.Insurer1.Reason.ReasonCode;
             mva.EHC1TotalApprovedReasonCodeDesc =
@@ -116,7 +111,7 @@ namespace Hcai.DbWork
             mva.EHC1TotalApprovedReasonCodeDescOther =
                 reply.OtherInsuranceAmountsOCF21C.Insurer1.Reason.OtherReasonCodeDesc;
             mva.EHC2TotalApprovedLineCost =
-                submissionAccepted ? reply.OtherInsuranceAmountsOCF21C.Insurer2.LineCost : 0;
+                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.Insurer2.LineCost : 0;
             mva.EHC2TotalApprovedReasonCode =
                 reply.OtherInsuranceAmountsOCF21C.Insurer2.Reason.ReasonCode;
             mva.EHC2TotalApprovedReasonCodeDesc =
@@ -125,7 +120,7 @@ namespace Hcai.DbWork
                 reply.OtherInsuranceAmountsOCF21C.Insurer2.Reason.OtherReasonCodeDesc;
 
             mva.MOHTotalApprovedLineCost_Debit =
-                submissionAccepted ? reply.OtherInsuranceAmountsOCF21C.MOHDebits.LineCost : 0;
+                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.MOHDebits.LineCost : 0;
             mva.MOHTotalApprovedReasonCode_Debit =
                 reply.OtherInsuranceAmountsOCF21C.MOHDebits.Reason.ReasonCode;
             mva.MOHTotalApprovedReasonCodeDesc_Debit =
@@ -133,7 +128,7 @@ namespace Hcai.DbWork
             mva.MOHTotalApprovedReasonCodeDescOther_Debit =
                 reply.OtherInsuranceAmountsOCF21C.MOHDebits.Reason.OtherReasonCodeDesc;
             mva.EHC1TotalApprovedLineCost_Debit =
-                submissionAccepted ? reply.OtherInsuranceAmountsOCF21C.Insurer1Debits.LineCost : 0;
+                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.Insurer1Debits.LineCost : 0;
             mva.EHC1TotalApprovedReasonCode_Debit =
                 reply.OtherInsuranceAmountsOCF21C.Insurer1Debits.Reason.ReasonCode;
             mva.EHC1TotalApprovedReasonCodeDesc_Debit =
@@ -141,7 +136,7 @@ namespace Hcai.DbWork
             mva.EHC1TotalApprovedReasonCodeDescOther_Debit =
                 reply.OtherInsuranceAmountsOCF21C.Insurer1Debits.Reason.OtherReasonCodeDesc;
             mva.EHC2TotalApprovedLineCost_Debit =
-                submissionAccepted ? reply.OtherInsuranceAmountsOCF21C.Insurer2Debits.LineCost : 0;
+                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.Insurer2Debits.LineCost : 0;
             mva.EHC2TotalApprovedReasonCode_Debit =
                 reply.OtherInsuranceAmountsOCF21C.Insurer2Debits.Reason.ReasonCode;
             mva.EHC2TotalApprovedReasonCodeDesc_Debit =
@@ -150,29 +145,29 @@ namespace Hcai.DbWork
                 reply.OtherInsuranceAmountsOCF21C.Insurer2Debits.Reason.OtherReasonCodeDesc;
 
             mva.InsurerTotalMOHApproved =
-                submissionAccepted ? ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).MOH_Approved : 0;
+                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).MOH_Approved : 0;
             mva.InsurerTotalEHC12Approved =
-                submissionAccepted ? ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).OtherInsurers_Approved : 0;
+                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).OtherInsurers_Approved : 0;
             mva.AutoInsurerTotalApproved =
-                submissionAccepted ? ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
+                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
             mva.GSTApprovedLineCost =
-                submissionAccepted ? ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.LineCost : 0;
+                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.LineCost : 0;
             mva.GSTApprovedReasonCode = ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.Reason.ReasonCode;
             mva.GSTApprovedReasonCodeDesc =
                 ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.Reason.ReasonCodeDesc;
             mva.GSTApprovedReasonCodeDescOther =
                 ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.Reason.OtherReasonCodeDesc;
             mva.PSTApprovedLineCost =
-                submissionAccepted ? ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.LineCost : 0;
+                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.LineCost : 0;
             mva.PSTApprovedReasonCode = ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.Reason.ReasonCode;
             mva.PSTApprovedReasonCodeDesc =
                 ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.Reason.ReasonCodeDesc;
             mva.PSTApprovedReasonCodeDescOther =
                 ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.Reason.OtherReasonCodeDesc;
             mva.SubtotalGSApproved =
-                submissionAccepted ? ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).SubTotal_Approved : 0;
+                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).SubTotal_Approved : 0;
             mva.TotalInteresedApproved =
-                submissionAccepted ? ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).Interest.LineCost : 0;
+                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).Interest.LineCost : 0;
             // This is always 0 on a reply; ResetOcf21CAdj sets it back to null.
             mva.SubTotalOtherGS = 0;
             mva.AReimbursable_AdjusterResponseExplanation =
@@ -216,9 +211,9 @@ namespace Hcai.DbWork
                     // The approved rate and the amount both take the line cost, and the quantity
                     // is copied from the billed quantity. On a rejected reply all three become 0
                     // while the reason codes are still stored.
-                    detail.aItemRate = submissionAccepted ? r.LineCost : 0;
+                    detail.aItemRate = submissionAccepted ? (double?)(double) r.LineCost : 0;
                     detail.aItemQty = submissionAccepted ? detail.ItemQty : 0;
-                    detail.aItemAmount = submissionAccepted ? r.LineCost : 0;
+                    detail.aItemAmount = submissionAccepted ? (double?)(double) r.LineCost : 0;
                     detail.aGST = 0;
                     detail.aPST = 0;
                     detail.aAdjusterReasonCode = r.Reason.ReasonCode;
@@ -247,9 +242,9 @@ namespace Hcai.DbWork
                             (t.PMSGSKey ?? t.ItemOrder) == key && t.ItemVCForShow == 0);
                 if (detail != null)
                 {
-                    detail.aItemRate = submissionAccepted ? r.LineCost : 0;
+                    detail.aItemRate = submissionAccepted ? (double?)(double) r.LineCost : 0;
                     detail.aItemQty = submissionAccepted ? detail.ItemQty : 0;
-                    detail.aItemAmount = submissionAccepted ? r.LineCost : 0;
+                    detail.aItemAmount = submissionAccepted ? (double?)(double) r.LineCost : 0;
                     detail.aGST = 0;
                     detail.aPST = 0;
                     detail.aAdjusterReasonCode = r.Reason.ReasonCode;

@@ -1,15 +1,11 @@
 using Client.Base.Models;
 using Pelterel.HcaiPms.Client.Enums;
-using Pelterel.HcaiPms.Models;
-using Client.Base.Helpers;
 using Hcai.Models;
 using Hcai.Report.Model;
 using Veldenia.Models;
 using System;
 using System.Linq;
-using Veldenia.Models.PlanAssessmentForm;
 using Client.Base;
-using Pelterel.HcaiPms.Client.Enums.CMS;
 
 
 namespace Hcai.DbWork

@@ -10,7 +10,6 @@ using Hcai.Report.Model;
 using Hcai.Report.Model.Form1;
 using Hcai.Utils;
 using Veldenia.Models;
-using Veldenia.Models.Bussiness_Logic;
 using UniversalInfrastructure;
 
 namespace Hcai.DbWork

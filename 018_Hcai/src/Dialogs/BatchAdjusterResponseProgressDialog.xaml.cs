@@ -11,10 +11,8 @@ using Pelterel.HcaiPms.Client.Models;
 using BaseCommunications.TCP.AbstractLayer;
 using Client.Base.Dialogs.AbstractLayer;
 using CustomElements.Commands;
-using CustomElements.Helpers;
 using Hcai.Models;
 using Hcai.Resources;
-using Stimulsoft.Report.Export;
 using UniversalInfrastructure.AbstractLayer;
 using UniversalInfrastructure.Communication.UoServerProcess;
 

@@ -10,7 +10,6 @@ using CustomElements.Commands;
 using Hcai.Models;
 using Hcai.Resources;
 using UniversalInfrastructure.Communication.UoServerProcess;
-using UniversalInfrastructure.Communication.UoServerProcess.ReceiveCommands;
 using UniversalInfrastructure.AbstractLayer;
 using BaseCommunications.TCP.AbstractLayer;
 using Pelterel.HcaiPms.Client.Models;
@@ -205,7 +204,7 @@ namespace Hcai.Dialogs
             var commands = _docs.Select(doc =>
                     new HcaiArchiveDocumentCommand
                         (doc.Id, doc.OcfType, _isArchive, Environment.MachineName, CommonData.User.UserName,
-                        CommonData.SelectedDbDescription.SqlConnectionString, AbstractUoServerCommand.Actions.None))
+                        CommonData.SelectedDbDescription.SqlConnectionString, AbstractUoServerCommand.Actions.none))
                 .ToArray();
             ThreadPool.QueueUserWorkItem(obj =>
             {
@@ -214,7 +213,7 @@ namespace Hcai.Dialogs
                     // in thread pool
                     var batch = new BatchCommand<HcaiArchiveDocumentCommand>(commands, CommonData.User.UserName,
                         CommonData.SelectedDbDescription.SqlConnectionString,
-                        AbstractUoServerCommand.Actions.None);
+                        AbstractUoServerCommand.Actions.none);
 
                     batch = communicator.SendBatchToUniversalTransport(batch,
                         CommonData.SelectedDbDescription.ServerMachineName,

@@ -393,7 +393,7 @@ namespace Hcai.Dialogs
                         // failure if its result is null, is not a SynchronizeResponceOcf, or
                         // carries the "Missing session" error.
                         _isLoginFailed = commands.Where(c => !c.IsFault).Any(c => c.Result == null || AbstractCommunicator.ObjectFromByteArray(c.Result) as SynchronizeResponceOcf == null
-                                         || (AbstractCommunicator.ObjectFromByteArray(c.Result) as SynchronizeResponceOcf)?.Error == "Missing session");
+                                         || (AbstractCommunicator.ObjectFromByteArray(c.Result) as SynchronizeResponceOcf)?.Error?.ToString() == "Missing session");
 
                         // Gues if recover is needed
                         EnableRetry = !_isLoginFailed && _isChannelError;

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Pelterel.HcaiPms.Client.Models;
 using Client.Base.Resources;
+using ResourceHelper = Hcai.Resources.ResourceHelper;
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
 using CustomElements.Commands;
@@ -32,7 +33,7 @@ namespace Hcai.ViewModels
 
         private static string NotificationObjectId { get; } = CommonData.AppId + "-ConnectionSettings";
         private readonly NotificationCommand _modifyCommand = new NotificationCommand(ModifierId, NotificationObjectId, Environment.MachineName,
-            CommonData.User.UserName, CommonData.AppId);
+            CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.notify);
 
 
         public ConnectionViewModel(Window ownerWindow, ITableOfContentViewModelManager tableOfContentViewModelViewManager)
@@ -81,11 +82,11 @@ namespace Hcai.ViewModels
 
         protected override void OnDiscard(object commandParameter)
         {
-            State = ViewModelState.Data;
+            State = ViewModelState.idle;
             RefreshLists();
         }
         protected override void OnEdit(object commandParameter) {
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, EditTemplate);
         }
 
@@ -103,7 +104,7 @@ namespace Hcai.ViewModels
             }
 
             var currentState = State;
-            State = ViewModelState.Save;
+            State = ViewModelState.busy;
             try
             {
                 if (!await SaveSettings(false))
@@ -113,13 +114,13 @@ namespace Hcai.ViewModels
                 }
 
                 Locker?.Unlock();
-                State = ViewModelState.Data;
+                State = ViewModelState.idle;
                 RefreshLists();
             }
             catch (Exception warning)
             {
                 State = currentState;
-                warning.ErrorMessage();
+                CommonData.ErrorMessage(warning);
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.Linq;
-using UniversalInfrastructure.Model.db;
 
 namespace OnlinePortalInfrastructure.Models
 {

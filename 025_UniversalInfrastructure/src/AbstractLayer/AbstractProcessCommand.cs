@@ -10,7 +10,8 @@ namespace UniversalInfrastructure.AbstractLayer
             none,
             stopWaiting,
             Submit,
-            HcaiOverwriteReply
+            HcaiOverwriteReply,
+            SendTestSms
         }
 
 

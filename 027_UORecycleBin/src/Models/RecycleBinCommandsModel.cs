@@ -36,8 +36,7 @@ namespace UO_Recycle_Bin.Models
         public ModelCommand RefreshCommand { get; } = new ModelCommand();
 
         /// <summary>
-        /// The name also appears in the icon URI below and in resource paths, so these must change
-        /// together.
+        /// The name shown to the user; the pack URIs use the assembly name, UO Recycle Bin.
         /// </summary>
         static RecycleBinCommandsModel()
         {
@@ -56,7 +55,7 @@ namespace UO_Recycle_Bin.Models
             {
                 Name = "Settings",
                 Label = SystemOparations.Settings,
-                Icon = new BitmapImage(new System.Uri("/VELDENIA Recycle Bin;component/Resources/Images/setting-white.png", System.UriKind.Relative))
+                Icon = new BitmapImage(new System.Uri("/UO Recycle Bin;component/Resources/Images/setting-white.png", System.UriKind.Relative))
             });
         }
     }

@@ -9,7 +9,6 @@ namespace UO_Recycle_Bin.Resources
     using System.Linq;
     using Client.Base;
     using DbContext;
-    using Properties;
     using Encrypter;
     using Veldenia.Models;
     using Environment = System.Environment;

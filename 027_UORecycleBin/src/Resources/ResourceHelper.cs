@@ -10,7 +10,7 @@ namespace UO_Recycle_Bin.Resources
         /// The pack path uses the assembly name, so renaming the assembly breaks every template
         /// lookup.
         /// </summary>
-        private const string ViewTemplateAddress = "/VELDENIA Recycle Bin;component/Resources/Templates/View/";
+        private const string ViewTemplateAddress = "/UO Recycle Bin;component/Resources/Templates/View/";
 
         public static DataTemplate GetViewModelTemplate(string resourceDictionary, object key)
         {

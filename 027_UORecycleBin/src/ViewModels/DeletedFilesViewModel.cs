@@ -17,7 +17,6 @@ using Veldenia.Models;
 using BaseCommunications.Commands.AbstractLayer;
 using FileTransfer.AbstractLayer;
 using UO_Recycle_Bin.Dialogs;
-using FileTransfer.Commands;
 using System.Diagnostics;
 using UO_Recycle_Bin.DbContext;
 

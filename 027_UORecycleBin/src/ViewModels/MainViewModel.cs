@@ -141,7 +141,7 @@ namespace UO_Recycle_Bin.ViewModels
 
 		private void SystemCommand_Executed(object sender, DoWorkEventArgs e)
 		{
-			if ((RecycleBinCommandsModel.SystemOparations)ServiceCommand.CurrentSystemCommand.Label == RecycleBinCommandsModel.SystemOparations.Settings && CurrentViewModel != null && CurrentViewModel.State != SettingsViewModelState.ShowingSettingsList)
+			if ((RecycleBinCommandsModel.SystemOparations)ServiceCommand.CurrentSystemCommand.Label == RecycleBinCommandsModel.SystemOparations.Settings && CurrentViewModel != null && CurrentViewModel.State != ViewModelState.idle)
 			{
 				return;
 			}

@@ -1,4 +1,3 @@
-using Client.Base.Commands;
 using Client.Base.Converters;
 using CustomElements.Commands;
 using System;

@@ -12,6 +12,11 @@ namespace Veldenia.Models.AbstractLayer
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <summary>
+        /// True for a row made on screen that is not stored yet (e.g. the blank entry row of a grid).
+        /// </summary>
+        public bool IsNewEntity { get; set; }
+
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

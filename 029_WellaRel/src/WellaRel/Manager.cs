@@ -21,6 +21,7 @@ namespace WellaRel
     using System.Windows.Forms;
     using System.Xml.Linq;
     using global::ElteBex.Api.Utils;
+    using static global::ElteBex.Api.Visual.Delegates;
     using global::ElteBex.Model;
     using WellaRel.Sql;
     using WellaRel.ElteBex;
@@ -498,7 +499,7 @@ PMShowCaseBalance=@PMShowCaseBalance, PMShowCaseUnbilled=@PMShowCaseUnbilled, PM
                         }
                         catch (Exception ex)
                         {
-                            Add2Log?.Invoke(UpdateUtils.FullMessage(ex));
+                            Add2Log?.Invoke(UpdateUtils.ExtendedMessage(ex));
                             isActive = alwaysExpired;
                             if (isNewWebId)
                             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 
 // ReSharper disable once CheckNamespace
 namespace ElteBex.DbUpdater.Utils
@@ -83,9 +84,8 @@ namespace ElteBex.DbUpdater.Utils
         // Парсинг текста в список скриптов
         private static string[] ParseText2Scripts(string textSql)
         {
-            // The split is on GO at the start of a line in any letter case. Text that follows it,
-            // such as "GOTO", also splits the script.
-            var scrLst = textSql.Split(new[] { "\nGO", "\nGo", "\ngO", "\ngo" }, StringSplitOptions.RemoveEmptyEntries);
+            // The split is on the word GO at the start of a line in any letter case; "GOTO" does not split.
+            var scrLst = Regex.Split(textSql, @"\nGO\b", RegexOptions.IgnoreCase);
             var result = new List<string>();
             foreach (var sr in scrLst)
             {

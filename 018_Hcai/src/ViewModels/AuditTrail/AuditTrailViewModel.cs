@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using System.Linq.Dynamic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -334,9 +333,7 @@ namespace Hcai.ViewModels.AuditTrail
                 GeneralLogManager.LogCategories.UserAction,
                 "HCAI",
                 $"Audit trail is turned {(isAuditLogRecording ? "on" : "off")}",
-                true,
-                null,
-                null);
+                true);
         }
     }
 }

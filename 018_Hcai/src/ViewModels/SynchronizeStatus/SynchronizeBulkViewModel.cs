@@ -4,7 +4,6 @@ namespace Hcai.ViewModels.SynchronizeStatus
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
-    using System.Linq.Dynamic;
     using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Controls;
@@ -21,7 +20,6 @@ namespace Hcai.ViewModels.SynchronizeStatus
     using Hcai.Resources;
     using Veldenia.Models;
     using ViewModels.Previews;
-    using Windows;
 
     /// <summary>
     /// Screen that pulls claim-form statuses for a date range, client and form type, and flags
@@ -214,7 +212,7 @@ namespace Hcai.ViewModels.SynchronizeStatus
 
                     var total = dbItems.Count;
                     // Without a user sort, newest date comes first, then higher OcfId.
-                    var source = IsSorted ? dbItems.OrderBy(SortBy<HcaiTableLineItem>()) : dbItems.OrderByDescending(item => item.Date).ThenByDescending(item => item.OcfId);
+                    var source = IsSorted ? dbItems.OrderBy(SortBy<HcaiTableLineVm>()) : dbItems.OrderByDescending(item => item.Date).ThenByDescending(item => item.OcfId);
                     var pageItems = source.Skip(toSkip).Take(pageSize).ToList();
                     // Only rows on the current page are flagged. The match is by OcfId alone, not
                     // by form type.

@@ -122,7 +122,7 @@ namespace BackupManagerApp.Dialogs
                 {
                     if (!CommonData.Login(SelectedServer.Name, dataBaseName, LoginTextBox.Text, PwdBox.Password))
                         return;
-                    CommonData.Mode = LoginTextBox.Text.ToLower() == "sa" ? CommonData.AccessMode.SysAdmin : LoginTextBox.Text.ToLower() == "admin" ? CommonData.AccessMode.Admin : CommonData.AccessMode.User;
+                    CommonData.Mode = LoginTextBox.Text.ToLower() == "sa" ? CommonData.AccessMode.sa : LoginTextBox.Text.ToLower() == "admin" ? CommonData.AccessMode.admin : CommonData.AccessMode.user;
                 }
                 DialogResult = true;
             }

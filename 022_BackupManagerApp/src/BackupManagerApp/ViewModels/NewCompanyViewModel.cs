@@ -321,10 +321,6 @@ namespace BackupManagerApp.ViewModels
                 ErrorMessage(task.Result.Message);
                 DataMultiplexer.FlippingTemplateKey = FlippingTemplateKey;
             }
-
-            // This runs on both paths, so the failure branch's template key is always replaced by
-            // the finish key.
-            DataMultiplexer.FlippingTemplateKey = FinishFlippingTemplateKey;
         }
         #endregion
     }

@@ -13,7 +13,7 @@ using ElteBex.Api;
 using ElteBex.Api.Files;
 using ElteBex.Api.Install;
 using ElteBex.Api.Utils;
-using ElteBex.Api.Visual.Delegates;
+using static ElteBex.Api.Visual.Delegates;
 using ElteBex.ThreadWork;
 using ElteBex.Uninstall.Vm;
 using ElteBex.Utils;
@@ -261,7 +261,7 @@ namespace ElteBex.Uninstall
 			VmMain.IsServer = MainVm.MyApp.IsServer;
 			_mainScript = MainScript.Read(Constants.UoInstallXmlSetupFileFilePath, true);
 			VmMain.Copyright = $"Copyright (C) 2001-{DateTime.Today.Year} Pelterel Software Inc.";
-			_fileWorker = new FileWorker(VmMain.IsServer, _mainScript);
+			_fileWorker = new FileWorker(VmMain.IsServer, _mainScript, Constants.UnzipInstallPath);
 			// The running uninstaller itself is excluded so it is never listed as an application
 			// to close or killed.
 			_allApps = FileWorker.GetApplications().Where(app => !string.Equals(app, Assembly.GetExecutingAssembly().Location, StringComparison.InvariantCultureIgnoreCase)).ToArray();

@@ -119,7 +119,7 @@ namespace ElteBex.Uninstall
             }
             catch (Exception e)
             {
-                error = e.InnerMessage();
+                Delegates.Add(errors, e.InnerMessage(), _cbAdd2Log);
                 return false;
             }
         }

@@ -1,6 +1,5 @@
 using System;
 
-using Pelterel.HcaiPms.Api.DTO;
 using Hcai.Report.Model.Lists;
 
 

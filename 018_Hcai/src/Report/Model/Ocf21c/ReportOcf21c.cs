@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Pelterel.HcaiPms.Api.DTO;
 
 using Hcai.Annotations;
 using Hcai.Report.Model.Common;

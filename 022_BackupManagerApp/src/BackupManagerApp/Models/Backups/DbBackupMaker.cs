@@ -6,10 +6,8 @@ using BackupInfrastructure;
 using Ionic.Zip;
 using FileTransfer.Utils;
 using Microsoft.SqlServer.Management.Smo;
-using BackupInfrastructure.Dbf;
 using BackupInfrastructure.Models.Archive;
 using NLog;
-using RsdnBackup.DbfFile;
 
 namespace BackupManagerApp.Models.Backups
 {

@@ -15,7 +15,7 @@ namespace Client.Base.Dialogs.AbstractLayer
     /// Base of the dialog windows: own validation group, Save (enabled while there are no errors)
     /// and Discard commands, and an own database context opened on demand.
     /// </summary>
-    public abstract class AbstractDialog : Window, IValidationGroupContainer
+    public abstract class AbstractDialog : Window, IValidationGroupContainer, IDisposable
     {
         /// <summary>
         /// Nested, so dialogs name it as DialogState or AbstractDialog.DialogState.
@@ -52,6 +52,11 @@ namespace Client.Base.Dialogs.AbstractLayer
             _dbContext?.Dispose();
             _dbContext = null;
         }
+
+        /// <summary>
+        /// Releases the dialog's database context once the caller is done with the dialog.
+        /// </summary>
+        public void Dispose() => ResetDbContext();
 
         public NamedModelCommand SaveCommand { get; } = new NamedModelCommand { Name = "Save" };
 

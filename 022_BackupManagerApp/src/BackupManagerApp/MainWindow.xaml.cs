@@ -1,0 +1,10 @@
+namespace BackupManagerApp
+{
+    public partial class MainWindow
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

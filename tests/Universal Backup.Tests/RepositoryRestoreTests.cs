@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using BackupManagerApp.Archivers;
+using BackupManagerApp.Models.Backups;
+using Ionic.Zip;
+using Xunit;
+
+namespace BackupManagerApp.Tests
+{
+    public class RepositoryRestoreTests
+    {
+        private static void MakeZip(string fileName, params string[] entries)
+        {
+            using (var zip = new ZipFile())
+            {
+                foreach (var entry in entries) zip.AddEntry(entry, "text of " + entry);
+                zip.Save(fileName);
+            }
+        }
+
+        [Fact]
+        public void BackupFolderRepositoryIsExtractedUnderTheNewDatabaseName()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "ubackup-" + Guid.NewGuid().ToString("N"));
+            var day = Path.Combine(root, "Day1");
+            var store = Path.Combine(root, "store");
+            Directory.CreateDirectory(day);
+            try
+            {
+                File.WriteAllText(Path.Combine(day, "UniversalCPR.bak"), "");
+                MakeZip(Path.Combine(day, "Day1.zip"), "UniversalCPR/docs/a.txt", "UniversalCPR/b.txt");
+                MakeZip(Path.Combine(day, "Day1_part.zip"), "UniversalCPR/docs/c.txt");
+
+                var info = new BackupDirInfo(Path.Combine(day, "UniversalCPR.bak"));
+                Assert.Null(info.ErrorInfo);
+                Assert.True(info.IsExistsRepository);
+
+                var zip = new Zip(null);
+                var error = zip.Extract(store, info.FullFileArchivePathName, info.PartFileArchivePathName, null, "UniversalCPR3");
+
+                Assert.Null(error);
+                Assert.Equal("text of UniversalCPR/docs/a.txt", File.ReadAllText(Path.Combine(store, "UniversalCPR3", "docs", "a.txt")));
+                Assert.True(File.Exists(Path.Combine(store, "UniversalCPR3", "b.txt")));
+                Assert.True(File.Exists(Path.Combine(store, "UniversalCPR3", "docs", "c.txt")));
+                Assert.False(Directory.Exists(Path.Combine(store, "UniversalCPR")));
+
+                // an archive whose entry points outside the store is refused
+                MakeZip(Path.Combine(day, "evil.zip"), "../evil.txt");
+                Assert.IsType<IOException>(new Zip(null).Extract(store, Path.Combine(day, "evil.zip"), null, null, null));
+                Assert.False(File.Exists(Path.Combine(root, "evil.txt")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+    }
+}
