@@ -304,7 +304,7 @@ namespace RenveBex
         /// If the document is already open its window is activated instead of opening a duplicate;
         /// editMode is passed only through the EditMode entry of the model dictionary.
         /// </summary>
-        public static PelterelTextControlWindow Launch(string[] args, EditMode editMode = EditMode.Default)
+        public static PelterelTextControlWindow Launch(string[] args, EditMode editMode = EditMode.Edit)
         {
             var document = ParseArgs(args);
             if (document == null)
@@ -322,7 +322,7 @@ namespace RenveBex
 
             var model = new Dictionary<string, string>
             {
-                { EditModeNameKey, editMode == EditMode.ReadOnly ? ReadOnlyEditModeNameKey : string.Empty}
+                { EditModeNameKey, editMode == EditMode.View ? ReadOnlyEditModeNameKey : string.Empty}
             };
 
             var res = new PelterelTextControlWindow(document, model);

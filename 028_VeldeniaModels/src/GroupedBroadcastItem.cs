@@ -9,6 +9,6 @@ namespace Veldenia.Models
         public string BroadcastType { get; set; }
         public EM_Broadcast Broadcast { get; set; }
         public bool IsBad { get; set; }
-        public string[] Errors { get; set; }
+        public string Errors { get; set; }
     }
 }

@@ -19,6 +19,11 @@ namespace Veldenia.Models
         public Recurrence Recurrence { get; set; }
         public DateTime StartDateTime { get; set; }
 
+        /// <summary>
+        /// A one-time schedule starting now.
+        /// </summary>
+        public static Schedule CreateNew() => new Schedule { Recurrence = Recurrence.NonRecurring, StartDateTime = DateTime.Now };
+
         public override string ToString() =>
             Recurrence + "|" + StartDateTime.ToString("s", CultureInfo.InvariantCulture);
 

@@ -8,8 +8,8 @@ namespace Veldenia.Models
         public double GroupID { get; set; }
         public string GroupDescription { get; set; }
         public string Type { get; set; }
-        public string ApplyTo { get; set; }
-        public int? eClaimsSystemCodeId { get; set; }
+        public short? ApplyTo { get; set; }
+        public string eClaimsSystemCodeId { get; set; }
         public virtual EClaimsSystemCode EClaimsSystemCode { get; set; }
     }
 }

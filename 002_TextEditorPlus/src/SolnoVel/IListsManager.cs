@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TextEditorPlus;
+using SolnoVel.Models;
 using Veldenia.Models;
 
 namespace SolnoVel;

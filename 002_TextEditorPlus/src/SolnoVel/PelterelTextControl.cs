@@ -17,7 +17,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.IO;
 using SolnoVel.Models;
-using CustomTxTextControl.CommandSets.Default;
 using CustomTxTextControl.CommandSets.AbstractLayer;
 using CustomElements.Commands;
 using CustomTxTextControl;
@@ -793,7 +792,7 @@ namespace SolnoVel
             {
                 using (UniversalCPR dbContext = UniversalCPR.Open(Common.SelectedDbDescription.ServerName, Common.SelectedDbDescription.DatabaseName))
                 {
-                    Client client = dbContext.Clients.Find(clientId);
+                    Client client = dbContext.Clients.Find((double)clientId);
                     // An unknown clientId leaves both the client and the case unchanged.
                     if (client != null)
                     {
@@ -1347,8 +1346,8 @@ namespace SolnoVel
         {
             // Save and Save As both also write the side file of definitions, unless the
             // definitions are managed externally.
-            InnerTextControlStandart.CommandSet.AddCommandHandler(TxTextControlActions.Save, new DoWorkEventHandler(InnerTextControl_SaveFile));
-            InnerTextControlStandart.CommandSet.AddCommandHandler(TxTextControlActions.SaveAS, new DoWorkEventHandler(InnerTextControl_SaveFile));
+            InnerTextControlStandart.CommandSet.AddCommandHandler(TxTextControlActions.saveFile, new DoWorkEventHandler(InnerTextControl_SaveFile));
+            InnerTextControlStandart.CommandSet.AddCommandHandler(TxTextControlActions.saveAs, new DoWorkEventHandler(InnerTextControl_SaveFile));
         }
 
         private void InnerTextControl_DocumentLoaded(object sender, EventArgs e)
@@ -1446,7 +1445,7 @@ namespace SolnoVel
         {
             // When ShowAdditionalElements is on, the refresh runs only in template mode with
             // preview switched on.
-            if (ShowAdditionalElements == true && (PreviewTemplate == false || EditMode != EditMode.Template))
+            if (ShowAdditionalElements == true && (PreviewTemplate == false || EditMode != EditMode.Edit))
                 return;
 
             // With no client or case selected, the list is reloaded first, and binding follows

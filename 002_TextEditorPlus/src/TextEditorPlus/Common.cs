@@ -8,9 +8,7 @@ using System.IO;
 using Veldenia.Models.Extensions;
 using System.Diagnostics;
 using Veldenia.Models;
-using SolnoVel.TextBox;
 using TXTextControl;
-using SolnoVel.Label;
 
 namespace TextEditorPlus
 {
@@ -128,7 +126,7 @@ namespace TextEditorPlus
         {
             using (var uoModel = Veldenia.Models.UniversalCPR.Open(SelectedDbDescription.ServerName, SelectedDbDescription.DatabaseName))
             {
-                return uoModel.Clients.Find(clientId)?.ClientName;
+                return uoModel.Clients.Find((double)clientId)?.ClientName;
             }
         }
 

@@ -4,8 +4,6 @@ using TXTextControl;
 using TXTextControl.DocumentServer.Fields;
 using System.Xml;
 using System.Collections.Generic;
-using SolnoVel.DataGrid;
-using Veldenia.Models.Model_Extensions;
 using Veldenia.Models.Extensions;
 using Veldenia.Models;
 using System.Windows;

@@ -1,4 +1,3 @@
-using SolnoVel.DataGrid;
 using Veldenia.Models.Extensions;
 using System;
 using System.Collections.Generic;

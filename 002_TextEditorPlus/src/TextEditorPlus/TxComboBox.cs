@@ -293,7 +293,7 @@ namespace TextEditorPlus
             return true;
         }
 
-        private IList<string> LoadItemsFromDb()
+        internal IList<string> LoadItemsFromDb()
         {
             try
             {

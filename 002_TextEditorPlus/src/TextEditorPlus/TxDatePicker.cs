@@ -217,7 +217,7 @@ namespace TextEditorPlus
         {
             // Every instance listens on the same text control, so events for other fields and view
             // mode are ignored.
-            if (e.TextField.ID != this.ID || this.TextControlManager.EditMode == EditMode.View) return;
+            if (e.TextField.ID != this.ID || this.TextControlManager.EditMode == SolnoVel.EditMode.View) return;
 
             // Preloaded while the popup is still closed, so SelectedDateChanged does not write
             // Date back.

@@ -323,7 +323,7 @@ namespace TextEditorPlus
                 using (UniversalCPR dbContext = UniversalCPR.Open(Common.SelectedDbDescription.ServerName, Common.SelectedDbDescription.DatabaseName))
                 {
                     signature =
-                        dbContext.Database.SqlQuery<byte[]>("SELECT ESignature FROM Staff WHERE staff_id = @staffId", new SqlParameter("@staffId", staffId))
+                        dbContext.Database.SqlQuery<byte[]>("SELECT ESignature FROM Staff WHERE staff_id = @staffId", new System.Data.SqlClient.SqlParameter("@staffId", staffId))
                             .FirstOrDefault();
                 }
 
@@ -391,7 +391,7 @@ namespace TextEditorPlus
 
         private void mTXControl_TextFieldDoubleClicked(object sender, TextFieldEventArgs e)
         {
-            if (e.TextField.ID != this.ID || this.TextControlManager.EditMode == EditMode.View) return;
+            if (e.TextField.ID != this.ID || this.TextControlManager.EditMode == SolnoVel.EditMode.View) return;
 
             // Deferred to idle so the double-click has finished before the popup opens and takes
             // focus.

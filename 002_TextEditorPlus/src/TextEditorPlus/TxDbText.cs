@@ -121,7 +121,7 @@ namespace TextEditorPlus
                     string simpleQueryText = $"SELECT {QuoteColumnName(FieldName)} FROM v_Client_Summary WHERE client_id=@clientId";
 
                     innerValue = dbContext.GetFieldValue(simpleQueryText,
-                        new SqlParameter("@clientId", this.TextControlManager.SelectedClient.client_id));
+                        new System.Data.SqlClient.SqlParameter("@clientId", this.TextControlManager.SelectedClient.client_id));
 
                     break;
 
@@ -132,8 +132,8 @@ namespace TextEditorPlus
                                        " AND CaseID=@caseId";
 
                     innerValue = dbContext.GetFieldValue(queryText,
-                        new SqlParameter("@clientId", this.TextControlManager.SelectedClient.client_id),
-                        new SqlParameter("@caseId", (object)this.TextControlManager.SelectedCase.CaseID ?? string.Empty));
+                        new System.Data.SqlClient.SqlParameter("@clientId", this.TextControlManager.SelectedClient.client_id),
+                        new System.Data.SqlClient.SqlParameter("@caseId", (object)this.TextControlManager.SelectedCase.CaseID ?? string.Empty));
 
                     break;
 

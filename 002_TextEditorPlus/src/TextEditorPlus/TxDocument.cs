@@ -469,10 +469,10 @@ namespace TextEditorPlus
                     // null is not sent to the server.
                     var visitSoap =
                         context.Database.SqlQuery<int>(sqlQuerySoap,
-                            new SqlParameter("@caseId", (object)caseId ?? string.Empty)).FirstOrDefault();
+                            new System.Data.SqlClient.SqlParameter("@caseId", (object)caseId ?? string.Empty)).FirstOrDefault();
                     var visitOthers =
                         context.Database.SqlQuery<int>(sqlQueryOthers,
-                            new SqlParameter("@caseId", (object)caseId ?? string.Empty)).FirstOrDefault();
+                            new System.Data.SqlClient.SqlParameter("@caseId", (object)caseId ?? string.Empty)).FirstOrDefault();
                     return $"{Math.Max(visitSoap, visitOthers) + 1}";
                 }
                 catch (Exception)

@@ -28,11 +28,11 @@ namespace RenveBex.CommandSets
             // attached here, not forced off.
             var excludedActions = new List<TxTextControlActions>
                                           {
-                                              TxTextControlActions.Undo,
-                                              TxTextControlActions.Redo,
-                                              TxTextControlActions.Print,
-                                              TxTextControlActions.InsertDataField,
-                                              TxTextControlActions.InsertLink
+                                              TxTextControlActions.undo,
+                                              TxTextControlActions.redo,
+                                              TxTextControlActions.print,
+                                              TxTextControlActions.insertFields,
+                                              TxTextControlActions.insertHyperlink
                                           };
 
             // Attach all commands exept undo, redo, print, data field and link

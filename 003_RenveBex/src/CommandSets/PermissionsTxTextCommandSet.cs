@@ -25,12 +25,12 @@ namespace RenveBex.CommandSets
             // not Print or InsertLink.
             var excludedActions = new List<TxTextControlActions>
                                       {
-                                          TxTextControlActions.DocumentPermission,
-                                          TxTextControlActions.LinkPermission,
-                                          TxTextControlActions.PagePermission,
-                                          TxTextControlActions.Undo,
-                                          TxTextControlActions.Redo,
-                                          TxTextControlActions.InsertDataField
+                                          TxTextControlActions.permissions,
+                                          TxTextControlActions.linkPermission,
+                                          TxTextControlActions.pagePermission,
+                                          TxTextControlActions.undo,
+                                          TxTextControlActions.redo,
+                                          TxTextControlActions.insertFields
                                       };
 
             // Attach all commands exept undo, redo, paste, document permission, page permission
@@ -40,7 +40,7 @@ namespace RenveBex.CommandSets
             }
 
             // Exclude paste command
-            Commands[TxTextControlActions.Paste].IsAttached = false;
+            Commands[TxTextControlActions.paste].IsAttached = false;
         }
     }
 }

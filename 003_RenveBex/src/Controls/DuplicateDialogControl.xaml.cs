@@ -28,9 +28,9 @@ namespace RenveBex.Controls
 
                         var category = e.NewValue as string;
                         
-                        // Only LogicWorks mode loads sources here. In LibreOffice mode OnRefresh
+                        // Only document mode loads sources here. In template mode OnRefresh
                         // fills Sources itself, so its category change returns at this point.
-                        if(dialog.document.RunningMode!=RunningModeType.LogicWorks) return;
+                        if(dialog.document.RunningMode!=RunningModeType.ViewTemplate) return;
 
                         try
                         {
@@ -96,8 +96,8 @@ namespace RenveBex.Controls
         {
             InitializeComponent();
             this.document = document;
-            // In LibreOffice mode the category is fixed to the template's own preset list.
-            IsCategoryListEnabled = this.document.RunningMode != RunningModeType.LibreOffice;
+            // In template mode the category is fixed to the template's own preset list.
+            IsCategoryListEnabled = this.document.RunningMode != RunningModeType.EditTemplate;
             SaveCommand.Name = "Ok";
             DiscardCommand.Name = "Cancel";
             Refresh(null);
@@ -121,7 +121,7 @@ namespace RenveBex.Controls
         {
             Exception exception = null;
             Task task;
-            if (document.RunningMode == RunningModeType.LibreOffice)
+            if (document.RunningMode == RunningModeType.EditTemplate)
             {
                 task = new Task(() =>
                 {
@@ -151,7 +151,7 @@ namespace RenveBex.Controls
                                 Categories = presetLists.Select(item => item.PresetListName).ToList();
                                 // This is null when no preset list matches the template's
                                 // PresetListId. The changed-callback does nothing outside
-                                // LogicWorks mode.
+                                // document mode.
                                 SelectedCategory = presetLists
                                     .FirstOrDefault(item =>
                                         item.PresetListID == document.TemplateProperties.PresetListId)
@@ -177,8 +177,8 @@ namespace RenveBex.Controls
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
                             Categories = DocumentCategories;
-                            // Outside LibreOffice mode this assignment fires the changed-callback.
-                            // In LogicWorks mode that callback loads the case's previous
+                            // Outside template mode this assignment fires the changed-callback.
+                            // In document mode that callback loads the case's previous
                             // documents. In any other mode Sources stays null.
                             SelectedCategory = "Previous";
                         }));

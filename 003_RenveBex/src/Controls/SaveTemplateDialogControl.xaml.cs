@@ -64,8 +64,8 @@ namespace RenveBex.Controls
             this.document = document;
             // Preset mode is the template editor; every other running mode is treated as a
             // document.
-            this.Title += " " + (this.document.RunningMode == RunningModeType.Preset ? "Template" : "Document");
-            this.CurrentTemplate = (this.document.RunningMode == TextEditorPlus.RunningModeType.Preset ? this.Resources["SaveTemplateTemplate"] : this.Resources["SaveDocumentTemplate"]) as DataTemplate;
+            this.Title += " " + (this.document.RunningMode == RunningModeType.EditTemplate ? "Template" : "Document");
+            this.CurrentTemplate = (this.document.RunningMode == TextEditorPlus.RunningModeType.EditTemplate ? this.Resources["SaveTemplateTemplate"] : this.Resources["SaveDocumentTemplate"]) as DataTemplate;
             SaveCommand.Name = "Ok";
             DiscardCommand.Name = "Cancel";
             TemplateNameUniqueValidate = (text, validationObject) =>
@@ -183,7 +183,7 @@ namespace RenveBex.Controls
                 }
             }
             Task task;
-            if (document.RunningMode == TextEditorPlus.RunningModeType.Preset)
+            if (document.RunningMode == TextEditorPlus.RunningModeType.EditTemplate)
             {
                 task = new Task(LoadTemplate);
             }
@@ -218,7 +218,7 @@ namespace RenveBex.Controls
             // so "Note. . " becomes "Note". This is the name that is validated and stored, not the
             // text as typed.
             var name = this.TemplateOrDocumentName.TrimStart().TrimEnd('.', ' ');
-            if (document.RunningMode == RunningModeType.Preset)
+            if (document.RunningMode == RunningModeType.EditTemplate)
             {
 
                 // Existing templates count as renamed when either the name changes

@@ -32,10 +32,10 @@ namespace RenveBex.Dialogs
                     // UI thread.
                     var dialog = d as DuplicateDialog;
                     var selectedCategory = e.NewValue as string;
-                    // Sources are loaded here only in NativeClientServer mode. In REST API mode,
+                    // Sources are loaded here only in document mode. In template mode,
                     // OnRefresh fills Sources itself, so setting SelectedCategory there leaves
                     // them as they are.
-                    if (dialog.document.RunningMode != RunningModeType.NativeClientServer)
+                    if (dialog.document.RunningMode != RunningModeType.ViewTemplate)
                         return;
                     try
                     {
@@ -81,7 +81,7 @@ namespace RenveBex.Dialogs
                 }));
 
         /// <summary>
-        /// Set once in the constructor; false only in REST API mode, where the category follows the
+        /// Set once in the constructor; false only in template mode, where the category follows the
         /// document's template preset list.
         /// </summary>
         public bool IsCategoryListEnabled { get; }
@@ -102,7 +102,7 @@ namespace RenveBex.Dialogs
             this.document = document;
             // InitializeComponent runs before the document is stored, so nothing here can depend
             // on bindings that read document.
-            this.IsCategoryListEnabled = this.document.RunningMode != RunningModeType.ClientServerRestAPI;
+            this.IsCategoryListEnabled = this.document.RunningMode != RunningModeType.EditTemplate;
 
             this.SaveCommand.Name = "Ok";
             this.DiscardCommand.Name = "Cancel";
@@ -115,7 +115,7 @@ namespace RenveBex.Dialogs
         {
             Exception exception = null;
             Task task;
-            if (document.RunningMode == RunningModeType.ClientServerRestAPI)
+            if (document.RunningMode == RunningModeType.EditTemplate)
             {
                 task = new Task(() =>
                 {
@@ -166,7 +166,7 @@ namespace RenveBex.Dialogs
                             this.Categories = this.DocumentCategories;
 
                             // Setting this triggers the SelectedCategory callback, which loads the
-                            // case's earlier documents in NativeClientServer mode.
+                            // case's earlier documents in document mode.
                             this.SelectedCategory = "Previous";
                         }));
 

@@ -46,8 +46,8 @@ namespace RenveBex.Dialogs
             this._document = document;
             // The title suffix and the data template both follow the document's RunningMode, which
             // decides whether the template or document fields are used.
-            this.Title = this.Title + " " + (this._document.RunningMode == RunningModeType.Template ? "Template" : "Document");
-            this.CurrentTemplate = (this._document.RunningMode == RunningModeType.Template ? this.Resources["SaveTemplateTemplate"] : this.Resources["SaveDocumentTemplate"]) as DataTemplate;
+            this.Title = this.Title + " " + (this._document.RunningMode == RunningModeType.EditTemplate ? "Template" : "Document");
+            this.CurrentTemplate = (this._document.RunningMode == RunningModeType.EditTemplate ? this.Resources["SaveTemplateTemplate"] : this.Resources["SaveDocumentTemplate"]) as DataTemplate;
             this.SaveCommand.Name = "Ok";
             this.DiscardCommand.Name = "Cancel";
             this.TemplateNameUniqueValidate = (text, validationObject) =>
@@ -109,7 +109,7 @@ namespace RenveBex.Dialogs
             Exception exception = null;
 
             Task task;
-            if (this._document.RunningMode == RunningModeType.Template)
+            if (this._document.RunningMode == RunningModeType.EditTemplate)
                 task = new Task(() =>
                 {
                     try
@@ -200,7 +200,7 @@ namespace RenveBex.Dialogs
             // Last() check there only matters for other callers.
             string name = this.TemplateOrDocumentName.TrimStart(null).TrimEnd(new[] { '.', ' ' });
 
-            if (this._document.RunningMode == RunningModeType.Template)
+            if (this._document.RunningMode == RunningModeType.EditTemplate)
             {
                 // Only an existing template (TxPresetId > 0) can count as renamed. A
                 // case-sensitive name change or a category change both count. SelectedCategory

@@ -47,7 +47,7 @@ namespace RenveBex.ViewModels
         {
             // The view template is loaded at construction, so the resource dictionary must exist
             // under the view template path.
-            CurrentTemplate = ResourceHelper.GetModelTemplate("MainView.xaml", "MainViewTemplate");
+            CurrentTemplate = RenveBex.Resources.ResourceHelper.GetModelTemplate("MainView.xaml", "MainViewTemplate");
         }
 
 

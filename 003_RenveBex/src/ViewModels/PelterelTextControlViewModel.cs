@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using SolnoVel;
+using SolnoVel.Models;
 using RenveBex.CommandSets;
 using RenveBex.Controls;
 using RenveBex.Controls.AbstractLayer;
@@ -71,7 +72,7 @@ namespace RenveBex.ViewModels
 
 
         /// <summary>
-        /// Stays Default unless ControlDataProperties holds "EditMode" equal to "read-only"; any
+        /// Stays Edit unless ControlDataProperties holds "EditMode" equal to "read-only"; any
         /// other value, a missing key or a null dictionary keeps full editing.
         /// </summary>
         public EditMode EditMode { get; private set; }
@@ -95,16 +96,16 @@ namespace RenveBex.ViewModels
         {
             if (viewModelManager.ControlDataProperties != null &&
                 viewModelManager.ControlDataProperties.ContainsKey("EditMode") &&
-                viewModelManager.ControlDataProperties["EditMode"] == "read-only") EditMode = EditMode.ReadOnly;
+                viewModelManager.ControlDataProperties["EditMode"] == "read-only") EditMode = EditMode.View;
 
             // Read-only mode gets the view-only command set, and OnTextControlLoaded skips all
             // menu and save wiring for it.
             switch (EditMode)
             {
-                case EditMode.Default:
+                case EditMode.Edit:
                     CommandSet = new PermissionsTxTextCommandSet();
                     break;
-                case EditMode.ReadOnly:
+                case EditMode.View:
                     CommandSet = new ViewTxTextCommandSet();
                     break;
             }
@@ -117,7 +118,7 @@ namespace RenveBex.ViewModels
             CloseDialogCommand.Executed += CloseDialogCommand_Executed;
 
             CurrentTemplate =
-                ResourceHelper.GetModelTemplate("TxTextControlView\\PelterelTextControlView.xaml",
+                RenveBex.Resources.ResourceHelper.GetModelTemplate("TxTextControlView\\PelterelTextControlView.xaml",
                     "PelterelTextControlViewTemplate");
 
             // Deferred through the dispatcher so the document opens after the control is loaded
@@ -157,7 +158,7 @@ namespace RenveBex.ViewModels
         {
             // Passes an empty user list.
             PelterelControl.AddUsers(new UserInfo[] { });
-            if (EditMode == EditMode.Default)
+            if (EditMode == EditMode.Edit)
             {
                 if (PelterelControl.InnerTextControlStandart.Menu != null)
                 {
@@ -172,7 +173,7 @@ namespace RenveBex.ViewModels
                         index++;
                         fileMenu.Items.Insert(index, new Separator());
                         MenuItem saveAsMenu = fileMenu.Items.OfType<MenuItem>()
-                            .FirstOrDefault(item => item.Command == CommandSet[TxTextControlActions.SaveAs]);
+                            .FirstOrDefault(item => item.Command == CommandSet[TxTextControlActions.saveAs]);
                         if (saveAsMenu != null)
                         {
                             var exportDocumentMenu =
@@ -191,13 +192,13 @@ namespace RenveBex.ViewModels
                             {
                                 Path = new PropertyPath("CanSave"),
                                 Source = PelterelControl.InnerTextControlStandart.HandlingController.FileHandler,
-                                Converter = new InvertBooleanConverter()
+                                Converter = new Client.Base.Converters.InvertBooleanConverter()
                             });
                             fileMenu.Items.Insert(index,
                                 new MenuItem {Header = importDocumentCommand.Name, Command = importDocumentCommand});
                             fileMenu.Items.Insert(index, new Separator());
                             // Template import and export appear only in template mode.
-                            if (ViewModelManager.Document.RunningMode == RunningModeType.Template)
+                            if (ViewModelManager.Document.RunningMode == RunningModeType.EditTemplate)
                             {
                                 fileMenu.Items.Insert(index, new MenuItem
                                     {Header = exportTemplateCommand.Name, Command = exportTemplateCommand});
@@ -209,13 +210,13 @@ namespace RenveBex.ViewModels
                 }
 
                 // Save follows the file handler's CanSave state.
-                BindingOperations.SetBinding(CommandSet[TxTextControlActions.Save], ModelCommand.IsEnabledProperty,
+                BindingOperations.SetBinding(CommandSet[TxTextControlActions.saveFile], ModelCommand.IsEnabledProperty,
                     new Binding
                     {
                         Path = new PropertyPath("CanSave"),
                         Source = PelterelControl.InnerTextControlStandart.HandlingController.FileHandler
                     });
-                CommandSet[TxTextControlActions.Save].Executed += SaveCommand_Executed;
+                CommandSet[TxTextControlActions.saveFile].Executed += SaveCommand_Executed;
             }
         }
 
@@ -316,10 +317,10 @@ namespace RenveBex.ViewModels
                     case "SaveTemplateDialogControl":
                         switch (ViewModelManager.Document.RunningMode)
                         {
-                            case RunningModeType.Template:
+                            case RunningModeType.EditTemplate:
                                 ViewModelManager.Document.FileSaveTemplate(PelterelControl);
                                 break;
-                            case RunningModeType.Document:
+                            case RunningModeType.ViewTemplate:
                                 ViewModelManager.Document.FileSaveDocument(PelterelControl);
                                 break;
                         }

@@ -21,7 +21,7 @@ public class EditTxTextCommandSet : TxTextCommandSet
     private void InitializeCommands()
     {
         // These actions keep their current attached state; every other command is attached.
-        var excludedActions = new List<TxTextControlActions> { TxTextControlActions.FileClose, TxTextControlActions.FileCloseAll, TxTextControlActions.SetShowParagraphMarks, TxTextControlActions.SetShowHiddenText, TxTextControlActions.TablePaste };
+        var excludedActions = new List<TxTextControlActions> { TxTextControlActions.fileClose, TxTextControlActions.fileCloseAll, TxTextControlActions.setShowParagraphMarks, TxTextControlActions.setShowHiddenText, TxTextControlActions.tablePaste };
 
         // Commands not in the excluded list are attached.
         foreach (var command in Commands.Where(item => excludedActions.All(action => action != item.Key)))

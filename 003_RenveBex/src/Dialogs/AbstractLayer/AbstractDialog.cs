@@ -29,7 +29,7 @@ namespace RenveBex.Dialogs.AbstractLayer
 
         protected AbstractDialog()
         {
-            this.HideIcon();
+            this.HideIconTrue();
             // Shared by all dialogs, so each instance gets a distinct group, e.g. the seventh
             // becomes "DuplicateDialog [007]"; from 1000 onward more digits appear.
             _instanceNumber++;

@@ -41,7 +41,7 @@ namespace RenveBex.ViewModels.AbstractLayer
             if (PelterelControl == null) return false;
             // Runs the control's own Save command with closeAfter as its argument, so the
             // registered save handler receives it.
-            PelterelControl.InnerTextControlStandart.CommandSet[TxTextControlActions.Save].Execute(closeAfter);
+            PelterelControl.InnerTextControlStandart.CommandSet[TxTextControlActions.saveFile].Execute(closeAfter);
             return true;
         }
 
@@ -54,7 +54,7 @@ namespace RenveBex.ViewModels.AbstractLayer
             {
                 Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                 {
-                    PelterelControl.InnerTextControlStandart.CommandSet[TxTextControlActions.Print].Execute(null);
+                    PelterelControl.InnerTextControlStandart.CommandSet[TxTextControlActions.print].Execute(null);
                 }));
             });
             printTask.Start();

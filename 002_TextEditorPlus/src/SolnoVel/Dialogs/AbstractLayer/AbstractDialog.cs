@@ -67,7 +67,7 @@ public abstract class AbstractDialog : Window, IValidationGroupContainer, IDispo
     protected AbstractDialog()
     {
         // remove icon
-        this.HideIcon();
+        this.HideIconTrue();
 
         // set the validation group property
         _instanceNumber++;
