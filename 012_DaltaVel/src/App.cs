@@ -5,13 +5,13 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Client.Base.ConfigurationModel;
+using Module = Client.Base.ConfigurationModel.Module;
 using Client.Base.Dialogs;
 using System.IO;
 using NLog;
 using System.Reflection;
 using System.Configuration;
 using Veldenia.Models;
-using Veldenia.Models.Resources;
 using DaltaVel.Resources;
 
 namespace DaltaVel
@@ -145,6 +145,7 @@ namespace DaltaVel
 
         private void StartApplication()
         {
+            CommonData.SetPrivileges();
             _startDialog?.Stop(Current);
             _startDialog = null;
             var args = Environment.GetCommandLineArgs().ToList();

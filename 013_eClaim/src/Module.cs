@@ -51,7 +51,7 @@ namespace eClaim
                 }
 
                 _currentViewModel = value;
-                RaisePropertyChanged();
+                NotifyPropertyChanged();
             }
         }
 
@@ -168,7 +168,7 @@ namespace eClaim
                 return true;
             }
 
-            if (((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State == TableOfContentsViewModel.ViewModelState.Read)
+            if (((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State == TableOfContentsViewModel.ViewModelState.idle)
             {
                 return true;
             }
@@ -195,7 +195,7 @@ namespace eClaim
             // Once the user has agreed to proceed, pending edits in the inner view are discarded
             // before a new window opens.
             if ((CurrentViewModel as HyperlinkMenuViewModel)?.CurrentViewModel != null &&
-                ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.Read)
+                ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.idle)
             {
                 ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.DiscardCommand.Execute(null);
             }
@@ -287,7 +287,7 @@ namespace eClaim
                 // While settings has unsaved edits, choosing settings again is ignored silently,
                 // so the open editor is kept without a prompt.
                 if ((CurrentViewModel as HyperlinkMenuViewModel)?.CurrentViewModel != null &&
-                    ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.Read)
+                    ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.idle)
                 {
                     return;
                 }
@@ -300,7 +300,7 @@ namespace eClaim
             }
 
             if ((CurrentViewModel as HyperlinkMenuViewModel)?.CurrentViewModel != null &&
-                    ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.Read)
+                    ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.idle)
             {
                 ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.DiscardCommand.Execute(null);
             }

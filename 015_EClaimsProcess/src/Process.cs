@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UniversalCommunications;
+using UniversalCommunications.UniversalTransport;
 using UniversalInfrastructure;
 using UniversalInfrastructure.AbstractLayer;
 using UniversalInfrastructure.Communication;
@@ -15,10 +16,13 @@ namespace EClaimsProcess
     public class Process : AbstractServiceProcess
     {
         private readonly string _stoppedErrorMessage;
+        private readonly CommandDistributor _distributor;
 
         public Process(string name, ServiceManager serviceManager) : base(name, serviceManager)
         {
             _stoppedErrorMessage = $"The Service Process \"{Name}\" is stopped";
+            _distributor = new CommandDistributor(serviceManager.UniversalTransportManager, _stoppedErrorMessage);
+            _distributor.Stop();
         }
 
         /// <summary>
@@ -29,6 +33,7 @@ namespace EClaimsProcess
             base.Start(checkpoint, checkpointTimerInterval);
 
             StartLongOperationManagement();
+            _distributor.Start();
         }
 
         /// <summary>
@@ -40,6 +45,7 @@ namespace EClaimsProcess
             base.Stop();
 
             StopLongOperationManagement();
+            _distributor.Stop();
         }
 
         private bool StartLongOperationManagement()
@@ -224,6 +230,56 @@ namespace EClaimsProcess
                 case nameof(RestorePredeterminationResponseCommand):
                     ChiroPhysioClaimRequest.PredeterminationRestoreResponseChiroPhysio(command as RestorePredeterminationResponseCommand);
                     break;
+            }
+        }
+
+        /// <summary>
+        /// The same jobs for the clients that send to the UniversalTransport host: a single command is
+        /// answered with itself; a batch item by item, then a stop command closes it.
+        /// </summary>
+        internal class CommandDistributor : AbstractDataDistributor
+        {
+            public CommandDistributor(IUniversalTransportManager transportManager, string stoppedErrorMessage)
+                : base(transportManager, stoppedErrorMessage)
+            {
+                var singles = new[] { typeof(RequestCommand), typeof(NullifyRequestCommand), typeof(PredeterminationRequestCommand),
+                    typeof(RestoreResponseCommand), typeof(RestoreNullifyResponseCommand), typeof(RestorePredeterminationResponseCommand) }
+                    .Select(type => type.FullName).ToArray();
+                var batch = typeof(BatchCommand<RequestCommand>).FullName;
+                AliveDataDistributorItems = singles.Select(descriptor => new DataDistributorItem(descriptor, Answer))
+                    .Concat(new[] { new DataDistributorItem(batch, AnswerBatch) }).ToArray();
+                UnaliveDataDistributorItems = singles.Select(descriptor => new DataDistributorItem(descriptor, UnAliveCommonHandler))
+                    .Concat(new[] { new DataDistributorItem(batch, RefuseBatch) }).ToArray();
+            }
+
+            private static TransferResponseCommand Reply(TransferCommand command, AbstractProcessCommand answer, ChannelBehavior behavior) =>
+                new TransferResponseCommand(command.ChannelId, command.Descriptor, behavior, AbstractProcessCommunicator.CommandToByteArray(answer));
+
+            private static TransferResponseCommand Answer(TransferCommand command)
+            {
+                var eClaimCommand = AbstractProcessCommunicator.CommandFromByteArray<AbstractEClaimCommand>(command.Data);
+                RunEClaimAction(eClaimCommand);
+                return Reply(command, eClaimCommand, ChannelBehavior.transmitAndClose);
+            }
+
+            // The host calls again for each next item while the answer says transmitAndWait.
+            private TransferResponseCommand AnswerBatch(TransferCommand command)
+            {
+                var manager = GetCommandBatchManager<RequestCommand>(command, out var isFirst)
+                    ?? throw new InvalidOperationException(NotValidBatch);
+                if (!isFirst)
+                    System.Threading.Thread.Sleep(ServerConfiguration.CurrConfig.SubmissionDely);
+                if (!(manager.GetNextCommand() is RequestCommand item))
+                    return Reply(command, Communicator.CreateStopCommand<RequestCommand>(), ChannelBehavior.transmitAndClose);
+                RunEClaimAction(item);
+                return Reply(command, item, ChannelBehavior.transmitAndWait);
+            }
+
+            private TransferResponseCommand RefuseBatch(TransferCommand command)
+            {
+                var stopCommand = Communicator.CreateStopCommand<RequestCommand>();
+                stopCommand.ChannelError = new Exception(StoppedErrorMessage);
+                return Reply(command, stopCommand, ChannelBehavior.transmitAndClose);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.DataAnnotations.Schema;
 
 namespace Veldenia.Models
@@ -68,6 +69,13 @@ namespace Veldenia.Models
         }
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        /// <summary>
+        /// The street line, then "City, Province PostalCode", then the country, each left out when empty.
+        /// </summary>
+        [NotMapped]
+        public string FullAddress => string.Join(Environment.NewLine, new[] { Address,
+            !string.IsNullOrEmpty(City) ? City + ", " + Province + " " + PostalCode : (Province + " " + PostalCode).Trim(), Country }
+            .Where(line => !string.IsNullOrWhiteSpace(line)));
         [NotMapped]
         public string CompanyOrProviderName => BusinessName;
         [NotMapped]

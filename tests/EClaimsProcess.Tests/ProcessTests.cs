@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using EClaimsLib.Model;
 using UniversalCommunications;
+using UniversalCommunications.UniversalTransport;
 using UniversalInfrastructure.AbstractLayer;
 using UniversalInfrastructure.Communication;
 using UniversalInfrastructure.Communication.EClaimsProcess;
@@ -66,12 +67,12 @@ namespace EClaimsProcess.Tests
         /// Loads the process the way the service does, from its ProcessSettings line. Each test has its
         /// own manager, since a stopped process keeps answering on its manager.
         /// </summary>
-        private static AbstractServiceProcess CreateAsTheService(out Checkpoint checkpoint)
+        private static AbstractServiceProcess CreateAsTheService(out Checkpoint checkpoint, ServiceManager manager = null)
         {
             var entry = ServerConfiguration.CurrConfig.Processes.Single(p => p.Name == "EClaims");
             var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, entry.Assembly);
             var process = (AbstractServiceProcess)Activator.CreateInstance(
-                System.Reflection.Assembly.LoadFrom(path).GetType(entry.Type), entry.Name, new ServiceManager("EClaimsProcess.Tests"));
+                System.Reflection.Assembly.LoadFrom(path).GetType(entry.Type), entry.Name, manager ?? new ServiceManager("EClaimsProcess.Tests"));
             checkpoint = new Checkpoint();
             process.Start(checkpoint, 1000);
             return process;
@@ -153,6 +154,51 @@ namespace EClaimsProcess.Tests
             finally
             {
                 process.Stop();
+            }
+        }
+
+        [Fact]
+        public void UniversalTransportClientsGetTheClaimAnswersAndTheStoppedRefusal()
+        {
+            // The service's manager has the fixed port 48655; a host of the tests' range stands in its place.
+            const int port = 42200;
+            var host = new Host(port, Enumerable.Range(42201, 20).ToArray(), false);
+            var manager = new ServiceManager("EClaimsProcess.Tests");
+            typeof(ServiceManager).GetField("<UniversalTransportManager>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, host);
+            host.Start();
+            var process = CreateAsTheService(out _, manager);
+            try
+            {
+                // A single command, as the client's EClaimsLibRequest sends it: the database error comes back in it.
+                var answered = AbstractProcessCommunicator.SendCommandToUniversalTransport(Claim(21), "127.0.0.1", port, 10000);
+                Assert.Null(answered.ChannelError);
+                Assert.Equal(21, answered.InvoiceId);
+                Assert.False(string.IsNullOrEmpty(answered.ExceptionMessage));
+                Assert.StartsWith("Submission errors", answered.SubmittionErrors);
+
+                // A batch answers item by item, then the stop command.
+                var communicator = new Communicator();
+                var received = 0;
+                communicator.CommandReceived += (s, e) => received++;
+                var batch = communicator.SendBatchToUniversalTransport(
+                    new BatchCommand<RequestCommand>(new[] { Claim(22), Claim(23) }, "tester", NoDatabase), "127.0.0.1", port, 10000);
+                Assert.Null(batch.ChannelError);
+                Assert.Equal(new double[] { 22, 23 }, batch.Commands.Take(2).Select(c => c.InvoiceId));
+                Assert.All(batch.Commands.Take(2), c => Assert.False(string.IsNullOrEmpty(c.ExceptionMessage)));
+                Assert.Equal(AbstractProcessCommand.Actions.stopWaiting, batch.Commands.Last().Action);
+                Assert.Equal(3, received);
+
+                process.Stop();
+                var refused = AbstractProcessCommunicator.SendCommandToUniversalTransport(Claim(24), "127.0.0.1", port, 10000);
+                Assert.Contains("is stopped", refused.ChannelError?.Message);
+                var refusedBatch = communicator.SendBatchToUniversalTransport(
+                    new BatchCommand<RequestCommand>(new[] { Claim(25) }, "tester", NoDatabase), "127.0.0.1", port, 10000);
+                Assert.Contains("is stopped", refusedBatch.ChannelError?.Message);
+            }
+            finally
+            {
+                process.Stop();
+                host.Stop();
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data.SqlClient;
 using System.Windows;
 using DaltaVel.Dialogs;
@@ -120,6 +121,21 @@ namespace DaltaVel.Resources
         }
 
         /// <summary>
+        /// Gives the logged-in user the eBroadcast permissions of his role (EM_UserRole); the
+        /// admin users get them all.
+        /// </summary>
+        public static void SetPrivileges()
+        {
+            using (var dbContext = new UniversalCPRContext())
+            {
+                var isAdmin = Client.Base.Resources.CommonData.IsAdminUser;
+                var roleId = dbContext.Users.Where(u => u.UserName == User.UserName).Select(u => u.EMUserRoleId).FirstOrDefault();
+                var granted = dbContext.EM_PrivilegeToUserRoleRelation.Where(r => r.UserRoleId == roleId).Select(r => r.PrivilegeId).ToList();
+                User.SetPrivileges(dbContext.EM_Privilege.ToList().ToDictionary(p => p.PermissionType, p => isAdmin || granted.Contains(p.Id)));
+            }
+        }
+
+        /// <summary>
         /// A permission missing from EmPrivileges counts as not granted.
         /// </summary>
         public static bool UserIsEnabled(string permissionType)
@@ -215,23 +231,35 @@ namespace DaltaVel.Resources
             }
         }
 
+        /// <summary>
+        /// The merge tags a notification subject may use (display name, merge field).
+        /// </summary>
+        public static IEnumerable<KeyValuePair<string, string>> SubjectTemplatesList { get; } = new Dictionary<string, string>
+        {
+            { "Patient first name", "PatientFirstName" },
+            { "Patient last name", "PatientLastName" },
+            { "Facility name", "BusinessName" },
+            { "Facility phone", "BusinessPhone" },
+            { "Facility email", "BusinessEmail" }
+        };
+
         public static string CreateDocumentId(string type, string id)
         {
             return Client.Base.Resources.CommonData.CreateDocumentId(type, id);
         }
 
         // Message box.
-        public static void ErrorMessage(string message, string caption = "Error")
+        public static void ErrorMessage(this string message, string caption = "Error")
         {
             Client.Base.Resources.CommonData.ErrorMessage(message, caption);
         }
 
-        public static void ErrorMessage(Exception ex, int deep = 0)
+        public static void ErrorMessage(this Exception ex, int deep = 0)
         {
             Client.Base.Resources.CommonData.ErrorMessage(ex, deep);
         }
 
-        public static void ErrorMessage(Exception ex, string caption, int deep = 0)
+        public static void ErrorMessage(this Exception ex, string caption, int deep = 0)
         {
             Client.Base.Resources.CommonData.ErrorMessage(ex, caption, deep);
         }

@@ -314,7 +314,7 @@ namespace DaltaVel.SpecialStart
                                             // outside the row, so it is loaded through
                                             // FileDocument; a null result skips that attachment.
                                             if (content != null && content.Length == 0)
-                                                content = new FileDocument(dbContext, FileTypeEnum.EBroadcastNotification, notification.ID, file.FileName).FileHandler.FileLoad(out errorMessage);
+                                                content = new FileDocument(dbContext, FileTypeEnum.Notification, notification.ID, file.FileName).FileHandler.FileLoad(out errorMessage);
 
                                             if (content != null)
                                             {
@@ -422,7 +422,7 @@ namespace DaltaVel.SpecialStart
         /// Opens the main window with the settings page for the given channel; users without any
         /// settings permission get an error and the app closes.
         /// </summary>
-        private static void ShowMailSettings(Type windowType, string deliveryType)
+        public static void ShowMailSettings(Type windowType, string deliveryType)
         {
             var app = Application.Current;
 

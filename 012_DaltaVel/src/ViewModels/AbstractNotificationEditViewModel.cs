@@ -43,7 +43,7 @@ namespace DaltaVel.ViewModels
         /// The delivery type of an existing notification overrides the deliveryType argument, so an
         /// e-mail record always opens as e-mail whatever the caller passes.
         /// </summary>
-        protected AbstractNotificationEditViewModel(Window ownerWindow, ITableOfContentViewModelManager tableOfContentViewModelViewManager, string notificationType, EM_Notification notification = null, DeliveryType deliveryType = DeliveryType.EMAIL)
+        protected AbstractNotificationEditViewModel(Window ownerWindow, ITableOfContentViewModelManager tableOfContentViewModelViewManager, string notificationType, EM_Notification notification = null, DeliveryType deliveryType = DeliveryType.Email)
             : base(ownerWindow, tableOfContentViewModelViewManager, notification?.EnumDeliveryType ?? deliveryType)
         {
             // First throws InvalidOperationException when no registered plugin has this type key,
@@ -161,9 +161,9 @@ namespace DaltaVel.ViewModels
                          CallBackUpdated();
                          // Keeps only the common subject tags whose value is not already in
                          // SubjectMailMergeTagsData, so refreshing does not list a tag twice.
-                         SubjectMailMergeTagsData =
-                             CommonData.SubjectTemplatesList.Where(tag => !SubjectMailMergeTagsData.ContainsValue(tag.Value))
-                                 .ToList();
+                         SubjectMailMergeTagsData = SubjectMailMergeTagsData.Concat(
+                             CommonData.SubjectTemplatesList.Where(tag => !SubjectMailMergeTagsData.ContainsValue(tag.Value)))
+                                 .ToDictionary(tag => tag.Key, tag => tag.Value);
                      }));
                 }
                 catch (Exception e)

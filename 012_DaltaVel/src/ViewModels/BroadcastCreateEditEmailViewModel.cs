@@ -3,7 +3,6 @@ using BroadcastServiceLib.Model;
 using Client.Base.ViewModels;
 using CustomElements.Commands;
 using CustomElements.Validation.Management;
-using HtmlEditor;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -19,7 +18,6 @@ using DaltaVel.Resources;
 using DaltaVel.Vm;
 using Veldenia.Models;
 using DaltaVel.Utils;
-using RelayCommand = DaltaVel.Resources.RelayCommand;
 using DaltaVel.ViewModels.AbstractLayer;
 
 namespace DaltaVel.ViewModels
@@ -127,7 +125,7 @@ namespace DaltaVel.ViewModels
                                 // stands.
                                 if (attachment.FileContent != null && !attachment.FileContent.Any())
                                 {
-                                    FileDocument file = new FileDocument(DbContext as UniversalCPR, FileTypeEnum.EmBroadCast, CurrentBroadcast.ID, attachment.FileName);
+                                    FileDocument file = new FileDocument(DbContext as UniversalCPR, FileTypeEnum.Broadcast, CurrentBroadcast.ID, attachment.FileName);
 
                                     fileAttachment.Content = file.FileHandler.FileLoad(out var errorMessage);
 
@@ -338,7 +336,7 @@ namespace DaltaVel.ViewModels
                 // the row is still removed.
                 if (file.FileContent != null && file.FileContent.Length == 0)
                 {
-                    FileDocument fileDoc = new FileDocument(DbContext as UniversalCPR, FileTypeEnum.EmBroadCast, CurrentBroadcast.ID, file.FileName);
+                    FileDocument fileDoc = new FileDocument(DbContext as UniversalCPR, FileTypeEnum.Broadcast, CurrentBroadcast.ID, file.FileName);
 
                     if (!fileDoc.FileHandler.FileDelete(out var errorMessage))
                         CommonData.ErrorMessage($"Failed on delete file {fileDoc.SvnPathTemplate}: {errorMessage}", "Error");
@@ -359,7 +357,7 @@ namespace DaltaVel.ViewModels
                 broadcast.EM_BroadcastFiles.Add(fileA);
                 DbContext.SaveChanges();
 
-                FileDocument fileD = new FileDocument(DbContext as UniversalCPR, FileTypeEnum.EmBroadCast, CurrentBroadcast.ID, fileA.FileName);
+                FileDocument fileD = new FileDocument(DbContext as UniversalCPR, FileTypeEnum.Broadcast, CurrentBroadcast.ID, fileA.FileName);
 
                 // If storage fails, the bytes are kept in the row itself, so the attachment
                 // survives and later loads read it from the database instead of storage.

@@ -1,6 +1,7 @@
 using Client.Base.ViewModels;
 using HTMLConverter;
 using Veldenia.Models;
+using BroadcastServiceLib.Model;
 using DaltaVel.Dialogs;
 using DaltaVel.Resources;
 using DaltaVel.Vm;
@@ -36,7 +37,7 @@ namespace DaltaVel.ViewModels
 
             // A null broadcast compares as false here, so a new broadcast is never treated as
             // completed; statuses at or above Completed open the read-only summary.
-            _isCompleted = CurrentBroadcast?.Status >= (byte)BroadcastStatus.Completed;
+            _isCompleted = CurrentBroadcast?.Status >= (byte)BroadcastStatus.Pending;
 
             if (_isCompleted)
             {
@@ -168,7 +169,7 @@ namespace DaltaVel.ViewModels
         {
             // Saving as Suspended is the draft path, so it skips validation and the recipient
             // check; a draft can be stored with errors or with no recipients.
-            if (status != (byte)BroadcastStatus.Suspended)
+            if (status != (byte)BroadcastStatus.Draft)
             {
                 ValidationManager.ValidateAll(((IValidationGroupContainer)OwnerWindow).ValidationGroup);
 
@@ -220,21 +221,21 @@ namespace DaltaVel.ViewModels
 
             // TestFailed is scheduled to run once at the current time, while TestedOK runs once at
             // the chosen ScheduleStartDate.
-            if (status == (byte)BroadcastStatus.TestFailed)
+            if (status == (byte)BroadcastStatus.Schedule)
             {
                 var schedule = Schedule.CreateNew();
                 schedule.Recurrence = Recurrence.ScheduleNowOnce;
                 schedule.StartDateTime = DateTime.Now;
                 broadcast.Schedule = schedule.ToString();
             }
-            else if (status == (byte)BroadcastStatus.TestedOK)
+            else if (status == (byte)BroadcastStatus.Pending)
             {
                 var schedule = Schedule.CreateNew();
                 schedule.Recurrence = Recurrence.ScheduleNowOnce;
                 schedule.StartDateTime = ScheduleStartDate;
                 broadcast.Schedule = schedule.ToString();
             }
-            else if (status == (byte)BroadcastStatus.Suspended)
+            else if (status == (byte)BroadcastStatus.Draft)
             {
                 // A draft keeps a schedule only while scheduling is switched on; otherwise any
                 // stored schedule is cleared.

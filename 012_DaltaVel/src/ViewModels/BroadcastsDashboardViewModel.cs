@@ -95,7 +95,7 @@ namespace DaltaVel.ViewModels
                     // Each group is read in full, newest LastRunDate first, and only then cut to
                     // ten in memory, so Take(10) keeps the ten most recently run broadcasts of
                     // that kind.
-                    var listBroadcast = ((Veldenia.Models.UniversalCPR)DbContext).EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule == null && x.Status == (int)EnumBroadCastStatus.Created).OrderByDescending(i => i.LastRunDate).ToList();
+                    var listBroadcast = ((Veldenia.Models.UniversalCPR)DbContext).EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule == null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Draft).OrderByDescending(i => i.LastRunDate).ToList();
 
                     if (dbContext.Disposing)
                         return;
@@ -106,7 +106,7 @@ namespace DaltaVel.ViewModels
                     if (dbContext.Disposing)
                         return;
                     // Scheduled Broadcasts: non-paused non-processed scheduled broadcasts
-                    var listScheduledBroadcast = ((Veldenia.Models.UniversalCPR)DbContext).EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule != null && x.Status == (int)EnumBroadCastStatus.Scheduled).OrderByDescending(i => i.LastRunDate).ToList();
+                    var listScheduledBroadcast = ((Veldenia.Models.UniversalCPR)DbContext).EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule != null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Schedule).OrderByDescending(i => i.LastRunDate).ToList();
                     if (dbContext.Disposing)
                         return;
                     // The ten newest scheduled broadcasts are picked first; the later ordering and
@@ -210,7 +210,7 @@ namespace DaltaVel.ViewModels
 
             // Any status at or above Finished is treated as complete: no lock is taken, and the
             // window opens modally with a "Close" button.
-            var isCompleted = selectedBroadcast.Status >= (int)EnumBroadCastStatus.Finished;
+            var isCompleted = selectedBroadcast.Status >= (int)BroadcastServiceLib.Model.BroadcastStatus.Done;
             var locker = isCompleted ? null : CreateLocker();
 
             if (!isCompleted)

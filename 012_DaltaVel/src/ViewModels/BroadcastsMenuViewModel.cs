@@ -4,6 +4,7 @@ using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
 using CustomElements.Commands;
 using DaltaVel.Converters;
+using Client.Base.Converters;
 using DaltaVel.Models;
 using DaltaVel.Resources;
 

@@ -236,7 +236,7 @@ namespace DaltaVel.ViewModels
 				}
 				// An SMS broadcast is blocked only when both the e-mail and the SMS permission are
 				// off.
-				if (!CommonData.CreateAndManageEmailBroadcastsEnabled && !CommonData.CreateAndManageSmsBroadcastsEnabled && selectedBroadcast.EnumDeliveryType == DeliveryType.Sms)
+				if (!CommonData.CreateAndManageEmailBroadcastsEnabled && !CommonData.CreateAndManageSmsBroadcastsEnabled && selectedBroadcast.EnumDeliveryType == DeliveryType.SMS)
 				{
 					return;
 				}
@@ -263,7 +263,7 @@ namespace DaltaVel.ViewModels
 						return vm;
 					});
 					break;
-				case DeliveryType.Sms:
+				case DeliveryType.SMS:
 					win = OwnerWindow.CreateSeparateWindow(window =>
 					{
 						var vm = new BroadcastCreateEditSMSViewModel(window, this, selectedBroadcast)

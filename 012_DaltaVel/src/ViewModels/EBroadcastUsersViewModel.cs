@@ -9,7 +9,6 @@ using System.Windows;
 using Client.Base;
 using Client.Base.ViewModels.AbstractLayer;
 using DaltaVel.Resources;
-using Veldenia.ViewModels.Resources;
 using System.Data;
 using System.Collections.ObjectModel;
 using System.Data.Entity;
@@ -89,7 +88,7 @@ namespace DaltaVel.ViewModels
 
         protected override void OnAdd(object commandParameter)
         {
-            State = ViewModelState.Add;
+            State = ViewModelState.adding;
             ((NamedModelCommand)DiscardCommand).Name = "Discard";
 
             RefreshUoUsers();
@@ -105,7 +104,7 @@ namespace DaltaVel.ViewModels
 
         protected override void OnEdit(object commandParameter)
         {
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
             ((NamedModelCommand)DiscardCommand).Name = "Discard changes";
             RefreshUoUsers();
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, EditTemplate);
@@ -137,7 +136,7 @@ namespace DaltaVel.ViewModels
             // In Add mode, SelectedUser is a placeholder holding the chosen role and flag. These
             // values are copied onto the tracked entity of the picked candidate. In Edit mode, no
             // copy happens: SaveChanges writes whatever is already tracked.
-            if (currentState == ViewModelState.Add)
+            if (currentState == ViewModelState.adding)
             {
                 var user = DbContext.Users.FirstOrDefault(item => item.UserName == SelectedUoUser.UserName);
                 // If the picked candidate is not found, nothing is saved and the add template
@@ -165,7 +164,7 @@ namespace DaltaVel.ViewModels
         protected override void EditCommand_Execute(object sender, DoWorkEventArgs e)
         {
             var userCopy = SelectedUser;
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
             OnEdit(e.Argument);
         }
         #endregion

@@ -323,7 +323,7 @@ namespace DaltaVel.ViewModels
                     return;
                 }
             }
-            State = ViewModelState.Browse;
+            State = ViewModelState.idle;
             TableOfContentViewModelManager?.RefreshLists();
             ViewTemplate = MailChimpMailingListViewTemplate;
 
@@ -331,7 +331,7 @@ namespace DaltaVel.ViewModels
 
         protected override void OnDiscard(object commandParameter)
         {
-            State = ViewModelState.Browse;
+            State = ViewModelState.idle;
             TableOfContentViewModelManager?.RefreshLists();
             ViewTemplate = MailChimpMailingListViewTemplate;
         }
@@ -484,7 +484,7 @@ namespace DaltaVel.ViewModels
         /// </summary>
         private void SyncCommand_Executed(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
             TableOfContentViewModelManager?.RefreshLists();
             LoadMailLists();
         }

@@ -1,4 +1,3 @@
-using Client.Base.Interactivity.CustomEventArguments;
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
 using CustomElements;
@@ -17,6 +16,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Veldenia.Models;
 using DaltaVel.Resources;
+using DaltaVel.Models;
 using UniversalCommunications.Email;
 using UniversalCommunications.Notifications;
 
@@ -35,6 +35,18 @@ namespace DaltaVel.ViewModels
         private static string ModifierId { get; } = Guid.NewGuid().ToString();
 
         public static string NotificationObjectId { get; } = $"{CommonData.AppId}-MailChimpSettings";
+
+        public static readonly DependencyProperty ErrorInfoProperty =
+            DependencyProperty.Register(nameof(ErrorInfo), typeof(string), typeof(MailChimpViewModel));
+
+        /// <summary>
+        /// The error of the last key check; the key entry template stays while it is set.
+        /// </summary>
+        public string ErrorInfo
+        {
+            get { return (string)GetValue(ErrorInfoProperty); }
+            set { SetValue(ErrorInfoProperty, value); }
+        }
 
         public static readonly DependencyProperty IsActiveProperty =
             DependencyProperty.Register("IsActive", typeof(bool), typeof(MailChimpViewModel));
@@ -271,11 +283,11 @@ namespace DaltaVel.ViewModels
 
                 IsActive = settings.Status == (byte)SettingStates.Active;
                 DbContext.SaveChanges(ModificationListener);
-                State = ViewModelState.Information;
+                State = ViewModelState.idle;
             }
             else
             {
-                State = ViewModelState.Add;
+                State = ViewModelState.adding;
                 ErrorInfo = "MailChimp integration error: " + errorInfo;
             }
         }
@@ -296,12 +308,12 @@ namespace DaltaVel.ViewModels
         protected override void OnDiscard(object commandParameter)
         {
             ErrorInfo = string.Empty;
-            State = ViewModelState.Information;
+            State = ViewModelState.idle;
         }
 
         private void EditServiceCommand_Executed(object sender, DoWorkEventArgs e)
         {
-            State = ViewModelState.Add;
+            State = ViewModelState.adding;
             ViewTemplate = MailChimpApiSettingsViewTemplate;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
         }
@@ -310,7 +322,7 @@ namespace DaltaVel.ViewModels
         {
             // Connect starts from a blank key and keeps the current ViewTemplate.
             ApiKey = string.Empty;
-            State = ViewModelState.Add;
+            State = ViewModelState.adding;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
         }
 

@@ -29,7 +29,7 @@ public class MailServerHttpApiViewModel : AbstractSettingsViewModel
     private readonly NotificationCommand _modifyCommand =
        new(MailServerViewModel.ModifierId, MailServerViewModel.NotificationObjectId,
             Environment.MachineName, CommonData.User.UserName,
-            CommonData.AppId, NotificationCommand.Actions.Create);
+            CommonData.AppId, NotificationCommand.Actions.notify);
 
 
     public MailServerHttpApiViewModel(Window ownerWindow, ITableOfContentViewModelManager tableOfContentViewModelViewManager) : base(ownerWindow, tableOfContentViewModelViewManager)
@@ -122,7 +122,7 @@ public class MailServerHttpApiViewModel : AbstractSettingsViewModel
 
     protected override void OnDiscard(object commandParameter)
     {
-        State = ViewModelState.Edit;
+        State = ViewModelState.editing;
         ViewTemplate = HttpViewTemplate;
         TableOfContentViewModelManager?.RefreshLists();
     }
@@ -131,7 +131,7 @@ public class MailServerHttpApiViewModel : AbstractSettingsViewModel
     {
         // Editing switches to the New state and the edit template; discarding and saving return to
         // the Edit state with the read-only template.
-        State = ViewModelState.New;
+        State = ViewModelState.adding;
         ViewTemplate = HttpEditViewTemplate;
         ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
     }
@@ -193,7 +193,7 @@ public class MailServerHttpApiViewModel : AbstractSettingsViewModel
             mainViewModel.ServiceCommand.IsPostMark = false;
         }
 
-        State = ViewModelState.Edit;
+        State = ViewModelState.editing;
         ViewTemplate = HttpViewTemplate;
         TableOfContentViewModelManager?.RefreshLists();
 

@@ -50,7 +50,7 @@ namespace DaltaVel.ViewModels
         /// </summary>
         private readonly NotificationCommand _modifyCommand = new NotificationCommand(MailServerViewModel.ModifierId,
             MailServerViewModel.NotificationObjectId, Environment.MachineName, CommonData.User.UserName, CommonData.AppId,
-            NotificationCommand.Actions.Modified);
+            NotificationCommand.Actions.notify);
 
         public MailServerPostMarkViewModel(Window ownerWindow, ITableOfContentViewModelManager tableOfContentViewModelViewManager) : base(ownerWindow, tableOfContentViewModelViewManager)
         {
@@ -138,14 +138,14 @@ namespace DaltaVel.ViewModels
 
         protected override void OnDiscard(object commandParameter)
         {
-            State = ViewModelState.Information;
+            State = ViewModelState.idle;
             ViewTemplate = SmtpViewTemplate;
             ((IHyperlinkMenuViewModelManager)TableOfContentViewModelManager)?.RefreshLists();
         }
 
         protected override void OnEdit(object commandParameter)
         {
-            State = ViewModelState.Add;
+            State = ViewModelState.adding;
             ViewTemplate = SmtpEditTemplate;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
         }
@@ -211,7 +211,7 @@ namespace DaltaVel.ViewModels
                 mainViewModel.ServiceCommand.IsPostMark = !isReset;
             }
 
-            State = ViewModelState.Information;
+            State = ViewModelState.idle;
 
             ViewTemplate = SmtpViewTemplate;
             ((IHyperlinkMenuViewModelManager)TableOfContentViewModelManager)?.RefreshLists();

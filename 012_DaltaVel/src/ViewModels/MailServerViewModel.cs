@@ -115,7 +115,7 @@ namespace DaltaVel.ViewModels
                 instance.CurrentViewModel.IntegrationMethodName = type.ToString();
 
                 // When switching while already editing, the new editor must enter edit mode too.
-                if (instance.State == MailServerViewModel.ViewModelState.Edit)
+                if (instance.State == MailServerViewModel.ViewModelState.editing)
                 {
                     instance.CurrentViewModel?.EditCommand.Execute(null);
                 }
@@ -167,7 +167,7 @@ namespace DaltaVel.ViewModels
         {
             // Edit state is set before the selection so the property callback puts the chosen
             // editor straight into edit mode.
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
 
             // The premium service is the default choice when configuring from scratch.
             SelectedSettingsIntegrationType = SettingsIntegrationTypes.First(t => t.Key == SettingsIntegrationType.PostMark).Value;
@@ -175,7 +175,7 @@ namespace DaltaVel.ViewModels
 
         protected override void EditCommand_Execute(object sender, DoWorkEventArgs e)
         {
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
             // Re-derives the method name from the current label, since CurrentViewModel may have
             // been set before the label changed.
             CurrentViewModel.IntegrationMethodName = SettingsIntegrationTypes.FirstOrDefault((type) => type.Value == SelectedSettingsIntegrationType).Key.ToString();

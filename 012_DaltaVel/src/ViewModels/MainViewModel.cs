@@ -146,7 +146,7 @@ namespace DaltaVel.ViewModels
                 return true;
 
             if (((HyperlinkMenuViewModel) CurrentViewModel).CurrentViewModel.State ==
-                TableOfContentsViewModel.ViewModelState.Edit)
+                TableOfContentsViewModel.ViewModelState.editing)
                 return MessageBox.Show(DiscardChangesMessage, DiscardChangesHeader, MessageBoxButton.YesNo,
                            MessageBoxImage.Question) == MessageBoxResult.Yes;
 
@@ -168,7 +168,7 @@ namespace DaltaVel.ViewModels
 
             // A nested page left in any non-idle state is discarded before the new window opens,
             // so its pending state is not carried on while the broadcast editor is in use.
-            if ((CurrentViewModel as HyperlinkMenuViewModel)?.CurrentViewModel != null && ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.Idle)
+            if ((CurrentViewModel as HyperlinkMenuViewModel)?.CurrentViewModel != null && ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.idle)
             {
                 ((HyperlinkMenuViewModel) CurrentViewModel).CurrentViewModel.DiscardCommand.Execute(null);
             }
@@ -242,7 +242,7 @@ namespace DaltaVel.ViewModels
                               EBroadcastCommandsModel.SystemOperations.Settings
                 && (CurrentViewModel as HyperlinkMenuViewModel)?.CurrentViewModel != null
                 && ((HyperlinkMenuViewModel)CurrentViewModel).CurrentViewModel.State !=
-                TableOfContentsViewModel.ViewModelState.Idle)
+                TableOfContentsViewModel.ViewModelState.idle)
             {
                 // Choosing Settings while a nested page is not idle is ignored, so that page stays
                 // open and can open other views from Settings.

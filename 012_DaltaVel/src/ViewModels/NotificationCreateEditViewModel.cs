@@ -67,7 +67,7 @@ namespace DaltaVel.ViewModels
             // exists.
             if (notification == null)
             {
-                if (CurrentDeliveryType == DeliveryType.EMAIL)
+                if (CurrentDeliveryType == DeliveryType.Email)
                 {
                     Subject = NotificationType.DefSubject;
                     SetBodyHtml(NotificationType.DefEmailBody);
@@ -247,7 +247,7 @@ namespace DaltaVel.ViewModels
             {
                 if (em_notificationFiles.FileContent != null && em_notificationFiles.FileContent.Length == 0)
                 {
-                    FileDocument document = new FileDocument(DbContext, FileTypeEnum.AttachedFile, notification.ID,
+                    FileDocument document = new FileDocument(DbContext, FileTypeEnum.Notification, notification.ID,
                         em_notificationFiles.FileName);
                     string err;
                     if (!document.FileHandler.FileDelete(out err))
@@ -273,7 +273,7 @@ namespace DaltaVel.ViewModels
 
                 };
 
-                FileDocument document = new FileDocument(DbContext, FileTypeEnum.AttachedFile, notification.ID,
+                FileDocument document = new FileDocument(DbContext, FileTypeEnum.Notification, notification.ID,
                     file.FileName);
                 string err;
                 // When the file store rejects the content, the bytes are kept in the database row
@@ -306,11 +306,11 @@ namespace DaltaVel.ViewModels
                 return;
             }
 
-            bool isEmail = CurrentDeliveryType == DeliveryType.EMAIL;
+            bool isEmail = CurrentDeliveryType == DeliveryType.Email;
 
             var subject = string.Empty;
             string body;
-            if (CurrentDeliveryType == DeliveryType.EMAIL)
+            if (CurrentDeliveryType == DeliveryType.Email)
             {
                 subject = Subject;
                 if (string.IsNullOrWhiteSpace(subject))

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using BroadcastServiceLib.POCO.Notifications;
-using Client.Base.CustomDependencyObject;
 using Client.Base.Extensions;
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
@@ -18,7 +17,6 @@ using DaltaVel.Dialogs;
 using DaltaVel.Models;
 using DaltaVel.Resources;
 using DaltaVel.ViewModels.AbstractLayer;
-using DaltaVel.Windows;
 using BroadcastServiceLib.POCO;
 
 namespace DaltaVel.ViewModels

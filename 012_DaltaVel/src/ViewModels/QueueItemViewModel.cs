@@ -166,7 +166,7 @@ namespace DaltaVel.ViewModels
                             if (attachment.Content != null && !attachment.Content.Any())
                             {
                                 FileDocument file = new FileDocument(
-                                    DbContext, FileTypeEnum.EMailBroadcastFile,
+                                    DbContext, FileTypeEnum.Broadcast,
                                     broadcast.ID, broadcastFile.FileName);
                                 attachment.Content = file.FileHandler.FileLoad(out string errorMessage);
                                 // A failed load with no error text is dropped silently. With error
@@ -203,7 +203,7 @@ namespace DaltaVel.ViewModels
                         if (attachment.Content !=  null && !attachment.Content.Any())
                         {
                             FileDocument file = new FileDocument(
-                                DbContext, FileTypeEnum.EmailAttachment,
+                                DbContext, FileTypeEnum.EMail,
                                 (int)CurrentItem.ID, emailAttachment.FileName);
                             attachment.Content = file.FileHandler.FileLoad(out string errorMessage);
                             if (attachment.Content == null && !string.IsNullOrEmpty(errorMessage))
@@ -231,7 +231,7 @@ namespace DaltaVel.ViewModels
                         // RefID is used, falling back to 0.
                         long[] appIds = !string.IsNullOrEmpty(queueItem.AppIds)
                             ? queueItem.AppIds.Split('|').Select(long.Parse).ToArray()
-                            : new[] {queueItem.RefID ?? 0};
+                            : new long[] {queueItem.RefID ?? 0};
 
                         // Book, Activity
                         AppointmentDetails[] appDetails =

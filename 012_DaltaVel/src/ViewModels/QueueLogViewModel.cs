@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Dynamic;
 using System.Threading.Tasks;
 using System.Windows;
-using BroadcastServiceLib.Base;
 using BroadcastServiceLib.Model;
 using Client.Base;
 using Client.Base.Dialogs;
@@ -101,7 +100,7 @@ namespace DaltaVel.ViewModels
 
             _modifyCommand = new NotificationCommand(BroadcastsViewModel.ModifierId, NotificationObjectId,
                 Environment.MachineName, CommonData.User.UserName,
-                CommonData.AppId, Action.Modify);
+                CommonData.AppId, NotificationCommand.Actions.notify);
         }
 
         protected override async Task<Exception> OnRefresh(object search)

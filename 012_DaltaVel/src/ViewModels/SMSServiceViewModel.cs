@@ -229,14 +229,14 @@ namespace DaltaVel.ViewModels
         /// <inheritdoc />
         protected override void OnDiscard(object commandParameter)
         {
-            State = ViewModelState.Information;
+            State = ViewModelState.idle;
             ViewTemplate = SmsViewTemplate;
             ((IHyperlinkMenuViewModelManager)TableOfContentViewModelManager)?.RefreshLists();
         }
 
         protected override void OnEdit(object commandParameter)
         {
-            State = ViewModelState.Add;
+            State = ViewModelState.adding;
             ViewTemplate = SmsEditViewTemplate;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
         }
@@ -277,7 +277,7 @@ namespace DaltaVel.ViewModels
             }
 
             DbContext.SaveChanges(ModificationListener);
-            State = ViewModelState.Information;
+            State = ViewModelState.idle;
             ViewTemplate = SmsViewTemplate;
             ((IHyperlinkMenuViewModelManager)TableOfContentViewModelManager)?.RefreshLists();
 

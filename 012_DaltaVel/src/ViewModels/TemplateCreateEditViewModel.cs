@@ -61,7 +61,11 @@ namespace DaltaVel.ViewModels
 			set { SetValue(CanDeleteProperty, value); }
 		}
 
-        private readonly NotificationCommand _modifyCommand;
+        /// <summary>
+        /// Tells the template lists that a template changed.
+        /// </summary>
+        private readonly NotificationCommand _modifyCommand = new NotificationCommand(Guid.NewGuid().ToString(), TemplatesViewModel.NotificationObjectId,
+            Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.notify);
 
         /// <summary>
         /// ctor for add action
@@ -108,7 +112,7 @@ namespace DaltaVel.ViewModels
                 }
             }
 
-            if (CurrentDeliveryType == DeliveryType.Sms)
+            if (CurrentDeliveryType == DeliveryType.SMS)
             {
                 // SMS bodies drop the facility logo tag because an SMS cannot show an image.
                 BodyMailMergeTagsData.Remove("Facility logo");
@@ -163,7 +167,7 @@ namespace DaltaVel.ViewModels
                 // in the database row; its bytes are loaded from there.
                 if (attachment.Content != null && attachment.Content.Length == 0)
                 {
-                    var fileWork = new FileDocument(DbContext, FileTypeEnum.Template, CurrentTemplate.TemplateID, f.FileName);
+                    var fileWork = new FileDocument(DbContext, FileTypeEnum.Templates, CurrentTemplate.TemplateID, f.FileName);
                     attachment.Content = fileWork.FileHandler.FileLoad(out var error);
                     // A file that fails to load is reported and left out of the list, so the next
                     // save treats it as removed and deletes its row.
@@ -249,7 +253,7 @@ namespace DaltaVel.ViewModels
                 {
                     if (file.FileContent != null && file.FileContent.Length == 0)
                     {
-                        var fileWork = new FileDocument(DbContext, FileTypeEnum.Template, CurrentTemplate.TemplateID, file.FileName);
+                        var fileWork = new FileDocument(DbContext, FileTypeEnum.Templates, CurrentTemplate.TemplateID, file.FileName);
                         if (!fileWork.FileHandler.FileDelete(out var error))
                             CommonData.ErrorMessage("Failed on delete file " + fileWork.SvnPathTemplate + ": " + error, "Error");
                     }
@@ -267,7 +271,7 @@ namespace DaltaVel.ViewModels
                         FileName = fname,
                         FileContent = new byte[0]
                     };
-                    var fileWork = new FileDocument(DbContext, FileTypeEnum.Template, CurrentTemplate.TemplateID, file.FileName);
+                    var fileWork = new FileDocument(DbContext, FileTypeEnum.Templates, CurrentTemplate.TemplateID, file.FileName);
                     byte[] content = f.Content;
                     if (!fileWork.FileHandler.FileSave(content, true, out var error))
                     {

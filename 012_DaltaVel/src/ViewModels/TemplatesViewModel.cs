@@ -13,8 +13,6 @@ using Client.Base.Models;
 using System.Data.Entity;
 using UniversalCommunications.Locking;
 using Client.Base.Extensions;
-using PageStatistics = Client.Base.Models.PageStatistics;
-using SelectionInfo = Client.Base.Models.SelectionInfo;
 using System.ComponentModel;
 
 
@@ -115,7 +113,7 @@ namespace DaltaVel.ViewModels
         {
             GeneralLogCategory = GeneralLogInfrastructure.GeneralLogManager.LogCategories.TableOfContent;
             // The state is set before the window opens so the base class treats this as an add.
-            State = ViewModelState.Add;
+            State = ViewModelState.adding;
 
             var separateWindow = OwnerWindow.CreateSeparateWindow(window =>
                    new TemplateCreateEditViewModel(window, this, null, deliveryType))
@@ -132,7 +130,7 @@ namespace DaltaVel.ViewModels
 
         private void AddSmsCommandOnExecuted(object sender, DoWorkEventArgs e)
         {
-            AddCommandOnExecuted(DeliveryType.Sms);
+            AddCommandOnExecuted(DeliveryType.SMS);
         }
 
         protected override void OnEdit(object commandParameter)

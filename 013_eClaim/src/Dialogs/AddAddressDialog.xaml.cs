@@ -1,4 +1,5 @@
 using Client.Base.Dialogs.AbstractLayer;
+using eClaim.Models;
 using Client.Base.Models;
 using Veldenia.Models;
 using System;

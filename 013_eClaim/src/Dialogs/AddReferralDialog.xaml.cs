@@ -1,4 +1,5 @@
 using Client.Base.Dialogs.AbstractLayer;
+using eClaim.Models;
 using CustomElements.Commands;
 using eClaim.Resources;
 using System;
@@ -154,7 +155,7 @@ namespace eClaim.Dialogs
 
         /// <inheritdoc/>
         protected override void OnSave(
-            object commandParameter, AbstractDialog.DialogState currentState)
+            object commandParameter, DialogState currentState)
         {
             // Without a last name, the default "MD" specialty from the Referral initializer is
             // cleared, so an empty referral does not carry a specialty.

@@ -111,7 +111,7 @@ namespace eClaim.Dialogs
 
         #region Overrides of AbstractDialog
         /// <inheritdoc />
-        protected override void OnSave(object commandParameter, AbstractDialog.DialogState currentState)
+        protected override void OnSave(object commandParameter, DialogState currentState)
         {
             // Result is the same instance that was passed in, and edits are applied to it
             // directly. Changes made while the dialog is open therefore remain on the charge even

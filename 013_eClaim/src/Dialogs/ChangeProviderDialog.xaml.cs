@@ -115,7 +115,7 @@ namespace eClaim.Dialogs
             return exception;
         }
         /// <inheritdoc />
-        protected override void OnSave(object commandParameter, AbstractDialog.DialogState currentState)
+        protected override void OnSave(object commandParameter, DialogState currentState)
         {
             // Result is null if nothing was selected; it also stays null when the dialog is
             // discarded.

@@ -1,4 +1,5 @@
 using Client.Base.Dialogs.AbstractLayer;
+using eClaim.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,7 +96,7 @@ namespace eClaim.Dialogs
         }
 
         /// <inheritdoc/>
-        protected override void OnSave(object commandParameter, AbstractDialog.DialogState currentState)
+        protected override void OnSave(object commandParameter, DialogState currentState)
         {
             // On save, Result becomes the clone, a different instance from the one passed in, so
             // callers must read Result.

@@ -1,4 +1,5 @@
 using System;
+using eClaim.Models;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
@@ -147,7 +148,7 @@ namespace eClaim.Dialogs
 		}
 
 		protected override void OnSave(object commandParameter,
-			AbstractDialog.DialogState currentState)
+			DialogState currentState)
 		{
 			Result = Referral;
 			Close();

@@ -1,4 +1,5 @@
 using System;
+using eClaim.Models;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.Entity;
@@ -7,7 +8,6 @@ using Client.Base;
 using Client.Base.Dialogs.AbstractLayer;
 using Client.Base.Models;
 using CustomElements.Commands;
-using eClaim.Helpers;
 using Veldenia.Models;
 using System.Windows;
 

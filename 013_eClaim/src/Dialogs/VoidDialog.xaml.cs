@@ -5,7 +5,6 @@ using Veldenia.Models;
 using System.Collections.Generic;
 using System.Linq;
 using CustomElements;
-using eClaim.Utilities;
 using eClaim.ViewModels;
 
 namespace eClaim.Dialogs

@@ -43,10 +43,10 @@ namespace eClaim.Requests
                     new RequestCommand(
                         invoiceId: invoiceId,
                         currentMessageId: currentMessageId,
-                        sourceMachineName: Environment.MachineName,
+                        clientMachineName: Environment.MachineName,
                         userName: CommonData.User.UserName,
-                        dbConnectionString: CommonData.SelectedDbDescription.ConnectionString,
-                        action: RequestCommand.Actions.Send),
+                        connectionString: CommonData.SelectedDbDescription.ConnectionString,
+                        action: RequestCommand.Actions.none),
                     CommonData.SelectedDbDescription.ServerMachineName, 48655));
             // Start schedules onto TaskScheduler.Current, which is the thread pool unless the
             // caller runs under a custom scheduler, so the blocking transport call stays off the
@@ -87,10 +87,10 @@ namespace eClaim.Requests
                     new NullifyRequestCommand(
                         invoiceId: invoiceId,
                         currentMessageId: currentMessageId,
-                        sourceMachineName: Environment.MachineName,
+                        clientMachineName: Environment.MachineName,
                         userName: CommonData.User.UserName,
-                        dbConnectionString: CommonData.SelectedDbDescription.ConnectionString,
-                        action: RequestCommand.Actions.Send){NullifyReason = nullifyReason},
+                        connectionString: CommonData.SelectedDbDescription.ConnectionString,
+                        action: RequestCommand.Actions.none){NullifyReason = nullifyReason},
                     CommonData.SelectedDbDescription.ServerMachineName, 48655));
             // Every request in this class goes to the selected database's server machine on port
             // 48655. Changing the port here alone would split this call from the others.
@@ -199,10 +199,10 @@ namespace eClaim.Requests
                     new RestoreResponseCommand(
                         invoiceId: invoiceId,
                         currentMessageId:currentMessageId,
-                        sourceMachineName: Environment.MachineName,
+                        clientMachineName: Environment.MachineName,
                         userName: CommonData.User.UserName,
-                        dbConnectionString: CommonData.SelectedDbDescription.ConnectionString,
-                        action: RequestCommand.Actions.Send),
+                        connectionString: CommonData.SelectedDbDescription.ConnectionString,
+                        action: RequestCommand.Actions.none),
                     CommonData.SelectedDbDescription.ServerMachineName, 48655));
             // Same start, await and Result sequence as the other requests.
             task.Start();
@@ -237,10 +237,10 @@ namespace eClaim.Requests
                     new RestoreNullifyResponseCommand(
                         invoiceId: invoiceId,
                         currentMessageId:currentMessageId,
-                        sourceMachineName: Environment.MachineName,
+                        clientMachineName: Environment.MachineName,
                         userName: CommonData.User.UserName,
-                        dbConnectionString: CommonData.SelectedDbDescription.ConnectionString,
-                        action: RequestCommand.Actions.Send),
+                        connectionString: CommonData.SelectedDbDescription.ConnectionString,
+                        action: RequestCommand.Actions.none),
                     CommonData.SelectedDbDescription.ServerMachineName, 48655));
             // Same start, await and Result sequence as the other requests.
             task.Start();
@@ -271,10 +271,10 @@ namespace eClaim.Requests
                     new RestorePredeterminationResponseCommand(
                         invoiceId: invoiceId,
                         currentMessageId: currentMessageId,
-                        sourceMachineName: Environment.MachineName,
+                        clientMachineName: Environment.MachineName,
                         userName: CommonData.User.UserName,
-                        dbConnectionString: CommonData.SelectedDbDescription.ConnectionString,
-                        action: RequestCommand.Actions.Send),
+                        connectionString: CommonData.SelectedDbDescription.ConnectionString,
+                        action: RequestCommand.Actions.none),
                     CommonData.SelectedDbDescription.ServerMachineName, 48655));
             // Same start, await and Result sequence as the other requests.
             task.Start();

@@ -153,15 +153,15 @@ namespace eClaim.SpecialStart
             }
 
             // Status is derived from DocumentStatus and RepliedStatus. A zero DocumentStatus means
-            // Draft if the reply was "Submission Failed", otherwise Approved. A non-zero
+            // Drafts, the list of unsent documents, whatever the reply. A non-zero
             // DocumentStatus means Submitted or Void by reply text, and Adjudicated for any other
             // text.
             EClaimCommandsModel.InvoiceStatus invoiceStatus = EClaimCommandsModel.InvoiceStatus.Adjudicated;
             if (invoiceHeader.DocumentStatus == 0)
             { 
                 invoiceStatus = invoiceHeader.RepliedStatus == "Submission Failed"
-                                    ? EClaimCommandsModel.InvoiceStatus.Draft
-                                    : EClaimCommandsModel.InvoiceStatus.Approved;
+                                    ? EClaimCommandsModel.InvoiceStatus.Drafts
+                                    : EClaimCommandsModel.InvoiceStatus.Drafts;
 
             }
             else

@@ -3,7 +3,6 @@ using eClaim.Resources;
 using eClaim.ViewModels.EClaimInvoices;
 using ReportLib.Stimulsoft;
 using Stimulsoft.Report;
-using Stimulsoft.Report.Dictionary;
 using Stimulsoft.Report.Viewer;
 
 namespace eClaim.Stimulsoft

@@ -63,5 +63,29 @@ namespace BroadcastServiceLib.POCO.Notifications
                 return true;
             }
         }
+
+        /// <summary>
+        /// An iCalendar attachment (not yet stored) with one event per appointment, located at the
+        /// business; its summary is the activity or else eventType.
+        /// </summary>
+        public static EM_EmailAttachments MakeIcs(UniversalCPR dbContext, AppointmentDetails[] appointments, string eventType)
+        {
+            string Escape(string text) => (text ?? string.Empty).Replace("\\", "\\\\").Replace(";", "\\;").Replace(",", "\\,").Replace("\r", "").Replace("\n", "\\n");
+            var location = System.Linq.Enumerable.FirstOrDefault(dbContext.Business_Center)?.BusinessName;
+            var ics = new System.Text.StringBuilder("BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//eBroadcast//EN\r\nMETHOD:PUBLISH\r\n");
+            foreach (var appointment in appointments)
+            {
+                ics.Append("BEGIN:VEVENT\r\n")
+                   .Append("UID:appointment-").Append(appointment.BookId).Append("\r\n")
+                   .Append("DTSTAMP:").Append(DateTime.UtcNow.ToString("yyyyMMdd'T'HHmmss'Z'")).Append("\r\n")
+                   .Append("DTSTART:").Append(appointment.AppointmentStart.ToString("yyyyMMdd'T'HHmmss")).Append("\r\n")
+                   .Append("DTEND:").Append(appointment.AppointmentEnd.ToString("yyyyMMdd'T'HHmmss")).Append("\r\n")
+                   .Append("SUMMARY:").Append(Escape(appointment.ActivityName ?? eventType)).Append("\r\n")
+                   .Append("LOCATION:").Append(Escape(location)).Append("\r\n")
+                   .Append("END:VEVENT\r\n");
+            }
+            ics.Append("END:VCALENDAR\r\n");
+            return new EM_EmailAttachments { FileName = "appointment.ics", FileContent = System.Text.Encoding.UTF8.GetBytes(ics.ToString()) };
+        }
     }
 }

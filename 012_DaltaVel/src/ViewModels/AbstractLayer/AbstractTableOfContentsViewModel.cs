@@ -1,12 +1,10 @@
 using System.ComponentModel;
 using System.Windows;
 
-using CustomElements.Arguments;
 using Client.Base.ViewModels.AbstractLayer;
 using Client.Base.ViewModels;
 using System.Windows.Threading;
 using Client.Base.Models;
-using CustomElements.ToDoList;
 using Veldenia.Models;
 using DaltaVel.Resources;
 using System.Data.Entity.Core.Objects;
@@ -14,7 +12,6 @@ using CustomElements.Commands;
 using System.Windows.Data;
 using System.Windows.Controls;
 using System.Data.Entity.Validation;
-using BroadcastServiceLib.RefreshesNotifications;
 using DaltaVel.ViewModels;
 using BroadcastServiceLib;
 

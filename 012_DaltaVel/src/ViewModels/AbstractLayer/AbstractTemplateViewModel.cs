@@ -18,11 +18,8 @@ using CustomElements.Commands;
 using CustomElements.Validation.Management;
 using Microsoft.Win32;
 using UniversalCommunications.Email;
-using UniversalInfrastructure.Utility;
 using Veldenia.Models;
-using DaltaVel.CustomControls;
 using DaltaVel.Dialogs;
-using DaltaVel.Repositories;
 using DaltaVel.Resources;
 using Path = System.IO.Path;
 
@@ -228,7 +225,7 @@ namespace DaltaVel.ViewModels.AbstractLayer
 
             // SMS delivery needs no mail settings, so UserSettingsEmail and UserSettingsFromName
             // keep whatever an earlier instance stored in them.
-            if (CurrentDeliveryType == DeliveryType.Sms)
+            if (CurrentDeliveryType == DeliveryType.SMS)
                 return;
 
             // Only the first EM_Settings row is read. With no row, the static sender fields are
@@ -374,7 +371,7 @@ namespace DaltaVel.ViewModels.AbstractLayer
             // The previous state is kept so a failed OnSave can restore it instead of leaving the
             // view stuck in Saving.
             TableOfContentsViewModel.ViewModelState fallbackState = State;
-            State = TableOfContentsViewModel.ViewModelState.Saving;                
+            State = TableOfContentsViewModel.ViewModelState.busy;                
 
             try
             {
@@ -537,7 +534,7 @@ namespace DaltaVel.ViewModels.AbstractLayer
                         // store, so it is loaded from there by template ID and file name.
                         if (fileAttachment.Content != null && fileAttachment.Content.Length == 0)
                         {
-                            BroadcastServiceLib.FileWork.FileDocument fileDocument = new BroadcastServiceLib.FileWork.FileDocument((UniversalCPR)DbContext, BroadcastServiceLib.FileWork.FileTypeEnum.Template, dialog.Result.TemplateID, file.FileName);
+                            BroadcastServiceLib.FileWork.FileDocument fileDocument = new BroadcastServiceLib.FileWork.FileDocument((UniversalCPR)DbContext, BroadcastServiceLib.FileWork.FileTypeEnum.Templates, dialog.Result.TemplateID, file.FileName);
                             fileAttachment.Content = fileDocument.FileHandler.FileLoad(out string error);
 
                             if (fileAttachment.Content == null && !string.IsNullOrEmpty(error))

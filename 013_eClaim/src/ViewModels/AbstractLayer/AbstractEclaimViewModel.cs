@@ -1,7 +1,8 @@
 #region U S I N G
 
 using Client.Base.ViewModels.AbstractLayer;
-using CustomElements.Collections;
+using Client.Base.Models;
+using eClaim.Models;
 using CustomElements.Commands;
 using eClaim.Resources;
 using eClaim.ViewModels.EClaimInvoices;
@@ -16,8 +17,6 @@ using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using UniversalCommunications.Notifications;
 using UniversalInfrastructure;
-using UniversalInfrastructure.Security;
-using UniversalInfrastructure.Utilities.Extensions;
 using Veldenia.Models;
 using Client.Base.Converters;
 using Client.Base.ViewModels;

@@ -6,7 +6,7 @@ namespace eClaim.ViewModels.AuditTrail
     using System.Windows;
     using System.Threading.Tasks;
     using System.Collections.ObjectModel;
-    using System.Linq.Dynamic;
+    using System.Linq.Dynamic.Core;
     using CustomElements.Commands;
     using CustomElements.Extensions;
     using GeneralLogInfrastructure;
@@ -274,7 +274,7 @@ namespace eClaim.ViewModels.AuditTrail
         private void UpdateGeneralLog(bool isAuditLogRecording)
         {
             _ = LogManager.AddItemToLog("eGeneralLog", "N/A", GeneralLogManager.LogCategories.Administration,
-                                                        eClaim.Models.EClaimCommandsModel.NewClaimName, "Audit trail is turned " + (isAuditLogRecording ? "on" : "off"), true, null, null);
+                                                        eClaim.Models.EClaimCommandsModel.NewClaimName, "Audit trail is turned " + (isAuditLogRecording ? "on" : "off"), true);
         }
     }
 }

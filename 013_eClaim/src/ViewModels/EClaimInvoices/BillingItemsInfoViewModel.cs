@@ -21,5 +21,16 @@ namespace eClaim.ViewModels.EClaimInvoices
             get { return deleteChargeCommand; }
         }
 
+        /// <summary>
+        /// Editable billing items panel; its delete button runs the owner's delete charge handler.
+        /// </summary>
+        public BillingItemsInfoViewModel(Window ownerWindow, ITableOfContentViewModelManager tableOfContentViewModelViewManager, object instance) : base(ownerWindow, tableOfContentViewModelViewManager, instance)
+        {
+            TemplatesResourceDictionary = "EClaimInvoices/BelongingViews/BillingItemsInfoView.xaml";
+            ViewTemplate = "BillingItemsInfoViewTemplate";
+            ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
+            deleteChargeCommand = Owner?.DeleteChargeCommand;
+        }
+
     }
 }

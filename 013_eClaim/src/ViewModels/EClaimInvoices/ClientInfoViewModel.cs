@@ -2,7 +2,6 @@ using eClaim.ViewModels.AbstractLayer;
 using System.Windows;
 using eClaim.Resources;
 using System.Windows.Controls;
-using CustomElements.General;
 using Client.Base.Models;
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;

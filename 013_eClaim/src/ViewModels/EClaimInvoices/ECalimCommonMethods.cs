@@ -1,21 +1,14 @@
 using Client.Base.Models;
+using eClaim.Models;
 using Client.Base.ViewModels.AbstractLayer;
 using eClaim.Dialogs;
 using eClaim.Resources;
 using eClaim.ViewModels.AbstractLayer;
 using UniversalCommunications.Locking;
-using CustomEventArgsLib.Events.GenericEvents;
-using UniversalInfrasructure.CommonCollections.CommonDictionaries;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Veldenia.Models;
-using Client.Base.ViewModels.DetailsProvider;
-using GeneralLogInfrastructure.LogInfo;
-using UniversalInfrasructure.CommonCollections.Enum.LogingEnums;
-using UniversalInfrasructure.Logging;
-using UniversalInfrasructure.Logging.ErrorHandling;
-using Quadero.UniversalCPR.Client.Controls.Controls.Listings;
 
 namespace eClaim.ViewModels.EClaimInvoices
 {
@@ -82,7 +75,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             // When the lock is refused, the error is shown and no dialog opens.
             if(lockError is not null)
             {
-                CommonData.ErrorMessage(lockError,CommonMessageType.ShowMessageOnly);
+                CommonData.ErrorMessage(lockError);
                 return;
             }
             var w = new EditMemoDialog(item) { Owner = ownerWindow };

@@ -1,15 +1,13 @@
 using Client.Base.ViewModels;
+using Client.Base.Models;
 using Client.Base.ViewModels.AbstractLayer;
 using Client.Base.Windows;
 using CustomElements.Commands;
 using CustomElements.Validation.Management;
-using CustomElements.Validation.Rules;
-using eClaim.Control;
 using eClaim.Dialogs;
 using eClaim.Models;
 using eClaim.Requests;
 using eClaim.Resources;
-using eClaim.Views.EClaims;
 using GeneralLogInfrastructure;
 using System;
 using System.Collections.Generic;
@@ -498,7 +496,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             if (!IsAgreeWithTermsAndConditions()) return;
             IsTermsAndConditionsAccepted = true;
             ViewModelState viewModelState = State;
-            State = ViewModelState.Loading;
+            State = ViewModelState.busy;
             try
             {
                 GeneralLogCategory = GeneralLogManager.LogCategories.eClaimInfo;

@@ -1,4 +1,5 @@
 using System;
+using Client.Base.ViewModels;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.Entity;
@@ -14,18 +15,12 @@ using Client.Base.ViewModels.Interfaces;
 using Client.Base.Windows;
 using CustomElements.Commands;
 using eClaim.Models;
-using eClaim.ViewModels.HCAI;
-using eClaim.ViewModels.SettingsViewModels;
 using UniversalCommunications.Locking;
 using UniversalCommunications.Notifications;
 using eClaim.Resources;
 using Veldenia.Models;
-using ClientResources = eClaim.Resources.Locales.CaseManagerResources;
 using System.Data.SqlClient;
 using Client.Base.Extensions;
-using eClaim.ViewModels.ClientCaseCharges;
-using Client.Base.ViewModels.HyperlinkMenu;
-using Client.Base.Resources.Locales;
 using System.Windows.Controls.Primitives;
 using System.Collections.ObjectModel;
 namespace eClaim.ViewModels.EClaimInvoices
@@ -253,15 +248,15 @@ namespace eClaim.ViewModels.EClaimInvoices
                 // The lock id "Batch" plus the batch number is the same one the preview window
                 // takes, so a batch open for preview in any process cannot be deleted at the same
                 // time.
-                string lastErrorMessage = TableOfContentsViewModel.Lock(locker,
-                    dataToLock: eClaim.Resources.CommonData.CreateDocumentId("Batch", $"{SelectedBatch.BatchN}"),
-                    interProcess: true);
+                var lastErrorMessage = TableOfContentsViewModel.Lock(locker,
+                    eClaim.Resources.CommonData.CreateDocumentId("Batch", $"{SelectedBatch.BatchN}"),
+                    true);
                 // If the lock fails, the method returns without notifying or refreshing the
                 // counter.
                 if (lastErrorMessage != null)
                     return;
                 // Invoices are removed one at a time, and only those actually removed are logged.
-                List<eClaimInvoiceAndPredeterminationHeader> allInvoicesOfTheBatch = ECalimCommonMethods.InvoicesToDelete(SelectedBatch.BatchN);
+                IEnumerable<eClaimInvoiceAndPredeterminationHeader> allInvoicesOfTheBatch = ECalimCommonMethods.InvoicesToDelete(SelectedBatch.BatchN);
                 foreach (eClaimInvoiceAndPredeterminationHeader invoice in allInvoicesOfTheBatch)
                 {
                     bool invoiceRemoved = EClaimBatchPreViewViewModel.RemoveClaim(invoice);
@@ -314,9 +309,9 @@ namespace eClaim.ViewModels.EClaimInvoices
 
             // The preview is opened only after this inter-process lock succeeds.
             Locker locker = CreateLocker();
-            string lastErrorMessage = TableOfContentsViewModel.Lock(locker,
-                dataToLock: eClaim.Resources.CommonData.CreateDocumentId("Batch", $"{selectedItem.BatchN}"),
-                interProcess: true);
+            var lastErrorMessage = TableOfContentsViewModel.Lock(locker,
+                eClaim.Resources.CommonData.CreateDocumentId("Batch", $"{selectedItem.BatchN}"),
+                true);
             if (lastErrorMessage != null)
                 return;
 

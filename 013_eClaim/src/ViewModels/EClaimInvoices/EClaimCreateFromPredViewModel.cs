@@ -1,4 +1,5 @@
 using Client.Base.ViewModels.AbstractLayer;
+using eClaim.Models;
 using CustomElements.Commands;
 using eClaim.ViewModels.AbstractLayer;
 using System;
@@ -65,7 +66,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             ModelTemplate = Resources.ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
 
             NotifyCommand = new NotificationCommand(Guid.NewGuid().ToString(), Models.EClaimCommandsModel.NewClaimName + "-InvoceGeneralInfo/PaperWork", Environment.MachineName,
-                Resources.CommonData.User.UserName, Resources.CommonData.AppId, NotificationCommand.Actions.Create);
+                Resources.CommonData.User.UserName, Resources.CommonData.AppId, NotificationCommand.Actions.notify);
             this.InvolveModificationListener();
 
             // Starts the background load; the invoice and charges exist only after it reaches the

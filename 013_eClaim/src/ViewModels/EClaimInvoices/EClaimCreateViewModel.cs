@@ -13,12 +13,10 @@ using System.Windows.Threading;
 using eClaim.Models;
 using eClaim.Resources;
 using eClaim.ViewModels.AbstractLayer;
-using eClaim.ViewModels.ActivitiesProducts;
 using TableOfContentsViewModel = Client.Base.ViewModels.AbstractLayer.TableOfContentsViewModel;
 using GeneralLogInfrastructure;
 using UniversalCommunications.Notifications;
 using Veldenia.Models;
-using Veldenia.Models.StimulReports.eClaimHelper;
 
 namespace eClaim.ViewModels.EClaimInvoices
 {
@@ -63,7 +61,7 @@ namespace eClaim.ViewModels.EClaimInvoices
 
             if (CommonData.eClaimsUserRole.SubmitClaim) HeaderPanelCommands.Add(SubmitCommand);
             NotifyCommand = new NotificationCommand(Guid.NewGuid().ToString(), EClaimCommandsModel.NewClaimName
-                + "-InvoceGeneralInfo/PaperWork", System.Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.Save);
+                + "-InvoceGeneralInfo/PaperWork", System.Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.notify);
 
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
             InvolveModificationListener();
@@ -92,7 +90,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             }
 
             var now = DateTime.Now;
-            var policyTypes = DbConstants.Where(cons => cons.Name == PolicyTypeConstantName).ToList();
+            var policyTypes = CommonData.DbConstants.Where(cons => cons.Name == PolicyTypeConstantName).ToList();
             Invoice = new InvoceGeneralInfo()
             {
                 InvoiceID = InitialInvoiceNumber, Version = InvoiceVersion, InvoiceType = CurrentType,

@@ -1,15 +1,10 @@
 using Client.Base.Models;
 using Client.Base.ViewModels;
-using CustomElements.Behaviours;
 using CustomElements.Commands;
-using CustomElements.ViewsControl;
 using eClaim.Models;
-using eClaim.Properties;
 using eClaim.Resources;
 using eClaim.ViewModels.AbstractLayer;
-using GeneralLogInfrastructure.ModelClasses;
 using Stimulsoft.Report;
-using Stimulsoft.Report.Dictionary;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,19 +14,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Veldenia.Models;
-using UniversalCommunications.Backgrounds.UpdateAll;
 using UniversalCommunications.Notifications;
-using UniversalInfrastructure.ModelClasses;
-using UniversalInfrastructure.Windows;
 using Window = System.Windows.Window;
-using UniversalInfrastructure.Windows.ViewLog.ViewsModels;
 using UniversalCommunications;
 using System.Collections.ObjectModel;
-using Client.Base.ViewModels.CaseSelector;
-using Client.Base.ViewModels.ClaimValidityInspector;
 using System.Data.Entity.Validation;
 using GeneralLogInfrastructure;
-using Client.Base.Views.CasesOverview;
 
 namespace eClaim.ViewModels.EClaimInvoices
 {
@@ -91,7 +79,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                 HeaderPanelCommands.Add(SubmitCommand);
             }
 
-            NotifyCommand = new NotificationCommand(Guid.NewGuid().ToString(), EClaimCommandsModel.NewClaimName + "-InvoceGeneralInfo/PaperWork", Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.Refreshed);
+            NotifyCommand = new NotificationCommand(Guid.NewGuid().ToString(), EClaimCommandsModel.NewClaimName + "-InvoceGeneralInfo/PaperWork", Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.notify);
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
             this.InvolveModificationListener();
             this.Refresh(SearchObject);

@@ -1,4 +1,3 @@
-using Client.Base.Errors;
 using Client.Base.Models;
 using Client.Base.ViewModels.AbstractLayer;
 using CustomElements.Commands;
@@ -13,7 +12,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data.Entity;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
@@ -55,7 +54,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             if (CommonData.eClaimsUserRole.SubmitClaim)
                 HeaderPanelCommands.Add(SubmitCommand);
 
-            NotifyCommand = new NotificationCommand(Guid.NewGuid().ToString(), EClaimCommandsModel.NewClaimName + "-InvoceGeneralInfo/PaperWork", Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.modify);
+            NotifyCommand = new NotificationCommand(Guid.NewGuid().ToString(), EClaimCommandsModel.NewClaimName + "-InvoceGeneralInfo/PaperWork", Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.notify);
             InvolveModificationListener();
             // Refresh starts the background load. The draft is created and locked only when that
             // load finishes, not in this constructor.

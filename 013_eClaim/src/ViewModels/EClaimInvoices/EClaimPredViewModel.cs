@@ -95,6 +95,22 @@ namespace eClaim.ViewModels.EClaimInvoices
         public static readonly DependencyProperty PredItemsInfoProperty = DependencyProperty.Register(
             "PredItemsInfo", typeof(PredItemsInfoViewModel<AbstractEclaimViewModel>), typeof(EClaimPredViewModel));
 
+        /// <summary>
+        /// Joins the predetermination commands to their handlers.
+        /// </summary>
+        public EClaimPredViewModel(System.Windows.Window ownerWindow, Client.Base.ViewModels.ITableOfContentViewModelManager tableOfContentViewModelViewManager)
+            : base(ownerWindow, tableOfContentViewModelViewManager)
+        {
+            ViewLogCommand.Executed += ViewLogCommand_Executed;
+            AddReferralCommand.Executed += AddReferralCommand_Executed;
+            EditReferralCommand.Executed += EditReferralCommand_Executed;
+            DeleteReferralCommand.Executed += DeleteReferralCommand_Executed;
+            SelectProviderCommand.Executed += SelectProviderCommand_Executed;
+            ChangeProviderCommand.Executed += ChangeProviderCommand_Executed;
+            SubmitCommand.Executed += SubmitCommand_Executed;
+            SaveDraftCommand.Executed += SaveCommandHandler;
+        }
+
         public PredItemsInfoViewModel<AbstractEclaimViewModel> PredItemsInfo
         {
             get { return (PredItemsInfoViewModel<AbstractEclaimViewModel>)GetValue(PredItemsInfoProperty); }
@@ -610,7 +626,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             // The state is switched for the length of the submit and always restored in finally,
             // including on the early return when the save fails.
             var currentState = State;
-            State = TableOfContentsViewModel.ViewModelState.Open;
+            State = TableOfContentsViewModel.ViewModelState.idle;
 
             try
             {
@@ -707,7 +723,7 @@ namespace eClaim.ViewModels.EClaimInvoices
         protected override void SaveCommandHandler(object sender, DoWorkEventArgs e)
         {
             var currentState = State;
-            State = TableOfContentsViewModel.ViewModelState.Open;
+            State = TableOfContentsViewModel.ViewModelState.idle;
             try
             {
                 var status = SavePredeterminationToDb();

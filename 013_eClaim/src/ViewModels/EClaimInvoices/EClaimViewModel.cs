@@ -1,6 +1,8 @@
 namespace eClaim.ViewModels.EClaimInvoices
 {
     using System;
+    using Client.Base.ViewModels;
+    using eClaim.Models;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
@@ -134,6 +136,40 @@ namespace eClaim.ViewModels.EClaimInvoices
         public NamedModelCommand AddInvoiceCommentsFromPresetCommand { get; }
 
         public NamedModelCommand ShowTermsAndConditionsCommand { get; }
+
+        /// <summary>
+        /// Creates the comment and terms commands and joins every claim command to its handler.
+        /// forNewObject tells a new claim from one loaded for editing.
+        /// </summary>
+        public EClaimViewModel(Window ownerWindow, ITableOfContentViewModelManager tableOfContentViewModelViewManager, bool forNewObject)
+            : base(ownerWindow, tableOfContentViewModelViewManager)
+        {
+            _isNew = forNewObject;
+            AddInvoiceCommentsCommand = new NamedModelCommand { Name = "Add comments" };
+            RemoveInvoiceCommentsCommand = new NamedModelCommand { Name = "Remove" };
+            AddInvoiceCommentsFromPresetCommand = new NamedModelCommand { Name = "Add from preset" };
+            ShowTermsAndConditionsCommand = new NamedModelCommand { Name = "Terms and conditions" };
+
+            AddInvoiceCommentsCommand.Executed += AddInvoiceCommentsCommand_Executed;
+            RemoveInvoiceCommentsCommand.Executed += RemoveInvoiceCommentsCommand_Executed;
+            AddInvoiceCommentsFromPresetCommand.Executed += AddInvoiceCommentsFromPresetCommand_Executed;
+            ShowTermsAndConditionsCommand.Executed += ShowTermsAndConditionsCommand_Executed;
+            ViewLogCommand.Executed += ViewLogCommand_Executed;
+            ShowPredCommand.Executed += ShowPredCommand_Executed;
+            AddChargeCommand.Executed += AddChargeCommand_Executed;
+            DeleteChargeCommand.Executed += DeleteChargeCommand_Executed;
+            PreviewAndTransferChargesCommand.Executed += PreviewAndTransferChargesCommand_Executed;
+            AddReferralCommand.Executed += AddReferralCommand_Executed;
+            EditReferralCommand.Executed += EditReferralCommand_Executed;
+            DeleteReferralCommand.Executed += DeleteReferralCommand_Executed;
+            SelectProviderCommand.Executed += SelectProviderCommand_Executed;
+            ChangeProviderCommand.Executed += ChangeProviderCommand_Executed;
+            AddPayeeAddressCommand.Executed += AddPayeeAddressCommand_Executed;
+            EditPayeeAddressCommand.Executed += EditPayeeAddressCommand_Executed;
+            DeletePayeeAddressCommand.Executed += DeletePayeeAddressCommand_Executed;
+            SubmitCommand.Executed += SubmitCommand_Executed;
+            SaveDraftCommand.Executed += SaveCommandHandler;
+        }
 
         public InvoceGeneralInfo Invoice
         {
@@ -398,7 +434,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             var t = new global::System.Threading.Tasks.Task(() =>
             {
                 var unbilledChargesNumber = UniversalCPR.Open(this.DbContext.GetServerName(), this.DbContext.GetDatabaseName())
-                    .ClientCaseCharges.Where(charge => charge != null && charge.CaseID == this.CaseId && charge.CaseType == this.CurrentType && charge.BilledToStatus == 0)
+                    .ClientCaseCharges.Where(charge => charge != null && charge.CaseID == this.CaseId && charge.CaseType == CurrentType && charge.BilledToStatus == 0)
                     .Select(item => item.ItemQty * item.ItemRate).ToList();
 
                 this.Dispatcher.BeginInvoke(new Action<IEnumerable<double?>>(unbilledChargesNumberArg =>
@@ -737,7 +773,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                     item.ItemOccupation = provider.StaffType.Occupation;
                     item.InvoiceID = invoice.InvoiceID;
                     item.BilledToStatus = 1;
-                    item.CaseType = this.CurrentType;
+                    item.CaseType = CurrentType;
                     // A charge that already exists in the database is updated in place with the
                     // provider, date, rate, tax and service code from the edited copy. Charges not
                     // yet in the database are inserted and saved immediately.
@@ -866,7 +902,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             return new ClientCaseCharge
             {
                 CaseID = clientCase.CaseID,
-                CaseType = this.CurrentType,
+                CaseType = CurrentType,
                 NotifyChargeDate = DateTime.Now.Date,
                 NotifyItemQty = 1,
                 NotifyItemRate = 0.00,
@@ -1260,7 +1296,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             List<decimal> visibleInvoiceChargesIds = ClientCaseCharges.Where(p => p.ChargeID > decimal.Zero).Select(p => p.ChargeID).ToList();
             int invoicedChargeNumber = ClientCaseCharges.Count(item => !item.IsNewEntity);
 
-            var dialog = new UnbilledChargesDialog(Invoice.CaseID, this.CurrentType, SelectedProvider, invoicedChargeNumber, visibleInvoiceChargesIds) { Owner = OwnerWindow };
+            var dialog = new UnbilledChargesDialog(Invoice.CaseID, CurrentType, SelectedProvider, invoicedChargeNumber, visibleInvoiceChargesIds) { Owner = OwnerWindow };
             dialog.ShowDialog();
 
             // A null or empty result means nothing was transferred. Only the unbilled summary is
@@ -1501,7 +1537,7 @@ namespace eClaim.ViewModels.EClaimInvoices
 
             
             var lastState = State;
-            State = ViewModelState.Loading;
+            State = ViewModelState.busy;
 
             try
             {
@@ -1538,7 +1574,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                 // which is passed to the screen opened next.
                 this.ProcessingRequestCommand(result.InvoiceId, resultErrorSb.ToString().Trim());
 
-                (this.OwnerWindow.OwnerModule?.CurrentViewModel as Client.Base.ViewModels.Interfaces.IRefreshable)?.ExternalRefreshCommand?.Execute(null);
+                (this.OwnerWindow.OwnerModule?.CurrentViewModel as global::Client.Base.ViewModels.Interfaces.IRefreshable)?.ExternalRefreshCommand?.Execute(null);
             }
             catch (Exception exception)
             {
@@ -1639,7 +1675,7 @@ namespace eClaim.ViewModels.EClaimInvoices
         protected override void SaveCommandHandler(object sender, DoWorkEventArgs e)
         {
             ViewModelState lastState = this.State;
-            this.State = ViewModelState.Loading;
+            this.State = ViewModelState.busy;
 
             try
             {

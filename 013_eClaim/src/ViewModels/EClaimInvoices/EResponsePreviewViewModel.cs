@@ -14,7 +14,6 @@ using Client.Base.ViewModels.AbstractLayer;
 using CustomElements.Commands;
 using eClaim.Models;
 using eClaim.Resources;
-using eClaim.Resources.Commands;
 using eClaim.Stimulsoft;
 using Stimulsoft.Report;
 using Veldenia.Models;

@@ -11,24 +11,19 @@ using System.Windows;
 using System.Windows.Threading;
 using Client.Base.Extensions;
 using Client.Base.Models;
-using Client.Base.Utilities;
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
 using Client.Base.Windows;
 using CustomElements;
 using CustomElements.Commands;
-using CustomElements.Interfaces;
-using eClaim.Documents;
 using eClaim.Models;
 using eClaim.Requests;
 using eClaim.Resources;
 using eClaim.ViewModels.AbstractLayer;
 using GeneralLogInfrastructure;
-using GeneralLogInfrastructure.Utilities;
 using System.Data.Entity;
 using System.Data;
 using Stimulsoft.Report;
-using Stimulsoft.Report.Export;
 using Veldenia.Models;
 using UniversalCommunications.Locking;
 using UniversalCommunications.Notifications;
@@ -36,7 +31,7 @@ using UniversalInfrastructure.Communication.EClaimsProcess;
 using WPFCustomMessageBox;
 using eClaim.Dialogs;
 using static GeneralLogInfrastructure.GeneralLogManager;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 
 namespace eClaim.ViewModels.EClaimInvoices
@@ -124,7 +119,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             ConvertVoidToDraftCommand.Executed += ConvertVoidToDraftCommand_Executed;
             RestoreResponseCommand.Executed += RestoreResponseCommand_Executed;
             // Convert to draft sends this notification so other open views of the claim can react.
-            NotifyCommand = new NotificationCommand(Guid.NewGuid().ToString(), EClaimCommandsModel.NewClaimName + "-InvoceGeneralInfo/PaperWork", Environment.MachineName, CommonData.User.UserName, CommonData.AppId);
+            NotifyCommand = new NotificationCommand(Guid.NewGuid().ToString(), EClaimCommandsModel.NewClaimName + "-InvoceGeneralInfo/PaperWork", Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.notify);
 
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
 
@@ -413,7 +408,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                 return;
             }
             var stateHolder = State;
-            State = ViewModelState.Busy;
+            State = ViewModelState.busy;
             try
             {
                 SubmittionErrors = string.Empty;
@@ -464,7 +459,7 @@ namespace eClaim.ViewModels.EClaimInvoices
         {
             var eobPreview = OwnerWindow.CreateSeparateWindow(window =>
             {
-                return new EResponsePreviewViewModel(window, TableOfContentViewModelManager, Invoice.EHCInvoice.EClaimsEHCInvoice.ResponseMessageId, Invoice.InvoiceID, isNotWSIB_EOB: true);
+                return new EResponsePreviewViewModel(window, TableOfContentViewModelManager, Invoice.EHCInvoice.EClaimsEHCInvoice.ResponseMessageId, Invoice.InvoiceID, isInvoice: true);
             });
             eobPreview.Show();          
         }
@@ -477,11 +472,11 @@ namespace eClaim.ViewModels.EClaimInvoices
         private async void ResubmitCommand_Executed(object sender, DoWorkEventArgs e)
         {
             var stateHolder = State;
-            State = ViewModelState.Busy;
+            State = ViewModelState.busy;
             try
             {
                 // Resubmission reuses the claim's existing message id.
-                var response = await ViewModelRequest.Request<RequestCommand>((SeparateWindow)OwnerWindow, SubmissionProgressDialog.Headings.restoring, Invoice.InvoiceID, Invoice.EClaimsWSIBInvoice.MessageId);
+                var response = await ViewModelRequest.Request<RequestCommand>((SeparateWindow)OwnerWindow, SubmissionProgressDialog.Headings.restoring, Invoice.InvoiceID, Invoice.EHCInvoice.EClaimsEHCInvoice.MessageId);
                 LogManager.AddItemToLog("InvoceGeneralInfo", $"{Invoice.InvoiceID}", LogCategories.AddNew, EClaimCommandsModel.NewClaimName, $"Claim No {Invoice.InvoiceID} is resubmitted");
                 var errors = new StringBuilder();
                 errors.Append(response.SubmittionErrors);
@@ -683,12 +678,12 @@ namespace eClaim.ViewModels.EClaimInvoices
         private async void RestoreResponseCommand_Executed(object sender, DoWorkEventArgs e)
         {
             var stateHolder = State;
-            State = ViewModelState.Busy;
+            State = ViewModelState.busy;
             try
             {
                 // Restoring asks again for the response of the original message id, which may be
                 // null.
-                var response = await ViewModelRequest.Request<RestoreResponseCommand>((SeparateWindow)OwnerWindow, SubmissionProgressDialog.Headings.restoring, Invoice.InvoiceID, Invoice.EClaimsWSIBInvoice?.MessageId);
+                var response = await ViewModelRequest.Request<RestoreResponseCommand>((SeparateWindow)OwnerWindow, SubmissionProgressDialog.Headings.restoring, Invoice.InvoiceID, Invoice.EHCInvoice?.EClaimsEHCInvoice?.MessageId);
                 GeneralLogCategory = LogCategories.Add;
                 var errors = new StringBuilder();
                 errors.Append(response.SubmittionErrors);

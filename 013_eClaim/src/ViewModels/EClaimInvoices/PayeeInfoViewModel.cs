@@ -1,19 +1,11 @@
-using Client.Base.Messaging;
 using Client.Base.Models;
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
-using Client.Base.ViewModels.DetailsProvider;
-using Client.Base.ViewModels.TemplateSelector;
-using CommonInputTypes;
 using eClaim.Models;
 using eClaim.Resources;
 using eClaim.ViewModels.AbstractLayer;
-using GeneralLogInfrastructure.LogInfo;
-using Models;
 using System.Windows;
 using Veldenia.Models;
-using UniversalInfrasructure.CommonCollections.Enum.LogingEnums;
-using UniversalInfrasructure.Logging;
 
 namespace eClaim.ViewModels.EClaimInvoices
 {

@@ -270,7 +270,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                     _ = dbContext.PaidInvoiceRelations.RemoveRange(payment.PaidInvoiceRelations);
                     _ = dbContext.PaymentInfoes.Remove(payment);
                     _ = LogManager.AddItemToLog("Payment", string.Format("{0}", payment.PaymentID), this.GeneralLogCategory, EClaimsVersion,
-                                                         string.Format("Payment No {0} is {1}.", payment.PaymentID, this.LogAction), false, null, null);
+                                                         string.Format("Payment No {0} is {1}.", payment.PaymentID, this.LogAction), false);
                     // Nothing reaches the database until this call; an exception before it leaves
                     // all data unchanged.
                     _ = dbContext.SaveChanges();

@@ -13,5 +13,14 @@ namespace eClaim.ViewModels.EClaimInvoices
         where T : AbstractEclaimViewModel
     {
         public NamedModelCommand DeleteChargeCommand { get; }
+
+        public PredItemsInfoViewModel(Window ownerWindow, ITableOfContentViewModelManager tableOfContentViewModelViewManager, object instance) : base(ownerWindow, tableOfContentViewModelViewManager, instance)
+        {
+            TemplatesResourceDictionary = "EClaimInvoices/BelongingViews/PredItemsInfoView.xaml";
+            ViewTemplate = "PredItemsInfoViewTemplate";
+            ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
+            DeleteChargeCommand = new NamedModelCommand { Name = "Remove" };
+            DeleteChargeCommand.Executed += (sender, e) => Owner?.DeletePredItemCommand_Executed(sender, e);
+        }
     }
 }

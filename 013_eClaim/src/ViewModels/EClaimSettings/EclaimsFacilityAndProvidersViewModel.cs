@@ -15,7 +15,6 @@ using System.Windows.Data;
 using Veldenia.Models;
 using System;
 using System.Collections.Generic;
-using Validations;
 using eClaim.Models;
 
 namespace eClaim.ViewModels.EClaimSettings
@@ -106,7 +105,7 @@ namespace eClaim.ViewModels.EClaimSettings
         #region Methods
         private void RefreshResourceList(bool isEdit)
         {
-            var resources = DbContext.Resources.Where(resource => resource.type == "Provider" && resource.status == (int)Resource.Status.Enabled)
+            var resources = DbContext.Resources.Where(resource => resource.type == "Provider" && resource.status == (int)Resource.ResourceStatus.Active)
                 .OrderBy(r => r.staff_name).ToList();
             var providerTypes = DbContext.StaffTypes.Where(sType => !string.IsNullOrEmpty(sType.EHCCode))
                 .OrderBy(type => type.eClaimsDisplayName).ToList();
@@ -311,7 +310,7 @@ namespace eClaim.ViewModels.EClaimSettings
             {
                 // A new provider takes its first name, last name and prefix from the linked staff
                 // record. Resource and its Staff must be set before saving.
-                if (currentState == ViewModelState.Add)
+                if (currentState == ViewModelState.adding)
                 {
                     ((eClaimsProviderRegistration)SelectedFacilityOrProvider).FirstName =
                         ((eClaimsProviderRegistration)SelectedFacilityOrProvider).Resource.Staff.first_name;
@@ -374,7 +373,7 @@ namespace eClaim.ViewModels.EClaimSettings
             if (IsDocumentLocked(SelectedFacilityOrProvider) == true) { return; }
 
             GeneralLogCategory = GeneralLogManager.LogCategories.Modified;
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
             DiscardCommand.Name = "Discard changes";
 
             switch (SelectedFacilityOrProvider)

@@ -1,10 +1,7 @@
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
-using Client.Base.ViewModels.DiagnosticViewModels;
 using CustomElements;
 using CustomElements.Commands;
-using CustomElements.Helpers;
-using CustomElements.ViewModels.AbstractLayer;
 using GeneralLogInfrastructure;
 using eClaim.Models;
 using eClaim.ViewModels;

@@ -1,9 +1,6 @@
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
-using Client.Base.ViewModels.DiagnosticViewModels;
 using CustomElements.Commands;
-using CustomElements.Helpers;
-using CustomElements.ViewModels.AbstractLayer;
 using System.Collections.Generic;
 using System.Linq;
 using System;
@@ -115,7 +112,7 @@ namespace eClaim.ViewModels.EClaimSettings
         {
             // In Edit the bound entity is already tracked by the context, so SaveChanges alone
             // stores the changes.
-            if (currentState == ViewModelState.Add)
+            if (currentState == ViewModelState.adding)
                 DbContext.EClaimsLicensingBodies.Add(SelectedLicensingBody);
 
             DbContext.SaveChanges(ModificationListener);

@@ -1,17 +1,13 @@
 using System.Windows;
 using System.Windows.Data;
 using Client.Base.Converters;
-using Client.Base.DataAccessObjects;
 using Client.Base.Models;
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
-using Client.Base.ViewModels.MainWindow;
 using Veldenia.Models;
 using eClaim.Models;
 using eClaim.Resources;
 using UniversalCommunications;
-using UniversalCommunications.EventArguments;
-using UniversalCommunications.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -19,11 +15,10 @@ using System.ComponentModel;
 using System.Data.Entity;
 using System.Dynamic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using CustomElements.Commands;
-using CustomElements.Helpers;
 using CustomElements.Validation.Management;
 
 namespace eClaim.ViewModels.EClaimSettings
@@ -401,7 +396,7 @@ namespace eClaim.ViewModels.EClaimSettings
                 }
             }
 
-            if (currentState == ViewModelState.Add)
+            if (currentState == ViewModelState.adding)
             {
                 // Same rule for a new code id: max 117 gives 119. The id is assigned before Add so
                 // the entity is inserted with it; an empty table makes Max throw.

@@ -31,6 +31,7 @@ namespace Client.Base.Resources
             { "eClaims", (c, u) => c.eClaimsUserParameters.Any(p => p.UserName == u && p.IsAvailable) },
             { "WSIB (ON)", (c, u) => c.WSIBUserParameters.Any(p => p.UserName == u && p.IsAvailable) },
             { "OHIP", (c, u) => c.OHIPUserParameters.Any(p => p.UserName == u && p.IsAvailable) },
+            { "eBroadcast", (c, u) => c.Users.Any(p => p.UserName == u && p.eBroadCastAccess != 0) },
         };
 
         /// <summary>
@@ -59,6 +60,11 @@ namespace Client.Base.Resources
         public static DbDescription SelectedDbDescription { get; set; }
 
         public static User User { get; private set; }
+
+        /// <summary>The name and password the user signed in with, handed on to the programs a module starts.</summary>
+        public static string UserLogin { get; private set; }
+
+        public static string UserPassword { get; private set; }
 
         public static IEnumerable<Module> AvailableModules { get; private set; } = Enumerable.Empty<Module>();
 
@@ -125,6 +131,8 @@ namespace Client.Base.Resources
                     StoredProcedures = context.Database.SqlQuery<StoredProcedureInfo>("SELECT name FROM sys.procedures").ToList();
                     AvailableModules = available;
                     User = user;
+                    UserLogin = userName;
+                    UserPassword = password;
                 }
             }
             catch (Exception exception)
