@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using FileTransfer;
 
 namespace FileStorageLib
@@ -13,8 +11,6 @@ namespace FileStorageLib
     /// </summary>
     public class FileStorage
     {
-        private readonly List<string> added = new List<string>();
-
         public string RootDir { get; set; }
         public string Server { get; set; }
         public string Login { get; set; }
@@ -47,26 +43,11 @@ namespace FileStorageLib
         /// <summary>Copies the store's file (or folder) at relativePath to the same path under RootDir.</summary>
         public bool CheckoutFile(string relativePath) => Run(() => Communicator.Get(relativePath, RootDir, false).Error);
 
-        /// <summary>Marks the local file at relativePath for the next Commit.</summary>
-        public bool AddFile(string relativePath) => Run(() =>
-        {
-            if (!File.Exists(Path.Combine(RootDir, relativePath)) && !Directory.Exists(Path.Combine(RootDir, relativePath)))
-                return new FileNotFoundException("File not found in the working copy", relativePath);
-            if (!added.Contains(relativePath)) added.Add(relativePath);
-            return null;
-        });
+        /// <summary>Adds the local file (or folder) at relativePath to the store: its callers commit nothing after it.</summary>
+        public bool AddFile(string relativePath) => Commit(relativePath);
 
-        /// <summary>Sends the added files at or below relativePath to the store.</summary>
-        public bool Commit(string relativePath) => Run(() =>
-        {
-            foreach (var path in added.Where(p => p.StartsWith(relativePath ?? string.Empty, StringComparison.OrdinalIgnoreCase)).ToList())
-            {
-                var error = Communicator.Put(path, Path.Combine(RootDir, path)).Error;
-                if (error != null) return error;
-                added.Remove(path);
-            }
-            return null;
-        });
+        /// <summary>Sends the local file (or folder) at relativePath to the same path in the store.</summary>
+        public bool Commit(string relativePath) => Run(() => Communicator.Put(relativePath, Path.Combine(RootDir, relativePath)).Error);
 
         /// <summary>Deletes the file at relativePath in the store, in the name of Login.</summary>
         public bool RemoveFile_server(string relativePath) => Run(() => Communicator.Delete(relativePath, Login).Error);

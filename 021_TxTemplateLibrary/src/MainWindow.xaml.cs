@@ -27,7 +27,7 @@ namespace TxTemplateLibrary
         /// <summary>Initializes a new instance of the <see cref="MainWindow" /> class.</summary>
         public MainWindow()
         {
-            this.HideIcon();
+            this.HideIconTrue();
             InitializeComponent();
         }
 

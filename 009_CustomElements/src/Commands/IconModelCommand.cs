@@ -13,5 +13,13 @@ namespace CustomElements.Commands
             get => GetValue(IconProperty);
             set => SetValue(IconProperty, value);
         }
+
+        /// <summary>Whether a view shows the command's control at all (bound to its Visibility).</summary>
+        public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.Register("IsVisible", typeof(bool), typeof(IconModelCommand), new PropertyMetadata(true));
+        public bool IsVisible
+        {
+            get => (bool)GetValue(IsVisibleProperty);
+            set => SetValue(IsVisibleProperty, value);
+        }
     }
 }

@@ -48,7 +48,7 @@ namespace Exercises.Uo.Dialogs
 			}
 			catch (Exception exc)
 			{
-				CommonData.ErrorMessage(exc, CommonData.ExceptionReport.None);
+				CommonData.ErrorMessage(exc);
 			}
 		}
 

@@ -13,7 +13,8 @@ namespace Exercises.Uo.Models
 	{
         public enum SystemOperations
         {
-	        Settings
+	        Settings,
+	        Profile
 		}
 
         public ModelCommand RefreshCommand { get; } = new ModelCommand();

@@ -7,13 +7,12 @@ namespace Exercises.Uo.Resources
     using System.Data.SqlClient;
     using System.Data.Entity;
     using global::Veldenia.Models;
+    using Client = global::Client;
     using Uo.ViewModels;
     using Client.Base.Models;
     using Client.Base.Resources;
-    using BaseCommunications.Logger;
     using Uo.Dialogs;
     using WPFCustomMessageBox;
-    using Client.Base.Communications;
     using UniversalInfrastructure.Communication.ExercisesProcess;
     using BaseCommunications.TCP.AbstractLayer;
     using System.Threading.Tasks;
@@ -21,7 +20,6 @@ namespace Exercises.Uo.Resources
     using System.Globalization;
     using System.Configuration;
     using System.Text.RegularExpressions;
-    using System.Linq.Dynamic;
     using PhysioTec.Lib.Model;
     using Exercises.Uo.Models;
     using DocumentLauncher;
@@ -191,7 +189,7 @@ namespace Exercises.Uo.Resources
                 // line, each quoted by QuoteArgument. The two trailing words are passed unquoted.
                 var EBparameters = " " + QuoteArgument(Client.Base.Resources.CommonData.UserLogin) + " " + QuoteArgument(Client.Base.Resources.CommonData.UserPassword) + " " +
                                             QuoteArgument(Client.Base.Resources.CommonData.SelectedDbDescription.ServerName) + " " +
-                                            QuoteArgument(Client.Base.Resources.CommonData.SelectedDbDescription.DatabaseName) + " " + "ShowMailSettings" + " " + "EMail";
+                                            QuoteArgument(Client.Base.Resources.CommonData.SelectedDbDescription.DatabaseName) + " " + "ShowMailSettings" + " " + "Email";
                 var runEBroadcast = false;
                 // Results other than NotConfigured and FailedToSet show no prompt and just return.
                 if (emSettingsCheckResult == (int)EMSettingsCheckResult.NotConfigured)

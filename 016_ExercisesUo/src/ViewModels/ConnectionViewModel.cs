@@ -10,7 +10,6 @@ using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
 using Veldenia.Models;
 using Exercises.Uo.Models;
-using EntityFramework.Extensions;
 using UniversalCommunications.Notifications;
 
 namespace Exercises.Uo.ViewModels
@@ -47,7 +46,7 @@ namespace Exercises.Uo.ViewModels
         /// Built once for the whole view model; every save sends it so that other listeners on
         /// NotificationObjectId can refresh.
         /// </summary>
-        private NotificationCommand ModifyCommand { get; } = new NotificationCommand(ModifierId, NotificationObjectId, Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.Change);
+        private NotificationCommand ModifyCommand { get; } = new NotificationCommand(ModifierId, NotificationObjectId, Environment.MachineName, CommonData.User.UserName, CommonData.AppId, NotificationCommand.Actions.notify);
 
         public static readonly DependencyProperty EntityProperty = DependencyProperty.Register("Entity", typeof(string), typeof(ConnectionViewModel), null);
 
@@ -74,7 +73,7 @@ namespace Exercises.Uo.ViewModels
 
         private void ConfigureSettingsCommand_Executed(object sender, DoWorkEventArgs e)
         {
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
         }
         protected override void EditCommand_Execute(object sender, DoWorkEventArgs e) => OnEdit(e.Argument);
 
@@ -111,7 +110,7 @@ namespace Exercises.Uo.ViewModels
 
         protected override void OnDiscard(object commandParameter)
         {
-            State = ViewModelState.Normal;
+            State = ViewModelState.idle;
             TableOfContentViewModelManager?.RefreshLists();
         }
 
@@ -137,7 +136,7 @@ namespace Exercises.Uo.ViewModels
                 if (business != null) ClmId = business.CANO;
             }
 
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, EditTemplate);
         }
 
@@ -225,7 +224,7 @@ namespace Exercises.Uo.ViewModels
             // SaveChanges in the trial page does not do.
             DbContext.SaveChanges(ModificationListener, ModifyCommand);
 
-            State = ViewModelState.Normal;
+            State = ViewModelState.idle;
             TableOfContentViewModelManager?.RefreshLists();
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
         }

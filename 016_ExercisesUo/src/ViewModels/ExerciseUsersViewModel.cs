@@ -127,7 +127,7 @@ namespace Exercises.Uo.ViewModels
                 // Candidates for adding are active users with no exercise role yet, excluding
                 // admin names; the ToLower comparison assumes AdminUserNames holds lower-case
                 // names.
-                var list = DbContext.Users.Where(user => user.EXRCUserRoleId == null && user.Status == (int)Extensions.UserStatuses.Active
+                var list = DbContext.Users.Where(user => user.EXRCUserRoleId == null && user.Status == (int)UserStatus.Valid
                                                          && Client.Base.Resources.CommonData.AdminUserNames.All(u => u != user.UserName.ToLower())).AsEnumerable().OrderBy(item => item.UserName).ToList();
                 // Role 4 is left out of the choices offered here.
                 var roleList = DbContext.EXRC_UserRole.Where(r => r.Id != 4).Select(item => new { Id = item.Id, Value = item.UserRole }).ToList();
@@ -275,7 +275,7 @@ namespace Exercises.Uo.ViewModels
 
         protected override void OnAdd(object commandParameter)
         {
-            State = TableOfContentsViewModel.ViewModelState.New;
+            State = TableOfContentsViewModel.ViewModelState.adding;
             DiscardCommand.Name = "Discard";
 
             RefreshUoUsers();
@@ -295,7 +295,7 @@ namespace Exercises.Uo.ViewModels
                 return;
             }
 
-            State = TableOfContentsViewModel.ViewModelState.Edit;
+            State = TableOfContentsViewModel.ViewModelState.editing;
             DiscardCommand.Name = "Discard changes";
 
             RefreshUoUsers();
@@ -334,7 +334,7 @@ namespace Exercises.Uo.ViewModels
 
         protected override void OnSave(object commandParameter, TableOfContentsViewModel.ViewModelState currentState)
         {
-            ValidationManager.ValidateAll(OwnerWindow.ValidationGroup);
+            ValidationManager.ValidateAll(((IValidationGroupContainer)OwnerWindow).ValidationGroup);
             if (!NoErrors)
             {
                 return;
@@ -342,7 +342,7 @@ namespace Exercises.Uo.ViewModels
 
             // In Edit state the form edits the tracked SelectedUser directly, so only a new entry
             // needs its values copied onto an entity.
-            if (currentState == TableOfContentsViewModel.ViewModelState.New)
+            if (currentState == TableOfContentsViewModel.ViewModelState.adding)
             {
                 // Looked up by UserName from the candidate list, which came from the same Users
                 // table.
@@ -361,7 +361,7 @@ namespace Exercises.Uo.ViewModels
         protected override void OnDiscard(object commandParameter)
         {
             Locker?.Unlock();
-            State = TableOfContentsViewModel.ViewModelState.Browse;
+            State = TableOfContentsViewModel.ViewModelState.idle;
             ModelTemplate = Resources.ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
         }
 
@@ -372,7 +372,7 @@ namespace Exercises.Uo.ViewModels
                 return;
             }
 
-            State = TableOfContentsViewModel.ViewModelState.Edit;
+            State = TableOfContentsViewModel.ViewModelState.editing;
             DiscardCommand.Name = "Discard";
 
             ModelTemplate = Resources.ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, "ExerciseCreateUserConectionTemplate");
@@ -417,7 +417,7 @@ namespace Exercises.Uo.ViewModels
                 SelectedUser.EXRCUserEmail = person.Email;
             }
 
-            State = TableOfContentsViewModel.ViewModelState.Edit;
+            State = TableOfContentsViewModel.ViewModelState.editing;
             DiscardCommand.Name = "Discard";
             ModelTemplate = Resources.ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, "CreateUserAccountTemplate");
         }
@@ -426,14 +426,14 @@ namespace Exercises.Uo.ViewModels
         {
             if (IsDocumentLocked()) { return; }
 
-            State = TableOfContentsViewModel.ViewModelState.Edit;
+            State = TableOfContentsViewModel.ViewModelState.editing;
             DiscardCommand.Name = "Discard changes";
             ModelTemplate = Resources.ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, "UpdateUserAccountTemplate");
         }
 
         private void OnChangeActiveUserAccountConnect(object commandParameter)
         {
-            State = TableOfContentsViewModel.ViewModelState.Edit;
+            State = TableOfContentsViewModel.ViewModelState.editing;
             ModelTemplate = Resources.ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ChangeAccountActivityTemplate);
         }
 
@@ -497,7 +497,7 @@ namespace Exercises.Uo.ViewModels
         }
         private async void SaveNewUserAccountCommand_Executed(object sender, DoWorkEventArgs e)
         {
-            ValidationManager.ValidateAll(OwnerWindow.ValidationGroup);
+            ValidationManager.ValidateAll(((IValidationGroupContainer)OwnerWindow).ValidationGroup);
             if (!NoErrors)
             {
                 return;
@@ -522,7 +522,7 @@ namespace Exercises.Uo.ViewModels
 
             if (p == null)
             {
-                var command = new ExerciseAddUserCommand(connData.EntityId, connData.ClmId, connData.PhysiotecApiType, CommonData.User.UserName, CommonData.SelectedDbDescription.ConnectionString, UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.None)
+                var command = new ExerciseAddUserCommand(connData.EntityId, connData.ClmId, connData.PhysiotecApiType, CommonData.User.UserName, CommonData.SelectedDbDescription.ConnectionString, UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.none)
                 {
                     UserId = userId,
                     FirstName = firstName,
@@ -540,7 +540,7 @@ namespace Exercises.Uo.ViewModels
             }
             else
             {
-                var command = new ExerciseModifyUserCommand(connData.EntityId, connData.ClmId, connData.PhysiotecApiType, CommonData.User.UserName, CommonData.SelectedDbDescription.ConnectionString, UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.None)
+                var command = new ExerciseModifyUserCommand(connData.EntityId, connData.ClmId, connData.PhysiotecApiType, CommonData.User.UserName, CommonData.SelectedDbDescription.ConnectionString, UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.none)
                 {
                     UserId = userId,
                     FirstName = firstName,
@@ -555,7 +555,7 @@ namespace Exercises.Uo.ViewModels
                 }
             }
 
-            State = TableOfContentsViewModel.ViewModelState.Browse;
+            State = TableOfContentsViewModel.ViewModelState.idle;
 
             // A local save failure is shown, but the view still returns to browse and the lock is
             // released.
@@ -589,7 +589,7 @@ namespace Exercises.Uo.ViewModels
 
         private async void SaveUpdateUserAccountCommand_Executed(object sender, DoWorkEventArgs e)
         {
-            ValidationManager.ValidateAll(OwnerWindow.ValidationGroup);
+            ValidationManager.ValidateAll(((IValidationGroupContainer)OwnerWindow).ValidationGroup);
             if (!NoErrors)
             {
                 return;
@@ -604,7 +604,7 @@ namespace Exercises.Uo.ViewModels
             var email = SelectedUser.EXRCUserEmail;
             var language = CommonData.Language2Locale(SelectedUser.EXRCUserLanguage);
 
-            var command = new ExerciseModifyUserCommand(connData.EntityId, connData.ClmId, connData.PhysiotecApiType,CommonData.User.UserName, CommonData.SelectedDbDescription.ConnectionString, UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.None)
+            var command = new ExerciseModifyUserCommand(connData.EntityId, connData.ClmId, connData.PhysiotecApiType,CommonData.User.UserName, CommonData.SelectedDbDescription.ConnectionString, UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.none)
             {
                 UserId = userId,
                 FirstName = firstName,
@@ -619,7 +619,7 @@ namespace Exercises.Uo.ViewModels
                 return;
             }
 
-            State = TableOfContentsViewModel.ViewModelState.Browse;
+            State = TableOfContentsViewModel.ViewModelState.idle;
 
             DbContext.SaveChanges(ModificationListener);
             Notify();
@@ -651,11 +651,11 @@ namespace Exercises.Uo.ViewModels
                 return;
             }
 
-            State = TableOfContentsViewModel.ViewModelState.Edit;
+            State = TableOfContentsViewModel.ViewModelState.editing;
 
             var userId = SelectedUser.EXRCUserId;
 
-            var command = new ExerciseChangeActivityUserCommand(connData.EntityId, connData.ClmId, connData.PhysiotecApiType,CommonData.User.UserName, CommonData.SelectedDbDescription.ConnectionString, UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.None)
+            var command = new ExerciseChangeActivityUserCommand(connData.EntityId, connData.ClmId, connData.PhysiotecApiType,CommonData.User.UserName, CommonData.SelectedDbDescription.ConnectionString, UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.none)
             {
                 UserId = userId,
                 ActivityNew = !isActive
@@ -669,7 +669,7 @@ namespace Exercises.Uo.ViewModels
             // The local flag is flipped only after the remote change succeeds; on failure it keeps
             // its old value.
             SelectedUser.EXRCIsActive = !isActive;
-            State = TableOfContentsViewModel.ViewModelState.Browse;
+            State = TableOfContentsViewModel.ViewModelState.idle;
 
             DbContext.SaveChanges(ModificationListener);
             Notify();

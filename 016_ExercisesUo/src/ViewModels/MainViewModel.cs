@@ -10,13 +10,11 @@ using Client.Base.Models;
 using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
 using CustomElements.Commands;
-using CustomElements.Dialogs;
 using Exercises.Uo.Dialogs;
 using Exercises.Uo.Models;
 using Exercises.Uo.Resources;
 using PhysioTec.Lib.Model;
 using UniversalInfrastructure.Communication.ExercisesProcess;
-using UniversalInfrastructure.ExternalResources;
 using Veldenia.Models;
 using Label = CustomElements.Commands.LabeledModelCommand;
 
@@ -48,7 +46,7 @@ namespace Exercises.Uo.ViewModels
         private bool IsProceedFurtherProcess()
         {
             if (!(CurrentViewModel is HyperlinkMenuViewModel menuVm)) return true;
-            if (menuVm.CurrentViewModel == null || menuVm.CurrentViewModel.State == TableOfContentsViewModel.ViewModelState.Idle) return true;
+            if (menuVm.CurrentViewModel == null || menuVm.CurrentViewModel.State == TableOfContentsViewModel.ViewModelState.idle) return true;
             return MessageBox.Show(DiscardChangesMessage, DiscardChangesHeader, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
         }
 
@@ -277,7 +275,7 @@ namespace Exercises.Uo.ViewModels
             // changes.
             if ((ExerciseCommandsModel.SystemOperations?)ServiceCommand.CurrentSystemCommand?.Label == ExerciseCommandsModel.SystemOperations.Profile)
             {
-                if (CurrentViewModel is HyperlinkMenuViewModel menuVm && menuVm.CurrentViewModel != null && menuVm.CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.Idle) return;
+                if (CurrentViewModel is HyperlinkMenuViewModel menuVm && menuVm.CurrentViewModel != null && menuVm.CurrentViewModel.State != TableOfContentsViewModel.ViewModelState.idle) return;
             }
 
             if (!IsProceedFurtherProcess())

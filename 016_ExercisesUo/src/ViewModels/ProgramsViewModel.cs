@@ -6,7 +6,6 @@ using System.Data.Entity;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Linq.Dynamic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -325,14 +324,14 @@ namespace Exercises.Uo.ViewModels
                     return;
 
                 GeneralLogCategory = GeneralLogInfrastructure.GeneralLogManager.LogCategories.Delete;
-                State = ViewModelState.Delete;
+                State = ViewModelState.busy;
 
                 OnRemove(e.Argument);
                 Locker?.Unlock();
             }
             catch (Exception ex)
             {
-                CommonData.ErrorMessage(ex, LogCategory);
+                CommonData.ErrorMessage(ex);
             }
         }
 
@@ -396,7 +395,7 @@ namespace Exercises.Uo.ViewModels
 
         protected override async void OnEdit(object commandParameter)
         {
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
             var vm = commandParameter as ExrcProgramVm;
             var selected = vm?.Backend;
             if (selected == null) return;

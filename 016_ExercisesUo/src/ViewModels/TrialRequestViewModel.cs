@@ -8,7 +8,6 @@ using Client.Base.ViewModels;
 using Client.Base.ViewModels.AbstractLayer;
 using Exercises.Uo.Resources;
 using Veldenia.Models;
-using EntityFramework.Extensions;
 using UniversalCommunications.Notifications;
 
 namespace Exercises.Uo.ViewModels
@@ -78,7 +77,7 @@ namespace Exercises.Uo.ViewModels
 
         protected override void OnDiscard(object commandParameter)
         {
-            State = ViewModelState.Normal;
+            State = ViewModelState.idle;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
         }
 
@@ -106,7 +105,7 @@ namespace Exercises.Uo.ViewModels
             }
             
 
-            State = ViewModelState.Edit;
+            State = ViewModelState.editing;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, EditTemplate);
         }
 
@@ -115,7 +114,7 @@ namespace Exercises.Uo.ViewModels
            // The fields are saved before sending, so the request is built from the stored values.
            DbContext.SaveChanges();
             CommonData.SendTrailRequest(DbContext);
-            State = ViewModelState.Normal;
+            State = ViewModelState.idle;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
 
         }

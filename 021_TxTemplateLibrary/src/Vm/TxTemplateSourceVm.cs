@@ -1,4 +1,3 @@
-using Client.Base.Models.ManagerModels;
 using FileTransfer;
 using System.Collections.Generic;
 using Veldenia.Models.AbstractLayer;

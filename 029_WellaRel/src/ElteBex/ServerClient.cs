@@ -1,22 +1,23 @@
 using System;
-using System.Windows.Forms;
 using System.Net.Sockets;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
-using WellaRel;
 using ElteBex.Api.Utils;
 using System.Runtime.CompilerServices;
-using WellaRel.Utils;
 using BaseCommunications.TCP.AbstractLayer;
 using UniversalInfrastructure.Communication;
 using UniversalInfrastructure.AbstractLayer;
 using UniversalInfrastructure.Communication.UpdateProcess;
-using UniversalInfrastructure.Communication.PMProcess;
 
 namespace ElteBex
 {
     public static class ServerClient
     {
+        /// <summary>
+        /// The service's UniversalTransport port.
+        /// </summary>
+        public static int Port { get; set; } = 48655;
+
         /// <summary>
         /// Asks the server for its release info. It returns null with a readable error on any
         /// failure, and never throws to the caller.
@@ -29,7 +30,7 @@ namespace ElteBex
             {
                 // The communicator returns the command object with its results filled in, so the
                 // local variable is replaced.
-                command = AbstractProcessCommunicator.SendCommandToUniversalTransport(command, serverMachineName);
+                command = AbstractProcessCommunicator.SendCommandToUniversalTransport(command, serverMachineName, Port);
 
                 // A channel error is copied into ExceptionMessage so that one field carries every
                 // failure.

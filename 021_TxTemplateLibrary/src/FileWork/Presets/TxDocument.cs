@@ -1,5 +1,6 @@
 using TxTemplateLibrary.FileWork.Model;
 using Veldenia.Models;
+using TxEditorPreset = TxTemplateLibrary.FileWork.Model.TxEditorPreset;
 
 namespace TxTemplateLibrary.FileWork.Presets
 {
