@@ -42,6 +42,23 @@ namespace Veldenia.Models.Tests
         }
 
         [Fact]
+        public void UsersAreKeyedByNameAndReachedFromTheirParameters()
+        {
+            using (var db = Open())
+            {
+                var sql = db.HCAIUserParameters.Where(p => p.IsAvailable).Select(p => new { p.User.StaffName, p.HCAIUserRole.UserRole }).ToString();
+                Assert.Contains("[dbo].[User]", sql);
+                Assert.Matches(@"\[Extent\d\]\.\[UserName\] = \[Extent\d\]\.\[UserName\]", sql);
+                Assert.Contains("[dbo].[HCAIUserParameter]", db.Users.Where(u => u.HCAIUserParameters.Any()).ToString());
+
+                // Users of one department are still two entities (027 attaches the users of its list).
+                db.Users.Attach(new User { UserName = "ann", DepID = 1 });
+                db.Users.Attach(new User { UserName = "bob", DepID = 1 });
+                Assert.Equal(2, db.Users.Local.Count);
+            }
+        }
+
+        [Fact]
         public void ConnectionHelpersReadTheBuiltString()
         {
             using (var db = Open())
