@@ -152,7 +152,7 @@ namespace eClaim
 
         /// <summary>
         /// Decides whether a navigation may go on. It is true when there is no menu, no inner view,
-        /// or the inner view is in Read state. Otherwise the user is asked whether to discard
+        /// or the inner view is in idle state. Otherwise the user is asked whether to discard
         /// changes, and only Yes gives true.
         /// </summary>
         private bool IsProceedFurtherProcess()

@@ -36,7 +36,7 @@ namespace FileTransfer
 
         public Host()
         {
-            _rootPath = ConfigurationHelper.GetString(RootPathConfigurationName) ?? DefaultFileTransferRootPath;
+            _rootPath = Path.GetFullPath(ConfigurationHelper.GetString(RootPathConfigurationName) ?? DefaultFileTransferRootPath);
             _port = ConfigurationHelper.GetInt(ServerPortConfigurationName) ?? DefaultServerPort;
             _containerUnitLifetime = ConfigurationHelper.GetInt(ContainerUnitLifetimeConfigurationName) ?? DefaultContainerUnitLifetime;
             _cacheFlushInterval = ConfigurationHelper.GetInt(CacheFlushIntervalConfigurationName) ?? DefaultCacheFlushInterval;

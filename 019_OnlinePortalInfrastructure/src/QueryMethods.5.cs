@@ -12,10 +12,10 @@ namespace OnlinePortalInfrastructure
         {
             var search = searchParam?.ToLower() ?? string.Empty;
             // Every client row is loaded into memory before filtering, so the text match runs in
-            // .NET, not in SQL. A search shorter than 3 characters matches every
+            // .NET, not in SQL. A search shorter than 3 characters matches every non-deleted
             // client.
             var clientIds = dbContext.Clients.ToArray()
-                .Where(c => search.Length < 3|| (!string.IsNullOrEmpty(c.Email)&&c.Email.ToLower().Contains(search))|| c.first_name.ToLower().Contains(search)|| c.last_name.ToLower().Contains(search)|| (c.MobilePhone ?? "").ToLower().Contains(search))
+                .Where(c => c.is_deleted == 0 && (search.Length < 3|| (!string.IsNullOrEmpty(c.Email)&&c.Email.ToLower().Contains(search))|| c.first_name.ToLower().Contains(search)|| c.last_name.ToLower().Contains(search)|| (c.MobilePhone ?? "").ToLower().Contains(search)))
                 .Select(c => (int)c.client_id).ToArray();
 
             // With no matching client, the schedule query is skipped and an empty array is

@@ -72,6 +72,7 @@ namespace Veldenia.Models
         public Nullable<System.DateTime> RegistrationDate { get; set; }
         public string HowDidYouHearAboutUs { get; set; }
         public string WhoWereYouReferredTo { get; set; }
+        public byte is_deleted { get; set; }
 
         public virtual ICollection<Client_Case> Client_Case { get; set; }
         public virtual ICollection<Schedule_Book> Schedule_Book { get; set; }

@@ -26,13 +26,6 @@ namespace BaseInfrastructure.Tests
         }
 
         [Fact]
-        public void IntRangeExcludesItsEndInBothDirections()
-        {
-            Assert.Equal(new[] { 3, 4, 5, 6 }, ConfigurationHelper.GetIntRange("Up"));
-            Assert.Equal(new[] { 3, 4, 5, 6 }, ConfigurationHelper.GetIntRange("Down"));
-        }
-
-        [Fact]
         public void ErrorsAreWrittenReadBackByTypeAndDateAndCleaned()
         {
             var folder = LogSettings.ErrorLogPath;

@@ -31,7 +31,6 @@ namespace Pelterel.HcaiPms.Client.Tests
             Assert.Equal(HcaiQueue.AdjusterResponse, HcaiStatus.DeemedApproved.GetQueue());
             Assert.Equal(HcaiQueue.None, HcaiStatus.WithdrawGranted.GetQueue());
             Assert.Equal(HcaiQueue.None, HcaiStatus.Urgent.GetQueue());
-            Assert.Empty(HcaiQueue.Processing.GetStatuses());
         }
 
         [Fact]
@@ -39,10 +38,27 @@ namespace Pelterel.HcaiPms.Client.Tests
         {
             Assert.Equal("Adjudicated", HcaiQueue.AdjusterResponse.ToName());
             Assert.Equal("Ready To Submit", HcaiQueue.ReadyToSend.ToName());
-            Assert.Equal(string.Empty, HcaiQueue.Processing.ToName());
+            Assert.Equal(string.Empty, ((HcaiQueue)99).ToName());
             Assert.Equal(HcaiQueue.Draft, HcaiStatus.Created.GetQueue());
             Assert.Equal(HcaiQueue.Sf, HcaiStatus.InformationError.GetQueue());
             Assert.Equal(HcaiQueue.Delivered, HcaiStatus.Pending.GetQueue());
+        }
+
+        [Fact]
+        public void Each_status_falls_in_the_queues_the_module_acts_on()
+        {
+            // ChangeStatusDialog: the HCAI number for delivered and adjudicated forms, the lock for adjudicated ones.
+            Assert.Equal(HcaiQueue.AdjudicationStart, HcaiStatus.Pending.GetQueue());
+            Assert.Equal(HcaiQueue.Submitted, HcaiStatus.PartiallyApproved.GetQueue());
+            // HcaiTableLineVm: archive, overwrite reply and sync for adjudicated forms, sync for
+            // delivered ones, submit for compliant ones.
+            Assert.Equal(HcaiQueue.InvoicesToSubmit, HcaiStatus.NotApproved.GetQueue());
+            Assert.Equal(HcaiQueue.PendingInvoices, HcaiStatus.SuccessfullyDelivered.GetQueue());
+            Assert.Equal(HcaiQueue.InvoicesToSend, HcaiStatus.HcaiCompliant.GetQueue());
+            // Drafts: no forced status change, printed with the Rs templates; the module opens on Adjudicated.
+            Assert.Equal(HcaiQueue.Processing, HcaiStatus.Created.GetQueue());
+            Assert.Equal(HcaiQueue.Review, HcaiStatus.Draft.GetQueue());
+            Assert.Equal(HcaiQueue.Rp, HcaiStatus.DeemedApproved.GetQueue());
         }
 
         [Fact]

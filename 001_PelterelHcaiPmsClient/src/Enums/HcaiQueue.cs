@@ -21,15 +21,13 @@ namespace Pelterel.HcaiPms.Client.Enums
         Delivered = SuccessfullyDelivered,
         Sent = SuccessfullyDelivered,
         Adjudicator = AdjusterResponse,
-
-        // Queues that hold no status.
-        Submitted,
-        AdjudicationStart,
-        Processing,
-        InvoicesToSubmit,
-        InvoicesToSend,
-        PendingInvoices,
-        Rp,
-        Review
+        Submitted = AdjusterResponse,
+        AdjudicationStart = SuccessfullyDelivered,
+        Processing = Drafts,
+        InvoicesToSubmit = AdjusterResponse,
+        InvoicesToSend = ReadyToSubmit,
+        PendingInvoices = SuccessfullyDelivered,
+        Rp = AdjusterResponse,
+        Review = Drafts
     }
 }

@@ -84,7 +84,7 @@ namespace Pelterel.HcaiPms.Client.Enums
                     HcaiStatus.WithdrawGranted,
                 };
             }
-            // Reached for the queues that hold no status and for undefined values.
+            // Reached only for values that are not defined in HcaiQueue.
             return new HcaiStatus[0];
         }
     }

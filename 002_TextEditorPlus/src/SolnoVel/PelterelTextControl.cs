@@ -1443,7 +1443,7 @@ namespace SolnoVel
         #region Commands Execution
         private void RefreshParametersCommand_Executed(object sender, DoWorkEventArgs e)
         {
-            // When ShowAdditionalElements is on, the refresh runs only in template mode with
+            // When ShowAdditionalElements is on, the refresh runs only in Edit mode with
             // preview switched on.
             if (ShowAdditionalElements == true && (PreviewTemplate == false || EditMode != EditMode.Edit))
                 return;

@@ -67,9 +67,10 @@ namespace BaseInfrastructure.Configuration
             {
                 return null;
             }
-            // End is excluded: "3-7" gives 3,4,5,6; "7-3" gives the same range.
+            // End is excluded: "3-7" gives 3,4,5,6. With end below start it still counts up from
+            // start: "7-3" gives 7,8,9,10.
             Int32 count = Math.Abs(end - start);
-            return Enumerable.Range(Math.Min(start, end), count).ToArray();
+            return Enumerable.Range(start, count).ToArray();
         }
         // ReSharper restore UnusedMember.Global
         public static Boolean? GetBoolean(String configurationName)

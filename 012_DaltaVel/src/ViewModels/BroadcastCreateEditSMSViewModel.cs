@@ -36,7 +36,7 @@ namespace DaltaVel.ViewModels
             BodyMailMergeTagsData.Remove("Facility logo");
 
             // A null broadcast compares as false here, so a new broadcast is never treated as
-            // completed; statuses at or above Completed open the read-only summary.
+            // completed; statuses at or above Pending open the read-only summary.
             _isCompleted = CurrentBroadcast?.Status >= (byte)BroadcastStatus.Pending;
 
             if (_isCompleted)
@@ -167,7 +167,7 @@ namespace DaltaVel.ViewModels
 
         protected override void SaveBroadcast(byte status)
         {
-            // Saving as Suspended is the draft path, so it skips validation and the recipient
+            // Saving as Draft is the draft path, so it skips validation and the recipient
             // check; a draft can be stored with errors or with no recipients.
             if (status != (byte)BroadcastStatus.Draft)
             {
@@ -219,7 +219,7 @@ namespace DaltaVel.ViewModels
                 broadcast.Description = HeaderTitle;
             }
 
-            // TestFailed is scheduled to run once at the current time, while TestedOK runs once at
+            // Schedule runs once at the current time, while Pending runs once at
             // the chosen ScheduleStartDate.
             if (status == (byte)BroadcastStatus.Schedule)
             {

@@ -208,7 +208,7 @@ namespace DaltaVel.ViewModels
             if (selectedBroadcast == null)
                 return;
 
-            // Any status at or above Finished is treated as complete: no lock is taken, and the
+            // Any status at or above Done is treated as complete: no lock is taken, and the
             // window opens modally with a "Close" button.
             var isCompleted = selectedBroadcast.Status >= (int)BroadcastServiceLib.Model.BroadcastStatus.Done;
             var locker = isCompleted ? null : CreateLocker();

@@ -122,15 +122,15 @@ public class MailServerHttpApiViewModel : AbstractSettingsViewModel
 
     protected override void OnDiscard(object commandParameter)
     {
-        State = ViewModelState.editing;
+        State = ViewModelState.idle;
         ViewTemplate = HttpViewTemplate;
         TableOfContentViewModelManager?.RefreshLists();
     }
 
     protected override void OnEdit(object commandParameter)
     {
-        // Editing switches to the New state and the edit template; discarding and saving return to
-        // the Edit state with the read-only template.
+        // Editing switches to the adding state and the edit template; discarding and saving return to
+        // the idle state with the read-only template.
         State = ViewModelState.adding;
         ViewTemplate = HttpEditViewTemplate;
         ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
@@ -193,7 +193,7 @@ public class MailServerHttpApiViewModel : AbstractSettingsViewModel
             mainViewModel.ServiceCommand.IsPostMark = false;
         }
 
-        State = ViewModelState.editing;
+        State = ViewModelState.idle;
         ViewTemplate = HttpViewTemplate;
         TableOfContentViewModelManager?.RefreshLists();
 

@@ -153,14 +153,14 @@ namespace eClaim.SpecialStart
             }
 
             // Status is derived from DocumentStatus and RepliedStatus. A zero DocumentStatus means
-            // Drafts, the list of unsent documents, whatever the reply. A non-zero
+            // SubmissionFailed if the reply was "Submission Failed", otherwise Drafts. A non-zero
             // DocumentStatus means Submitted or Void by reply text, and Adjudicated for any other
             // text.
             EClaimCommandsModel.InvoiceStatus invoiceStatus = EClaimCommandsModel.InvoiceStatus.Adjudicated;
             if (invoiceHeader.DocumentStatus == 0)
             { 
                 invoiceStatus = invoiceHeader.RepliedStatus == "Submission Failed"
-                                    ? EClaimCommandsModel.InvoiceStatus.Drafts
+                                    ? EClaimCommandsModel.InvoiceStatus.SubmissionFailed
                                     : EClaimCommandsModel.InvoiceStatus.Drafts;
 
             }

@@ -626,7 +626,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             // The state is switched for the length of the submit and always restored in finally,
             // including on the early return when the save fails.
             var currentState = State;
-            State = TableOfContentsViewModel.ViewModelState.idle;
+            State = TableOfContentsViewModel.ViewModelState.busy;
 
             try
             {
@@ -723,7 +723,7 @@ namespace eClaim.ViewModels.EClaimInvoices
         protected override void SaveCommandHandler(object sender, DoWorkEventArgs e)
         {
             var currentState = State;
-            State = TableOfContentsViewModel.ViewModelState.idle;
+            State = TableOfContentsViewModel.ViewModelState.busy;
             try
             {
                 var status = SavePredeterminationToDb();
