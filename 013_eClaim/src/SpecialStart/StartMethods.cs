@@ -153,7 +153,7 @@ namespace eClaim.SpecialStart
             }
 
             // Status is derived from DocumentStatus and RepliedStatus. A zero DocumentStatus means
-            // SubmissionFailed if the reply was "Submission Failed", otherwise Drafts. A non-zero
+            // Draft if the reply was "Submission Failed", otherwise Approved. A non-zero
             // DocumentStatus means Submitted or Void by reply text, and Adjudicated for any other
             // text.
             EClaimCommandsModel.InvoiceStatus invoiceStatus = EClaimCommandsModel.InvoiceStatus.Adjudicated;
