@@ -4,11 +4,13 @@ using System.Threading;
 using BaseCommunications.TCP.AbstractLayer;
 using BroadcastServiceLib.Agents;
 using BroadcastServiceLib.POCO;
+using MailerSmtp;
 using UniversalCommunications.UniversalTransport;
 using UniversalInfrastructure;
 using UniversalInfrastructure.AbstractLayer;
 using UniversalInfrastructure.Communication;
 using UniversalInfrastructure.Communication.EBroadcastProcess;
+using UniversalInfrastructure.ConfigurationModel;
 using Veldenia.Communications;
 
 namespace BroadcastServiceLib
@@ -31,6 +33,12 @@ namespace BroadcastServiceLib
         public override void Start(Checkpoint checkpoint, int checkpointInterval)
         {
             base.Start(checkpoint, checkpointInterval);
+            // The outside services' addresses from the service's settings (MailChimpService keeps its URL for all instances).
+            var config = ServerConfiguration.CurrConfig;
+            if (!string.IsNullOrEmpty(config.MailChimpServerUrl))
+                new MailChimpService(config.MailChimpServerUrl);
+            if (!string.IsNullOrEmpty(config.PostMarkApiUrl))
+                PostMarkHelper.ApiUrl = config.PostMarkApiUrl;
             _distributor.Start();
             BroadcastServiceAgent.SetPelterelLocalMachine(ServiceManager.PelterelLocalMachine);
             _agentThread = new Thread(BroadcastServiceAgent.Start) { IsBackground = true, Name = Name };

@@ -582,6 +582,23 @@ namespace UniversalInfrastructure.ConfigurationModel
             get { return GetPropertyValue<string>(() => PostMarkAccountToken); }
         }
 
+        /// <summary>
+        /// The MailChimp API root ({0} takes the key's data centre) and the PostMark API URL; empty keeps the services' own.
+        /// </summary>
+        [ConfigurationProperty]
+        [DefaultValue("")]
+        public string MailChimpServerUrl
+        {
+            get { return GetPropertyValue<string>(() => MailChimpServerUrl); }
+        }
+
+        [ConfigurationProperty]
+        [DefaultValue("")]
+        public string PostMarkApiUrl
+        {
+            get { return GetPropertyValue<string>(() => PostMarkApiUrl); }
+        }
+
         [ConfigurationProperty]
         [DefaultValue("")]
         public string BackupEmailHost
