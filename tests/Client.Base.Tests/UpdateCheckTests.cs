@@ -1,64 +1,57 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Xml.Linq;
-using BaseCommunications.TCP.AbstractLayer;
 using Client.Base.ElteBex;
 using ElteBex;
 using ElteBex.Api;
 using ElteBex.Model;
 using ElteBex.Xml;
-using UniversalCommunications.UniversalTransport;
-using UniversalInfrastructure.AbstractLayer;
-using UniversalInfrastructure.Communication.UpdateProcess;
+using Tests.Shared;
 using Xunit;
 
 namespace Client.Base.Tests
 {
     /// <summary>
-    /// Stands in for the service's update process: answers the version request with a set version.
+    /// The service as its Program starts it, its update process reading the server's release from ServerRelease/Install.xml.
     /// </summary>
-    internal class VersionDistributor : AbstractDataDistributor
+    public sealed class UpdateService : IDisposable
     {
-        public static Version ServerVersion = new Version(1, 0, 0, 0);
+        public const string ReleaseFile = "ServerRelease/Install.xml";
+        private readonly RunningService _service = new RunningService(("ReleaseFilePath", ReleaseFile));
 
-        public VersionDistributor(IUniversalTransportManager manager) : base(manager, "Update process is stopped")
-        {
-            var descriptor = typeof(UpdaterGetVersionCommand).FullName;
-            AliveDataDistributorItems = new[] { new DataDistributorItem(descriptor, Answer) };
-            UnaliveDataDistributorItems = new[] { new DataDistributorItem(descriptor, UnAliveCommonHandler) };
-        }
+        public UpdateService() => _service.WaitForRunning("Update");
 
-        private TransferResponseCommand Answer(TransferCommand command)
-        {
-            var request = AbstractProcessCommunicator.CommandFromByteArray<UpdaterGetVersionCommand>(command.Data);
-            request.ReleaseInfo = new ReleaseShortInfo { UoSuiteVersion = ServerVersion, ReleaseDate = new DateTime(2024, 5, 3) };
-            return new TransferResponseCommand(command.ChannelId, command.Descriptor, ChannelBehavior.transmitAndClose, AbstractProcessCommunicator.CommandToByteArray(request));
-        }
+        public void Dispose() => _service.Dispose();
     }
 
+    [CollectionDefinition("Service")]
+    public class ServiceCollection : ICollectionFixture<UpdateService> { }
+
+    [Collection("Service")]
     public class UpdateCheckTests : IDisposable
     {
-        private const int Port = 41600;
-        private readonly Host _host = new Host(Port, Enumerable.Range(41601, 10).ToArray(), false);
-        // The installed release file at its fixed place (relative to the working folder on this OS).
+        // The installed release files: the workstation's at its fixed place (relative to the working folder on this OS),
+        // the server's where the service's setting points.
         private readonly string _setupFile = Path.GetFullPath(Constants.UoInstallXmlSetupFileFilePath);
+        private readonly string _serverFile = Path.GetFullPath(UpdateService.ReleaseFile);
 
         public UpdateCheckTests()
         {
-            _host.Start();
-            new VersionDistributor(_host).Start();
-            ServerClient.Port = Port;
-            Directory.CreateDirectory(Path.GetDirectoryName(_setupFile));
+            WriteRelease(_setupFile, new Version(1, 2, 0, 10));
+        }
+
+        private static void WriteRelease(string file, Version version)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
             var root = new XElement("root");
-            XmlWritingService.WriteProperties(new ReleaseInfo { AppVersion = new Version(1, 2, 0, 10), EdtVersion = new Version(1, 0), ReleaseDate = new DateTime(2024, 1, 2) }, root);
-            XmlWritingService.SaveXml2File(root, _setupFile);
+            XmlWritingService.WriteProperties(new ReleaseInfo { AppVersion = version, EdtVersion = new Version(1, 0), ReleaseDate = new DateTime(2024, 5, 3) }, root);
+            XmlWritingService.SaveXml2File(root, file);
         }
 
         public void Dispose()
         {
-            _host.Stop();
             File.Delete(_setupFile);
+            File.Delete(_serverFile);
         }
 
         [Theory]
@@ -67,7 +60,7 @@ namespace Client.Base.Tests
         [InlineData("1.2.0.10", false, false)] // same version: nothing
         public void ServerVersionDecidesTheUpdate(string serverVersion, bool expectedUpdate, bool expectedForced)
         {
-            VersionDistributor.ServerVersion = Version.Parse(serverVersion);
+            WriteRelease(_serverFile, Version.Parse(serverVersion));
             var sqlServer = "127.0.0.1\\SQLEXPRESS";
 
             var updated = UpdateChecker.CheckNewVersion(ref sqlServer, out var target, out var forcibly);
@@ -77,8 +70,18 @@ namespace Client.Base.Tests
             if (expectedUpdate)
             {
                 Assert.Equal(serverVersion, target.AppVersion.ToString());
+                Assert.Equal(new DateTime(2024, 5, 3), target.ReleaseDate);
                 Assert.Equal("127.0.0.1", target.ServerMachineName);
             }
+        }
+
+        [Fact]
+        public void NoReleaseOnTheServerIsReported()
+        {
+            var info = ServerClient.GetVersion("127.0.0.1", out var error);
+
+            Assert.Null(info);
+            Assert.Equal("UO server version cannot be detected.", error);
         }
     }
 }

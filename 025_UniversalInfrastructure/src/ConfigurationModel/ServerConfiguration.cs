@@ -236,6 +236,16 @@ namespace UniversalInfrastructure.ConfigurationModel
             get { return GetPropertyValue<string>(() => TelusApiConfigPath); }
         }
 
+        /// <summary>
+        /// The installed release's Install.xml that the update process reports; null reads the install folder's.
+        /// </summary>
+        [ConfigurationProperty]
+        [DefaultValue(null)]
+        public string ReleaseFilePath
+        {
+            get { return GetPropertyValue<string>(() => ReleaseFilePath); }
+        }
+
 		/// <summary>
 		/// These identifier defaults are in dotted OID form, made of numeric arcs separated by
 		/// dots. Replacements should keep that form.

@@ -23,11 +23,11 @@ namespace ElteBex.Api.Model
         public DateTime FileDate { get; private set; } = DateTime.MinValue;
 
         // =====================================================================
-        public static ReleaseInfo Read()
-        {
-            var fileName = File.Exists(Constants.UoInstallXmlSetupFileFilePath) ? 
-                                Constants.UoInstallXmlSetupFileFilePath : Constants.UoInstallXmlSetupFileOldFilePath;
+        public static ReleaseInfo Read() => Read(File.Exists(Constants.UoInstallXmlSetupFileFilePath) ? 
+                                Constants.UoInstallXmlSetupFileFilePath : Constants.UoInstallXmlSetupFileOldFilePath);
 
+        public static ReleaseInfo Read(string fileName)
+        {
             var ri = new ReleaseInfo();
 
             if (!File.Exists(fileName))
