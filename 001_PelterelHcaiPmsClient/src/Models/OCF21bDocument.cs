@@ -11,10 +11,10 @@ namespace Pelterel.HcaiPms.Client.Models
     public class OCF21bDocument : DocumentBase
     {
         /// <summary>
-        /// This property has only a getter and is never assigned, so it is always null, unlike the
-        /// settable property in OCF21cDocument.
+        /// Document number of the approved plan this invoice refers to, settable like the
+        /// property in OCF21cDocument.
         /// </summary>
-        public string HCAI_Plan_Document_Number { get; }
+        public string HCAI_Plan_Document_Number { get; set; }
 
         /// <summary>
         /// Information about the invoice and services rendered
