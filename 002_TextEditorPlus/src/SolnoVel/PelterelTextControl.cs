@@ -49,6 +49,7 @@ namespace SolnoVel
         private IEnumerable<RM_Fields> clientCaseFields;
         private IEnumerable<RM_Fields> businessCenterFields;
         private Popup waitingPopup;
+        private TxTextControlStandard initializedTextControlStandart;
         #endregion
 
         #region Dependency Properties
@@ -1137,6 +1138,9 @@ namespace SolnoVel
         #region Events Handling
         private void InnerTextControlStandart_Loaded(object sender, RoutedEventArgs e)
         {
+            if (initializedTextControlStandart == InnerTextControlStandart)
+                return;
+            initializedTextControlStandart = InnerTextControlStandart;
             InnerTextControlStandart.HandlingController.TextControlEvents.TextContextMenuOpeningExternalAction =
                 (menuSender, MenuE) =>
                 {
@@ -1344,6 +1348,7 @@ namespace SolnoVel
 
         private void InnerTextControl_Loaded(object sender, RoutedEventArgs e)
         {
+            InnerTextControl.Loaded -= InnerTextControl_Loaded;
             // Save and Save As both also write the side file of definitions, unless the
             // definitions are managed externally.
             InnerTextControlStandart.CommandSet.AddCommandHandler(TxTextControlActions.saveFile, new DoWorkEventHandler(InnerTextControl_SaveFile));
@@ -1594,10 +1599,17 @@ namespace SolnoVel
 
                 return count;
             });
-            t.Start();
+            t.Start(TaskScheduler.FromCurrentSynchronizationContext());
 
-            int removedCount = await t;
-            DisplayWaitngPopup(false);
+            int removedCount;
+            try
+            {
+                removedCount = await t;
+            }
+            finally
+            {
+                DisplayWaitngPopup(false);
+            }
             // The document is marked dirty only when something was actually removed.
             if (removedCount > 0)
                 InnerTextControlStandart.HandlingController.FileHandler.IsDocumentDirty = true;
@@ -1626,10 +1638,17 @@ namespace SolnoVel
 
                 return count;
             });
-            t.Start();
+            t.Start(TaskScheduler.FromCurrentSynchronizationContext());
 
-            int removedCount = await t;
-            DisplayWaitngPopup(false);
+            int removedCount;
+            try
+            {
+                removedCount = await t;
+            }
+            finally
+            {
+                DisplayWaitngPopup(false);
+            }
             if (removedCount > 0)
                 InnerTextControlStandart.HandlingController.FileHandler.IsDocumentDirty = true;
         }
