@@ -213,7 +213,7 @@ namespace TextEditorPlus
         {
             if(!string.IsNullOrEmpty(queryText))
             {
-                return queryText.Split(ParameterSeparators, StringSplitOptions.RemoveEmptyEntries).Where(item => item.StartsWith("@")).ToList();
+                return queryText.Split(ParameterSeparators.Concat(new char[] { ',', '(', ')', '\t', '\r', '\n' }).ToArray(), StringSplitOptions.RemoveEmptyEntries).Where(item => item.StartsWith("@")).ToList();
             }
             return null;
         }
