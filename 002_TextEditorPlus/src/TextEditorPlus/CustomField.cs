@@ -82,7 +82,7 @@ namespace TextEditorPlus
         {
             get
             {
-                return idCounter++;
+                return ++idCounter;
             }
         }
         #endregion
@@ -192,7 +192,7 @@ namespace TextEditorPlus
                     }
                     else
                     {
-                        return -1;
+                        return x.ID.CompareTo(y.ID);
                     }
                 }
             }
