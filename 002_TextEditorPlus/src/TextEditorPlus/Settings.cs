@@ -61,7 +61,7 @@ namespace TextEditorPlus
                         content = sr.ReadToEnd();
                     }
 
-                    var regex = new Regex(@"ServerName\s*=\s*(.+)", RegexOptions.IgnoreCase);
+                    var regex = new Regex(@"ServerName\s*=\s*([^\r\n]+)", RegexOptions.IgnoreCase);
                     var matches = regex.Matches(content);
                     if (matches.Count == 1)
                     {
