@@ -146,7 +146,7 @@ namespace TextEditorPlus
             IsChecked = !IsChecked;
             // Rewriting the text can lose the font, so Wingdings is applied again after each
             // toggle.
-            TextControlManager.InnerTextControl.Select(TextField.Start, TextField.Length - 1);
+            TextControlManager.InnerTextControl.Select(TextField.Start - 1, TextField.Length);
             TextControlManager.InnerTextControl.Selection.FontName = CheckBoxFontName;
             TextControlManager.InnerTextControl.Select(TextField.Start - 1, 0);
             SetPositionAfterField();
