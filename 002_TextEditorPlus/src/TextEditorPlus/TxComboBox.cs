@@ -145,9 +145,9 @@ namespace TextEditorPlus
             cloneBox.AttachEventHandlers();
             if (string.IsNullOrEmpty(QueryText))
             {
-                // Items is read from this instance, not the clone; a null Items here makes ToList
-                // throw.
-                cloneBox.SetItemsWithHeader(Items.ToList());
+                // Items is read from this instance, not the clone; a null Items here leaves the
+                // clone's items unset.
+                cloneBox.SetItemsWithHeader(Items?.ToList());
             }
             else
             {
@@ -367,7 +367,7 @@ namespace TextEditorPlus
 
         private void mTXControl_TextFieldChanged(object sender, TXTextControl.TextFieldEventArgs e)
         {
-            if (e.TextField.Text != "")
+            if (e.TextField.ID != ID || e.TextField.Text != "")
             {
                 return;
             }
