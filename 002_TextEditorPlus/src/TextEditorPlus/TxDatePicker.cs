@@ -116,17 +116,15 @@ namespace TextEditorPlus
             // any other key goes on to the picker unhandled and leaves the popup open.
             picker.PreviewKeyDown += (sender, e) =>
             {
-                string textFormat = string.IsNullOrEmpty(this.TextFormat) ? "d" : this.TextFormat;
-
                 DateTime tempDate;
 
                 switch (e.Key)
                 {
                     case Key.Return:
-                        // Return writes the text only, without going through Date, so the stored
-                        // date value is not updated here.
+                        // Return goes through Date, so the stored date value and the shown text are
+                        // both updated here.
                         if (DateTime.TryParse(datePicker.Text, out tempDate))
-                            TextField.Text = string.Format("{0:" + textFormat + "}", tempDate);
+                            Date = tempDate;
                         break;
 
                     case Key.Escape:
