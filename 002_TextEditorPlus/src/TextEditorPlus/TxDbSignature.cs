@@ -384,8 +384,9 @@ namespace TextEditorPlus
         /// <param name="e"></param>
         private void mTXControl_TextFieldChanged(object sender, TextFieldEventArgs e)
         {
-            // Clearing a field's text deletes the field itself; this fires for any text field in
-            // the control, not just this one.
+            // Clearing this field's text deletes the field itself; the event fires for any text
+            // field in the control, so other fields are ignored.
+            if (e.TextField.ID != this.ID) return;
             if (e.TextField.Text == "") this.TextControlManager.InnerTextControl.TextFields.Remove(e.TextField);
         }
 
