@@ -244,6 +244,7 @@ namespace TextEditorPlus
                 // fresh visit number.
                 OpenAsNew = true;
                 doOpen = Open(textControlManager, out error);
+                OpenAsNew = false;
                 DocumentProperties.TxDocId = 0;
                 DocumentProperties.TxVisitNo = string.Empty;
             }
@@ -759,6 +760,7 @@ namespace TextEditorPlus
                     // failure.
                     transaction.Rollback();
                     Common.ShowError(exception.Message);
+                    textControlManager.InnerTextControlStandart.HandlingController.FileHandler.IsDocumentDirty = true;
                     return false;
                 }
             }
@@ -933,7 +935,7 @@ namespace TextEditorPlus
                 using (var textControlManager = new TXTextControl.ServerTextControl())
                 {
                     textControlManager.Create();
-                    textControlManager.Load(filePath, TXTextControl.StreamType.InternalFormat);
+                    textControlManager.Load(filePath, TXTextControl.StreamType.InternalUnicodeFormat);
                     textControlManager.Save(Path.Combine(destinationPath, destinationFileName),
                         TXTextControl.StreamType.AdobePDF);
                 }
@@ -971,7 +973,7 @@ namespace TextEditorPlus
                 using (var textControlPrinter = new TXTextControl.ServerTextControl())
                 {
                     textControlPrinter.Create();
-                    textControlPrinter.Load(filePath, TXTextControl.StreamType.InternalFormat);
+                    textControlPrinter.Load(filePath, TXTextControl.StreamType.InternalUnicodeFormat);
                     textControlPrinter.Print(printer);
                 }
             }
