@@ -286,8 +286,8 @@ namespace TextEditorPlus
 
         void mTXControl_TextFieldChanged(object sender, TextFieldEventArgs e)
         {
-            // A field whose text is erased is removed from the document entirely.
-            if (e.TextField.Text == "")
+            // This selector's field is removed from the document entirely when its text is erased.
+            if (e.TextField.ID == ID && e.TextField.Text == "")
                 TextControlManager.InnerTextControl.TextFields.Remove(e.TextField);
         }
 
