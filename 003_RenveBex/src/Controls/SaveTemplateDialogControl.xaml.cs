@@ -239,6 +239,8 @@ namespace RenveBex.Controls
 
                 document.TemplateProperties.TxPresetName = name;
                 document.TemplateProperties.TxDescription = this.Description;
+                if (SelectedCategory != null)
+                    document.TemplateProperties.PresetListId = Convert.ToInt32(SelectedCategory.PresetListID);
             }
             else
             {
