@@ -217,6 +217,8 @@ namespace RenveBex.Dialogs
 
                 this._document.TemplateProperties.TxPresetName = name;
                 this._document.TemplateProperties.TxDescription = this.Description;
+                if (this.SelectedCategory != null)
+                    this._document.TemplateProperties.PresetListId = Convert.ToInt32(this.SelectedCategory.PresetListID);
             }
             else
             {
