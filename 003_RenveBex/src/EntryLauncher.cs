@@ -191,7 +191,8 @@ namespace RenveBex
                     // non-numeric preset id stays 0 and means a new template.
                     if (fileProperties[0].ToLower() == "presetmanager")
                     {
-                        int.TryParse(fileProperties[2], out presetId);
+                        if (fileProperties.Length > 2)
+                            int.TryParse(fileProperties[2], out presetId);
                         document.TemplateProperties.TxPresetId = presetId;
 
                         if (presetId == 0)
