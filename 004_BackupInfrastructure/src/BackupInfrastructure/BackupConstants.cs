@@ -118,7 +118,7 @@ namespace BackupInfrastructure
         public static List<LiteFileInfo> DirectoryFiles(string sourceDirectory, SearchOption searchOption= SearchOption.AllDirectories)
         {
             var di = new DirectoryInfo(sourceDirectory);
-            var indexOfEntry = di.Parent?.FullName.Length + 1 ?? 0;
+            var indexOfEntry = di.Parent?.FullName.TrimEnd(Path.DirectorySeparatorChar).Length + 1 ?? 0;
 
             var fileVersions = di.GetFiles("*", searchOption);
             var res = fileVersions.Select(fileInfo => new LiteFileInfo
