@@ -82,7 +82,7 @@ namespace BroadcastServiceLib.Agents
             // broadcast pass.
             ServiceProcess.SleepWithTimestamp(30000, 1000);
 
-            _isRunning = ServiceProcess.IsActive;
+            _isRunning = _isRunning && ServiceProcess.IsActive;
 
             while (_isRunning)
             {
