@@ -305,7 +305,19 @@ namespace BroadcastServiceLib.Agents
                         }
                         // A non-zero result means the appointment check has already removed or
                         // closed the entry. It counts as handled, so progress is still reported.
-                        int appRemains = AppointmentCheck(dbContext, entry, locEntry);
+                        int appRemains;
+                        try
+                        {
+                            appRemains = AppointmentCheck(dbContext, entry, locEntry);
+                        }
+                        catch (Exception ex)
+                        {
+                            locEntry.ProcessingError = ex.Message;
+                            locEntry.ProcessedOn = DateTime.Now;
+                            dbContext.SaveChanges();
+                            tryCount++;
+                            continue;
+                        }
                         tryCount += appRemains;
                         if (appRemains > 0) continue;
 
@@ -561,7 +573,19 @@ namespace BroadcastServiceLib.Agents
                             }
                         }
 
-                        int appRemains = AppointmentCheck(dbContext, entry, locEntry);
+                        int appRemains;
+                        try
+                        {
+                            appRemains = AppointmentCheck(dbContext, entry, locEntry);
+                        }
+                        catch (Exception ex)
+                        {
+                            locEntry.ProcessingError = ex.Message;
+                            locEntry.ProcessedOn = DateTime.Now;
+                            dbContext.SaveChanges();
+                            skippedCount++;
+                            continue;
+                        }
                         skippedCount += appRemains;
                         if (appRemains > 0) continue;
 
