@@ -39,11 +39,17 @@ namespace BroadcastServiceLib.Agents
             {
                 // Also guards against duplicate names in the list, which is not de-duplicated
                 // here.
-                if (!DbLastErrors.ContainsKey(d))
+                bool added;
+                // The key is added before the database work, so a failed seeding is not
+                // retried by a later instance in this process.
+                lock (LocErrors)
                 {
-                    // The key is added before the database work, so a failed seeding is not
-                    // retried by a later instance in this process.
-                    DbLastErrors.Add(d, string.Empty);
+                    added = !DbLastErrors.ContainsKey(d);
+                    if (added)
+                        DbLastErrors.Add(d, string.Empty);
+                }
+                if (added)
+                {
                     try
                     {
                         using (var db = UniversalCPR.Open(_serverName, d))
@@ -143,17 +149,26 @@ namespace BroadcastServiceLib.Agents
                         proc.LoadNotifications();
                         // A success clears the stored error so the same error message is reported
                         // again if it comes back later.
-                        if (!string.IsNullOrEmpty(DbLastErrors[dbName]))
+                        lock (LocErrors)
                         {
-                            DbLastErrors[dbName] = string.Empty;
+                            if (!string.IsNullOrEmpty(DbLastErrors[dbName]))
+                            {
+                                DbLastErrors[dbName] = string.Empty;
+                            }
                         }
                     }
                     catch (Exception ex)
                     {
                         var error = ex.Message;
-                        if (DbLastErrors[dbName] != error)
+                        bool changed;
+                        lock (LocErrors)
                         {
-                            DbLastErrors[dbName] = error;
+                            changed = DbLastErrors[dbName] != error;
+                            if (changed)
+                                DbLastErrors[dbName] = error;
+                        }
+                        if (changed)
+                        {
                             BroadcastServiceAgent.ServiceProcess.RegisterException(ex, ServiceCommand.Actions.Restart);
                             Log?.Error("NotificationAgent[" + dbName + "] exception:" + Environment.NewLine, ex);
                         }
