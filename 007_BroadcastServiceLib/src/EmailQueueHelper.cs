@@ -43,7 +43,7 @@ namespace BroadcastServiceLib
                     // Only the first match is updated.
                     var broadCastRecipient = dbContext.EM_BroadcastRecipients.FirstOrDefault(item =>
                         item.BroadcastID == queue.RefID && (item.PatientID > (long?)0 && item.PatientID == queue.ClientID ||
-                                                            item.SendTo == queue.SendTo));
+                                                            (item.PatientID == null || item.PatientID <= (long?)0) && item.SendTo == queue.SendTo));
 
                     // Recipients whose queue item is not yet processed keep IsSuccess null, which
                     // keeps the broadcast in Processing. A null ProcessingError counts as success.
