@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using BroadcastServiceLib.Agents;
 using BroadcastServiceLib.ApiHelpers;
@@ -24,16 +25,25 @@ namespace BroadcastServiceLib.POCO
     /// </summary>
     public static class ApiMailer
     {
+        private static readonly SemaphoreSlim ApiKeyLock = new SemaphoreSlim(1, 1);
+
         public static async Task<(Account, AccountSendStatus)> GetAccountInfo(string apiKey)
         {
-            // Api.ApiKey is static, so calls running at once with different keys can overwrite
-            // each other's key.
-            Api.ApiKey = apiKey;
+            // Api.ApiKey is static, so calls that use it are serialised by ApiKeyLock.
+            await ApiKeyLock.WaitAsync();
+            try
+            {
+                Api.ApiKey = apiKey;
 
-            var account = await Api.Account.LoadInfoAsync();
-            var status = await Api.Account.GetAccountAbilityToSendEmailAsync();
+                var account = await Api.Account.LoadInfoAsync();
+                var status = await Api.Account.GetAccountAbilityToSendEmailAsync();
 
-            return (account, status);
+                return (account, status);
+            }
+            finally
+            {
+                ApiKeyLock.Release();
+            }
         }
 
         public static async Task<SendResult> SendViaElastic(string from, string apiKey, string subjectContent, string htmlBody, string recipientEmail, IEnumerable<AttachmentInfo> emailFiles)
@@ -50,6 +60,7 @@ namespace BroadcastServiceLib.POCO
                 return new SendResult() { Error = msg };
             }
 
+            await ApiKeyLock.WaitAsync();
             try
             {
                 Api.ApiKey = apiKey;
@@ -105,6 +116,10 @@ namespace BroadcastServiceLib.POCO
                 // Rethrows with the inner message joined on, dropping the original stack trace and
                 // exception type.
                 throw new Exception(ex.Message + (ex.InnerException != null ? " " + ex.InnerException.Message : ""));
+            }
+            finally
+            {
+                ApiKeyLock.Release();
             }
         }
 
