@@ -63,7 +63,7 @@ namespace BroadcastServiceLib.POCO
 
                             // Fixed to en-US currency, so a total of 1234.5 always renders as
                             // "$1,234.50" whatever the server culture.
-                            commonData.InvoiceTotal = invInfo.InvoiceTotal.Value.ToString("C", CultureInfo.CreateSpecificCulture("en-US"));
+                            commonData.InvoiceTotal = invInfo.InvoiceTotal.HasValue ? invInfo.InvoiceTotal.Value.ToString("C", CultureInfo.CreateSpecificCulture("en-US")) : "";
                             commonData.InvoiceNumber = invInfo.InvoiceID.ToString();
                             commonData.InvoiceDate = ((DateTime) invInfo.InvoiceDate).ToString("MM/dd/yyyy",CultureInfo.InvariantCulture);
                             commonData.InvoiceMemo = invInfo.InvoiceComments;
