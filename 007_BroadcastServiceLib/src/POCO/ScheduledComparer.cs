@@ -19,10 +19,11 @@ namespace BroadcastServiceLib.POCO
             {
                 return 1;
             }
-            // A missing schedule counts as now, and DateTime.Now is read separately for each side,
-            // so two unscheduled broadcasts may not compare equal.
-            var firstSchedule = string.IsNullOrEmpty(firstBroadcast.Schedule)   ? DateTime.Now : Schedule.CreateFromText(firstBroadcast.Schedule).StartDateTime;
-            var secondSchedule = string.IsNullOrEmpty(secondBroadcast.Schedule) ? DateTime.Now : Schedule.CreateFromText(secondBroadcast.Schedule).StartDateTime;
+            // A missing schedule counts as now, and DateTime.Now is read once for both sides,
+            // so two unscheduled broadcasts compare equal.
+            var now = DateTime.Now;
+            var firstSchedule = string.IsNullOrEmpty(firstBroadcast.Schedule)   ? now : Schedule.CreateFromText(firstBroadcast.Schedule).StartDateTime;
+            var secondSchedule = string.IsNullOrEmpty(secondBroadcast.Schedule) ? now : Schedule.CreateFromText(secondBroadcast.Schedule).StartDateTime;
             return firstSchedule.CompareTo(secondSchedule);
         }
     }
