@@ -97,10 +97,10 @@ namespace Client.Base.Modules.AbstractLayer
         {
             CurrentViewModel?.Dispose();
 
-            // Close fires Closed, whose handler removes the window from the list, so each pass
-            // shrinks it. A foreach would fail because the list changes while it runs.
-            while (Windows.Any())
-                Windows.Last().Close();
+            // Close fires Closed, whose handler removes the window from the list, so the loop
+            // runs over a copy. A window that cancels its closing stays in the list.
+            foreach (Window window in Windows.Reverse().ToList())
+                window.Close();
         }
 
         public Boolean RegisterWindow(Window window)
