@@ -992,7 +992,7 @@ namespace Client.Base.ViewModels.AbstractLayer
             }
 
             // Resolve the item type to match the column bindings against its property types
-            var firstItemType = MainDataGrid.SelectedItem?.GetType() ?? MainDataGrid.ItemsSource.OfType<object>().FirstOrDefault()?.GetType();
+            var firstItemType = MainDataGrid.SelectedItem?.GetType() ?? MainDataGrid.ItemsSource?.OfType<object>().FirstOrDefault()?.GetType();
 
             return MainDataGrid.Columns
                 .Where(c => c.Header is string headerName && !string.IsNullOrEmpty(headerName))
