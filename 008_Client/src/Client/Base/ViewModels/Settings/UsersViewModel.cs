@@ -400,11 +400,11 @@ namespace Client.Base.ViewModels.Settings
                                 });
             
             task.Start();
-            await task;
+            await Task.WhenAny(task);
 
             // Exceptions thrown inside the task are returned rather than thrown; exceptions raised
             // later in the dispatched UI update are not captured here.
-            return task.Exception;
+            return task.Exception?.InnerException;
         }
 
         protected override void OnAdd(object commandParameter)
