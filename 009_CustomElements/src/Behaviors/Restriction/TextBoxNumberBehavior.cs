@@ -232,6 +232,11 @@ namespace CustomElements.Behaviors.Restriction
 				if (isText)
 				{
 					_lastText = text;
+					if (field.Text != text)
+					{
+						field.Text = text;
+						field.CaretIndex = text.Length;
+					}
 				}
 				else
 				{
