@@ -18,8 +18,16 @@ namespace CustomElements.Behaviors
         {
             base.OnAttached();
 
-            // Unloaded only detaches the handler; nothing reattaches it if the button is loaded
-            // again, so a reloaded button stops reacting until the command property changes.
+            // Unloaded detaches the handler and Loaded reattaches it, so a reloaded button keeps
+            // reacting to the bound command.
+            AssociatedObject.Loaded += (sender, e) =>
+                {
+                    if (CompareValueCommand != null)
+                    {
+                        CompareValueCommand.Executed -= CompareValueCommand_Executed;
+                        CompareValueCommand.Executed += CompareValueCommand_Executed;
+                    }
+                };
             AssociatedObject.Unloaded += (sender, e) =>
                 {
                     if (CompareValueCommand != null)
