@@ -24,6 +24,12 @@ namespace CustomElements.Behaviors.ToolTips
 				BindingOperations.ClearBinding(this, ErrorMessageProperty);
 			};
 
+			AssociatedObject.Loaded += (sender, e) =>
+			{
+				if (BindingOperations.GetMultiBinding(this, ErrorMessageProperty) == null)
+					AttachToValidationBehaviors();
+			};
+
 			this.validationBehaviors = Interaction.GetBehaviors(this.AssociatedObject).OfType<IAutoErrorMessageBehavior>();
 
 			AttachToValidationBehaviors();
