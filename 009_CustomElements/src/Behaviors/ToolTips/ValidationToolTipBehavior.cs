@@ -26,6 +26,11 @@ namespace CustomElements.Behaviors.ToolTips
 				BindingOperations.ClearBinding(this, IsValidProperty);
 			};
 
+			AssociatedObject.Loaded += (sender, e) =>
+			{
+				if (!BindingOperations.IsDataBound(this, IsValidProperty)) AttachToValidationBehaviors();
+			};
+
 			// Only behaviours already attached to the element when this one attaches are found, so
 			// this must come after them in the list.
 			this.validationBehaviors = Interaction.GetBehaviors(this.AssociatedObject).OfType<IValidationBehavior>();
