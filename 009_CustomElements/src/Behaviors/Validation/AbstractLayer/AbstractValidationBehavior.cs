@@ -197,6 +197,11 @@ namespace CustomElements.Behaviors.Validation.AbstractLayer
 			base.OnAttached();
 
 			AssociatedObject.IsVisibleChanged += AssociatedObject_IsVisibleChanged;
+			if (ValidationCommand != null)
+			{
+				ValidationCommand.Executed -= ValidationCommand_Executed;
+				ValidationCommand.Executed += ValidationCommand_Executed;
+			}
 			// Unloading detaches the whole behaviour, so a reloaded element is not validated
 			// again.
 			AssociatedObject.Unloaded += (sender, e) => {Detach();};
@@ -209,6 +214,11 @@ namespace CustomElements.Behaviors.Validation.AbstractLayer
 			if (AssociatedObject != null)
 			{
 				AssociatedObject.IsVisibleChanged -= AssociatedObject_IsVisibleChanged;
+			}
+
+			if (ValidationCommand != null)
+			{
+				ValidationCommand.Executed -= ValidationCommand_Executed;
 			}
 
 			// Called without checking the element; subclasses skip this when nothing is attached.
