@@ -24,11 +24,11 @@ namespace CustomElements.Behaviors.Validation
 
         public static readonly DependencyProperty ManageSameBehaviorsProperty =
             DependencyProperty.Register(nameof(ManageSameBehaviors), typeof(Boolean),
-                typeof(DateBoxAutoErrorMessageBehavior), new PropertyMetadata(null));
+                typeof(DateBoxAutoErrorMessageBehavior), new PropertyMetadata(false));
 
         public static readonly DependencyProperty ManageAsynchronouslyProperty =
             DependencyProperty.Register(nameof(ManageAsynchronously), typeof(Boolean),
-                typeof(DateBoxAutoErrorMessageBehavior), new PropertyMetadata(null));
+                typeof(DateBoxAutoErrorMessageBehavior), new PropertyMetadata(false));
 
         public static readonly DependencyProperty ManagementGroupProperty =
             DependencyProperty.Register(nameof(ManagementGroup), typeof(String),
