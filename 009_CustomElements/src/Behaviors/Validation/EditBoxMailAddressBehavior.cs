@@ -9,7 +9,7 @@ namespace CustomElements.Behaviors.Validation
         static readonly Regex RegLabel =
             new Regex("^[!#$%&'*+-/=?^_`{|}~.a-zA-Z0-9]{1,}$", RegexOptions.IgnoreCase);
 
-        static readonly Regex RegDomainLast = new Regex("^[a-zA-Z]{2,4}$", RegexOptions.IgnoreCase);
+        static readonly Regex RegDomainLast = new Regex("^[a-zA-Z]{2,}$", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Several addresses may be separated by ';'. Each is trimmed and all must pass, so a
