@@ -83,7 +83,7 @@ namespace CustomElements.Behaviors.Validation
                         return;
                     }
 
-                    if (doubleValue == this.ExcludedId)
+                    if (this.DbType == DbType.Double && doubleValue == this.ExcludedId)
                     {
                         IsValid = true;
                         return;
