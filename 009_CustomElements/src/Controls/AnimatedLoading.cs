@@ -166,7 +166,7 @@ namespace CustomElements.Controls
 
         private void Stop()
         {
-            _storyboard.Stop();
+            _storyboard.Stop(this);
             // Removes the elements so that nothing stays visible after stopping.
             _contentPanel?.Children?.Clear();
             _storyboard.Children.Clear();
