@@ -48,8 +48,17 @@ namespace CustomElements.Controls
 
         public DateBox()
         {
-            // Detaches the handler on unload. OnApplyTemplate attaches it again when a template is
-            // applied.
+            // Detaches the handler on unload. Loaded attaches it again, as does OnApplyTemplate when
+            // a template is applied.
+            this.Loaded += (sender, e) =>
+            {
+                if (internalTextBox != null)
+                {
+                    internalTextBox.TextChanged -= TextBox_TextChanged;
+                    internalTextBox.TextChanged += TextBox_TextChanged;
+                }
+            };
+
             this.Unloaded += (sender, e) =>
             {
                 if (internalTextBox != null)
