@@ -13,7 +13,7 @@ namespace CustomElements.Controls
         private void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // AbsoluteUri throws on a relative Uri, so Link must be absolute.
-            Process.Start(new ProcessStartInfo(Link.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(Link.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 
