@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -105,15 +106,18 @@ namespace CustomElements.Controls
             // For example, FloatDigits 2 gives "F2", so 3.14159 is written as "3.14".
             var format = IsInt ? "F0" : $"F{FloatDigits}";
 
-            // A Value within 0.001 of zero is treated as unset, and Minimum's text is written
+            // A Value within 0.001 of zero is treated as unset, and Value is set to Minimum
             // instead.
-            NumericTextBox.Text = Math.Abs(Value) < 0.001 ? Minimum.ToString(format) : Value.ToString(format);
+            if (Math.Abs(Value) < 0.001)
+                Value = Minimum;
+            NumericTextBox.Text = Value.ToString(format);
 
             var b = new Binding
             {
                 Source = this,
                 Path = new PropertyPath(nameof(NumericUpDown.Value)),
-                Mode = BindingMode.TwoWay
+                Mode = BindingMode.TwoWay,
+                ConverterCulture = CultureInfo.CurrentCulture
             };
             // In integer mode the binding has no format, so the text is the plain conversion of
             // the double.
