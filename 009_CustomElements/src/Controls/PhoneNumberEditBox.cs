@@ -164,7 +164,9 @@ public class PhoneNumberEditBox : EditBox
         
         // Pasted text replaces the full number and is re-split by OnTextChanged; the default paste
         // into the single group is cancelled.
-        Text = e.SourceDataObject.GetData(DataFormats.UnicodeText) as string;
+        var pastedDigits = Regex.Replace(e.SourceDataObject.GetData(DataFormats.UnicodeText) as string ?? string.Empty, "[^0-9]", string.Empty);
+        var maxLength = _numberGroup1TextBox!.MaxLength + _numberGroup2TextBox!.MaxLength + _numberGroup3TextBox!.MaxLength;
+        Text = maxLength > 0 && pastedDigits.Length > maxLength ? pastedDigits.Substring(0, maxLength) : pastedDigits;
 
         e.CancelCommand();
     }
@@ -229,7 +231,7 @@ public class PhoneNumberEditBox : EditBox
                 
                 // Если в PART_NumberGroup3 есть сдвигаемый символ, который туда попал при сдвиге символа из
                 // PART_NumberGroup1
-                var shiftRightForGroup3 = _numberGroup3TextBox.Text.Length == _numberGroup3TextBox.MaxLength
+                var shiftRightForGroup3 = string.IsNullOrEmpty(shiftRightForGroup2) || _numberGroup3TextBox.Text.Length == _numberGroup3TextBox.MaxLength
                     ? default
                     : ShiftRight(_numberGroup2TextBox);
                 
