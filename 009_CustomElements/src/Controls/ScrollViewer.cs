@@ -13,8 +13,8 @@ namespace CustomElements.Controls
             {
                 if ((e.Delta > 0 && VerticalOffset == 0) ||
                     (e.Delta < 0 && VerticalOffset == ScrollableHeight) ||
-                    (e.Delta > 0 && HorizontalOffset == 0) ||
-                    ((e.Delta < 0 && HorizontalOffset == ScrollableWidth)))
+                    (ScrollableWidth > 0 && e.Delta > 0 && HorizontalOffset == 0) ||
+                    ((ScrollableWidth > 0 && e.Delta < 0 && HorizontalOffset == ScrollableWidth)))
                 {
                     e.Handled = true;
 
