@@ -59,8 +59,8 @@ namespace CustomElements.Controls
             _textBox.TextChanged += (sender, e) =>
             {
                 // While the value is hidden, the password box drives the text box. This guard
-                // keeps that copy from being echoed back, except when read-only.
-                if (ShowText || IsReadOnly) _passwordBox.Password = _textBox.Text;
+                // keeps that copy from being echoed back when the values already match.
+                if (_passwordBox.Password != _textBox.Text) _passwordBox.Password = _textBox.Text;
             };
             _passwordBox.PasswordChanged += (sender, e) =>
             {
