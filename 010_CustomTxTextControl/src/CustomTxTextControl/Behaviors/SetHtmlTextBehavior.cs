@@ -53,7 +53,11 @@ namespace CustomTxTextControl.Behaviors
 
                     //load new value
                     if (!string.IsNullOrEmpty(newElementValue) && newElementValue != oldElementValue)
+                    {
+                        // A new value replaces whatever the editor holds, so the loaded flag is reset.
+                        behavior.AssociatedObject.IsTextLoaded = false;
                         LoadHtml(behavior.AssociatedObject, newElementValue, 1);
+                    }
                 }));
 
         
