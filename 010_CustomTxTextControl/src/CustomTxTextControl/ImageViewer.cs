@@ -233,11 +233,18 @@ namespace CustomTxTextControl
             // IgnoreImageCache with OnLoad decodes the whole file now. A file changed on disk is
             // therefore re-read rather than served from the cache, and the stream is not held
             // after loading.
-            ImageSource = BitmapFrame.Create(
-                new System.Uri(fileName),
-                BitmapCreateOptions.IgnoreImageCache,
-                BitmapCacheOption.OnLoad
-            );
+            try
+            {
+                ImageSource = BitmapFrame.Create(
+                    new System.Uri(fileName),
+                    BitmapCreateOptions.IgnoreImageCache,
+                    BitmapCacheOption.OnLoad
+                );
+            }
+            catch
+            {
+                return;
+            }
 
             // Each new image starts from the zoom border's reset state instead of the previous pan
             // and zoom.
