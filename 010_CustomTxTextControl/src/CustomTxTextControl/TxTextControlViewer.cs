@@ -30,7 +30,7 @@ namespace CustomTxTextControl
 
         private TXTextControl.WPF.TextControl _innerTextControl;
         /// <summary>
-        /// Set only by the dialog branch of OpenCommand_Executed and null before that.
+        /// Set by the dialog branch of OpenCommand_Executed and null before that or after any other open.
         /// SaveCommand_Executed reads its LoadedFile as the fallback target path.
         /// </summary>
         private LoadSettings _loadSettings;
@@ -239,6 +239,7 @@ namespace CustomTxTextControl
         /// </summary>
         private void OpenCommand_Executed(object sender, DoWorkEventArgs e)
         {
+            _loadSettings = null;
             if (e.Argument is FileForViewModel fileInfo)
             {
                 try
