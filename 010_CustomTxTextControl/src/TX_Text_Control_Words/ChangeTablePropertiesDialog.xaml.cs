@@ -202,9 +202,9 @@ namespace TX_Text_Control_Words {
             });
             BindingOperations.SetBinding(SubmitCommand, ModelCommand.IsEnabledProperty, mb);
 
-            // Collecting colours from every cell can be slow for large documents, so it runs off
-            // the UI thread. GetTableColors hands the results back through the Dispatcher.
-            Task.Run(() => GetTableColors());
+            // The text control may only be read on the UI thread, so the scan is queued on the
+            // Dispatcher. GetTableColors hands the results back through the Dispatcher.
+            Dispatcher.BeginInvoke(new Action(GetTableColors));
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace TX_Text_Control_Words {
             }
             // The first preset in each list wraps a null brush, so ColorBrush can be null. In that
             // case activeColor stays 0 and the picker opens on black.
-            if(activePresenter.ColorBrush != null) {
+            if(activePresenter?.ColorBrush != null) {
                 var color = activePresenter.ColorBrush.Color;
                 // ToWin32 packs the colour as a COLORREF, with red in the low byte and alpha
                 // dropped. For example, R=255, G=128, B=0 becomes 0x000080FF.
@@ -417,7 +417,7 @@ namespace TX_Text_Control_Words {
             // The filter colours are kept separate from the target colours that are computed
             // below. A null brush means the default colour; for the background that is opaque
             // white, 255,255,255,255.
-            var lineDrawingColor = TablePatternLineColorBrush?.ColorBrush?.Color is Color temp ? System.Drawing.Color.FromArgb(temp.A, temp.R, temp.G, temp.B) : defaultLineColor;
+            var lineDrawingColor = TablePatternLineColorBrush?.ColorBrush?.Color is Color temp ? System.Drawing.Color.FromArgb(temp.A, temp.R, temp.G, temp.B) : System.Drawing.Color.FromArgb(defaultLineColor.ToArgb());
             var bacDrawingColor = TablePatternBackgroundColorBrush?.ColorBrush?.Color is Color temp2 ? System.Drawing.Color.FromArgb(temp2.A, temp2.R, temp2.G, temp2.B) : defaultBacgroundColor;
             IEnumerable<Table> tables = textControl.Tables.OfType<Table>();
             // A table is kept only if every one of its cells has all four borders in exactly this
