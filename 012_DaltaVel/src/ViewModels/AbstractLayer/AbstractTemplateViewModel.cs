@@ -573,14 +573,23 @@ namespace DaltaVel.ViewModels.AbstractLayer
                 var directoryInfo = new DirectoryInfo(directoryPath);
 
                 DirectorySecurity directorySecurity = directoryInfo.GetAccessControl();
-                // Full control for Everyone is granted on the containing directory before
-                // deleting, and the rule stays on the directory afterwards.
-                directorySecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                string originalAccessSddl = directorySecurity.GetSecurityDescriptorSddlForm(AccessControlSections.Access);
+                // Full control for the current user is granted on the containing directory before
+                // deleting, and the original access rules are restored afterwards.
+                directorySecurity.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
                 directoryInfo.SetAccessControl(directorySecurity);
 
                 // Any failure, including a missing file or denied ACL change, is swallowed, so
                 // callers get no signal when the file is not deleted.
-                File.Delete(filePath);
+                try
+                {
+                    File.Delete(filePath);
+                }
+                finally
+                {
+                    directorySecurity.SetSecurityDescriptorSddlForm(originalAccessSddl, AccessControlSections.Access);
+                    directoryInfo.SetAccessControl(directorySecurity);
+                }
             }
             catch
             {
