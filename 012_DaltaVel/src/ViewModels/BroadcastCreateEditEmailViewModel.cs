@@ -93,9 +93,9 @@ namespace DaltaVel.ViewModels
                 try
                 {
                     // All view-model updates are marshalled to the UI thread, because these
-                    // dependency properties and collections belong to it; an exception thrown
-                    // inside this callback is not caught by the surrounding try.
-                    Dispatcher.BeginInvoke((Action)(() =>
+                    // dependency properties and collections belong to it; Invoke waits for the
+                    // callback and passes its exceptions to the surrounding try.
+                    Dispatcher.Invoke((Action)(() =>
                     {
                         SetBodyHtml(CurrentBroadcast != null ? CurrentBroadcast.EmailBodyHtml : string.Empty);
                         Subject = CurrentBroadcast != null ? CurrentBroadcast.EmailSubjectPlainText : string.Empty;
@@ -327,9 +327,8 @@ namespace DaltaVel.ViewModels
             }
 
             // Stored files no longer matched by an on-screen attachment are removed. A match is by
-            // ID, or, for an attachment added this session (negative ID), by file name, so a
-            // re-added file with the same name keeps its row.
-            foreach (EM_BroadcastFiles file in ((UniversalCPR)DbContext).EM_BroadcastFiles.Where(dd => dd.BroadcastID == CurrentBroadcast.ID).ToArray().Where(t => !Attachments.Any(a => a.Id == t.ID || (a.Id < 0 && a.FileName == t.FileName))).ToList())
+            // ID, so a re-added file with the same name gets a new row from the loop below.
+            foreach (EM_BroadcastFiles file in ((UniversalCPR)DbContext).EM_BroadcastFiles.Where(dd => dd.BroadcastID == CurrentBroadcast.ID).ToArray().Where(t => !Attachments.Any(a => a.Id == t.ID)).ToList())
             {
                 // An empty, non-null FileContent marks a file kept in file storage rather than in
                 // the database, so the stored copy is deleted too; a failed delete is reported and
