@@ -85,11 +85,10 @@ namespace DaltaVel.ViewModels
             {
                 try
                 {
-                    // The work is marshalled back onto the UI thread with BeginInvoke, which only
-                    // queues it; the task finishes as soon as it is queued, so an exception thrown
-                    // inside the queued delegate is not caught here and the returned value stays
-                    // null for it.
-                    Dispatcher.BeginInvoke(new Action(() =>
+                    // The work is marshalled back onto the UI thread with Invoke, which waits for
+                    // it to run, so an exception thrown inside the delegate is caught here and
+                    // returned.
+                    Dispatcher.Invoke(new Action(() =>
                     {
                         BodyXaml = CurrentBroadcast != null ? HtmlToXamlConverter.ConvertHtmlToXaml(CurrentBroadcast.EmailBodyHtml, true) : string.Empty;
 
