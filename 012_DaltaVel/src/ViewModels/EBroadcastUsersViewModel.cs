@@ -82,8 +82,15 @@ namespace DaltaVel.ViewModels
                 }), users);
             });
             t.Start();
-            await t;
-            return t.Exception;
+            try
+            {
+                await t;
+            }
+            catch (Exception ex)
+            {
+                return ex;
+            }
+            return null;
         }
 
         protected override void OnAdd(object commandParameter)
@@ -138,6 +145,7 @@ namespace DaltaVel.ViewModels
             // copy happens: SaveChanges writes whatever is already tracked.
             if (currentState == ViewModelState.adding)
             {
+                if (SelectedUoUser == null) return;
                 var user = DbContext.Users.FirstOrDefault(item => item.UserName == SelectedUoUser.UserName);
                 // If the picked candidate is not found, nothing is saved and the add template
                 // stays shown.
