@@ -243,6 +243,11 @@ namespace DaltaVel.ViewModels
                     // values are applied when OnRefresh returns.
                     Dispatcher?.BeginInvoke(new Action<EM_SettingsMailChimp>((settings) =>
                     {
+                        if (settings == null)
+                        {
+                            ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
+                            return;
+                        }
                         // A null frequency is shown as 24 hours. An empty FTagGender is shown as
                         // "Create" so the gender selector has a value.
                         CurrentFrequency = settings.SyncFrequency ?? 24;
