@@ -161,6 +161,11 @@ namespace DaltaVel.ViewModels
         private async void SaveSettings(bool isReset = false)
         {
             var emSettings = DbContext.EM_Settings.FirstOrDefault();
+            if (emSettings == null)
+            {
+                emSettings = new EM_Settings();
+                DbContext.EM_Settings.Add(emSettings);
+            }
 
             if (emSettings != null)
             {
@@ -187,8 +192,7 @@ namespace DaltaVel.ViewModels
 
             try
             {
-                // If no row exists, nothing is modified, but SaveChanges still runs and the page
-                // still returns to view mode.
+                // If no row existed, a new one was added above and is stored here.
                 DbContext.SaveChanges(ModificationListener, _modifyCommand);
             }
             catch (Exception exception)
