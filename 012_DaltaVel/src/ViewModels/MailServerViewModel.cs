@@ -244,6 +244,7 @@ namespace DaltaVel.ViewModels
             _mailServerSmtpViewModel = new MailServerSmtpViewModel(OwnerWindow, this);
             _mailHttpApiViewModel = new MailServerHttpApiViewModel(OwnerWindow, this);
             _mailServerPostMarkViewModel = new MailServerPostMarkViewModel(OwnerWindow, this);
+            SelectedSettingsIntegrationType = null;
             Refresh(null);
         }
 
