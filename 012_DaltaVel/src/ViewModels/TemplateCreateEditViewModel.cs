@@ -169,10 +169,11 @@ namespace DaltaVel.ViewModels
                 {
                     var fileWork = new FileDocument(DbContext, FileTypeEnum.Templates, CurrentTemplate.TemplateID, f.FileName);
                     attachment.Content = fileWork.FileHandler.FileLoad(out var error);
-                    // A file that fails to load is reported and left out of the list, so the next
-                    // save treats it as removed and deletes its row.
+                    // A file that fails to load is reported and kept in the list with its empty
+                    // content, so the next save keeps its row and stored file.
                     if (attachment.Content == null && !string.IsNullOrEmpty(error))
                         CommonData.ErrorMessage("Failed on load file " + fileWork.SvnPathTemplate + ": " + error, "Error");
+                    attachment.Content = attachment.Content ?? f.FileContent;
                 }
 
                 if (attachment.Content != null)
