@@ -439,8 +439,9 @@ namespace eClaim.ViewModels.AbstractLayer
         protected void SaveToLog(string docType, double docId, string operationName, string status, string errorDescription = null, string cpn = null)
         {
             // Writes one audit row right away with its own SaveChanges. Any pending changes
-            // already tracked by DbContext are committed along with it. A failed write is dropped,
-            // and the caller is not told.
+            // already tracked by DbContext are committed along with it. A failed write is reported
+            // and the row is detached from the context; the caller is not told.
+            EClaimsLog eclaimsLog = null;
             try
             {
                 // operationName is matched against the Value of the "LogNames" constants. If there
@@ -449,7 +450,7 @@ namespace eClaim.ViewModels.AbstractLayer
                 // A non-empty errorDescription records the remote service as the actor instead of
                 // the current user.
                 var who = string.IsNullOrEmpty(errorDescription) ? CommonData.User.UserName : "TELUS";
-                var eclaimsLog = new EClaimsLog
+                eclaimsLog = new EClaimsLog
                 {
                     DocumentType = docType,
                     InvoiceId = docId,
@@ -464,9 +465,11 @@ namespace eClaim.ViewModels.AbstractLayer
                 DbContext.EClaimsLogs.Add(eclaimsLog);
                 DbContext.SaveChanges();
             }
-            catch(Exception)
+            catch(Exception ex)
             {
-
+                if (eclaimsLog != null)
+                    DbContext.Entry(eclaimsLog).State = EntityState.Detached;
+                CommonData.ErrorMessage(ex, 5);
             }
         }
 
@@ -527,8 +530,10 @@ namespace eClaim.ViewModels.AbstractLayer
         /// </summary>
         public void SaveSecondaryInsuranceCompanyCommand_Executed(object sender, DoWorkEventArgs e)
         {
-            // SelectedSecondInsuranceCompany must be chosen first, or this throws. Only the id and
+            // SelectedSecondInsuranceCompany must be chosen first, or nothing is saved. Only the id and
             // name are copied, and the rest of the policy is kept.
+            if (SelectedSecondInsuranceCompany == null)
+                return;
             SelectedSecondInsurancePolicyInfo.TPID = SelectedSecondInsuranceCompany.TPID;
             SelectedSecondInsurancePolicyInfo.TPName = SelectedSecondInsuranceCompany.TPName;
 
