@@ -197,9 +197,9 @@ namespace eClaim.ViewModels.EClaimInvoices
             // A DateTime that was never set holds its default of 01/01/0001, so an unset picker
             // falls back to the last 30 days ending today. The comparison is made on the formatted
             // string, which depends only on the date part.
-            DateTime startDate = StartDate.Date.ToString("MM/dd/yyyy") != "01/01/0001"
+            DateTime startDate = StartDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) != "01/01/0001"
                 ? StartDate.Date : DateTime.Now.Date.AddDays(-30).Date;
-            DateTime endDate = EndDate.Date.ToString("MM/dd/yyyy") != "01/01/0001"
+            DateTime endDate = EndDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) != "01/01/0001"
                 ? EndDate.Date : DateTime.Now.Date;
             string selectedInsuranceCompanyId = SelectedFirstInsuranceCompany?.TPID;
             List<InsuranceCompany> registeredInsuranceList = new List<InsuranceCompany>()
@@ -575,13 +575,15 @@ namespace eClaim.ViewModels.EClaimInvoices
                     {
                         // The provider is matched by EHC code when the charge has one, otherwise
                         // by MVA code. In the refresh query a charge passes if either code
-                        // matches, so this lookup can come back null for a charge that passed;
+                        // matches, so an EHC lookup that finds nothing falls back to the MVA code;
                         // CreateInvoice reads provider members without a null check.
                         eClaimsProviderRegistration provider = string.IsNullOrEmpty(chargeGroup.FirstOrDefault().ItemProviderEHCCode)
                             ? Providers.FirstOrDefault(item => item.resource_id == chargeGroup.FirstOrDefault().ItemProviderID
                                 && item.StaffType.MVACode == chargeGroup.FirstOrDefault().ItemProviderCode)
                             : Providers.FirstOrDefault(item => item.resource_id == chargeGroup.FirstOrDefault().ItemProviderID
-                                && item.StaffType.EHCCode == chargeGroup.FirstOrDefault().ItemProviderEHCCode);
+                                && item.StaffType.EHCCode == chargeGroup.FirstOrDefault().ItemProviderEHCCode)
+                                ?? Providers.FirstOrDefault(item => item.resource_id == chargeGroup.FirstOrDefault().ItemProviderID
+                                && item.StaffType.MVACode == chargeGroup.FirstOrDefault().ItemProviderCode);
 
                         int c = 0;
                         // Each invoice holds at most 31 charges, so a group is split into chunks;
