@@ -128,7 +128,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                         IsParsed = true,
                         PolicyType = predArg.EClaimsPred.PolicyType,
                         NotifyIsResultOfAccident = predArg.EClaimsPred.IsResultOfAccident,
-                        AccidentType = predArg.EClaimsPred.PolicyType,
+                        AccidentType = predArg.EClaimsPred.AccidentType,
                         DateOfLoss = predArg.EClaimsPred.DateOfLoss,
                         PredAdjudicatedResultsIdentifierOID = predResponse.AdjudicatedResultsIdentifierOID,
                         PredAdjudicatedResultsIdentifierEXT = predResponse.AdjudicatedResultsIdentifierEXT,
@@ -281,10 +281,10 @@ namespace eClaim.ViewModels.EClaimInvoices
             // is returned.
             var t = new Task(LongRunningRefresh);
             t.Start();
-            await t;
+            await Task.WhenAny(t);
             // Any exception thrown inside LongRunningRefresh is captured on the task and handed
             // back as the result instead of being thrown to the caller.
-            return t.Exception;
+            return t.Exception?.InnerException;
         }
 
         /// <summary>
