@@ -46,17 +46,11 @@ namespace eClaim.ViewModels.EClaimInvoices
 
             HeaderPanelCommands.Add(DiscardCommand);
 
-            // Users who cannot create claims get no save-draft command. They are also marked as
-            // already saved or discarded, so closing the window skips the discard prompt.
+            // Users who cannot create claims get no save-draft command. Closing the window then
+            // deletes the draft without the discard prompt.
             if (CommonData.eClaimsUserRole.CreateClaim)
             {
                 HeaderPanelCommands.Add(SaveDraftCommand);
-            }
-            else
-            {
-                // Setting this flag means OnOwnerWindowClosing returns early, and the draft is not
-                // deleted on close.
-                IsSaveAsDraftOrDiscard = true;
             }
 
             if (CommonData.eClaimsUserRole.SubmitClaim) HeaderPanelCommands.Add(SubmitCommand);
@@ -292,10 +286,10 @@ namespace eClaim.ViewModels.EClaimInvoices
             });
 
             task.Start();
-            await task;
+            await Task.WhenAny(task);
             // The task's exception is returned instead of thrown, so a failure in the background
             // load reaches the caller as a value.
-            return task.Exception;
+            return task.Exception?.InnerException;
         }
 
         protected override void OnDiscard(object commandParameter)
@@ -310,6 +304,14 @@ namespace eClaim.ViewModels.EClaimInvoices
         {
             // After a discard or save, closing the window needs no prompt.
             if (IsSaveAsDraftOrDiscard) return;
+            // Users who cannot create claims cannot keep a draft, so it is deleted without a prompt.
+            if (!CommonData.eClaimsUserRole.CreateClaim)
+            {
+                DeleteEClaimDraft(InitialInvoiceNumber);
+                Notify(NotifyCommand);
+                return;
+            }
+
             // Answering No keeps the window open and the draft. Answering Yes deletes the draft
             // and sends the same notification as Discard.
             if (MessageBox.Show(DiscardDraftMessage, DiscardDraftHeader, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
