@@ -351,7 +351,7 @@ namespace eClaim.ViewModels.EClaimInvoices
 
                     // Deleting the claim draft comes first, so this check looks at the claims
                     // still remaining in the batch.
-                    if (ECalimCommonMethods.IsAnyClaimsInBatch(SelectedInvoice.BatchNo))
+                    if (SelectedInvoice.BatchNo is not (null or 0) && !ECalimCommonMethods.IsAnyClaimsInBatch(SelectedInvoice.BatchNo))
                     {
                         EClaimBatchPreViewViewModel.DeleteBatch(SelectedInvoice.BatchNo);
                         LogManager.AddItemToLog("EClaimsBatch", string.Format("{0}", SelectedInvoice.BatchNo),
