@@ -45,12 +45,10 @@ namespace eClaim.ViewModels.EClaimInvoices
             PredItemsInfo = new PredItemsInfoViewModel<AbstractEclaimViewModel>(null, this.TableOfContentViewModelManager, this);
 
             HeaderPanelCommands.Add(DiscardCommand);
-            // A user without create rights gets no Save Draft button. The flag is set for them so
-            // that closing the window skips the discard prompt.
+            // A user without create rights gets no Save Draft button. Closing the window then
+            // discards the draft without the prompt.
             if (CommonData.eClaimsUserRole.CreateClaim)
                 HeaderPanelCommands.Add(SaveDraftCommand);
-            else
-                IsSaveAsDraftOrDiscard = true;
             if (CommonData.eClaimsUserRole.SubmitClaim)
                 HeaderPanelCommands.Add(SubmitCommand);
 
@@ -226,10 +224,17 @@ namespace eClaim.ViewModels.EClaimInvoices
 
         protected override void OnOwnerWindowClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // The question is skipped once the user has saved, discarded or lacks create rights.
+            // The question is skipped once the user has saved or discarded. A user without create
+            // rights gets the draft discarded without asking.
             // Answering No cancels the close and keeps the draft. Answering Yes discards it.
             if (IsSaveAsDraftOrDiscard)
                 return;
+
+            if (!CommonData.eClaimsUserRole.CreateClaim)
+            {
+                DiscardCurrentPred();
+                return;
+            }
 
             if (MessageBox.Show(DiscardDraftMessage, DiscardDraftHeader, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
             {
