@@ -240,7 +240,7 @@ namespace eClaim.ViewModels.EClaimInvoices
         }
         private void SetPredItems()
         {
-            // Saved rows for this report are deleted and committed first, then every billed row is
+            // Saved rows for this report are deleted and saved first, then every billed row is
             // re-added with ItemOrder 1..n. Rows removed on screen therefore also disappear from
             // the database, and the order always starts again at 1.
             var items = DbContext.OCFGoodsAndServices.Where(item => item.ReportID == Predetermination.ReportID).ToList();
@@ -282,14 +282,18 @@ namespace eClaim.ViewModels.EClaimInvoices
             try
             {
                 // The order matters: the header fields are filled before SetPredItems, which
-                // itself commits once after deleting the old rows. The final SaveChanges then
-                // writes the header and the re-added rows.
-                SetPredProvider();
-                SetPredAccidentType();
-                SetPredProvincialMedicalPlan();
-                SetInsuranceCompanyToPred();
-                SetPredItems();
-                DbContext.SaveChanges();
+                // itself saves once after deleting the old rows. The final SaveChanges then
+                // writes the header and the re-added rows, all in one transaction.
+                using (var transaction = DbContext.Database.BeginTransaction())
+                {
+                    SetPredProvider();
+                    SetPredAccidentType();
+                    SetPredProvincialMedicalPlan();
+                    SetInsuranceCompanyToPred();
+                    SetPredItems();
+                    DbContext.SaveChanges();
+                    transaction.Commit();
+                }
                 value = true;
             }
             catch (Exception exception)
@@ -336,6 +340,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                 Predetermination.EClaimsPred.ReferralFistName = string.Empty;
                 Predetermination.EClaimsPred.ReferralLastName = string.Empty;
                 Predetermination.EClaimsPred.ReferralSolutation = string.Empty;
+                Predetermination.EClaimsPred.ReferralSpecialty = string.Empty;
                 Predetermination.EClaimsPred.ReferralInitial = string.Empty;
                 Predetermination.EClaimsPred.ReferralStreet = string.Empty;
                 Predetermination.EClaimsPred.ReferralCity = string.Empty;
