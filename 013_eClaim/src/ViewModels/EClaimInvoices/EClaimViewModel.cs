@@ -839,10 +839,10 @@ namespace eClaim.ViewModels.EClaimInvoices
                 if (!item.IsNewEntity)
                 {
                     itemOrder++;
-                    // Each RecordID is the current database maximum plus one, or 1 when the table
-                    // is empty. The new details are only added to the invoice and are not saved
+                    // Each RecordID is the current database maximum plus the item order, or the item
+                    // order when the table is empty. The new details are only added to the invoice and are not saved
                     // inside this loop. That means Max reads the same value on every pass.
-                    var itemId = !((UniversalCPR)this.DbContext).InvoiceItemDetails.Any() ? 1 : ((UniversalCPR)this.DbContext).InvoiceItemDetails.Max(c => c.RecordID) + 1;
+                    var itemId = !((UniversalCPR)this.DbContext).InvoiceItemDetails.Any() ? itemOrder : ((UniversalCPR)this.DbContext).InvoiceItemDetails.Max(c => c.RecordID) + itemOrder;
                     var newItem = this.GetInvoiceItem(item, itemOrder, itemId);
                     invoice.InvoiceItemDetails.Add(newItem);
 
@@ -1689,6 +1689,10 @@ namespace eClaim.ViewModels.EClaimInvoices
                     this.Notify(this.NotifyCommand);
 
                     OwnerWindow.Close();
+                }
+                else
+                {
+                    this.State = lastState;
                 }
             }
             catch (Exception exception)
