@@ -288,7 +288,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                 PayeeName = IsInvoice ? (response?.PayeeType == "PROVORG" ? response?.PayeeOrganization.Trim() : response?.PayeeFirstName + " " + response?.PayeeLastName).Trim() : null,
                 PayeeAddress = IsInvoice ? (response?.PayeeStreet + " " + response?.PayeeCity + " " + response?.PayeeState + " " + response?.PayeePostalCode).Trim() : null,
                 Notes = response?.Notes,
-                IssueList = response.eClaimsResponseCauseds.Select(item => item.IssueDetails).ToArray(),
+                IssueList = response?.eClaimsResponseCauseds.Select(item => item.IssueDetails).ToArray(),
                 InsuranceCompanyName = InsuranceCompanyName,
                 TypeOfEob = response?.TypeOfEOB,
                 ServiceRenderedLoaction = serviceRenderedLocation
@@ -788,11 +788,11 @@ namespace eClaim.ViewModels.EClaimInvoices
                     policyTypes, predTask, _isInvoice, predItemsTask);
             });
             getSynchronizationContextTask.Start();
-            await getSynchronizationContextTask;
+            await Task.WhenAny(getSynchronizationContextTask);
 
             // The task's exception, if it failed, is returned to the base class instead of being
             // thrown here.
-            return getSynchronizationContextTask.Exception;
+            return getSynchronizationContextTask.Exception?.InnerException;
         }
     }
 }
