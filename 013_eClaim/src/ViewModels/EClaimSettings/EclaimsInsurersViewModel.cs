@@ -167,8 +167,8 @@ namespace eClaim.ViewModels.EClaimSettings
 
         protected override void OnRemove(object commandParameter)
         {
-            // The row is looked up by the picker selection, not by SelectedInsurer.
-            var insurer = DbContext.Third_Party.Find(SelectedUoInsurer.ThirdPartyID);
+            // The row is looked up by SelectedInsurer, the insurer selected in the list.
+            var insurer = DbContext.Third_Party.Find(SelectedInsurer.ThirdPartyID);
             ClearEclaimsFields(insurer);
             DbContext.SaveChanges(ModificationListener);
             // The display name is read after clearing, so the logged name comes from the cleared
