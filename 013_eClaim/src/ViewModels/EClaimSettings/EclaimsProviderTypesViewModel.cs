@@ -138,10 +138,10 @@ namespace eClaim.ViewModels.EClaimSettings
                 });
 
             innerTask.Start();
-            await innerTask;
+            await Task.WhenAny(innerTask);
             // If the task failed, its exception is handed back instead of being thrown, so the
             // base class decides how to report it. A successful refresh returns null.
-            return innerTask.Exception;
+            return innerTask.Exception?.InnerException;
         }
 
         protected override void OnAdd(object commandParameter)
