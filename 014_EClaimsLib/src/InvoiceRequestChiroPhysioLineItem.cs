@@ -180,10 +180,10 @@ namespace EClaimsLib
                     this.SetValue(telusApi, "PROVIDER_ADDRESS_POSTAL_CODE__Referrer");
                     this.SetValue(telusApi, "PROVIDER_ADDRESS_STATE__Referrer");
                     this.SetValue(telusApi, "PROVIDER_ADDRESS_STATE_CD__Referrer");
-                    // These two go through setValue with the suffix intact, so the field names
-                    // sent keep "__Referrer", unlike the other referrer address fields.
-                    telusApi.setValue("PROVIDER_ADDRESS_COUNTRY__Referrer", this.TD.PROVIDER_ADDRESS_COUNTRY__Referrer);
-                    telusApi.setValue("PROVIDER_ADDRESS_COUNTRY_CD__Referrer", this.TD.PROVIDER_ADDRESS_COUNTRY_CD__Referrer);
+                    // These two go through setValue directly, under the same unsuffixed field
+                    // names as the other referrer address fields.
+                    telusApi.setValue("PROVIDER_ADDRESS_COUNTRY", this.TD.PROVIDER_ADDRESS_COUNTRY__Referrer);
+                    telusApi.setValue("PROVIDER_ADDRESS_COUNTRY_CD", this.TD.PROVIDER_ADDRESS_COUNTRY_CD__Referrer);
                     telusApi.endSection(this.TD.PROVIDER_ADDRESS__Section);
                 }
 
