@@ -13,8 +13,8 @@ namespace EClaimsLib
     public class PredeterminationResultChiroPhysio : ResultChiroPhysioBase
     {
         /// <summary>
-        /// Keys are the one-based position of each COMPONENT_INVOICE_ELEMENT within a
-        /// PAYMENT_REASON section, as strings: "1", "2", "3" and so on. Dictionary.Add throws
+        /// Keys are the one-based position of each COMPONENT_INVOICE_ELEMENT across all
+        /// PAYMENT_REASON sections, as strings: "1", "2", "3" and so on. Dictionary.Add throws
         /// ArgumentException if a key is already present, so keys must stay unique across
         /// everything added.
         /// </summary>
@@ -239,7 +239,7 @@ namespace EClaimsLib
                 }
                 sec_count = 0;
                 // Each component invoice element becomes a separate line item. The key is
-                // sec_count + 1, taken before the increment: the first section gets "1" and the
+                // LineItems.Count + 1, taken before the Add: the first element gets "1" and the
                 // second gets "2".
                 while (telusApi.hasNextSection("COMPONENT_INVOICE_ELEMENT"))
                 {
@@ -250,10 +250,9 @@ namespace EClaimsLib
                     // ReadLineItem consumes the nested line-item and invoice sections before the
                     // next COMPONENT_INVOICE_ELEMENT is looked for.
                     PredeterminationResultChiroPhysioLineItem LineItem = this.ReadLineItem(telusApi);
-                    // The counter restarts at 0 for every PAYMENT_REASON section. A second
-                    // PAYMENT_REASON section that also has component elements would produce key
-                    // "1" again, and Add would throw.
-                    LineItems.Add(String.Format("{0}", sec_count + 1), LineItem);
+                    // The key follows the number of items already added, so it keeps counting
+                    // across PAYMENT_REASON sections and stays unique.
+                    LineItems.Add(String.Format("{0}", LineItems.Count + 1), LineItem);
                     sec_count++;
                 }
                 sec_count = 0;
