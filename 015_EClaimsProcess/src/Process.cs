@@ -108,13 +108,21 @@ namespace EClaimsProcess
                         // least 10 delays to answer. The thread is blocked for the whole batch.
                         foreach (var item in ((BatchCommand<RequestCommand>)command).Commands)
                         {
-                            //Running EClaim-Action according to command. EXECUTE
-                            RunEClaimAction(item);
+                            try
+                            {
+                                //Running EClaim-Action according to command. EXECUTE
+                                RunEClaimAction(item);
 
-                            //Converting EClaim-Command to an Array of Byte
-                            var byteResponse = AbstractProcessCommunicator.CommandToByteArray(item);
+                                //Converting EClaim-Command to an Array of Byte
+                                var byteResponse = AbstractProcessCommunicator.CommandToByteArray(item);
 
-                            longOperation.TransmitDataToClient(e.ConnectionId, byteResponse);
+                                longOperation.TransmitDataToClient(e.ConnectionId, byteResponse);
+                            }
+                            catch (Exception itemExc)
+                            {
+                                Requests.ChiroPhysioClaimRequest.Log.Error($"LongOperationManager_ReceivedClientData_IsAlive: {itemExc.Message}");
+                                RegisterException(itemExc);
+                            }
 
                             System.Threading.Thread.Sleep(submissionDelay);
                         }
@@ -148,7 +156,7 @@ namespace EClaimsProcess
             catch (Exception exc)
             {
                 // The error is logged and registered but no reply is sent, so the client receives
-                // no response for the failed item or for the rest of the batch.
+                // no response for the failed command.
                 Requests.ChiroPhysioClaimRequest.Log.Error($"LongOperationManager_ReceivedClientData_IsAlive: {exc.Message}");
                 RegisterException(exc);
             }
