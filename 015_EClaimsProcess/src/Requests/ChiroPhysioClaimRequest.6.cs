@@ -212,7 +212,7 @@ namespace EClaimsProcess.Requests
                     InsuranceCompanyClaimId = adjInvIdentifierExtArr == null ? null : adjInvIdentifierExtArr[0],
                     InsuranceCompanyPolicy = res.PAYMENT_REASON.ADJUDICATED_INVOICE.POLICY.POLICY_ID_EXT,
                     InsuranceCompanyPolicyType = res.PAYMENT_REASON.ADJUDICATED_INVOICE.POLICY.POLICY_TYPE.POLICY_TYPE_VALUE,
-                    InsuranceCompanyMemberId = policyIdArr == null ? null : policyIdArr[1],
+                    InsuranceCompanyMemberId = policyIdArr == null || policyIdArr.Length < 2 ? null : policyIdArr[1],
 
                     PolicyRelationshipToPolicyHolder = res.PAYMENT_REASON.ADJUDICATED_INVOICE.POLICY.RELATIONSHIP_TO_POLICY_HOLDER_CD,
                     PolicyPersonalRelationshipType = res.PAYMENT_REASON.ADJUDICATED_INVOICE.POLICY.PERSONAL_RELATIONSHIP.PERSONAL_RELATIONSHIP_TYPE_CD,
