@@ -260,9 +260,9 @@ namespace EClaimsProcess.Requests
                 if (adjudicationResults.Count > 0)
                 {
                     // Ordering by the first component's element identifier keeps ItemOrder
-                    // ascending in insert order. Every line item must have at least one component
-                    // here, or the [0] index throws once any line has a result code.
-                    foreach (var item in response.LineItems.Values.OrderBy(item => item.ADJUDICATED_INVOICE.COMPONENT_INVOICE_ELEMENT[0].ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.ADJUDICATED_INVOICE_ELEMENT_IDENTIFIER_EXT))
+                    // ascending in insert order. Line items with no components have nothing to
+                    // store here and are skipped.
+                    foreach (var item in response.LineItems.Values.Where(item => item.ADJUDICATED_INVOICE.COMPONENT_INVOICE_ELEMENT.Count > 0).OrderBy(item => item.ADJUDICATED_INVOICE.COMPONENT_INVOICE_ELEMENT[0].ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.ADJUDICATED_INVOICE_ELEMENT_IDENTIFIER_EXT))
                     {
                         var arrItem = item.ADJUDICATED_INVOICE.COMPONENT_INVOICE_ELEMENT[0].ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.ADJUDICATED_INVOICE_ELEMENT_IDENTIFIER_EXT.Split('.');
 
