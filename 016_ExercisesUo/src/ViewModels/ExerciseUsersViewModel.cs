@@ -267,10 +267,10 @@ namespace Exercises.Uo.ViewModels
 
             // The task ends once BeginInvoke has queued the work, so Users may still hold the old
             // list when this method returns.
-            await task;
+            await Task.WhenAny(task);
             // Only exceptions from the query are reported here; anything thrown while assigning on
             // the dispatcher is not included.
-            return task.Exception;
+            return task.Exception?.InnerException;
         }
 
         protected override void OnAdd(object commandParameter)
@@ -460,6 +460,7 @@ namespace Exercises.Uo.ViewModels
                 if (user.UserName == CommonData.User.UserName)
                 {
                     CommonData.PromptMessage("Can`t disable self.", "Prompt");
+                    user.IsExrcAvailable = !user.IsExrcAvailable;
                     return;
                 }
 
@@ -663,6 +664,7 @@ namespace Exercises.Uo.ViewModels
 
             if (!await CommonData.PhysioTecPUT(DbContext, connData, "Change user activity", command))
             {
+                Locker?.Unlock();
                 return;
             }
 
