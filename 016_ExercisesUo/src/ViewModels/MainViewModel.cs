@@ -173,9 +173,9 @@ namespace Exercises.Uo.ViewModels
                 }
             }
 
-            // A client that was not active restarts program numbering at 0, so its first program
-            // after activation gets number 1.
-            if (clientCase.Client.EXRCIsActive != true) clientCase.Client.programCounter = 0;
+            // A client that was not active and has no program counter yet starts program
+            // numbering at 0, so its first program gets number 1.
+            if (clientCase.Client.EXRCIsActive != true && clientCase.Client.programCounter == null) clientCase.Client.programCounter = 0;
             clientCase.Client.EXRCIsActive = true;
             // Only a client found in the loaded list is modified. A newly registered client skips
             // this step.
