@@ -401,10 +401,10 @@ namespace Exercises.Uo.ViewModels
             if (selected == null) return;
 
             var userName = CommonData.User.UserName;
-            // First throws when the current user has no row in Users. The async void handler gives
-            // that exception no caller to catch it.
-            var dbUser = DbContext.Users.First(u => u.UserName == userName);
-            var userId = dbUser.EXRCUserId;
+            // A current user with no row in Users is treated like one with no linked exercise
+            // user id.
+            var dbUser = DbContext.Users.FirstOrDefault(u => u.UserName == userName);
+            var userId = dbUser?.EXRCUserId;
             // Opening the external console needs both a linked exercise user id and an active
             // account. Each missing part gets its own message.
             if (string.IsNullOrEmpty(userId))
