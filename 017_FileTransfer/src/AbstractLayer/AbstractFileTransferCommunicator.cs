@@ -166,7 +166,7 @@ namespace FileTransfer.AbstractLayer
             }
 
             var numberString = redefinableFileDirectoryPath.Substring(deletedDirectoryFileRelativePath.Length + 1);
-            if (numberString.First() != '(' || numberString.Last() != ')') { return fileNumber; }
+            if (numberString.Length == 0 || numberString.First() != '(' || numberString.Last() != ')') { return fileNumber; }
 
             numberString = numberString.TrimStart('(').TrimEnd(')');
             // A failed parse leaves fileNumber at 0, so a malformed number means no number.
