@@ -13,7 +13,7 @@ namespace ElteBex.Xml
         public static void SaveXml2File(XElement root, string fileName)
         {
             var directory = Path.GetDirectoryName(fileName);
-            if (!Directory.Exists(directory)) Directory.CreateDirectory(directory);
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory)) Directory.CreateDirectory(directory);
             // The declaration is added on every save. An existing file is deleted before the new
             // one is written.
             var doc = new XDocument(root) {Declaration = new XDeclaration("1.0", "utf-8", "yes")};
@@ -87,6 +87,8 @@ namespace ElteBex.Xml
                             else if (!string.IsNullOrEmpty(data)) element.Add(new XAttribute(p.Name, data));
                         }
                     }
+                    else if (isElement) element.ElementByLocalName(p.Name, false)?.Remove();
+                    else element.AttributeByLocalName(p.Name, false)?.Remove();
                 }
 
                 return true;
