@@ -471,16 +471,19 @@ namespace FileTransfer
         {
             var containersPath = EnsureInsideRoot(Path.Combine(_rootPath, beforeContainerRelativePath));
 
-            var containerManager = _containerManagers.FirstOrDefault(item => item.ContainersPath == containersPath);
+            lock (_containerManagers)
+            {
+                var containerManager = _containerManagers.FirstOrDefault(item => item.ContainersPath == containersPath);
 
-            if (containerManager != null)
+                if (containerManager != null)
+                    return containerManager;
+
+                containerManager = new ContainerManager(containersPath, _containerUnitLifetime, _cacheFlushInterval, Logger);
+
+                _containerManagers.Add(containerManager);
+
                 return containerManager;
-
-            containerManager = new ContainerManager(containersPath, _containerUnitLifetime, _cacheFlushInterval, Logger);
-
-            _containerManagers.Add(containerManager);
-
-            return containerManager;
+            }
         }
 
         private string EnsureInsideRoot(string path)
