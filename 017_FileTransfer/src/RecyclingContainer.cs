@@ -17,7 +17,7 @@ namespace FileTransfer
         /// <summary>
         /// Adds 256 per entry as an estimated overhead on top of the content length.
         /// </summary>
-        public override long AllSize => DeletedFiles.Sum(f => f.FileUnit.Content.Length + 256);
+        public override long AllSize => DeletedFiles.Sum(f => (long)f.FileUnit.Content.Length + 256);
 
         public RecyclingContainer()
         {
