@@ -211,6 +211,8 @@ namespace FileTransfer.Units
                 _logger?.Error("Separate: " + exc.Message);
 
                 _containerUnits.Clear();
+                if (File.Exists(ContainerWrapperFileName))
+                    FileService.DeleteFile(ContainerWrapperFileName, _logger);
                 WorkContainerUnit = oldContainer;
                 WorkContainerFileName = ContainerFileName;
 
@@ -494,6 +496,8 @@ namespace FileTransfer.Units
                 if (IsSingleUnit)
                 {
                     FileService.FileMove(ContainerFileName, replaceContainerFileName, _logger);
+                    if (string.Equals(WorkContainerFileName, ContainerFileName, StringComparison.InvariantCultureIgnoreCase))
+                        WorkContainerFileName = replaceContainerFileName;
                     ContainerFileName = replaceContainerFileName;
                     return;
                 }
