@@ -261,11 +261,20 @@ namespace FileTransfer.Utils
             if (curProc == null)
                 return ex.ToString();
 
-            Process current = Process.GetCurrentProcess();
-            string block =
-                curProc.Id == current.Id
-                    ? "Self"
-                    : $"{curProc.ProcessName} ({curProc.MainModule?.FileName})";
+            string block;
+            try
+            {
+                Process current = Process.GetCurrentProcess();
+                block =
+                    curProc.Id == current.Id
+                        ? "Self"
+                        : $"{curProc.ProcessName} ({curProc.MainModule?.FileName})";
+            }
+            catch
+            {
+                // ignored
+                return ex.ToString();
+            }
 
             return $"Blocked by: {block}.{Environment.NewLine}{ex}";
         }
