@@ -256,7 +256,7 @@ namespace Hcai.DbWork
                 // A reply after 4:45 PM counts as arriving the next day. For example, "04:46:00
                 // PM" moves the start date forward one day, while "04:45:00 PM" and any AM time
                 // keep it.
-                if (ConvertStrToInt(rTime.Substring(0, 2)) > 4)
+                if (ConvertStrToInt(rTime.Substring(0, 2)) > 4 && ConvertStrToInt(rTime.Substring(0, 2)) != 12)
                 {
                     toDate = toDate.AddDays(1);
                 }
