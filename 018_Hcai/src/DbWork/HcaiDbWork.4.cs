@@ -122,10 +122,11 @@ namespace Hcai.DbWork
                 // Used units are turned into plan quantities by dividing by the item's base unit.
                 // Example: ProposedQty 10, base unit 5, 30 units used gives 10 - 30/5 = 4. The
                 // result is rounded to 2 places with midpoints away from zero.
-                desc.ProposedRemQty = Math.Round(desc.ProposedQty - units / desc.Units, 2, MidpointRounding.AwayFromZero);
+                double usedQty = desc.Units != 0d ? units / desc.Units : 0d;
+                desc.ProposedRemQty = Math.Round(desc.ProposedQty - usedQty, 2, MidpointRounding.AwayFromZero);
                 // Approved remainder uses the same usage, so it can go negative when more was
                 // billed than approved.
-                desc.ApprovedRemQty = Math.Round(desc.ApprovedQty - units / desc.Units, 2, MidpointRounding.AwayFromZero);
+                desc.ApprovedRemQty = Math.Round(desc.ApprovedQty - usedQty, 2, MidpointRounding.AwayFromZero);
 
                 doc.ServiceDescriptions.Add(desc);
             }
