@@ -291,9 +291,9 @@ namespace Hcai.DbWork
 					providerList.Add(itemDetail.ItemPR3);
 				}
 
-				// Aggregate throws InvalidOperationException on an empty list. The list is empty
-				// when no primary was added and all three providers are empty.
-				providers = providerList.Aggregate((x, y) => x + "," + y);
+				// The list is empty when no primary was added and all three providers are empty,
+				// and then the providers are an empty string.
+				providers = providerList.Count == 0 ? string.Empty : providerList.Aggregate((x, y) => x + "," + y);
 			}
 			else
 			{
