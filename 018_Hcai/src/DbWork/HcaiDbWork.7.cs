@@ -100,6 +100,7 @@ namespace Hcai.DbWork
                     tsub2.ApprovedAmount = ((!isApproved) ? 0.0 : (itemDetail.aItemAmount ?? 0.0));
                     tsub2.Providers = GetProviders(itemDetail);
                     tsub2.AdjusterResponce = GetAdjusterReason(itemDetail.aAdjusterReasonCode, itemDetail.aAdjusterReasonCodeDesc, itemDetail.aAdjusterReasonOtherCodeDesc);
+                    tsubj.Migs.Add(tsub2);
                 }
                 else if ((int?)itemDetail.ItemVCForShow == 2)
                 {
@@ -316,7 +317,7 @@ namespace Hcai.DbWork
             }
 
             tsubj.SubtotalMigProposedAmount = (tsubj.Migs.Any() ? tsubj.Migs.Sum((Hcai.Report.Model.Ocf21c.MigDescription m) => m.ProposedAmount) : 0.0);
-            // Block subtotals include only lines flagged 2, since only those are added to Migs.
+            // Block subtotals include only lines flagged 1 or 2, since only those are added to Migs.
             tsubj.SubtotalMigApprovedAmount = ((isApproved && tsubj.Migs.Any()) ? tsubj.Migs.Sum((Hcai.Report.Model.Ocf21c.MigDescription m) => m.ApprovedAmount) : 0.0);
             // Unlike the two EHC totals, the government plan total is not rounded here. It gets
             // rounded only inside the combined sum at 291.
