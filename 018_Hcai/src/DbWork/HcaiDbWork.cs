@@ -164,9 +164,9 @@ namespace Hcai.DbWork
 
         private string MakePlanReference(string planType, string planNumber)
         {
-            // Plan types of five characters or fewer give no reference; otherwise the first five
+            // Plan types shorter than five characters give no reference; otherwise the first five
             // characters are joined to the number with a dash.
-            if (string.IsNullOrEmpty(planNumber) || planType.Length <= 5)
+            if (string.IsNullOrEmpty(planNumber) || planType.Length < 5)
                 return string.Empty;
             return planType.Substring(0, 5) + "-" + planNumber;
         }
