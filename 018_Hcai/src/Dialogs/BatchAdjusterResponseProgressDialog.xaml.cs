@@ -284,9 +284,12 @@ namespace Hcai.Dialogs
                 }
                 catch (Exception e)
                 {
-                    CalculateProgressInfo(0, commands.Count(),0);
-                    _inProcess = false;
-                    CommonData.ErrorMessage(e);
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        CalculateProgressInfo(0, commands.Count(),0);
+                        _inProcess = false;
+                        CommonData.ErrorMessage(e);
+                    });
                 }
             });
         }
