@@ -183,6 +183,7 @@ namespace Hcai.Dialogs
             _isChannelError = false;
 
             AllCount = _docs.Length;
+            MaximumValue = _docs.Length;
             SuccCount = 0;
             BadCount = 0;
             EnableRetry = false;
