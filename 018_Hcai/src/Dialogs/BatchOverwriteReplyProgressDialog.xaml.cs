@@ -176,6 +176,7 @@ namespace Hcai.Dialogs
         {
             // A retry may start while a result template is still shown, so the progress template
             // is restored first.
+            if (!_inProcess) return;
             if (StatusTemplate != _defaultStatusTemplate) StatusTemplate = _defaultStatusTemplate;
             Value = value;
             ProgressInfo = string.Format("{0} of {1} being processed...", Value, MaximumValue);
@@ -215,7 +216,7 @@ namespace Hcai.Dialogs
             ViewErrors = false;
             // Restores the compact height; viewing error messages enlarges it to 400.
             Height = 220;
-            AllCount = _docs.Length;
+            AllCount = MaximumValue = _docs.Length;
             ChangedCount = NotChangedCount = BadCount = 0;
             EnableRetry = false;
             EnableView = false;
