@@ -139,8 +139,12 @@ namespace Hcai.Dialogs
         /// </summary>
         protected override async void OnSave(object commandParameter, DialogState currentState)
         {
-            // Throws if no new status has been chosen, because NewStatus is used without a null
-            // check.
+            // Nothing is saved until a new status has been chosen.
+            if (NewStatus == null)
+            {
+                CommonData.PromptMessage("Please select a new status.", "Prompt");
+                return;
+            }
             var queue = NewStatus.Status.GetQueue();
             if (queue == Pelterel.HcaiPms.Client.Enums.HcaiQueue.Submitted || queue == Pelterel.HcaiPms.Client.Enums.HcaiQueue.AdjudicationStart)
             {
