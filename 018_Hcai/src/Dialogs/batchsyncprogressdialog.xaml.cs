@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Windows;
+using System.Windows.Threading;
 using Pelterel.HcaiPms.Client.Models;
 using BaseCommunications.TCP.AbstractLayer;
 using Client.Base.Dialogs.AbstractLayer;
@@ -291,6 +292,7 @@ namespace Hcai.Dialogs
 
             // Init progress info
             AllCount = _docs.Length;
+            MaximumValue = _docs.Length;
             ChangedCount = 0;
             NotChangedCount = 0;
             BadCount = 0;
@@ -416,7 +418,7 @@ namespace Hcai.Dialogs
                     };
                     // Dependency properties and ChangedDocInfos must be updated on the UI thread.
                     // Invoke blocks the worker until this processing is done.
-                    Application.Current.Dispatcher.Invoke(processCompletedBatchCommand);
+                    Application.Current.Dispatcher.Invoke(processCompletedBatchCommand, DispatcherPriority.Normal);
                 }
                 catch (Exception e)
                 {
@@ -426,7 +428,7 @@ namespace Hcai.Dialogs
                         // The error flags stay false, so the completed template is shown.
                         CalculateProgressInfo(0, syncCommands.Count(), 0);
                         _inProcess = false;
-                    });
+                    }, DispatcherPriority.Normal);
                     // The error is reported from the worker thread, after the dialog has been
                     // released from its in-process state.
                     CommonData.ErrorMessage(e);
