@@ -116,6 +116,7 @@ namespace Hcai.Report.Model.Ocf21c
             }
 
             SubtotalMigApprovedAmount = SubtotalMigProposedAmount;
+            SubtotalServicesApprovedQty = SubtotalServicesProposedQty;
             SubtotalServicesApprovedAmount = SubtotalServicesProposedAmount;
             TotalApprovedSubtotal = TotalProposedSubtotal;
             TotalApprovedMOH = TotalProposedMOH;
