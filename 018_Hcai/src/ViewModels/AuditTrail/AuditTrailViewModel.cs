@@ -220,9 +220,9 @@ namespace Hcai.ViewModels.AuditTrail
                             SetSortedColumns();
                         }), pagedItems, facility);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // do nothing
+                    exception = ex;
                 }
                 finally
                 {
