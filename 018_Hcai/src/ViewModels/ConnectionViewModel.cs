@@ -140,11 +140,10 @@ namespace Hcai.ViewModels
                 {
                     Dispatcher.BeginInvoke(new Action<Business_Center>(set =>
                     {
-                        // ReSharper disable once PossibleNullReferenceException
-                        HcaiId = set.HCAIID;
-                        HcaiLogin = set.HCAILogin;
-                        HcaiPassword = set.HCAIPassword;
-                        ChequePayableTo = set.HCAICheckPayableTo;
+                        HcaiId = set?.HCAIID;
+                        HcaiLogin = set?.HCAILogin;
+                        HcaiPassword = set?.HCAIPassword;
+                        ChequePayableTo = set?.HCAICheckPayableTo;
                         ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, GetViewTemplate());
                     }), bc);
                 }
@@ -217,6 +216,10 @@ namespace Hcai.ViewModels
             bc.HCAIID = HcaiId;
             bc.HCAILogin = HcaiLogin;
             bc.HCAIPassword = HcaiPassword;
+            if (reset)
+            {
+                bc.HCAICheckPayableTo = ChequePayableTo;
+            }
             DbContext.SaveChanges(ModificationListener, _modifyCommand);
             if (!reset)
             {
