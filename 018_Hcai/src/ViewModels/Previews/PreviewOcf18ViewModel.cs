@@ -37,6 +37,7 @@ namespace Hcai.ViewModels.Previews
 
         protected override async Task<Exception> OnRefresh(object search)
         {
+            Exception error = null;
             var task = new Task(() =>
             {
                 try
@@ -56,13 +57,14 @@ namespace Hcai.ViewModels.Previews
                         ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
                     }), filledModel);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    error = ex;
                 }
             });
             task.Start();
             await task;
-            return task.Exception;
+            return error ?? task.Exception;
         }
     }
 }
