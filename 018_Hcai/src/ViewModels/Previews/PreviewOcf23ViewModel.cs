@@ -66,6 +66,7 @@ namespace Hcai.ViewModels.Previews
 
 		protected override async Task<Exception> OnRefresh(object search)
 		{
+			Exception error = null;
 			var task = new Task(() =>
 			{
 				try
@@ -89,14 +90,14 @@ namespace Hcai.ViewModels.Previews
 						ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
 					}), repModel);
 				}
-				catch (Exception) { }
+				catch (Exception ex) { error = ex; }
 			});
 
 			task.Start();
 			await task;
 
 
-			return task.Exception;
+			return error ?? task.Exception;
 		}
 		#endregion //Overrides of AbstractViewModel
 
