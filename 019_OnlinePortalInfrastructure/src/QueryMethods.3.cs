@@ -108,7 +108,7 @@ namespace OnlinePortalInfrastructure
 
         public ResultWrapper<PatientInfo> RegisterPatient(NewPatientParameter patientParameter)
         {
-            var searchEmail = patientParameter.Email.Trim();
+            var searchEmail = patientParameter.Email?.Trim() ?? string.Empty;
             var dob = patientParameter.dtDOB;
             using (UniversalCPR cpr = UniversalCPR.Open(_serverName, _dbName))
             {
