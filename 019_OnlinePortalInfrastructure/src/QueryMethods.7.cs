@@ -25,14 +25,14 @@ namespace OnlinePortalInfrastructure
             var center = dbContext.Business_Center.First();
             var minTimeInterval = center.MinTimeInterval;
             var schedule = dbContext.Resource_Schedule
-                .Where(rs => rs.Resource.Id == calendarId && rs.sch_date != null && rs.sch_date >= dtStart && rs.sch_date <= dtEnd)
+                .Where(rs => rs.Resource.Id == calendarId && rs.shift_start_time != null && rs.shift_end_time != null && rs.sch_date != null && rs.sch_date >= dtStart && rs.sch_date <= dtEnd)
                 .ToArray();
             var resource = dbContext.Resources.First(r => r.Id == calendarId);
             // Providers may book up to the larger of max_occupancy (default 1) and OB; everyone
             // else is limited to OB. A slot is blocked once this many reservations overlap it.
             int capacity = (isProvider ? Math.Max(resource.max_occupancy ?? 1, resource.OB) : resource.OB);
             var allReservations = dbContext.Schedule_Book
-                .Where(sb => sb.resource_id == resource.resource_id && sb.app_date >= dtStart && sb.status != (int)Schedule_Book.BookStatus.CancelledR)
+                .Where(sb => sb.resource_id == resource.resource_id && sb.app_date != null && sb.app_start_time != null && sb.app_end_time != null && sb.app_date >= dtStart && sb.status != (int)Schedule_Book.BookStatus.CancelledR)
                 .ToList()
                 .Select(s => new TimeSlot(s.app_date.Value.Add(s.app_start_time.Value.TimeOfDay), s.app_date.Value.Add(s.app_end_time.Value.TimeOfDay)))
                 .Where(s => s.dtStart >= dtStart)
@@ -40,7 +40,7 @@ namespace OnlinePortalInfrastructure
 
             // For each patient prefetch all reservations. This is needed to prevent double bookings for the same patient.
             TimeSlot[] patientReservations = dbContext.Schedule_Book
-                .Where(s => s.client_id == patientId && s.app_date != null && s.app_start_time != null && s.app_end_time != null && s.app_date >= dtStart)
+                .Where(s => s.client_id == patientId && s.app_date != null && s.app_start_time != null && s.app_end_time != null && s.app_date >= dtStart && s.status != (int)Schedule_Book.BookStatus.CancelledR)
                 .ToList()
                 .Select(s => new TimeSlot(s.app_date.Value.Add(s.app_start_time.Value.TimeOfDay), s.app_date.Value.Add(s.app_end_time.Value.TimeOfDay)))
                 .ToArray();
