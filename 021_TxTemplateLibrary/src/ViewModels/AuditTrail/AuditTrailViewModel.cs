@@ -120,6 +120,7 @@ namespace TxTemplateLibrary.ViewModels.AuditTrail
                             a.Description.ToLower().Contains(searchText) || a.User.ToLower().Contains(searchText) ||
                             a.Host.ToLower().Contains(searchText)).ToArray();
 
+                    var totalCount = tmpLogItems.Length;
                     // Sorting happens after filtering, so paging runs over the filtered,
                     // date-descending list.
                     if (tmpLogItems.Any())
@@ -134,7 +135,7 @@ namespace TxTemplateLibrary.ViewModels.AuditTrail
                     {
                         SearchHeader = SearchResultText;
                         LogItems = new ObservableCollection<ServiceReference.TxLibrary.AuditModel>(logItems);
-                        TotalCount = logItems.Length;
+                        TotalCount = totalCount;
                         // To is the last shown index: from 0, page 20, 7 items gives 7; a full
                         // page gives from + pageSize.
                         To = from + LogItems.Count() < TotalCount ? from + pageSize : TotalCount;
