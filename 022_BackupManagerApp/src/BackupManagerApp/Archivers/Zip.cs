@@ -48,6 +48,7 @@ namespace BackupManagerApp.Archivers
         }
         public Exception Extract(string destinationDirectory, string baseArchiveFile, string partArchiveFile, DiffFiles diffs, string newDbName)
         {
+            _cancel = false;
             Completed = 0;
 
             try
