@@ -78,15 +78,15 @@ namespace UniversalInfrastructure.ConfigurationManagment
         {
             var member = (MemberExpression)projection.Body;
             var mapping = _propertyMappings[member.Member.Name];
+            var strVal = val.ToString();
             try
             {
-                var strVal = val.ToString();
                 if (ConvertTo<TProperty>(_configManager[mapping.Name]).ToString().Equals(strVal)) return;
-                _configManager[mapping.Name] = strVal;
             }
             catch (Exception)
             {
             }
+            _configManager[mapping.Name] = strVal;
         }
 
         /// <summary>
@@ -198,6 +198,7 @@ namespace UniversalInfrastructure.ConfigurationManagment
                 }
                 catch
                 {
+                    File.Copy(_pathConfig, _pathConfig + ".bak", true);
                     File.Delete(_pathConfig);
                     CheckAndCreate();
                     return;
