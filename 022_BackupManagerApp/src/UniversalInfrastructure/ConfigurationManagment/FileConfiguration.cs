@@ -56,7 +56,7 @@ namespace UniversalInfrastructure.ConfigurationManagment
                         // Only one watcher is ever created, even across many rereads.
                         if (Watcher == null)
                         {
-                            var directory = Path.GetDirectoryName(_configLocation);
+                            var directory = Path.GetDirectoryName(Path.GetFullPath(_configLocation));
                             var fileName  = Path.GetFileName(_configLocation);
                             Watcher = new FileSystemWatcher(directory, fileName)
                                        {
