@@ -78,6 +78,7 @@ namespace ZentaNex
         ((Window) this._startDialog).Show();
       }
       Task task = new Task(new Action(this.LoginAndStart));
+      task.ContinueWith((Action<Task>) (t => this.Dispatcher.BeginInvoke((Delegate) new Action(() => { throw t.Exception; }), Array.Empty<object>())), TaskContinuationOptions.OnlyOnFaulted);
       task.Start();
     }
 
