@@ -64,7 +64,11 @@ namespace UniversalCommunications.DataTransferChannel
         public uint GetPendingQueryId()
         {
             LastVerificationTime = DateTime.Now;
-            var queryItemsArray = queryItems.Where(item => item.Status == QueryItem.Statuses.pending).ToArray();
+            QueryItem[] queryItemsArray;
+            lock (_queryItemsLocker)
+            {
+                queryItemsArray = queryItems.Where(item => item.Status == QueryItem.Statuses.pending).ToArray();
+            }
             return queryItemsArray.Any() ? queryItemsArray.Min(clientItem => clientItem.QueryId) : default;
         }
 
