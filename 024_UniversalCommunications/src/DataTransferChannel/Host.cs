@@ -74,8 +74,8 @@ namespace UniversalCommunications.DataTransferChannel
         public void Start()
         {
             isListening = true;
-            _ = StartAsyncResultListener();
-            _ = StartAsyncRegisterListener();
+            ObserveListener(StartAsyncResultListener(), _resultErrorPrefix, _resultPort);
+            ObserveListener(StartAsyncRegisterListener(), _registerErrorPrefix, _registerPort);
         }
 
         /// <summary>
@@ -398,6 +398,21 @@ namespace UniversalCommunications.DataTransferChannel
         #endregion
 
         #region helpers
+
+        private void ObserveListener(Task listenerTask, string errorPrefix, int port)
+        {
+            if (listenerTask.IsFaulted)
+                listenerTask.GetAwaiter().GetResult();
+
+            listenerTask.ContinueWith(t =>
+            {
+                if (!isListening)
+                    return;
+                var ex = t.Exception.GetBaseException();
+                Log?.WriteToLog(ex, errorPrefix);
+                LogManager?.RegisterInternetworkError(GetType().Name, "Listener", port, ex);
+            }, TaskContinuationOptions.OnlyOnFaulted);
+        }
 
         private ClientHandler AllocateClientHandler(ClientItem clientItem)
         {
