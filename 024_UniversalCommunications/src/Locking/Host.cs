@@ -35,10 +35,13 @@ namespace UniversalCommunications.Locking
 
         void CheckTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            var expiredItems = _lockingItems.Where(item => item.LastLockingTime.AddMilliseconds(_lockingLifetimeInterval) < e.SignalTime).ToList();
-            foreach (var expiredItem in expiredItems)
+            lock (_lockingItems)
             {
-                _lockingItems.Remove(expiredItem);
+                var expiredItems = _lockingItems.Where(item => item.LastLockingTime.AddMilliseconds(_lockingLifetimeInterval) < e.SignalTime).ToList();
+                foreach (var expiredItem in expiredItems)
+                {
+                    _lockingItems.Remove(expiredItem);
+                }
             }
         }
 
@@ -52,7 +55,10 @@ namespace UniversalCommunications.Locking
         {
             StopTcpListener();
             _checkTimer.Stop();
-            _lockingItems.Clear();
+            lock (_lockingItems)
+            {
+                _lockingItems.Clear();
+            }
         }
 
         async Task StartTcpListener()
@@ -87,6 +93,9 @@ namespace UniversalCommunications.Locking
                                 switch (command.Action)
                                 {
                                     case LockCommand.Actions.@lock:
+                                        LockResponseCommand responseCommand;
+                                        lock (_lockingItems)
+                                        {
                                         var lockingItem = _lockingItems.FirstOrDefault(item => item.ObjectId == command.ObjectId);
                                         if (lockingItem == null)
                                         {
@@ -101,17 +110,21 @@ namespace UniversalCommunications.Locking
                                             lockingItem.LastLockingTime = DateTime.Now;
                                         }
 
-                                        var responseCommand = new LockResponseCommand(lockingItem.LockerId, lockingItem.ObjectId,
+                                        responseCommand = new LockResponseCommand(lockingItem.LockerId, lockingItem.ObjectId,
                                             lockingItem.MachineName, lockingItem.UserName, lockingItem.AppId);
+                                        }
                                         CommandToChannel(responseCommand, channelStream);
                                         break;
 
                                     case LockCommand.Actions.unlock:
+                                        lock (_lockingItems)
+                                        {
                                         var item = _lockingItems.FirstOrDefault(i => i.LockerId == command.LockerId && i.ObjectId == command.ObjectId
                                             && i.MachineName == command.ClientMachineName && i.UserName == command.UserName && i.AppId == command.AppId);
                                         if (item != null)
                                         {
                                             _lockingItems.Remove(item);
+                                        }
                                         }
                                         break;
                                     default:
