@@ -152,7 +152,8 @@ namespace UniversalCommunications.ReliableNotifications
                     this.IsListening = false;
                     this.Log?.WriteToLog(e, this._errorPrefix);
                     
-                    // Restart
+                    // Restart after the check interval
+                    System.Threading.Thread.Sleep(Math.Max(this.CheckInterval, 0));
                     var r = this.StartTcpListener();
                 }
             });
