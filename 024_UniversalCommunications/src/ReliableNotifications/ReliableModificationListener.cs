@@ -197,13 +197,23 @@ namespace UniversalCommunications.ReliableNotifications
                 task.Start();
                 // Awaiting the handler task keeps the timer stopped until every handler has
                 // returned, so the next poll cannot overtake them.
-                await task;
+                try
+                {
+                    await task;
+                }
+                catch (Exception ex)
+                {
+                    Log?.WriteToLog(ex, "ModificationFound handler " + _errorPrefix);
+                }
 
                 #endregion
             }
 
-            // Polling resumes only on success; both error paths above leave the timer stopped.
-            _checkTimer.Start();
+            // Polling resumes only on success while still listening; both error paths above leave the timer stopped.
+            if (IsListening)
+            {
+                _checkTimer.Start();
+            }
         }
 
         /// <summary>
