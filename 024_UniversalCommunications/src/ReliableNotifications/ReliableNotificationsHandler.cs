@@ -130,8 +130,17 @@ namespace UniversalCommunications.ReliableNotifications
         /// </summary>
         private void Start()
         {
-            // Fire and forget; the accept loop's task is not observed.
+            // Not awaited; a fault of the accept loop other than the one caused by Stop is logged.
             var task = StartAsyncTcpListener();
+            task.ContinueWith(t =>
+            {
+                var ex = t.Exception?.GetBaseException();
+                if (_isListening)
+                {
+                    _isListening = false;
+                    _notificationHandlersContainer.Log?.WriteToLog(ex, _errorPrefix);
+                }
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -190,9 +199,9 @@ namespace UniversalCommunications.ReliableNotifications
         private async Task StartAsyncTcpListener()
         {
             _listener = new TcpListener(IPAddress.Any, Port);
+            _isListening = true;
             _listener.Start();
 
-            _isListening = true;
             Log?.Info($"{nameof(ReliableNotificationsHandler)} AsyncTcpListener ({Port}) started.", "Trace"); // Начинаем слушать.
 
             while (_isListening) //  # бесконечный цикл, который завершится в режиме работы этого метода - он 'остановлен', и сам эта остановка происходит в методе Stop()
