@@ -146,6 +146,15 @@ namespace UniversalCommunications.UniversalTransport
             this.isListening = true;
 
             var r = this.PortsBusyCheck ? this.StartAsyncTcpListenerWithPortsBusyCheck() : this.StartAsyncTcpListener();
+            r.ContinueWith(
+                t =>
+                {
+                    var e = t.Exception;
+                    if (!this.isListening) return;
+                    this.transportListener?.Stop();
+                    this.Log?.WriteToLog(e, this.errorPrefix);
+                },
+                TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
