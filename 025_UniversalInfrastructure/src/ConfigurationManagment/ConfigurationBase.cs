@@ -83,6 +83,7 @@ namespace UniversalInfrastructure.ConfigurationManagment
             }
             catch (Exception)
             {
+                _configManager[propertyMapping.Name] = val.ToString();
             }
         }
 
@@ -243,9 +244,9 @@ namespace UniversalInfrastructure.ConfigurationManagment
                         if (defaultAttribute != null && defaultAttribute.Value != null)
                         {
                             propValue = defaultAttribute.Value.ToString();
-                            settings.Add(new XElement("add", new XAttribute("key", propName), new XAttribute("value", propValue)));
-                            isXmlFileModifyed = true;
                         }
+                        settings.Add(new XElement("add", new XAttribute("key", propName), new XAttribute("value", propValue)));
+                        isXmlFileModifyed = true;
                     }
                 }
 
