@@ -43,7 +43,7 @@ namespace UniversalInfrastructure.ConfigurationManagment
 
                         if (Watcher == null)
                         {
-                            var folder = Path.GetDirectoryName(_configLocation);
+                            var folder = Path.GetDirectoryName(Path.GetFullPath(_configLocation));
                             var filename = Path.GetFileName(_configLocation);
 
                             Watcher = new FileSystemWatcher(folder, filename)
