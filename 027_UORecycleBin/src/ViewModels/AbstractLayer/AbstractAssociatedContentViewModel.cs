@@ -175,6 +175,8 @@ namespace UO_Recycle_Bin.ViewModels.AbstractLayer
         private void SearchCommandHandler(object sender, DoWorkEventArgs e)
         {
             SearchObject = e.Argument;
+            if (!String.IsNullOrEmpty(e.Argument as String))
+                Refresh(SearchObject);
         }
         #endregion
 
