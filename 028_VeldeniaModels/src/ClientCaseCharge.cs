@@ -428,10 +428,10 @@ namespace Veldenia.Models
             {
                 if (IsBlockPOS)
                 {
-                    // Read Amount before ItemQty changes so the total stays fixed while the rate
+                    // Read AmountNoTax before ItemQty changes so the total stays fixed while the rate
                     // is re-derived for the new quantity. This path rounds to even, unlike the
                     // Amount setter.
-                    var amount = Amount;
+                    var amount = AmountNoTax;
                     // A null quantity counts as 1; a quantity of 0 divides by zero and the decimal
                     // conversion throws.
                     var qty = (value.HasValue ? value.Value : 1);
