@@ -167,9 +167,9 @@ namespace Veldenia.Models
                     DateTime shiftEndTime = resSchedule.shift_end_time.Value;
                     DateTime breakStartTime = resSchedule.break_start_time.Value;
                     DateTime breakEndTime = resSchedule.break_end_time.Value;
-                    // Only the minute part of the stored duration is used. Example: a duration of
+                    // The hours and minutes of the stored duration are used. Example: a duration of
                     // 00:45 gives 45 minutes.
-                    int appMinutes = Convert.ToDateTime(time).Minute;
+                    int appMinutes = (int)Convert.ToDateTime(time).TimeOfDay.TotalMinutes;
                     var startAppTime = shiftStartTime;
                     var endAppTime = startAppTime.AddMinutes(appMinutes);
 
@@ -223,9 +223,9 @@ namespace Veldenia.Models
                 schedule.app_date = date;
                 schedule.app_start_time = startTime;
 
-                // The end time is the start time plus the minute part of the activity duration,
+                // The end time is the start time plus the hours and minutes of the activity duration,
                 // matching the way GetAvailiableTimes sizes its slots.
-                int appMinutes = Convert.ToDateTime(activity.activity_duration).Minute;
+                int appMinutes = (int)Convert.ToDateTime(activity.activity_duration).TimeOfDay.TotalMinutes;
                 schedule.app_end_time = startTime.AddMinutes(appMinutes);
                 // New bookings start with status 0, which is one of the statuses
                 // GetAvailiableTimes counts as taking up capacity.
@@ -257,8 +257,8 @@ namespace Veldenia.Models
 
         /// <summary>
         /// Returns true when the slot [startTime, endTime] overlaps the range [startTimeRange,
-        /// endTimeRange]. A slot that starts before the range counts only if it ends inside the
-        /// range or on its end. A slot that starts at or after the range start counts if it starts
+        /// endTimeRange]. A slot that starts before the range counts if it ends after the range
+        /// start. A slot that starts at or after the range start counts if it starts
         /// before the range end. Example: with a range of 10:00–11:00, a slot of 09:30–10:30
         /// counts, 10:45–11:15 counts, and 11:00–11:30 does not.
         /// </summary>
@@ -272,7 +272,7 @@ namespace Veldenia.Models
             // Compare returns -1, 0 or 1, so the checks below test those exact values.
             if (a == -1)
             {
-                if (b == 1 && (d == 0 || d == -1))
+                if (b == 1)
                 {
                     result = true;
                 }
@@ -681,28 +681,36 @@ namespace Veldenia.Models
             if (objectRef == null)
                 throw new ArgumentException("Invalid object name '" + objectName + "'.", "objectName");
 
-            // The connection is opened here when needed and is not closed afterwards.
-            if (Database.Connection.State != ConnectionState.Open)
+            // The connection is opened here when needed and closed again if it was opened here.
+            var connectionState = Database.Connection.State;
+            if (connectionState != ConnectionState.Open)
                 Database.Connection.Open();
 
-            var cmd = Database.Connection.CreateCommand();
-            cmd.CommandText = "SELECT* FROM " + objectRef;
-            var reader = cmd.ExecuteReader();
-            for (var i = 0; i < reader.FieldCount; i++)
+            using (var cmd = Database.Connection.CreateCommand())
             {
-                var fieldName = reader.GetName(i);
-                var f = rmFields.FirstOrDefault(item => item.FieldName == fieldName);
-                if (f?.IsInternal == true) continue;
-                list.Add(f ?? new RM_Fields
+                cmd.CommandText = "SELECT* FROM " + objectRef;
+                using (var reader = cmd.ExecuteReader())
                 {
-                    ObjectName = objectName,
-                    FieldName = fieldName,
-                    Title = fieldName,
-                    IsInternal = false,
-                    CanGroup = false,
-                    CanSort = true
-                });
+                    for (var i = 0; i < reader.FieldCount; i++)
+                    {
+                        var fieldName = reader.GetName(i);
+                        var f = rmFields.FirstOrDefault(item => item.FieldName == fieldName);
+                        if (f?.IsInternal == true) continue;
+                        list.Add(f ?? new RM_Fields
+                        {
+                            ObjectName = objectName,
+                            FieldName = fieldName,
+                            Title = fieldName,
+                            IsInternal = false,
+                            CanGroup = false,
+                            CanSort = true
+                        });
+                    }
+                }
             }
+
+            if (connectionState != ConnectionState.Open)
+                Database.Connection.Close();
 
             return list;
         }
@@ -765,6 +773,7 @@ namespace Veldenia.Models
             var reader = cmd.ExecuteReader();
 
             var value = reader.Read() ? reader[fieldName] : null;
+            reader.Close();
 
             if (connectionState != ConnectionState.Open)
                 Database.Connection.Close();
