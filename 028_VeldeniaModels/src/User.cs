@@ -146,10 +146,10 @@ namespace Veldenia.Models
                                  || HCAIUserParameters?.FirstOrDefault()?.IsAvailable==true
                                  || OHIPUserParameters?.FirstOrDefault()?.IsAvailable == true ;
         /// <summary>
-        /// Compares the user name, lowercased, to two fixed names. A null UserName throws here.
+        /// Compares the user name, lowercased, to two fixed names. A null UserName is not admin.
         /// </summary>
         [System.ComponentModel.DataAnnotations.Schema.NotMapped]
-        public bool IsAdmin => UserName.ToLower() == "sa" || UserName.ToLower() == "admin";
+        public bool IsAdmin => UserName?.ToLower() == "sa" || UserName?.ToLower() == "admin";
         /// <summary>
         /// EXRC settings can be edited only for accounts that are not admin.
         /// </summary>
