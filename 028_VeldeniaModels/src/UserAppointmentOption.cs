@@ -48,9 +48,8 @@ namespace Veldenia.Models
                 return;
             }
 
-            // The serializer targets the abstract base type, so deserializing depends on how the
-            // XML names its type.
-            XmlSerializer ser = new XmlSerializer(typeof(UserAppointmentOption));
+            // The serializer targets the concrete runtime type, matching the XML that ToString writes.
+            XmlSerializer ser = new XmlSerializer(GetType());
             using (StringReader reader = new StringReader(options))
             {
                 var result = ser.Deserialize(reader);
@@ -68,7 +67,7 @@ namespace Veldenia.Models
         {
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(UserAppointmentOption));
+                XmlSerializer xmlSerializer = new XmlSerializer(GetType());
                 xmlSerializer.Serialize(memoryStream, this);
                 // Returns the UTF-8 XML text that SetParams reads back.
                 return Encoding.UTF8.GetString(memoryStream.ToArray());
