@@ -160,6 +160,8 @@ namespace UOTextEditor
             // The worker thread assigns this captured variable. The check below only sees an
             // ExecuteAssembly failure that happens within the delay.
             Exception error = null;
+            bool delayPassed = false;
+            object sync = new object();
             Thread thread = new Thread(() =>
             {
                 // Using "entry point" context for detecting launching from the current domain.
@@ -174,9 +176,17 @@ namespace UOTextEditor
                 }
                 catch (Exception e)
                 {
-                    // An exception raised after the delay has passed is stored here but never
-                    // reported by StartTextControlApplication.
-                    error = e;
+                    // An exception raised within the delay is stored here; one raised after the
+                    // delay has passed is reported through the error event.
+                    lock (sync)
+                    {
+                        if (!delayPassed)
+                        {
+                            error = e;
+                            return;
+                        }
+                    }
+                    RaiseTextControlErrorEvent("StartTextControlApplication", e.Message);
                 }
             });
 
@@ -188,6 +198,10 @@ namespace UOTextEditor
 
             // Delay to make time the client application settle down.
             Thread.Sleep(TextControlLauncher.delayBeforeRegisterDomain);
+            lock (sync)
+            {
+                delayPassed = true;
+            }
 
             // Registration is attempted only when no start error has been seen so far. A client
             // that is still loading after 1000 ms can make the registration time out after another
