@@ -52,12 +52,16 @@ namespace UOTextEditor
             // as success.
             object responseValue = null;
             // Ids start at 1, because the pre-increment runs before the first use. The counter is
-            // a uint and wraps around from uint.MaxValue back to 0. Neither the counter nor the
-            // managers list is locked, so concurrent callers share them unguarded.
-            TransportManager transportManager = new TransportManager(++currentTransportId);
-            // The manager must be registered before DoCallBack. A reply that arrives before
-            // registration finds no manager in GetValue and is dropped.
-            managers.Add(transportManager);
+            // a uint and wraps around from uint.MaxValue back to 0. The counter and the
+            // managers list are accessed only while holding a lock on the managers list.
+            TransportManager transportManager;
+            lock (managers)
+            {
+                transportManager = new TransportManager(++currentTransportId);
+                // The manager must be registered before DoCallBack. A reply that arrives before
+                // registration finds no manager in GetValue and is dropped.
+                managers.Add(transportManager);
+            }
             transportManager.waitHandler.Reset();
             // The transport carries the id so that the reply can be matched back to this manager
             // in GetValue.
@@ -84,7 +88,10 @@ namespace UOTextEditor
             transportManager.waitHandler.Dispose();
             // After removal, a reply that arrives late for this id is ignored: GetValue returns
             // false for it.
-            managers.Remove(transportManager);
+            lock (managers)
+            {
+                managers.Remove(transportManager);
+            }
             return responseValue;
         }
 
@@ -97,7 +104,11 @@ namespace UOTextEditor
         {
             // A lookup by id that matches nothing means the sender has already timed out and
             // removed its manager, or the id was never issued.
-            TransportManager transportManager = managers.FirstOrDefault(item => item.transportId == transportId);
+            TransportManager transportManager;
+            lock (managers)
+            {
+                transportManager = managers.FirstOrDefault(item => item.transportId == transportId);
+            }
             if (transportManager == null)
             {
                 return false;
