@@ -83,7 +83,7 @@ namespace ElteBex.Xml
                     // Equals compares boxed values, so the default matches only when it has the
                     // property's exact type. A skipped property leaves any existing node
                     // unchanged.
-                    if (defValAttr != null && defValAttr.Value.Equals(value))
+                    if (defValAttr != null && Equals(defValAttr.Value, value))
                     {
                         continue;
                     }
