@@ -360,8 +360,7 @@ namespace ElteBex.Api.Files
                     return false;
                 }
 
-                // Marked only after the whole subtree has succeeded; restore descends only into
-                // folders that carry this mark.
+                // Marked only after the whole subtree has succeeded.
                 d.IsOnSaved = true;
             }
 
@@ -468,9 +467,9 @@ namespace ElteBex.Api.Files
                 }
             }
 
-            // A subfolder whose own save failed part-way was never marked, so its moved files are
-            // not restored from here.
-            foreach (InfoPath d in infoPath.Directories.Where(d => d.IsOnSaved).ToArray())
+            // Every installed subfolder is visited, since one whose own save failed part-way was
+            // never marked but may still hold moved files.
+            foreach (InfoPath d in infoPath.Directories.Where(d => d.IsOnWork).ToArray())
             {
                 if (!this.RestoreWorkDirectory(d, out error))
                 {
