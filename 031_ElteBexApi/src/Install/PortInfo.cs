@@ -18,7 +18,7 @@ public class PortInfo
 
     [XmlAttribute]
     [DefaultValue(NetProtocolEnum.ALL)]
-    public NetProtocolEnum Protocol { get; set; }
+    public NetProtocolEnum Protocol { get; set; } = NetProtocolEnum.ALL;
 
     [XmlAttribute]
     [DefaultValue(false)]
