@@ -30,7 +30,7 @@ public class RunInfo
     /// </summary>
     [XmlAttribute]
     [DefaultValue("")]
-    public string Parameters { get; set; }
+    public string Parameters { get; set; } = string.Empty;
 
     /// <summary>
     /// Only run in ServerMode, setting this to true
