@@ -19,5 +19,5 @@ public class SourceBaseDescription
 
     [XmlAttribute]
     [DefaultValue(true)]
-    public bool WithSubdirs { get; set; }
+    public bool WithSubdirs { get; set; } = true;
 }
