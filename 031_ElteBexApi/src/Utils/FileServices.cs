@@ -251,9 +251,17 @@ namespace ElteBex.Api.Utils
             }
             if (process == null) return ex.Message;
             Process curProcess = Process.GetCurrentProcess();
-            string blocking = process.Id == curProcess.Id
-                ? "Self"
-                : $"{process.ProcessName} ({process.MainModule?.FileName})";
+            string blocking;
+            try
+            {
+                blocking = process.Id == curProcess.Id
+                    ? "Self"
+                    : $"{process.ProcessName} ({process.MainModule?.FileName})";
+            }
+            catch
+            {
+                return ex.Message;
+            }
             return $"{ex.Message}. Blocked by: {blocking}.";
         }
 
