@@ -43,7 +43,7 @@ namespace ElteBex.Api.Utils {
         /// value. The public LoadTypeLib wrapper below relies on catching it.
         /// </summary>
         [DllImport("oleaut32.dll", CharSet = CharSet.Unicode, ExactSpelling = true, PreserveSig = false, EntryPoint = "LoadTypeLib")]
-        private static extern IntPtr LoadTypeLib([MarshalAs(UnmanagedType.LPWStr)] string fileName, [MarshalAs(UnmanagedType.Interface)] out ITypeLib typeLib);
+        private static extern void LoadTypeLib([MarshalAs(UnmanagedType.LPWStr)] string fileName, [MarshalAs(UnmanagedType.Interface)] out ITypeLib typeLib);
 
 
         /// <summary>
