@@ -27,7 +27,7 @@ namespace ElteBex.Api.Utils {
         /// </summary>
         public static bool CheckRegKeyUninstall(string displayName, string displayVersion, bool equalOrNewer, bool as32 = false) {
             var hklm = Registry.LocalMachine;
-            var uninstalls = hklm.OpenSubKey(as32 ? UninstallsRoot32 : UninstallsRoot, true);
+            var uninstalls = hklm.OpenSubKey(as32 ? UninstallsRoot32 : UninstallsRoot);
             if (uninstalls == null) {
                 return false;
             }
