@@ -22,9 +22,8 @@ namespace ElteBex.Reader
                     byte[] tmp = new byte[mStream.Length];
                     mStream.Read(tmp, 0, tmp.Length);
 
-                    // Decodes with the system ANSI code page, not UTF-8.
-                    string str = Encoding.Default.GetString(tmp);
-                    XElement root = XDocument.Parse(str).Root;
+                    // Lets the XML reader detect the encoding from the byte-order mark or declaration.
+                    XElement root = XDocument.Load(new MemoryStream(tmp)).Root;
 					InstallVersionInfo xmlVersionInfomation = new InstallVersionInfo();
                     XmlReadingService.InitProperties(xmlVersionInfomation, root);
                     return xmlVersionInfomation;
