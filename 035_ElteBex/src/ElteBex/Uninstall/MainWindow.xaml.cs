@@ -362,6 +362,7 @@ namespace ElteBex.Uninstall
 				switch (tag)
 				{
 					case (int)TabTagEnum.UpdateError:
+						SaveDetailLog();
 						TabErrCancelButton.Focus();
 						break;
 					case (int)TabTagEnum.Finish:
