@@ -1711,10 +1711,17 @@ namespace SolnoVel
 
                 return count;
             });
-            t.Start();
+            t.Start(TaskScheduler.FromCurrentSynchronizationContext());
 
-            int splitCount = await t;
-            DisplayWaitngPopup(false);
+            int splitCount;
+            try
+            {
+                splitCount = await t;
+            }
+            finally
+            {
+                DisplayWaitngPopup(false);
+            }
             if (splitCount > 0)
                 InnerTextControlStandart.HandlingController.FileHandler.IsDocumentDirty = true;
         }
