@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Xml;
 using TextEditorPlus;
 using Xunit;
@@ -36,6 +37,17 @@ namespace SolnoVel.Tests
             loaded.Value = "seven";
             Assert.False(loaded.Validate());
             Assert.Contains("@visits", Assert.Throws<Exception>(() => loaded.DbSqlParameter).Message);
+        }
+
+        [Fact]
+        public void Parameter_names_are_read_from_a_query_over_several_lines()
+        {
+            // Common's type initializer reads the server list; under Mono its Windows path is a file in the working folder.
+            if (!File.Exists(Common.serversListFile))
+                File.WriteAllText(Common.serversListFile, "True\tlocalhost\tlocalhost\t14\tUniversalCPR\tClinic");
+            var names = Common.LoadParameterNamesFromQueryText("SELECT name FROM Staff\r\nWHERE staff_id=@staff\r\nAND status IN (@first,@second)");
+
+            Assert.Equal(new[] { "@staff", "@first", "@second" }, names);
         }
     }
 }
