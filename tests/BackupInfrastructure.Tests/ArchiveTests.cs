@@ -38,6 +38,23 @@ namespace BackupInfrastructure.Tests
         }
 
         [Fact]
+        public void AFolderAtTheDriveRootKeepsItsWholeNameInTheEntries()
+        {
+            var source = Path.Combine(Path.GetPathRoot(Path.GetTempPath()), "bi-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(source);
+            try
+            {
+                File.WriteAllText(Path.Combine(source, "a.txt"), "a");
+
+                Assert.Equal(Path.GetFileName(source) + "/a.txt", BackupConstants.DirectoryFiles(source).Single().EntryName);
+            }
+            finally
+            {
+                Directory.Delete(source, true);
+            }
+        }
+
+        [Fact]
         public void NewDiffsAreMergedIntoTheSavedDiffFile()
         {
             using (var tmp = new TempDir())
