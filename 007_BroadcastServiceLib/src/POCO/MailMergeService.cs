@@ -65,7 +65,7 @@ namespace BroadcastServiceLib.POCO
                             // "$1,234.50" whatever the server culture.
                             commonData.InvoiceTotal = invInfo.InvoiceTotal.HasValue ? invInfo.InvoiceTotal.Value.ToString("C", CultureInfo.CreateSpecificCulture("en-US")) : "";
                             commonData.InvoiceNumber = invInfo.InvoiceID.ToString();
-                            commonData.InvoiceDate = ((DateTime) invInfo.InvoiceDate).ToString("MM/dd/yyyy",CultureInfo.InvariantCulture);
+                            commonData.InvoiceDate = invInfo.InvoiceDate.HasValue ? invInfo.InvoiceDate.Value.ToString("MM/dd/yyyy",CultureInfo.InvariantCulture) : "";
                             commonData.InvoiceMemo = invInfo.InvoiceComments;
                         }
                     }
