@@ -113,7 +113,7 @@ namespace CustomElements.Controls
         {
             // Stops the running animation before its children are replaced, so stale timelines do
             // not keep driving removed elements.
-            _storyboard.Stop();
+            _storyboard.Stop(this);
             _storyboard.Children.Clear();
             for (int i = 0; i < _animationElements.Length; i++)
             {
