@@ -43,6 +43,27 @@ namespace CustomElements.Behaviors.Validation
             }
         }
 
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+
+            if (ValidationMethodCommand != null)
+            {
+                ValidationMethodCommand.Executed -= ValidationMethodCommand_Executed;
+                ValidationMethodCommand.Executed += ValidationMethodCommand_Executed;
+            }
+        }
+
+        protected override void OnDetaching()
+        {
+            if (ValidationMethodCommand != null)
+            {
+                ValidationMethodCommand.Executed -= ValidationMethodCommand_Executed;
+            }
+
+            base.OnDetaching();
+        }
+
         public override void Validate()
         {
             // Without BackgroundMethod the text counts as valid, whereas the date box variant
