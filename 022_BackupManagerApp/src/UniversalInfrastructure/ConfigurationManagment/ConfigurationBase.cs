@@ -146,7 +146,7 @@ namespace UniversalInfrastructure.ConfigurationManagment
         {
             if (!File.Exists(_pathConfig))
             {
-                var path = Path.GetDirectoryName(_pathConfig);
+                var path = Path.GetDirectoryName(Path.GetFullPath(_pathConfig));
                 if (!Directory.Exists(path))
                     Directory.CreateDirectory(path);
 
