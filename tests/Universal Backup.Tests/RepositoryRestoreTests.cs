@@ -54,5 +54,28 @@ namespace BackupManagerApp.Tests
                 Directory.Delete(root, true);
             }
         }
+
+        [Fact]
+        public void ExtractionStopsWhenCancelled()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "ubackup-" + Guid.NewGuid().ToString("N"));
+            var store = Path.Combine(root, "store");
+            Directory.CreateDirectory(root);
+            try
+            {
+                MakeZip(Path.Combine(root, "Day1.zip"), "UniversalCPR/a.txt", "UniversalCPR/b.txt", "UniversalCPR/c.txt", "UniversalCPR/d.txt");
+
+                var zip = new Zip(null);
+                zip.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(Zip.Completed) && zip.Completed > 0) zip.Cancel(); };
+                zip.Extract(store, Path.Combine(root, "Day1.zip"), null, null, null);
+
+                Assert.True(zip.Completed < 4);
+                Assert.False(File.Exists(Path.Combine(store, "UniversalCPR", "d.txt")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
     }
 }
