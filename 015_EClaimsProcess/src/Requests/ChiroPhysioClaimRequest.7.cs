@@ -28,8 +28,7 @@ namespace EClaimsProcess.Requests
             }
 
             // The policy holder identifier is split on '.', and InsuranceCompanyMemberId later
-            // takes part [1]. An identifier with no '.' therefore throws on that index; an empty
-            // one leaves the member id null.
+            // takes part [1]. An identifier with no '.', or an empty one, leaves the member id null.
             var policyId = string.IsNullOrEmpty(predResponseData.PAYMENT_REASON.POLICY.POLICY_HOLDER_IDENTIFICATION.POLICY_HOLDER_IDENTIFIER.POLICY_HOLDER_IDENTIFIER_EXT) ? null : predResponseData.PAYMENT_REASON.POLICY.POLICY_HOLDER_IDENTIFICATION.POLICY_HOLDER_IDENTIFIER.POLICY_HOLDER_IDENTIFIER_EXT.Split('.');
             // Only the first '.'-separated part of the adjudicated results identifier becomes the
             // claim id, e.g. "123.4" gives "123". An empty value gives a null claim id.
@@ -218,7 +217,7 @@ namespace EClaimsProcess.Requests
                     InsuranceCompanyClaimId = ROOTEXT == null ? null : ROOTEXT[0],
                     InsuranceCompanyPolicy = predResponseData.PAYMENT_REASON.POLICY.POLICY_ID_EXT,
                     InsuranceCompanyPolicyType = predResponseData.PAYMENT_REASON.POLICY.POLICY_TYPE.POLICY_TYPE_VALUE,
-                    InsuranceCompanyMemberId = policyId == null ? null : policyId[1],
+                    InsuranceCompanyMemberId = policyId == null || policyId.Length < 2 ? null : policyId[1],
                     PolicyRelationshipToPolicyHolder = predResponseData.PAYMENT_REASON.POLICY.RELATIONSHIP_TO_POLICY_HOLDER_CD,
                     PolicyPersonalRelationshipType = predResponseData.PAYMENT_REASON.POLICY.PERSONAL_RELATIONSHIP.PERSONAL_RELATIONSHIP_TYPE_CD,
                     PolicyHolderFirstName = predResponseData.PAYMENT_REASON.POLICY.POLICY_HOLDER_IDENTIFICATION.POLICY_HOLDER_PERSON.POLICY_HOLDER_NAME_GIVEN.POLICY_HOLDER_NAME_GIVEN_VALUE,
