@@ -378,10 +378,9 @@ namespace EClaimsLib
                         // invoice, policy and action sections, is read by ReadLineItem before the
                         // loop asks for the next element.
                         ResultChiroPhysioLineItem lineItem = ReadLineItem(telusApi);
-                        // The key is the loop position plus one. The counter starts again at 0 on
-                        // each ADJUDICATED_INVOICE pass, so every invoice's elements are keyed
-                        // from "1" upward.
-                        LineItems.Add(string.Format("{0}", sectionCount2 + 1), lineItem);
+                        // The key follows the number of items already added, so it keeps counting
+                        // across ADJUDICATED_INVOICE passes and stays unique.
+                        LineItems.Add(string.Format("{0}", LineItems.Count + 1), lineItem);
 
                         sectionCount2++;
                     }
