@@ -150,7 +150,7 @@ namespace DaltaVel.ViewModels
 
         private async void SaveSettings(bool isReset = false)
         {
-            var dbSettings = DbContext.EM_Settings.FirstOrDefault();
+            var dbSettings = DbContext.EM_Settings.FirstOrDefault() ?? DbContext.EM_Settings.Add(new EM_Settings());
             if (dbSettings != null)
             {
                 var settings = CurrentSettings();
