@@ -153,8 +153,7 @@ public class MailServerHttpApiViewModel : AbstractSettingsViewModel
 
     private async void SaveSettings(bool isReset = false)
     {
-        var dbSettings = ((UniversalCPR)DbContext).EM_Settings.FirstOrDefault();
-        // When no settings row exists, nothing is assigned, but SaveChanges still runs.
+        var dbSettings = ((UniversalCPR)DbContext).EM_Settings.FirstOrDefault() ?? ((UniversalCPR)DbContext).EM_Settings.Add(new EM_Settings());
         if (dbSettings != null)
         {
             dbSettings.ApiKey = ApiKey?.Trim() ?? string.Empty;
