@@ -132,10 +132,11 @@ namespace DaltaVel.ViewModels
                                     if (fileAttachment.Content == null && !String.IsNullOrEmpty(errorMessage))
                                         CommonData.ErrorMessage($"Failed on load file {file.SvnPathTemplate}: {errorMessage}",
                                             "Error");
+                                    fileAttachment.Content = fileAttachment.Content ?? attachment.FileContent;
                                 }
 
-                                // Attachments whose content could not be loaded are left out of
-                                // the list rather than shown empty.
+                                // A stored file that fails to load keeps its empty content, so the
+                                // next save keeps its row; attachments with no content are left out.
                                 if (fileAttachment.Content != null)
                                     Attachments.Add(fileAttachment);
                             }
