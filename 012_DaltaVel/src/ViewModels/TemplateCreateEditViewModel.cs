@@ -188,10 +188,9 @@ namespace DaltaVel.ViewModels
 			{
 				try
 				{
-					// SetTemplate touches dependency properties, so it is queued to the UI thread;
-					// errors inside it are not caught here, since BeginInvoke returns before it
-					// runs.
-					Dispatcher?.BeginInvoke(new Action(SetTemplate));
+					// SetTemplate touches dependency properties, so it runs on the UI thread;
+					// Invoke waits for it, so errors inside it are caught here.
+					Dispatcher?.Invoke(new Action(SetTemplate));
 				}
 				catch (Exception e)
 				{
