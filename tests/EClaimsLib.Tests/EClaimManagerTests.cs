@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using EClaimsLib;
 using EClaimsLib.Model;
 using UniversalInfrastructure.ConfigurationModel;
@@ -71,6 +72,58 @@ namespace EClaimsLib.Tests
             var requestXml = File.ReadAllText(Path.Combine(ServerConfiguration.CurrConfig.ChiroPhysioRequestPath, _machine + " " + claim.TD.MESSAGE_IDENTIFIER_ROOT + ".xml"));
             Assert.Contains("SUBMITTED_INVOICE_LINE_AMOUNT_VALUE=\"50.00\"", requestXml);
             Assert.True(File.Exists(Path.Combine(ServerConfiguration.CurrConfig.ChiroPhysioReponsePath, _machine + " " + rd.MESSAGE_IDENTIFIER_ROOT + ".xml")));
+        }
+
+        [Fact]
+        public void SendClaim_ReferrerAddress_SentUnderTheApiFieldNames()
+        {
+            var claim = Claim("POL1", "50.00");
+            claim.TD.PROVIDER_NAME_FAMILY__Referrer = "Smith";
+            claim.TD.PROVIDER_ADDRESS_STREET__Referrer = "1 Referrer Rd";
+
+            var result = new EClaimManager(_machine).SendChiroPhysioRequest(claim);
+
+            Assert.Empty(result.ErrorsOrWarnings);
+            var requestXml = File.ReadAllText(Path.Combine(ServerConfiguration.CurrConfig.ChiroPhysioRequestPath, _machine + " " + claim.TD.MESSAGE_IDENTIFIER_ROOT + ".xml"));
+            var address = XElement.Parse(requestXml).Descendants("PROVIDER_ADDRESS").Single(a => (string)a.Attribute("PROVIDER_ADDRESS_STREET") == "1 Referrer Rd");
+            Assert.Equal("CA", (string)address.Attribute("PROVIDER_ADDRESS_COUNTRY_CD"));
+            Assert.DoesNotContain("__Referrer", requestXml);
+        }
+
+        // A response may repeat the section that holds the line items; every line of each is kept.
+        [Fact]
+        public void RestoreResponse_RepeatedLineItemSections_KeepsEveryLine()
+        {
+            var manager = new EClaimManager(_machine);
+            var claim = Claim("POL1", "50.00", "20.00");
+            var claimResult = manager.SendChiroPhysioRequest(claim);
+            var predetermination = new PredeterminationRequestChiroPhysio();
+            Fill(predetermination.TD, "PRED-" + _machine);
+            var data = (PredeterminationRequestData)predetermination.TD;
+            data.POLICY_ID_EXT = "POL1";
+            AddLines(data, "40.00", "25.50");
+            predetermination.AddLineItem(new PredeterminationRequestChiroPhysioLineItem("1", data));
+            predetermination.AddLineItem(new PredeterminationRequestChiroPhysioLineItem("2", data));
+            var predeterminationResult = manager.SendPredeterminationChiroPhysioRequest(predetermination);
+
+            RepeatSection(ServerConfiguration.CurrConfig.ChiroPhysioReponsePath, claimResult.RD.MESSAGE_IDENTIFIER_ROOT, "ADJUDICATED_INVOICE");
+            RepeatSection(ServerConfiguration.CurrConfig.PredeterminationChiroPhysioReponsePath, predeterminationResult.RD.MESSAGE_IDENTIFIER_ROOT, "PAYMENT_REASON");
+            var restoredClaim = manager.RestoreChiroPhysioResponse(claim.TD.MESSAGE_IDENTIFIER_ROOT, DateTime.Now);
+            var restoredPredetermination = manager.RestorePredeterminationChiroPhysioResponse(predetermination.TD.MESSAGE_IDENTIFIER_ROOT, DateTime.Now);
+
+            Assert.Null(restoredClaim.LastException);
+            Assert.Equal(4, restoredClaim.LineItems.Count);
+            Assert.Null(restoredPredetermination.LastException);
+            Assert.Equal(4, restoredPredetermination.LineItems.Count);
+        }
+
+        void RepeatSection(string folder, string responseId, string section)
+        {
+            var file = Path.Combine(folder, _machine + " " + responseId + ".xml");
+            var response = XElement.Parse(File.ReadAllText(file));
+            var first = response.Descendants(section).First();
+            first.AddAfterSelf(new XElement(first));
+            File.WriteAllText(file, response.ToString());
         }
 
         [Fact]
