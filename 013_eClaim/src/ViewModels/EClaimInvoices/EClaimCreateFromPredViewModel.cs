@@ -46,15 +46,11 @@ namespace eClaim.ViewModels.EClaimInvoices
             ViewTemplate = "EclaimEditViewTemplate";
             DiscardCommand.Name = "Discard changes";
             HeaderPanelCommands.Add(DiscardCommand);
-            // Users who cannot create claims get no save button and are treated as already
-            // decided, so closing skips the discard prompt.
+            // Users who cannot create claims get no save button, so closing deletes their draft
+            // without the discard prompt.
             if (Resources.CommonData.eClaimsUserRole.CreateClaim)
             {
                 HeaderPanelCommands.Add(SaveDraftCommand);
-            }
-            else
-            {
-                IsSaveAsDraftOrDiscard = true;
             }
 
 
@@ -304,6 +300,13 @@ namespace eClaim.ViewModels.EClaimInvoices
         {
             if (IsSaveAsDraftOrDiscard) // No need for discard confirmation, because the claim already saved or discared
             {
+                return;
+            }
+
+            if (!Resources.CommonData.eClaimsUserRole.CreateClaim)
+            {
+                DeleteEClaimDraft(InitialInvoiceNumber);
+                Notify(ModificationListener.NotificationCommand ?? NotifyCommand);
                 return;
             }
 
