@@ -948,6 +948,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                 this.Invoice.EHCInvoice.EClaimsEHCInvoice.ReferralFistName = string.Empty;
                 this.Invoice.EHCInvoice.EClaimsEHCInvoice.ReferralLastName = string.Empty;
                 this.Invoice.EHCInvoice.EClaimsEHCInvoice.ReferralSolutation = string.Empty;
+                this.Invoice.EHCInvoice.EClaimsEHCInvoice.ReferralSpecialty = string.Empty;
                 this.Invoice.EHCInvoice.EClaimsEHCInvoice.ReferralInitial = string.Empty;
                 this.Invoice.EHCInvoice.EClaimsEHCInvoice.ReferralStreet = string.Empty;
                 this.Invoice.EHCInvoice.EClaimsEHCInvoice.ReferralCity = string.Empty;
