@@ -742,11 +742,14 @@ namespace eClaim.ViewModels.EClaimInvoices
                     Notify(NotifyCommand);
                     OwnerWindow.Close();
                 }
+                else
+                {
+                    State = currentState;
+                }
             }
             catch (Exception exception)
             {
-                // On success the window closes, so the state is restored only when an exception
-                // escapes.
+                // On success the window closes, so the state is restored only when the save fails.
                 State = currentState;
                 Resources.CommonData.ErrorMessage(exception, Resources.ErrorMessageAddresser.Predetermination);
             }
