@@ -154,7 +154,7 @@ namespace FileTransfer.Recycle
 
             // Allows 256 bytes of overhead per file plus 1024 overall, e.g. two files of 1000
             // bytes give 3536.
-            var estimatedSize = filesUnits.Sum(f => f.FileUnit.Content.Length + 256) + 1024;
+            var estimatedSize = filesUnits.Sum(f => (long)f.FileUnit.Content.Length + 256) + 1024;
             try
             {
                 Host.CheckFreeSpace(RecycleFileName, estimatedSize);
