@@ -114,7 +114,7 @@ namespace OnlinePortalInfrastructure
                         .Where(s => s.client_id == value.ClientId 
                         && s.app_date == dtDay
                         && s.resource_id==result.resource_id
-                        && s.book_id != eventId).ToList()
+                        && s.book_id != eventId && s.status != (int)Schedule_Book.BookStatus.CancelledR).ToList()
                         .Where(s => s.client_id != null
                                     && s.app_date != null
                                     && s.app_start_time != null
@@ -139,7 +139,7 @@ namespace OnlinePortalInfrastructure
                         dbContext.Schedule_Book
                             .Where(s => s.client_id == value.ClientId 
                             && s.app_date == dtDay                       
-                            && s.book_id != eventId).ToList()
+                            && s.book_id != eventId && s.status != (int)Schedule_Book.BookStatus.CancelledR).ToList()
                             .Where(s => s.client_id != null
                                         && s.app_date != null
                                         && s.app_start_time != null
