@@ -89,9 +89,10 @@ namespace Exercises.Uo.ViewModels
             var login = CommonData.User.UserName;
             using (var dbContext = new UniversalCPRContext())
             {
-                // First throws if the signed-in user has no row in Users.
-                var user = dbContext.Users.First(u => u.UserName == login);
-                var id_user = user.EXRCUserId;
+                // A signed-in user with no row in Users is treated like one with no linked
+                // exercise user id.
+                var user = dbContext.Users.FirstOrDefault(u => u.UserName == login);
+                var id_user = user?.EXRCUserId;
                 if (string.IsNullOrEmpty(id_user))
                 {
                     CommonData.PromptMessage($"No active connection to exercise app configured for '{login}'.", "Cannot create program");
