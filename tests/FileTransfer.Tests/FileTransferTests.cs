@@ -297,6 +297,7 @@ namespace FileTransfer.Tests
                 AbstractFileTransferCommunicator.AddRelativePathFileNumber(TestFiles.P("R", "doc.unit", "a_custom.xml"), 2));
             Assert.Equal(3, AbstractFileTransferCommunicator.GetRedefinableDirectoryFileNumber(TestFiles.P("R", "doc"), TestFiles.P("R", "doc (3)")));
             Assert.Equal(0, AbstractFileTransferCommunicator.GetRedefinableDirectoryFileNumber(TestFiles.P("R", "doc"), TestFiles.P("R", "doc (x)")));
+            Assert.Equal(0, AbstractFileTransferCommunicator.GetRedefinableDirectoryFileNumber(TestFiles.P("R", "doc"), TestFiles.P("R", "docs")));
         }
     }
 }
