@@ -299,5 +299,22 @@ namespace FileTransfer.Tests
             Assert.Equal(0, AbstractFileTransferCommunicator.GetRedefinableDirectoryFileNumber(TestFiles.P("R", "doc"), TestFiles.P("R", "doc (x)")));
             Assert.Equal(0, AbstractFileTransferCommunicator.GetRedefinableDirectoryFileNumber(TestFiles.P("R", "doc"), TestFiles.P("R", "docs")));
         }
+
+        [Fact]
+        public void RenamedSingleContainer_KeepsLaterChangesUnderItsNewName()
+        {
+            var folder = TestFiles.NewFolder();
+            var wrapper = new Units.ContainerWrapper(TestFiles.P(folder, "Box.unit"), null);
+            wrapper.Read();
+            wrapper.Put(new[] { new FileUnit("a.txt", new byte[] { 1 }) });
+            wrapper.Save();
+
+            wrapper.Put(new[] { new FileUnit("b.txt", new byte[] { 2 }) });
+            wrapper.Rename("Renamed");
+            wrapper.Save();
+
+            Assert.False(File.Exists(TestFiles.P(folder, "Box.unit")));
+            Assert.Equal(2, ContainerUnit.Load(TestFiles.P(folder, "Renamed.unit"), null).FileUnits.Length);
+        }
     }
 }
