@@ -156,10 +156,11 @@ namespace Hcai.DbWork
                     // division binds before the subtraction. For example, qty 10 with 0.5 units
                     // per item and 2 units used gives 10 - 2/0.5 = 6. The result is rounded to 2
                     // decimals, with halves going away from zero.
-                    an.ProposedRemQty = Math.Round(an.ProposedQty - remUnits / an.Units, 2, MidpointRounding.AwayFromZero);
+                    var usedQty = an.Units != 0.0 ? remUnits / an.Units : 0.0;
+                    an.ProposedRemQty = Math.Round(an.ProposedQty - usedQty, 2, MidpointRounding.AwayFromZero);
                     // Same conversion as the proposed figure, but from the approved quantity. That
                     // quantity is 0 when not approved, so the remainder can go negative.
-                    an.ApprovedRemQty = Math.Round(an.ApprovedQty - remUnits / an.Units, 2, MidpointRounding.AwayFromZero);
+                    an.ApprovedRemQty = Math.Round(an.ApprovedQty - usedQty, 2, MidpointRounding.AwayFromZero);
                     tsubj.ServiceDescriptions.Add(an);
                 }
             }
