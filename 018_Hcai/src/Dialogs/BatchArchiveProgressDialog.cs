@@ -154,6 +154,7 @@ namespace Hcai.Dialogs
         }
         private void CalculateProgressInfo(int value)
         {
+            if (!_inProcess) return;
             if (StatusTemplate != _defaultStatusTemplate)
             {
                 StatusTemplate = _defaultStatusTemplate;
