@@ -186,6 +186,7 @@ namespace Hcai.Dialogs
 
         private void CalculateProgressInfo(int value)
         {
+            if (!_inProcess) return;
             if (StatusTemplate != _defaultStatusTemplate)
                 StatusTemplate = _defaultStatusTemplate;
             Value = value;
@@ -219,7 +220,7 @@ namespace Hcai.Dialogs
             _isLoginFailed = _isChannelError = false;
             Height = 220;
             IsRejectedSABS = false;
-            AllCount = _docs.Length;
+            AllCount = MaximumValue = _docs.Length;
             SuccCount = BadCount = 0;
             EnableRetry = EnableView = false;
             CalculateProgressInfo(0);
