@@ -121,6 +121,7 @@ namespace Hcai.Dialogs
 
         private void CalculateProgressInfo(int value)
         {
+            if (!_inProcess) return;
             // This switches back from a result or error template, for example when a retry starts
             // after an error screen.
             if (StatusTemplate != _defaultStatusTemplate)
@@ -176,6 +177,7 @@ namespace Hcai.Dialogs
             ViewErrors = false;
             this.Height = 220;
             AllCount = _docs.Length;
+            MaximumValue = _docs.Length;
             ChangedCount = 0;
             NotChangedCount = 0;
             BadCount = 0;
