@@ -196,8 +196,7 @@ namespace Hcai.ViewModels.SynchronizeStatus
                     {
                         using (var dbWork = new HcaiDbWork(DbContext))
                         {
-                            // A null result or any exception leaves the list as it was. The
-                            // failure is swallowed, and OnRefresh still returns null.
+                            // A null result or any exception leaves the list as it was.
                             dbItems = dbWork.LoadStatusMap(filter)?.Select(t => new HcaiTableLineVm(null, t)).ToList();
                             if (dbItems == null)
                             {
@@ -205,8 +204,9 @@ namespace Hcai.ViewModels.SynchronizeStatus
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        exception = ex;
                         return;
                     }
 
