@@ -141,6 +141,7 @@ namespace UniversalCommunications.Locking
                 catch (Exception ex)
                 {
                     tcpListener?.Stop();
+                    System.Threading.Thread.Sleep((int)_checkTimer.Interval);
                     StartTcpListener();
                     Log?.WriteToLog(ex, _errorPrefix);
                 }
