@@ -746,6 +746,7 @@ namespace Veldenia.Models
             var reader = cmd.ExecuteReader();
 
             var value = reader.Read() ? reader[0] : null;
+            reader.Close();
 
             if (connectionState != ConnectionState.Open)
                 Database.Connection.Close();
@@ -819,6 +820,7 @@ namespace Veldenia.Models
                     break;
                 }
             }
+            reader.Close();
 
             if (connectionState != ConnectionState.Open)
                 Database.Connection.Close();
