@@ -244,7 +244,13 @@ namespace ElteBex.Api.Utils
             }
 
             var selfProcess = Process.GetCurrentProcess();
-            var locker = file.Id == selfProcess.Id ? "Self" : file.ProcessName + " (" + file.MainModule?.FileName + ")";
+            string locker;
+            try
+            {
+                locker = file.Id == selfProcess.Id ? "Self" : file.ProcessName + " (" + file.MainModule?.FileName + ")";
+            }
+            catch { return ex.Message; }
+
             return ex.Message + ". Blocked by: " + locker + ".";
         }
 
