@@ -37,7 +37,7 @@ namespace Veldenia.Models.Tests
             app_start_time = Day + TimeSpan.Parse(from), app_end_time = Day + TimeSpan.Parse(to)
         };
 
-        private static List<string> FreeTimes(int maxOccupancy)
+        private static List<string> FreeTimes(int maxOccupancy, string duration = "00:30")
         {
             using (var db = UniversalCPR.Open("127.0.0.1", "UniversalCPR"))
             {
@@ -47,7 +47,7 @@ namespace Veldenia.Models.Tests
                     shift_start_time = Day.AddHours(9), shift_end_time = Day.AddHours(11),
                     break_start_time = Day.AddHours(12), break_end_time = Day.AddHours(12.5)
                 });
-                db.Activities = new InMemorySet<Activity>(new Activity { activity_id = "A1", activity_duration = "00:30" });
+                db.Activities = new InMemorySet<Activity>(new Activity { activity_id = "A1", activity_duration = duration });
                 db.Resources = new InMemorySet<Resource>(new Resource { resource_id = "P1", max_occupancy = maxOccupancy });
                 // Status 1 and 5 take up the provider; status 2 does not.
                 db.Schedule_Book = new InMemorySet<Schedule_Book>(
@@ -63,6 +63,13 @@ namespace Veldenia.Models.Tests
             Assert.Equal(new[] { "09:00", "10:00", "10:15", "10:30" }, FreeTimes(1));
             Assert.Equal(new[] { "09:00", "10:00", "10:15", "10:30" }, FreeTimes(2));
             Assert.Equal(new[] { "09:00", "09:15", "09:30", "09:45", "10:00", "10:15", "10:30" }, FreeTimes(3));
+        }
+
+        [Fact]
+        public void AnHourLongSlotIsTakenByAShorterBookingInsideIt()
+        {
+            // 09:15-10:15 encloses the booking 09:30-10:00.
+            Assert.Equal(new[] { "10:00" }, FreeTimes(1, "01:00"));
         }
     }
 }
