@@ -67,5 +67,24 @@ namespace Veldenia.Models.Tests
                 Assert.Equal("UniversalCPR", db.GetDatabaseName());
             }
         }
+
+        [Fact]
+        public void NewQuantityOnAPointOfCareLineKeepsTheTaxedTotal()
+        {
+            var charge = new ClientCaseCharge { ItemCategory = "Activity", SelectedServiceCode = new ServiceCode { POCCode = true }, ItemRate = 100, ItemQty = 1, GST = 13 };
+            charge.NotifyItemQty = 2;
+            Assert.Equal(50, charge.ItemRate);
+            Assert.Equal(113, charge.Amount);
+        }
+
+        [Fact]
+        public void AppointmentOptionIsReadBackFromItsText()
+        {
+            var text = new CancelUserAppointmentOption { Value = 24, Type = "hours" }.ToString();
+            var option = new CancelUserAppointmentOption();
+            option.SetParams(text);
+            Assert.Equal(24, option.Value);
+            Assert.Equal("hours", option.Type);
+        }
     }
 }
