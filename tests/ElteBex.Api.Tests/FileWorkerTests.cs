@@ -48,6 +48,23 @@ namespace ElteBex.Api.Tests
         }
 
         [Fact]
+        public void FilesMovedBeforeASubfolderSaveFailedAreRestored()
+        {
+            Put(Installed("sub/a.dll"), "old a");
+            Put(Installed("sub/deeper/b.dll"), "old b");
+            Put("pkg/app/sub/a.dll", "new a");
+            Put("pkg/app/sub/deeper/b.dll", "new b");
+            var w = Worker(true);
+            w.Analize(null);
+            // b is gone after the analysis, so the save of sub stops after a was moved.
+            File.Delete(Installed(Path.Combine("sub", "deeper", "b.dll")));
+
+            Assert.False(w.SaveWorkDiffFiles(null, out _));
+            Assert.True(w.RestoreSavedWorkDiffFiles(out var error), error);
+            Assert.Equal("old a", File.ReadAllText(Installed(Path.Combine("sub", "a.dll"))));
+        }
+
+        [Fact]
         public void FilesAreSortedIntoDiffCategories()
         {
             Put(Installed("same.dll"), "same");
