@@ -74,6 +74,8 @@ namespace ElteBex.Api.Tests
             Assert.Equal(new Version(4, 6, 1, 0), info.AppVersion);
             Assert.Equal(new DateTime(2024, 3, 5), info.ReleaseDate);
             Assert.Equal(new Version(4, 8), info.NetVersionRequired);
+            // A script saved with a byte order mark.
+            Assert.Equal(new Version(4, 6, 1, 0), ElteBex.Reader.Reader.Read(InstallerExe("\uFEFF<root><AppVersion>4.6.1.0</AppVersion></root>")).AppVersion);
             Assert.Null(ElteBex.Reader.Reader.Read(Put("plain.exe", "not an assembly")));
         }
     }
