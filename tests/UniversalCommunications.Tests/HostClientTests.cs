@@ -298,6 +298,22 @@ namespace UniversalCommunications.Tests
             }
         }
 
+        [Fact]
+        public void DataTransferChannel_StartFailsWhileItsPortIsTaken()
+        {
+            var taken = new TcpListener(System.Net.IPAddress.Any, 41285);
+            taken.Start();
+            try
+            {
+                var host = new DataTransferChannel.Host(41283, new[] { 41284 }, 50, 0, 5000, 41285);
+                Assert.ThrowsAny<SocketException>(() => host.Start());
+            }
+            finally
+            {
+                taken.Stop();
+            }
+        }
+
         private static void IDataTransferManagerSend(DataTransferChannel.IDataTransferManager manager, string serverId, DataTransferChannel.SendQueryCallback callback) =>
             manager.SendQuery(serverId, new DataTransferChannel.Query(), callback);
 
