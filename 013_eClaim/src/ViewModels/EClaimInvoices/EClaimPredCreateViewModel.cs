@@ -210,8 +210,8 @@ namespace eClaim.ViewModels.EClaimInvoices
             // queries run.
             var task = new Task(LoadRequiredData);
             task.Start();
-            await task;
-            return task.Exception;
+            await Task.WhenAny(task);
+            return task.Exception?.InnerException;
         }
 
         protected override void OnDiscard(object commandParameter)

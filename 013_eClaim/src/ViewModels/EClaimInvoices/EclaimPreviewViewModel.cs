@@ -384,8 +384,8 @@ namespace eClaim.ViewModels.EClaimInvoices
                 }
             });
             task.Start();
-            await task;
-            return task.Exception;
+            await Task.WhenAny(task);
+            return task.Exception?.InnerException;
         }
 
 

@@ -96,10 +96,10 @@ namespace eClaim.ViewModels.EClaimSettings
             });
 
             task.Start();
-            await task;
+            await Task.WhenAny(task);
             // BeginInvoke does not wait, so the returned task can complete before Insurers is
             // replaced.
-            return task.Exception;
+            return task.Exception?.InnerException;
         }
 
         protected override void OnAdd(object commandParameter)
