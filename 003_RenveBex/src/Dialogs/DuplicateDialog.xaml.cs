@@ -48,14 +48,14 @@ namespace RenveBex.Dialogs
                             if (selectedCategory == "Preset")
                             {
                                 // Get presets
-                                var preds = dbContext.TxEditorPresets
+                                var presets = dbContext.TxEditorPresets
                                     .Join(dbContext.PresetLists, preset => preset.PresetListID, presetList => presetList.PresetListID,
                                         (preset, presetList) => new { preset, presetList })
-                                    .Where(h__TransparentIdentifier0 => h__TransparentIdentifier0.presetList.PresetListType == dialog.document.DocumentProperties.PresetListType)
-                                    .Select(h__TransparentIdentifier0 => h__TransparentIdentifier0.preset).ToList();
+                                    .Where(joined => joined.presetList.PresetListType == dialog.document.DocumentProperties.PresetListType)
+                                    .Select(joined => joined.preset).ToList();
                                     // Convert.ToInt32 throws OverflowException for IDs outside the
                                     // int range, which the catch below reports.
-                                    dialog.Sources = preds.Select((item => new DocumentOrTemplatePresenter
+                                    dialog.Sources = presets.Select((item => new DocumentOrTemplatePresenter
                                 {
                                     Id = Convert.ToInt32(item.TxPresetID),
                                     Name = item.TxPresetName
