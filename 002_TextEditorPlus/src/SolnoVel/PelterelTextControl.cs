@@ -1437,7 +1437,7 @@ namespace SolnoVel
             #endregion
         }
 
-        private void InnerTextControl_SaveFile(object sendet, DoWorkEventArgs e)
+        private void InnerTextControl_SaveFile(object sender, DoWorkEventArgs e)
         {
             if (IsExternalManagement)
                 return;
