@@ -282,11 +282,11 @@ namespace RenveBex.Controls
                 Common.ShowError($"Invalid document name!{Environment.NewLine}Name must be less or equal 50 characters.");
                 return false;
             }
-            Regex breg = new Regex(@"^[#.0-9 A-Za-z-_+=(),]+$", RegexOptions.CultureInvariant | RegexOptions.Singleline);
+            Regex regex = new Regex(@"^[#.0-9 A-Za-z-_+=(),]+$", RegexOptions.CultureInvariant | RegexOptions.Singleline);
             // A name ending in '.' is rejected even though the pattern allows dots; OnSave already
             // trims trailing dots and spaces, so this only matters when the trimmed name is passed
             // unchanged. An empty name fails the pattern because '+' needs at least one character.
-            if (breg.Match(name).Success && name.Last() != '.') return true;
+            if (regex.Match(name).Success && name.Last() != '.') return true;
 
             Common.ShowError($"Invalid document name!{Environment.NewLine}Valid document name can only contain letters, spaces and the following special characters:{Environment.NewLine}- + = . , # _ ( )");
             return false;
