@@ -49,7 +49,7 @@ namespace DymoPrint
             var jsonFile = list[0];
             try
             {
-                DymoPatientInfo m = DymoPatientInfo.Load(jsonFile);
+                DymoPatientInfo patient = DymoPatientInfo.Load(jsonFile);
 
                 VmMain = DataContext as MainVm;
                 if (VmMain == null)
@@ -58,13 +58,13 @@ namespace DymoPrint
                     return;
                 }
 
-                if (!VmMain.Init(this, m))
+                if (!VmMain.Init(this, patient))
                 {
                     Application.Current.Shutdown();
                     return;
                 }
 
-                Title = "Folder label for " + m.ClientName;
+                Title = "Folder label for " + patient.ClientName;
 
                 // Commands are bound only after Init succeeds, so the CanExecute handler never
                 // reads a null VmMain.
