@@ -99,7 +99,7 @@ namespace TextEditorPlus
         {
             var cbox = new ComboBox
             {
-                Style = (Style)ResourceHelper.GetStyle("ComboBoxStyle")
+                Style = ResourceHelper.GetStyle("ComboBoxStyle")
             };
             cbox.PreviewKeyDown += (sender, e) =>
             {
@@ -134,7 +134,7 @@ namespace TextEditorPlus
                     Items = null;
                 }
             };
-            popup = new Popup { Style = (Style)ResourceHelper.GetStyle("PopupStyle"), Child = cbox };
+            popup = new Popup { Style = ResourceHelper.GetStyle("PopupStyle"), Child = cbox };
         }
 
         public override CustomField Clone(TXTextControl.TextField textField)
