@@ -31,7 +31,7 @@ namespace UOTextEditor
         /// <summary>
         /// The name of the "register domain" value to transmit.
         /// </summary>
-        private const string RegisterEventDomainlValueName = "RegisterEventDomain";
+        private const string RegisterEventDomainValueName = "RegisterEventDomain";
 
         /// <summary>
         /// The name of the "open TextControl document" value to transmit.
@@ -165,14 +165,14 @@ namespace UOTextEditor
             Thread thread = new Thread(() =>
             {
                 // Using "entry point" context for detecting launching from the current domain.
-                string[] commandLineProperies = { "CrossDomain" };
+                string[] commandLineProperties = { "CrossDomain" };
                 // ExecuteAssembly blocks for as long as the client application runs, so this
                 // thread stays alive while the editor is open.
                 try
                 {
                     // The single "CrossDomain" argument tells the client that it was started from
                     // this domain and not as a standalone process.
-                    this.textControlDomain.ExecuteAssembly(Path.Combine(this.launcherPath, appName), commandLineProperies);
+                    this.textControlDomain.ExecuteAssembly(Path.Combine(this.launcherPath, appName), commandLineProperties);
                 }
                 catch (Exception e)
                 {
@@ -218,7 +218,7 @@ namespace UOTextEditor
 
                 // Register this application domain in the client's one. 
                 // The client will contact this launcher after any action of a user considering a TextControl document.
-                string response = TransportManager.SendValue(RegisterEventDomainlValueName, properties, waitingTime) as string;
+                string response = TransportManager.SendValue(RegisterEventDomainValueName, properties, waitingTime) as string;
                 // For registration, a non-empty string reply is an error message; null or an empty
                 // string means success. A timeout also returns null here, so a timed-out
                 // registration counts as success.
