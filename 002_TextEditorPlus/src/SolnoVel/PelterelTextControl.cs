@@ -562,8 +562,8 @@ namespace SolnoVel
         }
         #endregion
 
-        #region DisplayWaitngPopup
-        private void DisplayWaitngPopup(bool display)
+        #region DisplayWaitingPopup
+        private void DisplayWaitingPopup(bool display)
         {
             if (display)
             {
@@ -1579,7 +1579,7 @@ namespace SolnoVel
         {
             // The text control is disabled while the popup is open. The popup is created in
             // InnerTextControlStandart_Loaded, so these commands rely on that handler having run.
-            DisplayWaitngPopup(true);
+            DisplayWaitingPopup(true);
             IEnumerable<IFormattedText> textParts = InnerTextControl.TextParts.OfType<IFormattedText>();
             Task<int> t = new Task<int>(() =>
             {
@@ -1608,7 +1608,7 @@ namespace SolnoVel
             }
             finally
             {
-                DisplayWaitngPopup(false);
+                DisplayWaitingPopup(false);
             }
             // The document is marked dirty only when something was actually removed.
             if (removedCount > 0)
@@ -1617,7 +1617,7 @@ namespace SolnoVel
 
         private async void RemoveUnattachedCheckboxesCommand_Executed(object sender, DoWorkEventArgs e)
         {
-            DisplayWaitngPopup(true);
+            DisplayWaitingPopup(true);
             IEnumerable<IFormattedText> textParts = InnerTextControl.TextParts.OfType<IFormattedText>();
             Task<int> t = new Task<int>(() =>
             {
@@ -1647,7 +1647,7 @@ namespace SolnoVel
             }
             finally
             {
-                DisplayWaitngPopup(false);
+                DisplayWaitingPopup(false);
             }
             if (removedCount > 0)
                 InnerTextControlStandart.HandlingController.FileHandler.IsDocumentDirty = true;
@@ -1655,7 +1655,7 @@ namespace SolnoVel
 
         private async void SplitDuplicateCheckboxesCommand_Executed(object sender, DoWorkEventArgs e)
         {
-            DisplayWaitngPopup(true);
+            DisplayWaitingPopup(true);
             IEnumerable<IFormattedText> textParts = InnerTextControl.TextParts.OfType<IFormattedText>();
             Task<int> t = new Task<int>(() =>
             {
@@ -1720,7 +1720,7 @@ namespace SolnoVel
             }
             finally
             {
-                DisplayWaitngPopup(false);
+                DisplayWaitingPopup(false);
             }
             if (splitCount > 0)
                 InnerTextControlStandart.HandlingController.FileHandler.IsDocumentDirty = true;
