@@ -132,7 +132,7 @@ namespace Pelterel.HcaiPms.Client.Utils
             {
                 // Null or empty gives 0; a negative or malformed value throws when parsed.
                 if (!string.IsNullOrEmpty(val))
-                    return (uint)uint.Parse(val);
+                    return uint.Parse(val);
                 return 0;
             }
             catch (Exception)
