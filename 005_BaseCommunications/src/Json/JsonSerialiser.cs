@@ -8,22 +8,22 @@ namespace BaseCommunications.Json
     {
         public static string ObjectToJson(T obj)
         {
-            using (MemoryStream stream1 = new MemoryStream())
+            using (MemoryStream stream = new MemoryStream())
             {
                 DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(T));
-                ser.WriteObject(stream1, obj);
+                ser.WriteObject(stream, obj);
 
-                return Encoding.UTF8.GetString(stream1.ToArray());
+                return Encoding.UTF8.GetString(stream.ToArray());
             }
         }
 
         public static T ObjectFromJson(string data)
         {
-            using (MemoryStream stream1 = new MemoryStream(Encoding.Unicode.GetBytes(data)))
+            using (MemoryStream stream = new MemoryStream(Encoding.Unicode.GetBytes(data)))
             {
                 DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(T));
                 
-                return (T)ser.ReadObject(stream1);
+                return (T)ser.ReadObject(stream);
             }
         }
     }
