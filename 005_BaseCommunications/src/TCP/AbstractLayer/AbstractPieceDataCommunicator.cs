@@ -11,11 +11,11 @@ namespace BaseCommunications.TCP.AbstractLayer
 
         public static PieceDataCommand GetPieceDataFromStream(string dataId, Stream stream, int pieceLength)
         {
-            var position = stream.Length - stream.Position;
-            if (position == 0)
+            var remaining = stream.Length - stream.Position;
+            if (remaining == 0)
                 return null;
 
-            var toRead = position < pieceLength ? Convert.ToInt32(position) : pieceLength;
+            var toRead = remaining < pieceLength ? Convert.ToInt32(remaining) : pieceLength;
             var buffer = new byte[toRead];
             var pieceId = Convert.ToInt32(stream.Position / pieceLength);
 
