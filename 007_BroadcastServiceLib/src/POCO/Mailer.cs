@@ -39,12 +39,12 @@ namespace BroadcastServiceLib.POCO
                     case SettingsIntegrationType.SMTP:
                         // Reply address order: ReplyTo, then Username if it validates as an
                         // address, else the fixed no-reply address.
-                        string nohearEmail = string.IsNullOrWhiteSpace(settings.ReplyTo) ? (settings.Username.ValidateEmail() ? settings.Username : "noreply@company.example") : settings.ReplyTo;
+                        string replyTo = string.IsNullOrWhiteSpace(settings.ReplyTo) ? (settings.Username.ValidateEmail() ? settings.Username : "noreply@company.example") : settings.ReplyTo;
                         string error = null;
                         // "SSL" and "STARTTLS" both turn encryption on, and the last argument also
                         // marks STARTTLS. On success FromEmail is the username; on failure it is
                         // empty.
-                        result.FromEmail = SmtpMailKitHelper.Send(nohearEmail, settings.FromName,
+                        result.FromEmail = SmtpMailKitHelper.Send(replyTo, settings.FromName,
                             settings.Username, settings.Password, settings.Port, settings.HostName, settings.Encryption == "SSL" || settings.Encryption == "STARTTLS",
                             subject, body, to, true, attachments?.ToList(), ref error, settings.Encryption == "STARTTLS") ? settings.Username : string.Empty;
                         result.Error = error;
