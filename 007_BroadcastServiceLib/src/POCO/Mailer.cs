@@ -427,7 +427,7 @@ namespace BroadcastServiceLib.POCO
             // Both calls write the same error, so only the transactional call's error reaches the
             // caller.
             var resultBroadcast = CheckPostMarkStreamId(dbContext, settings, true, isDb, out error, out var broadCreated);
-            var resultTranscational = CheckPostMarkStreamId(dbContext, settings, false, isDb, out error, out var transCreated);
+            var resultTransactional = CheckPostMarkStreamId(dbContext, settings, false, isDb, out error, out var transCreated);
 
             // A sign-up notice goes through the new transactional stream; if it fails, it is only
             // logged and the result does not change.
@@ -447,7 +447,7 @@ namespace BroadcastServiceLib.POCO
                     BroadcastServiceAgent.Log.Error("CheckPostMarkStreamIds: " + error);
                 }
             }
-            return (resultBroadcast, resultTranscational);
+            return (resultBroadcast, resultTransactional);
         }
 
         /// <summary>
