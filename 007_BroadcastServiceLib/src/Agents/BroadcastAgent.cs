@@ -120,10 +120,10 @@ namespace BroadcastServiceLib.Agents
                                 if (schedule == null)
                                     continue;
 
-                                var battDate = schedule.StartDateTime;
+                                var broadcastDate = schedule.StartDateTime;
                                 // Broadcasts scheduled in the future are skipped and retried on
                                 // later passes.
-                                if ((DateTime.Now - battDate).TotalMinutes < 0)
+                                if ((DateTime.Now - broadcastDate).TotalMinutes < 0)
                                     continue;
 
                                 var recipients = item.EM_BroadcastRecipients.ToArray();
@@ -141,7 +141,7 @@ namespace BroadcastServiceLib.Agents
                                     // patient so the same recipient maps to the same id each time.
                                     // string.GetHashCode is not guaranteed stable across runtimes
                                     // or processes, and different inputs can collide.
-                                    var externalId = $"Broadcast_{battDate:yyyy-MM-dd}_{item.ID}_{recipient.SendTo}_{recipient.PatientID}".GetHashCode();
+                                    var externalId = $"Broadcast_{broadcastDate:yyyy-MM-dd}_{item.ID}_{recipient.SendTo}_{recipient.PatientID}".GetHashCode();
                                     // Invoice and report broadcasts are queued under the "Invoice"
                                     // type, all others under "Broadcast".
                                     var id = (item.IsInvoiceBroadcast || item.IsReportBroadcast) ? "Invoice":"Broadcast";
@@ -150,7 +150,7 @@ namespace BroadcastServiceLib.Agents
                                     if (EmailQueueHelper.AddToEmailQueue(cpr, recipient.SendTo, item.EnumDeliveryType,
                                         item.EnumDeliveryType == DeliveryType.Email ? htmlBody : null, subj,
                                         externalId.ToString(CultureInfo.InvariantCulture), "Broadcast",
-                                        item.ID, id, recipient.PatientID, null, battDate))
+                                        item.ID, id, recipient.PatientID, null, broadcastDate))
                                     {
                                         Log?.Trace($" added broadcast {item.EnumDeliveryType} to queue" + $" {(item.EnumDeliveryType == DeliveryType.Email ? "with" : "without")} body for {recipient.SendTo}");
                                     }
