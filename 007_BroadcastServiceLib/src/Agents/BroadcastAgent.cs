@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using BroadcastServiceLib.Model;
 using BroadcastServiceLib.POCO;
 using NLog;
 using RestSharp;
@@ -111,7 +112,7 @@ namespace BroadcastServiceLib.Agents
                             // Status 1 and 2 are the broadcasts eligible for sending; after
                             // queuing they are set to 3 below and so are not picked up again.
                             foreach (var item in cpr.EM_Broadcast.Where(item =>
-                                (item.Status == 1 || item.Status == 2) &&
+                                (item.Status == (byte)BroadcastStatus.Schedule || item.Status == (byte)BroadcastStatus.Pending) &&
                                 !string.IsNullOrEmpty(item.Schedule)).ToList())
                             {
                                 if (!BroadcastServiceAgent.IsRunning) break;
@@ -161,7 +162,7 @@ namespace BroadcastServiceLib.Agents
                                 var br = cpr.EM_Broadcast.FirstOrDefault(b => b.ID == item.ID);
                                 if (br != null)
                                 {
-                                    br.Status = 3;
+                                    br.Status = (byte)BroadcastStatus.Processing;
                                     br.LastRunDate = DateTime.Now;
                                     br.EmailFrom = "";
                                     EmailQueueHelper.SaveBroadcastMaster(cpr, br);
