@@ -50,16 +50,16 @@ namespace CustomTxTextControl
                 new PropertyChangedCallback(
                     delegate(DependencyObject d, DependencyPropertyChangedEventArgs e)
                     {
-                        var tXTextControlPm = d as TxTextControlViewer;
+                        var viewer = d as TxTextControlViewer;
                         var oldCMD = e.OldValue as ModelCommand;
                         if (oldCMD != null)
                         {
-                            oldCMD.Executed -= tXTextControlPm.OpenCommand_Executed;
+                            oldCMD.Executed -= viewer.OpenCommand_Executed;
                         }
                         var newCMD = e.NewValue as ModelCommand;
                         if (newCMD != null)
                         {
-                            newCMD.Executed += tXTextControlPm.OpenCommand_Executed;
+                            newCMD.Executed += viewer.OpenCommand_Executed;
                         }
                     }
                 )
@@ -71,16 +71,16 @@ namespace CustomTxTextControl
                 new PropertyChangedCallback(
                     delegate(DependencyObject d, DependencyPropertyChangedEventArgs e)
                     {
-                        var tXTextControlPm = d as TxTextControlViewer;
+                        var viewer = d as TxTextControlViewer;
                         var oldCMD = e.OldValue as ModelCommand;
                         if (oldCMD != null)
                         {
-                            oldCMD.Executed -= tXTextControlPm.SaveCommand_Executed;
+                            oldCMD.Executed -= viewer.SaveCommand_Executed;
                         }
                         var newCMD = e.NewValue as ModelCommand;
                         if (newCMD != null)
                         {
-                            newCMD.Executed += tXTextControlPm.SaveCommand_Executed;
+                            newCMD.Executed += viewer.SaveCommand_Executed;
                         }
                     }
                 )
@@ -92,16 +92,16 @@ namespace CustomTxTextControl
                 new PropertyChangedCallback(
                     delegate(DependencyObject d, DependencyPropertyChangedEventArgs e)
                     {
-                        var tXTextControlPm = d as TxTextControlViewer;
+                        var viewer = d as TxTextControlViewer;
                         var oldCMD = e.OldValue as ModelCommand;
                         if (oldCMD != null)
                         {
-                            oldCMD.Executed -= tXTextControlPm.PrintCommand_Executed;
+                            oldCMD.Executed -= viewer.PrintCommand_Executed;
                         }
                         var newCMD = e.NewValue as ModelCommand;
                         if (newCMD != null)
                         {
-                            newCMD.Executed += tXTextControlPm.PrintCommand_Executed;
+                            newCMD.Executed += viewer.PrintCommand_Executed;
                         }
                     }
                 )
