@@ -31,17 +31,17 @@ namespace CustomTxTextControl.Resources
 
         public static void ErrorMessage(Exception ex, string caption, int deep = 0)
         {
-            var ex_ = ex;
+            var current = ex;
             // ex must not be null; its Message is read before any check.
-            var msg = ex_.Message;
+            var msg = current.Message;
             // deep is how many inner exceptions to add, one per line. For example, deep = 2 with a
             // single inner exception gives two lines, because the loop stops when the chain ends.
             // With deep = 0, only the top message is shown.
             for (int ii = 0; ii < deep; ii++)
             {
-                ex_ = ex_.InnerException;
-                if (ex_ == null) break;
-                msg += Environment.NewLine + ex_.Message;
+                current = current.InnerException;
+                if (current == null) break;
+                msg += Environment.NewLine + current.Message;
             }
 
             MessageBox.Show(msg
@@ -62,14 +62,14 @@ namespace CustomTxTextControl.Resources
 
         public static void WarningMessage(Exception ex, string caption, int deep = 0)
         {
-            var ex_ = ex;
+            var current = ex;
             // ex must not be null; its Message is read before any check.
-            var msg = ex_.Message;
+            var msg = current.Message;
             for (int ii = 0; ii < deep; ii++)
             {
-                ex_ = ex_.InnerException;
-                if (ex_ == null) break;
-                msg += Environment.NewLine + ex_.Message;
+                current = current.InnerException;
+                if (current == null) break;
+                msg += Environment.NewLine + current.Message;
             }
 
             MessageBox.Show(msg
