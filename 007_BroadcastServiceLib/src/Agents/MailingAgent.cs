@@ -56,7 +56,7 @@ namespace BroadcastServiceLib.Agents
             _dbList = dbList.Distinct().ToArray();
             foreach (string db in _dbList)
             {
-                Dictionary<DeliveryType, string> dch = new Dictionary<DeliveryType, string>
+                Dictionary<DeliveryType, string> deliveryErrors = new Dictionary<DeliveryType, string>
                 {
                     {DeliveryType.Email, string.Empty},
                     {DeliveryType.SMS, string.Empty}
@@ -66,7 +66,7 @@ namespace BroadcastServiceLib.Agents
                 // entries are kept rather than reset.
                 if (!DbLastErrors.ContainsKey(db))
                 {
-                    DbLastErrors.Add(db, dch);
+                    DbLastErrors.Add(db, deliveryErrors);
                 }
 
                 if (!DbErrors.ContainsKey(db))
