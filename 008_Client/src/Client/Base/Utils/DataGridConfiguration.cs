@@ -145,8 +145,8 @@ namespace Client.Base.Utils
                 return new XElement("root", new XElement(_user));
             // The file is read fully into memory first, so it is not held open while the XML is
             // parsed.
-            using (var fs = new MemoryStream(File.ReadAllBytes(_pathConfig)))
-                return XDocument.Load(fs).Root;            
+            using (var stream = new MemoryStream(File.ReadAllBytes(_pathConfig)))
+                return XDocument.Load(stream).Root;            
         }
     }
 
