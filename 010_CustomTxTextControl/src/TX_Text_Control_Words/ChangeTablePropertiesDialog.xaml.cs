@@ -60,7 +60,7 @@ namespace TX_Text_Control_Words {
                                                          select font.Name);
         private TextControl textControl;
         private readonly System.Drawing.Color defaultLineColor = System.Drawing.SystemColors.WindowText;
-        private readonly System.Drawing.Color defaultBacgroundColor = System.Drawing.Color.FromArgb(255, 255, 255, 255);
+        private readonly System.Drawing.Color defaultBackgroundColor = System.Drawing.Color.FromArgb(255, 255, 255, 255);
 
         public SolidColorBrushPresenter TablePatternLineColorBrush {
             get { return (SolidColorBrushPresenter)GetValue(TablePatternLineColorBrushProperty); }
@@ -167,7 +167,7 @@ namespace TX_Text_Control_Words {
 
 
             // The first entry holds a null brush. On submit a null brush maps to defaultLineColor
-            // or defaultBacgroundColor.
+            // or defaultBackgroundColor.
             TableLineColorBrush = ColorBrushes.First();
             TableForegroundColorBrush = ColorBrushes.First();
             TableBackgroundColorBrush = ColorBrushes.First();
@@ -418,7 +418,7 @@ namespace TX_Text_Control_Words {
             // below. A null brush means the default colour; for the background that is opaque
             // white, 255,255,255,255.
             var lineDrawingColor = TablePatternLineColorBrush?.ColorBrush?.Color is Color temp ? System.Drawing.Color.FromArgb(temp.A, temp.R, temp.G, temp.B) : System.Drawing.Color.FromArgb(defaultLineColor.ToArgb());
-            var bacDrawingColor = TablePatternBackgroundColorBrush?.ColorBrush?.Color is Color temp2 ? System.Drawing.Color.FromArgb(temp2.A, temp2.R, temp2.G, temp2.B) : defaultBacgroundColor;
+            var bacDrawingColor = TablePatternBackgroundColorBrush?.ColorBrush?.Color is Color temp2 ? System.Drawing.Color.FromArgb(temp2.A, temp2.R, temp2.G, temp2.B) : defaultBackgroundColor;
             IEnumerable<Table> tables = textControl.Tables.OfType<Table>();
             // A table is kept only if every one of its cells has all four borders in exactly this
             // colour, alpha included. A table with no cells passes, because All holds on an empty
@@ -445,7 +445,7 @@ namespace TX_Text_Control_Words {
             // These lines reuse the variables to hold the colours to apply, which are read from
             // the target selectors rather than the filters.
             lineDrawingColor = TableLineColorBrush?.ColorBrush?.Color is Color temp3 ? System.Drawing.Color.FromArgb(temp3.A, temp3.R, temp3.G, temp3.B) : defaultLineColor;
-            bacDrawingColor = TableBackgroundColorBrush?.ColorBrush?.Color is Color temp4 ? System.Drawing.Color.FromArgb(temp4.A, temp4.R, temp4.G, temp4.B) : defaultBacgroundColor;
+            bacDrawingColor = TableBackgroundColorBrush?.ColorBrush?.Color is Color temp4 ? System.Drawing.Color.FromArgb(temp4.A, temp4.R, temp4.G, temp4.B) : defaultBackgroundColor;
             var cellFormat = CreateCellFormat(ApplyTableBackgroundColor ? (System.Drawing.Color?)bacDrawingColor : null, ApplyTableLineColor ? (System.Drawing.Color?)lineDrawingColor : null, ApplyTableLineWidth ? (int?)TableLineWidth : null);
             // When no foreground brush is chosen, the text colour falls back to defaultLineColor,
             // the system window text colour.
