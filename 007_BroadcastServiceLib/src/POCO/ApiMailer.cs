@@ -198,7 +198,7 @@ namespace BroadcastServiceLib.POCO
             }
         }
 
-        public static bool ValidateMailGump(string apiKey, out string error)
+        public static bool ValidateMailgun(string apiKey, out string error)
         {
             error = null;
             try
@@ -240,7 +240,7 @@ namespace BroadcastServiceLib.POCO
             }
         }
 
-        public static SendResult SendViaMailGump(string apiKey, string subjectContent, string htmlBody, string recipientEmail, IEnumerable<AttachmentInfo> emailFiles)
+        public static SendResult SendViaMailgun(string apiKey, string subjectContent, string htmlBody, string recipientEmail, IEnumerable<AttachmentInfo> emailFiles)
         {
             try
             {

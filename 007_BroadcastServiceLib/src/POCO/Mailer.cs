@@ -56,7 +56,7 @@ namespace BroadcastServiceLib.POCO
                         result = await ApiMailer.SendViaSendGrid(settings.ReplyToForSendGridApi, settings.ApiKey, subject, body, to, attachments);
                         break;
                     case SettingsIntegrationType.MailGun:
-                        result = ApiMailer.SendViaMailGump(settings.ApiKey, subject, body, to, attachments);
+                        result = ApiMailer.SendViaMailgun(settings.ApiKey, subject, body, to, attachments);
                         break;
                     case SettingsIntegrationType.PostMark:
                         string token = settings.PostMarkServerTokenDecrypt;
@@ -288,7 +288,7 @@ namespace BroadcastServiceLib.POCO
                                 (status == AccountSendStatus.Free || status == AccountSendStatus.Active || status == AccountSendStatus.ActiveExpires);
                             break;
                         case SettingsIntegrationType.MailGun:
-                            result.IsSuccess = ApiMailer.ValidateMailGump(settings.ApiKey, out error);
+                            result.IsSuccess = ApiMailer.ValidateMailgun(settings.ApiKey, out error);
                             break;
                     }
 
