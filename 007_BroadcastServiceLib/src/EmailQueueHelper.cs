@@ -105,7 +105,7 @@ namespace BroadcastServiceLib
         public static int CheckMailServerSettings(UniversalCPR dbContext)
         {
             // Returns 0 when there is no settings row.
-            return dbContext.EM_Settings.FirstOrDefault()?.CheckMailServerSettings() ?? 0;
+            return dbContext.EM_Settings.FirstOrDefault()?.CheckMailServerSettings() ?? (int)EMSettingsCheckResult.NotConfigured;
         }
 
         public static bool CheckSmsServerSettings(UniversalCPR dbContext)

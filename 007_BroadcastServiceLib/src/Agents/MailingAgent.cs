@@ -325,7 +325,7 @@ namespace BroadcastServiceLib.Agents
                         {
                             // A value of 1 from CheckMailServerSettings means usable settings, and
                             // 0 means not configured. Any other value is reported as invalid.
-                            if (settingsCheck == 1)
+                            if (settingsCheck == (int)EMSettingsCheckResult.SettingsCorrect)
                             {
                                 // Broadcast and system mail are gated separately by the PostMark
                                 // check. An entry whose channel is not ready keeps the PostMark
@@ -456,7 +456,7 @@ namespace BroadcastServiceLib.Agents
                             }
                             else
                             {
-                                locEntry.ProcessingError = settingsCheck == 0 ? "Mail Server settings are not configured" : "Mail Server settings are not valid";
+                                locEntry.ProcessingError = settingsCheck == (int)EMSettingsCheckResult.NotConfigured ? "Mail Server settings are not configured" : "Mail Server settings are not valid";
                             }
                         }
                         catch (Exception ex)

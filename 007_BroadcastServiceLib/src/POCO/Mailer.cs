@@ -109,7 +109,7 @@ namespace BroadcastServiceLib.POCO
                 EM_Settings settings = dbContext.EM_Settings.FirstOrDefault();
                 // CheckMailServerSettings yields 0 for not configured, 1 for valid and anything
                 // else for invalid; missing settings fall into the invalid branch.
-                if (settings?.CheckMailServerSettings() == 1)
+                if (settings?.CheckMailServerSettings() == (int)EMSettingsCheckResult.SettingsCorrect)
                 {
                     if (!dbContext.IsDatabaseActive())
                     {
@@ -151,7 +151,7 @@ namespace BroadcastServiceLib.POCO
                 }
                 else
                 {
-                    result.ErrorDescription = settings?.CheckMailServerSettings() == 0 ? "Mail Server settings are not configured" : "Mail Server settings are not valid";
+                    result.ErrorDescription = settings?.CheckMailServerSettings() == (int)EMSettingsCheckResult.NotConfigured ? "Mail Server settings are not configured" : "Mail Server settings are not valid";
                     result.IsSuccess = false;
                 }
             }
@@ -190,11 +190,11 @@ namespace BroadcastServiceLib.POCO
 
             switch (emailSettings.CheckMailServerSettings())
             {
-                case 0:
+                case (int)EMSettingsCheckResult.NotConfigured:
                     result.ErrorDescription = "Mail Server settings are not configured";
                     result.IsSuccess = false;
                     break;
-                case 1:
+                case (int)EMSettingsCheckResult.SettingsCorrect:
                     try
                     {
                         using (var dbContext = new UniversalCPR(connectionString))
@@ -243,7 +243,7 @@ namespace BroadcastServiceLib.POCO
                         result.IsSuccess = false;
                     }
                     break;
-                case 2:
+                case (int)EMSettingsCheckResult.FailedToSet:
                     result.ErrorDescription = "Mail Server settings are not valid";
                     result.IsSuccess = false;
                     break;
@@ -265,7 +265,7 @@ namespace BroadcastServiceLib.POCO
             using (UniversalCPR dbContext = UniversalCPR.Open(serverName, dbName))
             {
                 EM_Settings settings = dbContext.EM_Settings.FirstOrDefault();
-                if (settings?.CheckMailServerSettings() == 1)
+                if (settings?.CheckMailServerSettings() == (int)EMSettingsCheckResult.SettingsCorrect)
                 {
                     SettingsIntegrationType sendType = (SettingsIntegrationType)Enum.Parse(typeof(SettingsIntegrationType), settings.IntegrationMethod);
                     string error = string.Empty;
@@ -299,7 +299,7 @@ namespace BroadcastServiceLib.POCO
                 }
                 else
                 {
-                    result.ErrorDescription = settings?.CheckMailServerSettings() == 0 ? "Mail Server settings are not configured" : "Mail Server settings are not valid";
+                    result.ErrorDescription = settings?.CheckMailServerSettings() == (int)EMSettingsCheckResult.NotConfigured ? "Mail Server settings are not configured" : "Mail Server settings are not valid";
                     result.IsSuccess = false;
                 }
 
@@ -488,7 +488,7 @@ namespace BroadcastServiceLib.POCO
                 using (var dbContext = UniversalCPR.Open(serverName, dbName))
                 {
                     var settings = dbContext.EM_Settings.FirstOrDefault();
-                    if (settings?.CheckMailServerSettings() != 1)
+                    if (settings?.CheckMailServerSettings() != (int)EMSettingsCheckResult.SettingsCorrect)
                     {
                         return;
                     }
