@@ -111,7 +111,7 @@ namespace Client.Base.Resources
                         .Include(u => u.eClaimsUserParameters.Select(p => p.eClaimsUserRole))
                         .Include(u => u.WSIBUserParameters.Select(p => p.WSIBUserRole))
                         .Include(u => u.OHIPUserParameters.Select(p => p.OHIPUserRole))
-                        .FirstOrDefault(item => item.UserName == userName && item.Status == 1);
+                        .FirstOrDefault(item => item.UserName == userName && item.Status == (int)UserStatus.Valid);
                     if (user == null || !new StringEncrypter().ValidatePassword(password, user.Password))
                     {
                         badUserPassword = true;
