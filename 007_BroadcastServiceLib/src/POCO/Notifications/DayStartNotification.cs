@@ -57,7 +57,7 @@ namespace BroadcastServiceLib.POCO.Notifications
         /// One paragraph per visit, used when a patient has several visits and the single-visit
         /// body template cannot be used.
         /// </summary>
-        private const string MultyBody =
+        private const string MultiBody =
             "<P><SPAN STYLE=\"font-family:Calibri;font-style:normal;font-weight:normal;font-size:16;\">«ActivityName» appointment on «AppointmentDate» @ «AppointmentStartTime» with «ProviderName»</SPAN></P>"
 ;
 
@@ -178,7 +178,7 @@ namespace BroadcastServiceLib.POCO.Notifications
                                 // visit uses the notification's own body template.
                                 string body = result2.Length > 1
                                     ? "<HTML><BODY>" + result2.Aggregate("", (current, elem) =>
-                                          current + (current == "" ? "" : Environment.NewLine) + mailMergeService.MergeToHtml(MultyBody,item.Key,elem)) + "</BODY></HTML>"
+                                          current + (current == "" ? "" : Environment.NewLine) + mailMergeService.MergeToHtml(MultiBody,item.Key,elem)) + "</BODY></HTML>"
                                     : mailMergeService.MergeToHtml(notification.EmailBodyHtml,item.Key, appointment);
 
                                 // Ids are sorted and "|"-joined, for example bookings 42 and 7
