@@ -31,41 +31,41 @@ namespace UO_Recycle_Bin.ViewModels
 			{
 				return;
 			}
-			RecycleBinCommandsModel recycleBinCommandsModel = e.OldValue as RecycleBinCommandsModel;
-			if (recycleBinCommandsModel != null)
+			RecycleBinCommandsModel oldCommandsModel = e.OldValue as RecycleBinCommandsModel;
+			if (oldCommandsModel != null)
 			{
-				foreach (LabeledModelCommand command in recycleBinCommandsModel.Commands)
+				foreach (LabeledModelCommand command in oldCommandsModel.Commands)
 				{
 					command.Executed -= mainViewModel.ValueCommand_Executed;
 				}
-				foreach (IconModelCommand systemCommand in recycleBinCommandsModel.SystemCommands)
+				foreach (IconModelCommand systemCommand in oldCommandsModel.SystemCommands)
 				{
 					systemCommand.Executed -= mainViewModel.SystemCommand_Executed;
 				}
 			}
-			RecycleBinCommandsModel recycleBinCommandsModel2 = e.NewValue as RecycleBinCommandsModel;
-			if (recycleBinCommandsModel2 == null)
+			RecycleBinCommandsModel newCommandsModel = e.NewValue as RecycleBinCommandsModel;
+			if (newCommandsModel == null)
 			{
 				return;
 			}
-			foreach (LabeledModelCommand command2 in recycleBinCommandsModel2.Commands)
+			foreach (LabeledModelCommand command in newCommandsModel.Commands)
 			{
-				command2.Executed += mainViewModel.ValueCommand_Executed;
+				command.Executed += mainViewModel.ValueCommand_Executed;
 			}
-			foreach (IconModelCommand systemCommand2 in recycleBinCommandsModel2.SystemCommands)
+			foreach (IconModelCommand systemCommand in newCommandsModel.SystemCommands)
 			{
-				systemCommand2.Executed += mainViewModel.SystemCommand_Executed;
+				systemCommand.Executed += mainViewModel.SystemCommand_Executed;
 			}
 			// Setting the current command here starts the first view. If no item carries the
 			// expected label, the first command is used, and nothing is selected when the list is
 			// empty.
 			if (CommonData.ShowSettingsOnStart)
 			{
-				recycleBinCommandsModel2.CurrentSystemCommand = recycleBinCommandsModel2.SystemCommands.FirstOrDefault((IconModelCommand item) => item.Label.Equals(RecycleBinCommandsModel.SystemOparations.Settings)) ?? recycleBinCommandsModel2.SystemCommands.FirstOrDefault();
+				newCommandsModel.CurrentSystemCommand = newCommandsModel.SystemCommands.FirstOrDefault((IconModelCommand item) => item.Label.Equals(RecycleBinCommandsModel.SystemOparations.Settings)) ?? newCommandsModel.SystemCommands.FirstOrDefault();
 			}
 			else
 			{
-				recycleBinCommandsModel2.CurrentCommand = recycleBinCommandsModel2.Commands.FirstOrDefault((LabeledModelCommand item) => item.Label.Equals(RecycleBinCommandsModel.RecycleBinStatus.DeletedFiles)) ?? recycleBinCommandsModel2.Commands.FirstOrDefault();
+				newCommandsModel.CurrentCommand = newCommandsModel.Commands.FirstOrDefault((LabeledModelCommand item) => item.Label.Equals(RecycleBinCommandsModel.RecycleBinStatus.DeletedFiles)) ?? newCommandsModel.Commands.FirstOrDefault();
 			}
 		}));
 
