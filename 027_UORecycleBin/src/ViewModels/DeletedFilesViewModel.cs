@@ -481,25 +481,25 @@ namespace UO_Recycle_Bin.ViewModels
                 {
                     LanCommunicator lanCommunicator = new LanCommunicator(CommonData.SelectedDbDescription.ServerMachineName);
 
-                    string serverDeletedFileCollectionPath1 = Path.Combine(CommonData.SelectedDbDescription.DatabaseName, "PatientManager");
-                    string serverDeletedFileCollectionPath2 = Path.Combine(CommonData.SelectedDbDescription.DatabaseName, "PresetManager");
+                    string patientManagerPath = Path.Combine(CommonData.SelectedDbDescription.DatabaseName, "PatientManager");
+                    string presetManagerPath = Path.Combine(CommonData.SelectedDbDescription.DatabaseName, "PresetManager");
 
-                    RecyclerListResponseCommand recyclerListResponse1 = lanCommunicator.RecyclerList(serverDeletedFileCollectionPath1);
-                    RecyclerListResponseCommand recyclerListResponse2 = lanCommunicator.RecyclerList(serverDeletedFileCollectionPath2);
+                    RecyclerListResponseCommand patientManagerList = lanCommunicator.RecyclerList(patientManagerPath);
+                    RecyclerListResponseCommand presetManagerList = lanCommunicator.RecyclerList(presetManagerPath);
 
                     // Channel errors from either list take priority over server errors; any error
                     // stops the refresh and leaves the current list unchanged.
                     error = (
-                        recyclerListResponse1?.ChannelError
-                        ?? recyclerListResponse2?.ChannelError
-                        ?? recyclerListResponse1?.Error
-                        ?? recyclerListResponse2?.Error);
+                        patientManagerList?.ChannelError
+                        ?? presetManagerList?.ChannelError
+                        ?? patientManagerList?.Error
+                        ?? presetManagerList?.Error);
 
                     if (error != null) return;
 
                     // Client names are loaded in a single query for all container ids among
                     // deleted patient files; templates do not add to this set.
-                    var patientIds = recyclerListResponse1.DeletedFiles.Select((item) => FileTransfer.DeletedFileWrapper.GetContainerId(item.ContainerFileName)).Distinct().ToList();
+                    var patientIds = patientManagerList.DeletedFiles.Select((item) => FileTransfer.DeletedFileWrapper.GetContainerId(item.ContainerFileName)).Distinct().ToList();
 
 
                     IEnumerable<Veldenia.Models.Client> clients;
@@ -515,7 +515,7 @@ namespace UO_Recycle_Bin.ViewModels
                     // Grouping with the presenter comparer merges the several physical files of
                     // one deleted item into one row; the first presenter in each group stands for
                     // the item.
-                    IEnumerable<DeletedFileWrapperPresenter> externalFilesAndDocuments = recyclerListResponse1.DeletedFiles.GroupBy((groupItem) =>
+                    IEnumerable<DeletedFileWrapperPresenter> externalFilesAndDocuments = patientManagerList.DeletedFiles.GroupBy((groupItem) =>
                     {
                         DocumentType docType = DocumentType.externalFile;
 
@@ -540,7 +540,7 @@ namespace UO_Recycle_Bin.ViewModels
                             docType, groupItem.DeletedTime, groupItem.FileUnit.LastWriteTime, clients);
                     }, new DeletedFileWrapperPresenterEqualityComparer()).Select((item) => item.Key);
 
-                    IEnumerable<DeletedFileWrapperPresenter> templates = recyclerListResponse2.DeletedFiles.GroupBy((groupItem) =>
+                    IEnumerable<DeletedFileWrapperPresenter> templates = presetManagerList.DeletedFiles.GroupBy((groupItem) =>
                     {
                         var param = FileTransfer.AbstractLayer.AbstractFileTransferCommunicator.GetFileNameParameters(groupItem.FileUnit.RelativePath);
 
