@@ -84,7 +84,7 @@ namespace BackupManagerApp.Models.Backups
 			}
 
 			const string sqlUpdateWebId = @"update {0}.dbo.Business_Center set WebID=null";
-			string updateWebId1 = string.Format(sqlUpdateWebId, QuoteName(dbName));
+			string updateWebId = string.Format(sqlUpdateWebId, QuoteName(dbName));
 			const string sqlAddRights = "ALTER AUTHORIZATION ON DATABASE::{0} TO uouser; " +
 			                            "ALTER DATABASE {0} SET TRUSTWORTHY ON; ";
 			string updateRights = string.Format(sqlAddRights, QuoteName(dbName));
@@ -96,7 +96,7 @@ namespace BackupManagerApp.Models.Backups
 				{
 					if (isNewCompany)
 					{
-						dbManager.SetCommand(updateWebId1).ExecuteNonQuery();
+						dbManager.SetCommand(updateWebId).ExecuteNonQuery();
 					}
 
 					dbManager.SetCommand(updateRights).ExecuteNonQuery();
