@@ -10,17 +10,17 @@ namespace BackupManagerApp.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var state = (ViewModelState)value;
-            if (!(parameter is string e))
+            if (!(parameter is string stateList))
             {
                 return false;
             }
-            var negation = e.IndexOf("!") == 0;
-            e = e.Replace("!", string.Empty);
-            var states = e.Split(new[] { "||" }, StringSplitOptions.RemoveEmptyEntries);
+            var negation = stateList.IndexOf("!") == 0;
+            stateList = stateList.Replace("!", string.Empty);
+            var states = stateList.Split(new[] { "||" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var s in states)
             {
-                var state1 = (ViewModelState)Enum.Parse(typeof(ViewModelState), s, true);
-                if (state1 == state)
+                var listedState = (ViewModelState)Enum.Parse(typeof(ViewModelState), s, true);
+                if (listedState == state)
                 {
                     return !negation;
                 }
