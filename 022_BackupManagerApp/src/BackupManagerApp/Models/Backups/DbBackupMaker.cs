@@ -97,7 +97,7 @@ namespace BackupManagerApp.Models.Backups
             return null;
         }
 
-        private void bw(object sender, SaveProgressEventArgs e)
+        private void OnZipSaveProgress(object sender, SaveProgressEventArgs e)
         {
             e.Cancel = CancelFlag;
         }
