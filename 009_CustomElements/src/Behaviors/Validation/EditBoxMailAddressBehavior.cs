@@ -38,15 +38,15 @@ namespace CustomElements.Behaviors.Validation
             if (email.Length > 255)
                 return false;
 
-            string[] pos = email.Split(new[] { "@" }, System.StringSplitOptions.RemoveEmptyEntries);
-            if (pos.Length != 2)
+            string[] parts = email.Split(new[] { "@" }, System.StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2)
                 return false;
 
-            if (pos.Any(string.IsNullOrEmpty))
+            if (parts.Any(string.IsNullOrEmpty))
                 return false;
 
-            string account = pos[0];
-            string domain = pos[1];
+            string account = parts[0];
+            string domain = parts[1];
 
             if (account.Length > 64)
                 return false;
@@ -62,21 +62,21 @@ namespace CustomElements.Behaviors.Validation
             if (domain.Length > 253)
                 return false;
 
-            string[] tas = domain.Split(new[] { @"." }, System.StringSplitOptions.None);
-            if (tas.Length <= 1)
+            string[] labels = domain.Split(new[] { @"." }, System.StringSplitOptions.None);
+            if (labels.Length <= 1)
                 return false;
 
-            if (tas.Any(string.IsNullOrEmpty))
+            if (labels.Any(string.IsNullOrEmpty))
                 return false;
 
-            if (tas.Any(d => d.Length > 63))
+            if (labels.Any(d => d.Length > 63))
                 return false;
 
-            for (int i = 0; i < tas.Length; i++)
+            for (int i = 0; i < labels.Length; i++)
             {
-                string s = tas[i];
+                string s = labels[i];
 
-                if (i + 1 < tas.Length)
+                if (i + 1 < labels.Length)
                 {
                     if (!RegLabel.IsMatch(s))
                         return false;
