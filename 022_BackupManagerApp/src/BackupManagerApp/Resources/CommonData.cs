@@ -219,8 +219,8 @@ namespace BackupManagerApp.Resources
 		public static string GetRestoreLogicalName(Server server, Restore restore)
 		{
 			DataRow dr = restore.ReadFileList(server).Rows.OfType<DataRow>().FirstOrDefault(item => item[TypeColumnName] as string == "D");
-			string lname = dr[LogicalColumnName] as string;
-			return lname;
+			string logicalName = dr[LogicalColumnName] as string;
+			return logicalName;
 		}
 
 		/// <summary>
