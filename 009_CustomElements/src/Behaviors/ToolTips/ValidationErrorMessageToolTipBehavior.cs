@@ -58,14 +58,14 @@ namespace CustomElements.Behaviors.ToolTips
             typeof(string),
             typeof(ValidationErrorMessageToolTipBehavior), new PropertyMetadata((d, e) =>
 			{
-				var tthis = d as ValidationErrorMessageToolTipBehavior;
+				var behavior = d as ValidationErrorMessageToolTipBehavior;
 
-                if (tthis?.AssociatedObject == null) return;
+                if (behavior?.AssociatedObject == null) return;
 
                 var errorMessage = e.NewValue as string;
 
                 // An empty message removes the tooltip instead of showing an empty one.
-                tthis.AssociatedObject.ToolTip = string.IsNullOrEmpty(errorMessage) ? null : errorMessage;
+                behavior.AssociatedObject.ToolTip = string.IsNullOrEmpty(errorMessage) ? null : errorMessage;
             })
         );
 	}

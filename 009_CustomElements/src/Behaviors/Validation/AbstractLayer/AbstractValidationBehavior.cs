@@ -36,8 +36,8 @@ namespace CustomElements.Behaviors.Validation.AbstractLayer
 				(d, e) =>
 				{
 					// The callback is static, so the instance comes from the dependency object.
-					var tthis = d as AbstractValidationBehavior<T>;
-					if (tthis == null) return;
+					var behavior = d as AbstractValidationBehavior<T>;
+					if (behavior == null) return;
 
 					var oldModelCommand = e.OldValue as ModelCommand;
 					var newModelCommand = e.NewValue as ModelCommand;
@@ -46,12 +46,12 @@ namespace CustomElements.Behaviors.Validation.AbstractLayer
 					{
 						// Unhooking the old command keeps a replaced command from still triggering
 						// this behaviour.
-						oldModelCommand.Executed -= tthis.ValidationCommand_Executed;
+						oldModelCommand.Executed -= behavior.ValidationCommand_Executed;
 					}
 
 					if (newModelCommand != null)
 					{
-						newModelCommand.Executed += tthis.ValidationCommand_Executed;
+						newModelCommand.Executed += behavior.ValidationCommand_Executed;
 					}
 				}));
 
@@ -86,33 +86,33 @@ namespace CustomElements.Behaviors.Validation.AbstractLayer
 			new PropertyMetadata(
 				true, (d, e) =>
 				{
-					var tthis = d as AbstractValidationBehavior<T>;
-					if (tthis == null) return;
+					var behavior = d as AbstractValidationBehavior<T>;
+					if (behavior == null) return;
 
 					// The look follows the element's overall state in the manager, not just this
 					// behaviour's value, so several behaviours on one element share one result.
-					if (ValidationManager.CheckElement(tthis.AssociatedObject))
+					if (ValidationManager.CheckElement(behavior.AssociatedObject))
 					{
-						if (tthis._elementStyle == null)
+						if (behavior._elementStyle == null)
 						{
 							// ClearValue is used instead of assigning null so that implicit and
 							// inherited styles apply again.
-							tthis.AssociatedObject.ClearValue(FrameworkElement.StyleProperty);
+							behavior.AssociatedObject.ClearValue(FrameworkElement.StyleProperty);
 						}
 						else
 						{
-							tthis.AssociatedObject.Style = tthis._elementStyle;
+							behavior.AssociatedObject.Style = behavior._elementStyle;
 						}
 					}
 					else
 					{
 						// The error style is merged over the element's own style, so its setters
 						// are kept and only the error ones are added.
-						tthis.AssociatedObject.Style = ResourceHelper.MergeStyles(tthis._elementStyle, tthis.ElementErrorStyle);
+						behavior.AssociatedObject.Style = ResourceHelper.MergeStyles(behavior._elementStyle, behavior.ElementErrorStyle);
 					}
 
 					// Listeners are told after every change, including a change back to valid.
-					ValidationManager.RaiseValidationChanged(tthis);
+					ValidationManager.RaiseValidationChanged(behavior);
 				}));
 
 		public bool IsValid
@@ -154,16 +154,16 @@ namespace CustomElements.Behaviors.Validation.AbstractLayer
 	        new PropertyMetadata(
 		        (d, e) =>
 		        {
-			        var tthis = d as AbstractValidationBehavior<T>;
+			        var behavior = d as AbstractValidationBehavior<T>;
 
-			        if (tthis == null) return;
+			        if (behavior == null) return;
 
 
 			        // The style is recorded only while the element shows no error; otherwise this
 			        // binding would capture the merged error style as the element's own.
-			        if (ValidationManager.CheckElement(tthis.AssociatedObject))
+			        if (ValidationManager.CheckElement(behavior.AssociatedObject))
 			        {
-				        tthis._elementStyle = e.NewValue as Style;
+				        behavior._elementStyle = e.NewValue as Style;
 			        }
 		        }));
 
