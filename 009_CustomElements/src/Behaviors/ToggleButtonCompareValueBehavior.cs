@@ -50,7 +50,7 @@ namespace CustomElements.Behaviors
         /// </summary>
         public Object ComparableValue
         {
-            get { return (Object)GetValue(ComparableValueProperty); }
+            get { return GetValue(ComparableValueProperty); }
             set { SetValue(ComparableValueProperty, value); }
         }
         #endregion

@@ -17,7 +17,7 @@ namespace CustomElements.Behaviors.Validation
         public static readonly DependencyProperty ValidationObjectProperty = DependencyProperty.Register("ValidationObject", typeof(object), typeof(CheckBoxAutoErrorMessageBehavior));
         public  object ValidationObject
         {
-            get { return (object)GetValue(ValidationObjectProperty); }
+            get { return GetValue(ValidationObjectProperty); }
             set { SetValue(ValidationObjectProperty, value); }
         }
 
