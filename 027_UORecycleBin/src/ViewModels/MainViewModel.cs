@@ -120,7 +120,7 @@ namespace UO_Recycle_Bin.ViewModels
 		{
 			if (!IsProceedFurtherProcess())
 			{
-				base.Dispatcher.BeginInvoke((global::System.Delegate)(Action)delegate
+				base.Dispatcher.BeginInvoke((Action)delegate
 				{
 					ServiceCommand.CurrentCommand = null;
 				});
@@ -147,7 +147,7 @@ namespace UO_Recycle_Bin.ViewModels
 			}
 			if (!IsProceedFurtherProcess())
 			{
-				base.Dispatcher.BeginInvoke((global::System.Delegate)(Action)delegate
+				base.Dispatcher.BeginInvoke((Action)delegate
 				{
 					ServiceCommand.CurrentSystemCommand = ServiceCommand.SystemCommands.FirstOrDefault((IconModelCommand item) => (RecycleBinCommandsModel.SystemOparations)item.Label == RecycleBinCommandsModel.SystemOparations.Settings);
 				});
