@@ -115,8 +115,8 @@ namespace UO_Recycle_Bin
 				break;
 			}
 			ViewTxTextCommandSet viewTxTextCommandSet = new ViewTxTextCommandSet();
-			ModelCommand obj = viewTxTextCommandSet[CustomTxTextControl.TxTextControlActions.openFile];
-			obj.IsEnabled = false;
+			ModelCommand openFileCommand = viewTxTextCommandSet[CustomTxTextControl.TxTextControlActions.openFile];
+			openFileCommand.IsEnabled = false;
 			CommandSet = viewTxTextCommandSet;
 			base.Dispatcher.BeginInvoke(DispatcherPriority.Loaded, (global::System.Delegate)(Action)delegate
 			{
