@@ -118,7 +118,7 @@ namespace UO_Recycle_Bin
 			ModelCommand openFileCommand = viewTxTextCommandSet[CustomTxTextControl.TxTextControlActions.openFile];
 			openFileCommand.IsEnabled = false;
 			CommandSet = viewTxTextCommandSet;
-			base.Dispatcher.BeginInvoke(DispatcherPriority.Loaded, (global::System.Delegate)(Action)delegate
+			base.Dispatcher.BeginInvoke(DispatcherPriority.Loaded, (Action)delegate
 			{
 				CommandSet[CustomTxTextControl.TxTextControlActions.openFile].Execute(fullFileName);
 			});
