@@ -235,11 +235,11 @@ namespace UO_Recycle_Bin.Resources
             {
                 if (dbEx.EntityValidationErrors != null)
                 {
-                    foreach (var eves in dbEx.EntityValidationErrors)
+                    foreach (var entityErrors in dbEx.EntityValidationErrors)
                     {
-                        foreach (var ve in eves.ValidationErrors)
+                        foreach (var validationError in entityErrors.ValidationErrors)
                         {
-                            message += Environment.NewLine + ve.ErrorMessage;
+                            message += Environment.NewLine + validationError.ErrorMessage;
                         }
                     }
                 }
