@@ -86,22 +86,22 @@ namespace EClaimsProcess
                     return;
 
                 //Converting from a Byte Array to an object of Command. GET
-                var tCommand = AbstractProcessCommunicator.GetCommandTypeFromDescriptor(e.Descriptor);
+                var commandType = AbstractProcessCommunicator.GetCommandTypeFromDescriptor(e.Descriptor);
                 // The command type is known only at run time from the descriptor, so the generic
                 // deserializer is closed over that type through reflection. If the method cannot
                 // be found, the message is dropped and the client gets no reply.
-                var miGetCommand = typeof(AbstractProcessCommunicator).GetMethod(nameof(AbstractProcessCommunicator.CommandFromByteArray), BindingFlags.Public | BindingFlags.Static);
-                if (miGetCommand == null)
+                var commandFromByteArray = typeof(AbstractProcessCommunicator).GetMethod(nameof(AbstractProcessCommunicator.CommandFromByteArray), BindingFlags.Public | BindingFlags.Static);
+                if (commandFromByteArray == null)
                     return;
-                miGetCommand = miGetCommand.MakeGenericMethod(tCommand);
-                var command = miGetCommand.Invoke(null, new object[] { e.Data });
+                commandFromByteArray = commandFromByteArray.MakeGenericMethod(commandType);
+                var command = commandFromByteArray.Invoke(null, new object[] { e.Data });
 
-                if (tCommand.GenericTypeArguments.Any())
+                if (commandType.GenericTypeArguments.Any())
                 {
                     // Batches are matched by the name of the generic argument, so only batches of
                     // RequestCommand are processed. Any other batch is registered as an exception
                     // and the client gets no reply.
-                    if (tCommand.GenericTypeArguments.First().Name == nameof(RequestCommand))
+                    if (commandType.GenericTypeArguments.First().Name == nameof(RequestCommand))
                     {
                         // Each item is executed, echoed back to the client and followed by the
                         // configured delay before the next one, so a batch of 10 items takes at
@@ -135,20 +135,20 @@ namespace EClaimsProcess
                     }
                     else
                     {
-                        RegisterException(new Exception($"Operations with BatchCommand<{tCommand.GenericTypeArguments.First().Name}> is not supported"));
+                        RegisterException(new Exception($"Operations with BatchCommand<{commandType.GenericTypeArguments.First().Name}> is not supported"));
                     }
                 }
                 else
                 {
                     // A payload that is not an AbstractEClaimCommand becomes null here. The call
                     // below then throws, and the catch block registers the error.
-                    var aeeccommand = command as AbstractEClaimCommand;
+                    var eClaimCommand = command as AbstractEClaimCommand;
 
                     //Running EClaim-Action according to command. EXECUTE
-                    RunEClaimAction(aeeccommand);
+                    RunEClaimAction(eClaimCommand);
 
                     //Converting EClaim-Command to an Array of Byte
-                    var byteResponse = AbstractProcessCommunicator.CommandToByteArray(aeeccommand);
+                    var byteResponse = AbstractProcessCommunicator.CommandToByteArray(eClaimCommand);
 
                     longOperation.TransmitDataToClient(e.ConnectionId, byteResponse);
                 }
@@ -173,14 +173,14 @@ namespace EClaimsProcess
                     return;
 
                 //Converting from a Byte Array to an object of Command. GET
-                var tCommand = AbstractProcessCommunicator.GetCommandTypeFromDescriptor(e.Descriptor);
+                var commandType = AbstractProcessCommunicator.GetCommandTypeFromDescriptor(e.Descriptor);
                 // The payload is read only as the base command type, because the stopped reply
                 // only sets ChannelError and sends the same command back without running it.
                 var command = AbstractProcessCommunicator.CommandFromByteArray<AbstractProcessCommand>(e.Data);
 
-                if (tCommand.GenericTypeArguments.Any())
+                if (commandType.GenericTypeArguments.Any())
                 {
-                    if (tCommand.GenericTypeArguments.First().Name == nameof(RequestCommand))
+                    if (commandType.GenericTypeArguments.First().Name == nameof(RequestCommand))
                     {
                         // The stopped reply for a batch is a single stop command carrying the
                         // error, so the client can end the batch without waiting for item
@@ -195,7 +195,7 @@ namespace EClaimsProcess
                     }
                     else
                     {
-                        RegisterException(new Exception($"Operations with BatchCommand<{tCommand.GenericTypeArguments.First().Name}> is not supported"));
+                        RegisterException(new Exception($"Operations with BatchCommand<{commandType.GenericTypeArguments.First().Name}> is not supported"));
                     }
                 }
                 else
