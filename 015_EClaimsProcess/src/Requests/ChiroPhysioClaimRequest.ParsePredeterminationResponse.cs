@@ -32,7 +32,7 @@ namespace EClaimsProcess.Requests
             var policyId = string.IsNullOrEmpty(predResponseData.PAYMENT_REASON.POLICY.POLICY_HOLDER_IDENTIFICATION.POLICY_HOLDER_IDENTIFIER.POLICY_HOLDER_IDENTIFIER_EXT) ? null : predResponseData.PAYMENT_REASON.POLICY.POLICY_HOLDER_IDENTIFICATION.POLICY_HOLDER_IDENTIFIER.POLICY_HOLDER_IDENTIFIER_EXT.Split('.');
             // Only the first '.'-separated part of the adjudicated results identifier becomes the
             // claim id, e.g. "123.4" gives "123". An empty value gives a null claim id.
-            var ROOTEXT = string.IsNullOrEmpty(predResponseData.PAYMENT_REASON.ADJUDICATED_RESULTS_IDENTIFIER_EXT) ? null : predResponseData.PAYMENT_REASON.ADJUDICATED_RESULTS_IDENTIFIER_EXT.Split('.');
+            var adjInvIdentifierExtArr = string.IsNullOrEmpty(predResponseData.PAYMENT_REASON.ADJUDICATED_RESULTS_IDENTIFIER_EXT) ? null : predResponseData.PAYMENT_REASON.ADJUDICATED_RESULTS_IDENTIFIER_EXT.Split('.');
 
             using (var _eClaimDbContext = new UniversalCPR(connectionString))
             {
@@ -196,7 +196,7 @@ namespace EClaimsProcess.Requests
                 // NotesOne; 9000 give 4000 and 4000.
                 var notesAnalyse = message.ToString().Trim().Length;
 
-                var eclaimResposne = new eClaimsResponse()
+                var eclaimResponse = new eClaimsResponse()
                 {
                     MessageId = predResponseData.MESSAGE_IDENTIFIER_ROOT,
                     DocumentType = "Pred",
@@ -214,7 +214,7 @@ namespace EClaimsProcess.Requests
                     AdjudicatedInvoiceStatus = adjudicationResults.Count == 0 ? "active" : predResponseData.PAYMENT_REASON.STATUS_OF_THE_ADJUDICATED_INVOICE_VALUE,
                     AdjudicationResultCode = adjudicationResultCode,
                     InsuranceCompanyId = predResponseData.PAYMENT_REASON.ADJUDICATOR.CARRIER.ADJUDICATOR_INSURANCE_CARRIER_ID_EXT,
-                    InsuranceCompanyClaimId = ROOTEXT == null ? null : ROOTEXT[0],
+                    InsuranceCompanyClaimId = adjInvIdentifierExtArr == null ? null : adjInvIdentifierExtArr[0],
                     InsuranceCompanyPolicy = predResponseData.PAYMENT_REASON.POLICY.POLICY_ID_EXT,
                     InsuranceCompanyPolicyType = predResponseData.PAYMENT_REASON.POLICY.POLICY_TYPE.POLICY_TYPE_VALUE,
                     InsuranceCompanyMemberId = policyId == null || policyId.Length < 2 ? null : policyId[1],
@@ -238,20 +238,20 @@ namespace EClaimsProcess.Requests
                 {
                     Name = "Submit",
                     What = "Submission successful",
-                    DocumentType = eclaimResposne.DocumentType,
+                    DocumentType = eclaimResponse.DocumentType,
                     InvoiceId = paperWork.ReportID,
                     EventId = requestData.EVENT_IDENTIFIER_EXT,
                     MessageId = requestData.MESSAGE_IDENTIFIER_ROOT,
                     When = DateTime.Now,
                     Who = userName,
                     Status = ResponseStatuses[paperWork.EClaimsPred.DeliveryStatus],
-                    CPN = eclaimResposne.InsuranceCompanyClaimId
+                    CPN = eclaimResponse.InsuranceCompanyClaimId
                 };
                 _eClaimDbContext.EClaimsLogs.Add(logEntry);
 
-                _eClaimDbContext.eClaimsResponses.Add(eclaimResposne);
+                _eClaimDbContext.eClaimsResponses.Add(eclaimResponse);
                 // The first save runs before the child rows are built, because their ResponseId
-                // comes from eclaimResposne.Id, which is only filled in once the response row is
+                // comes from eclaimResponse.Id, which is only filled in once the response row is
                 // inserted.
                 _eClaimDbContext.SaveChanges();
 
@@ -315,9 +315,9 @@ namespace EClaimsProcess.Requests
                         // An item that carries reason "3.3.1" at invoice level gets an empty
                         // submitted amount.
                         var adjudicationAndInformationCodeHasValue = item.ADJUDICATED_INVOICE.ADJUDICATION_AND_INFORMATION_CODES.Any(code => code.ADJUDICATION_RESULT_REASON.ADJUDICATION_REASON_CD == "3.3.1");
-                        var eClaimResposneItem = new eClaimsResponseItem()
+                        var eClaimResponseItem = new eClaimsResponseItem()
                         {
-                            ResponseId = eclaimResposne.Id,
+                            ResponseId = eclaimResponse.Id,
                             ItemOrder = arrItem[1],
                             ItemType = item.ADJUDICATED_INVOICE.COMPONENT_INVOICE_ELEMENT[0].ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.ADJUDICATED_PRODUCT_SERVICE_CODE_CD_SYS,
                             ItemServiceCode = item.ADJUDICATED_INVOICE.COMPONENT_INVOICE_ELEMENT[0].ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.ADJUDICATED_PRODUCT_SERVICE_CODE_CD,
@@ -334,7 +334,7 @@ namespace EClaimsProcess.Requests
                             AdjudicationResultCode = item.ADJUDICATED_INVOICE.COMPONENT_INVOICE_ELEMENT[0].ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.ADJUDICATION_RESULT_CODE_CD,
                             AdjudicationReasonCode = adjudicationReasonCode
                         };
-                        _eClaimDbContext.eClaimsResponseItems.Add(eClaimResposneItem);
+                        _eClaimDbContext.eClaimsResponseItems.Add(eClaimResponseItem);
                     }
                 }
 
@@ -343,7 +343,7 @@ namespace EClaimsProcess.Requests
                 {
                     var eClaimError = new eClaimsResponseError()
                     {
-                        ResponseId = eclaimResposne.Id,
+                        ResponseId = eclaimResponse.Id,
                         MessageType = error.MESSAGE_TYPE,
                         ResponseCode = error.RESPONSE_CODE_CD,
                         MessageDescription = error.MESSAGE_DESCRIPTION.MESSAGE_DESCRIPTION_CONTENT,
@@ -358,7 +358,7 @@ namespace EClaimsProcess.Requests
                 {
                     var eClaimCaused = new eClaimsResponseCaused()
                     {
-                        ResponseId = eclaimResposne.Id,
+                        ResponseId = eclaimResponse.Id,
                         IssueTypeCode = caused.ISSUE_TYPE_CD,
                         IssuePriority = caused.ISSUE_PRIORITY_CD,
                         IssueDetails = caused.ISSUE_DETAILS.ISSUE_DETAILS_CONTENT,
