@@ -97,7 +97,7 @@ namespace DaltaVel.ViewModels
                         // A null broadcast yields null from the conditional access, so the
                         // fallback gives an empty list and a new broadcast starts with no
                         // recipients.
-                        var his = CurrentBroadcast?.EM_BroadcastRecipients.Select(x => new Recipient
+                        var recipients = CurrentBroadcast?.EM_BroadcastRecipients.Select(x => new Recipient
                         {
                             SendTo = x.SendTo,
                             FirstName = x.RecepientName,
@@ -107,7 +107,6 @@ namespace DaltaVel.ViewModels
                             Status = !x.IsSuccess.HasValue ? "Pending" : x.IsSuccess.Value ? "Sent" : "Failed"
                         }) ?? new List<Recipient>();
 
-                        var recipients = his ?? new List<Recipient>();
                         Recipients = new System.Collections.ObjectModel.ObservableCollection<Recipient>(recipients);
 
                         if (CurrentBroadcast != null && _isCompleted)
