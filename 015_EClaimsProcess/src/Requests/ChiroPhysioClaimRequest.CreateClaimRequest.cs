@@ -277,11 +277,11 @@ namespace EClaimsProcess.Requests
 					invoiceItem.TD.SUBMITTED_PRODUCT_SERVICE_CODE_CD_SYS__LineItems.Add(invoiceItem.LineItemNumber, serviceCodeGroupCode);
 				}
 				double gstRate = itemDetail.GST ?? 0;
-				double psyRate = itemDetail.PST ?? 0;
+				double pstRate = itemDetail.PST ?? 0;
 				// Only one tax rate is applied, never GST and PST together. GST wins whenever it
 				// is positive; PST is used only when GST is zero or negative. Example: GST 5 and
 				// PST 8 gives 5; GST 0 and PST 8 gives 8.
-				double taxRate = (gstRate != 0 || psyRate != 0) ? (gstRate > 0) ? gstRate : psyRate : 0;
+				double taxRate = (gstRate != 0 || pstRate != 0) ? (gstRate > 0) ? gstRate : pstRate : 0;
 
 				// Tax is computed on a single unit's rate, then added to that rate, so every
 				// amount sent below is tax-inclusive. Example: rate 80 at 13 percent gives 10.40,
