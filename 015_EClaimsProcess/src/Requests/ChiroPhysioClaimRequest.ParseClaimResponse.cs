@@ -229,11 +229,11 @@ namespace EClaimsProcess.Requests
                 // The most recent PaymentDistributionLogs row for this module (the highest Id)
                 // decides whether payments are booked automatically. With no row for the module,
                 // auto distribution stays off.
-                var item2 = ctx.PaymentDistributionLogs.Where(item => item.ModuleName == eClaimsModuleName);
-                if (item2.Any())
+                var moduleLogs = ctx.PaymentDistributionLogs.Where(item => item.ModuleName == eClaimsModuleName);
+                if (moduleLogs.Any())
                 {
                     // Find gets the row with the highest Id among this module's rows.
-                    isAutoPaymentDistribution = ctx.PaymentDistributionLogs.Find(item2.Max(lastItem => lastItem.Id)).IsAutoPaymentDistribution;
+                    isAutoPaymentDistribution = ctx.PaymentDistributionLogs.Find(moduleLogs.Max(lastItem => lastItem.Id)).IsAutoPaymentDistribution;
                 }
                 PaymentInfo payment = null;
                 double.TryParse(eClaimsResponse.PaymentAmt, out double amt);
