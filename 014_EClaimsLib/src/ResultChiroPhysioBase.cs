@@ -123,15 +123,15 @@ namespace EClaimsLib
             var c = 0;
             while (telusApi.hasNextSection("ERRORS_OR_WARNINGS"))
             {
-                var erw = new ERRORS_OR_WARNINGS();
+                var errorOrWarning = new ERRORS_OR_WARNINGS();
                 if (c > 1)
                 {
                     WriteMultipleSectionsLog("ERRORS_OR_WARNINGS");
                 }
-                erw.MESSAGE_TYPE = telusApi.getValue("MESSAGE_TYPE");
-                erw.RESPONSE_CODE_CD = telusApi.getValue("RESPONSE_CODE_CD");
-                erw.RESPONSE_CODE_CD_SYS = telusApi.getValue("RESPONSE_CODE_CD_SYS");
-                erw.RESPONSE_CODE_ORIG = telusApi.getValue("RESPONSE_CODE_ORIG");
+                errorOrWarning.MESSAGE_TYPE = telusApi.getValue("MESSAGE_TYPE");
+                errorOrWarning.RESPONSE_CODE_CD = telusApi.getValue("RESPONSE_CODE_CD");
+                errorOrWarning.RESPONSE_CODE_CD_SYS = telusApi.getValue("RESPONSE_CODE_CD_SYS");
+                errorOrWarning.RESPONSE_CODE_ORIG = telusApi.getValue("RESPONSE_CODE_ORIG");
 
                 // Only the last description is kept; earlier ones are overwritten.
                 var d = 0;
@@ -141,13 +141,13 @@ namespace EClaimsLib
                     {
                         WriteMultipleSectionsLog("MESSAGE_DESCRIPTION");
                     }
-                    erw.MESSAGE_DESCRIPTION.MESSAGE_DESCRIPTION_CONTENT = telusApi.getValue("MESSAGE_DESCRIPTION_CONTENT");
+                    errorOrWarning.MESSAGE_DESCRIPTION.MESSAGE_DESCRIPTION_CONTENT = telusApi.getValue("MESSAGE_DESCRIPTION_CONTENT");
                     d++;
                 }
 
                 // Starts empty so the appends below build a list. Example: locations "a" and "b"
                 // give "a\r\nb" after the trailing newline is trimmed.
-                erw.REFERENCED_MESSAGE_LOCATIONS.REFERENCED_MESSAGE_LOCATIONS_CONTENT = string.Empty;
+                errorOrWarning.REFERENCED_MESSAGE_LOCATIONS.REFERENCED_MESSAGE_LOCATIONS_CONTENT = string.Empty;
                 d = 0;
                 while (telusApi.hasNextSection("REFERENCED_MESSAGE_LOCATIONS"))
                 {
@@ -155,14 +155,14 @@ namespace EClaimsLib
                     {
                         WriteMultipleSectionsLog("REFERENCED_MESSAGE_LOCATIONS");
                     }
-                    erw.REFERENCED_MESSAGE_LOCATIONS.REFERENCED_MESSAGE_LOCATIONS_CONTENT += telusApi.getValue("REFERENCED_MESSAGE_LOCATIONS_CONTENT") + Environment.NewLine;
+                    errorOrWarning.REFERENCED_MESSAGE_LOCATIONS.REFERENCED_MESSAGE_LOCATIONS_CONTENT += telusApi.getValue("REFERENCED_MESSAGE_LOCATIONS_CONTENT") + Environment.NewLine;
                     d++;
                 }
                 // Trims only line breaks at either end, so spaces inside the values stay. With no
                 // locations the result stays empty.
-                erw.REFERENCED_MESSAGE_LOCATIONS.REFERENCED_MESSAGE_LOCATIONS_CONTENT = erw.REFERENCED_MESSAGE_LOCATIONS.REFERENCED_MESSAGE_LOCATIONS_CONTENT.Trim(new[] { '\r', '\n' });
+                errorOrWarning.REFERENCED_MESSAGE_LOCATIONS.REFERENCED_MESSAGE_LOCATIONS_CONTENT = errorOrWarning.REFERENCED_MESSAGE_LOCATIONS.REFERENCED_MESSAGE_LOCATIONS_CONTENT.Trim(new[] { '\r', '\n' });
                 c++;
-                RD.ERRORS_OR_WARNINGS.Add(erw);
+                RD.ERRORS_OR_WARNINGS.Add(errorOrWarning);
             }
         }
 
