@@ -229,7 +229,7 @@ namespace EClaimsLib
             // The part of the property name before the first "__" is the field name the claim API
             // expects, so one API field can be fed from several RequestData properties; e.g.
             // "PROVIDER_NAME_FAMILY__Referrer" writes the field "PROVIDER_NAME_FAMILY".
-            var seSectionPropName = propertyName.Split(new string[] { "__" }, StringSplitOptions.RemoveEmptyEntries)[0];
+            var fieldName = propertyName.Split(new string[] { "__" }, StringSplitOptions.RemoveEmptyEntries)[0];
             // The full name, suffix included, is looked up by reflection on RequestData, so
             // renaming a property there silently stops this field being written instead of failing
             // to compile.
@@ -241,7 +241,7 @@ namespace EClaimsLib
             string val = propertyInfo.GetValue(this.TD, null) as string;
 
             // Unlike the three-argument overload, this calls setAllValues rather than setValue.
-            telusApi.setAllValues(seSectionPropName, val);
+            telusApi.setAllValues(fieldName, val);
         }
 
         protected void SetValue(eClaimsAPI.Api._Api telusApi, string propertyName, string value)
@@ -249,8 +249,8 @@ namespace EClaimsLib
             // The suffix only names which per-line dictionary the value came from; e.g.
             // "SUBMITTED_UNIT_QUANTITY_VALUE__LineItems" is sent as
             // "SUBMITTED_UNIT_QUANTITY_VALUE".
-            var seSectionPropName = propertyName.Split(new string[] { "__" }, StringSplitOptions.RemoveEmptyEntries)[0];
-            telusApi.setValue(seSectionPropName, value);
+            var fieldName = propertyName.Split(new string[] { "__" }, StringSplitOptions.RemoveEmptyEntries)[0];
+            telusApi.setValue(fieldName, value);
         }
     }
 }
