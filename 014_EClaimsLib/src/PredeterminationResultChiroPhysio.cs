@@ -260,14 +260,14 @@ namespace EClaimsLib
                 {
                     // A new object is created for each section so that repeated required actions
                     // are kept as separate list entries instead of overwriting one another.
-                    Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                    Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                     if (sec_count > 1)
                     {
                         WriteMultipleSectionsLog("REQUIRED_ACTION");
                     }
-                    RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                    RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                    RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                    requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                    requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                    requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                     int RA_sec_count = 0;
                     while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                     {
@@ -275,8 +275,8 @@ namespace EClaimsLib
                         {
                             WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                         }
-                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                         RA_sec_count++;
                     }
                     RA_sec_count = 0;
@@ -286,7 +286,7 @@ namespace EClaimsLib
                         {
                             WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                         }
-                        RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                        requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                         RA_sec_count++;
                     }
                     RA_sec_count = 0;
@@ -303,8 +303,8 @@ namespace EClaimsLib
                             {
                                 WriteMultipleSectionsLog("FORM_TYPE");
                             }
-                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                             RA_sec_sec_count++;
                         }
                         RA_sec_count++;
@@ -313,7 +313,7 @@ namespace EClaimsLib
 
                     // The action is added only after all of its subsections are read, so the list
                     // entry is complete.
-                    RD.PAYMENT_REASON.REQUIRED_ACTION.Add(RAtmp);
+                    RD.PAYMENT_REASON.REQUIRED_ACTION.Add(requiredAction);
                 }
                 sec_count = 0;
                 // Single-valued reference. If it repeats, the group and details fields keep the
@@ -382,7 +382,7 @@ namespace EClaimsLib
                         int AAIL_ARR_sec_count = 0;
                         while (telusApi.hasNextSection("REQUIRED_ACTION"))
                         {
-                            Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                            Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                             if (AAIL_ARR_sec_count > 1)
                             {
                                 WriteMultipleSectionsLog("REQUIRED_ACTION");
@@ -390,10 +390,10 @@ namespace EClaimsLib
                             // The negation indicator is read only for required actions nested
                             // under adjudication codes. The top-level and line-item required
                             // actions leave it unset.
-                            RAtmp.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
-                            RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                            RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                            RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                            requiredAction.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
+                            requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                            requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                            requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                             int RA_sec_count = 0;
                             while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                             {
@@ -401,8 +401,8 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                                 }
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -412,7 +412,7 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                                 }
-                                RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                                requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -429,15 +429,15 @@ namespace EClaimsLib
                                     {
                                         WriteMultipleSectionsLog("FORM_TYPE");
                                     }
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                                     RA_sec_sec_count++;
                                 }
                                 RA_sec_count++;
                             }
                             AAIL_ARR_sec_count++;
 
-                            tmpAAIL.ADJUDICATION_RESULT_REASON.REQUIRED_ACTION.Add(RAtmp);
+                            tmpAAIL.ADJUDICATION_RESULT_REASON.REQUIRED_ACTION.Add(requiredAction);
                         }
                         AAIL_sec_count++;
                     }
@@ -457,15 +457,15 @@ namespace EClaimsLib
                         // the information entry's list.
                         while (telusApi.hasNextSection("REQUIRED_ACTION"))
                         {
-                            Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                            Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                             if (AAIL_ARI_sec_count > 1)
                             {
                                 WriteMultipleSectionsLog("REQUIRED_ACTION");
                             }
-                            RAtmp.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
-                            RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                            RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                            RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                            requiredAction.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
+                            requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                            requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                            requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                             int RA_sec_count = 0;
                             while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                             {
@@ -473,8 +473,8 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                                 }
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -484,7 +484,7 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                                 }
-                                RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                                requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -501,15 +501,15 @@ namespace EClaimsLib
                                     {
                                         WriteMultipleSectionsLog("FORM_TYPE");
                                     }
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                                     RA_sec_sec_count++;
                                 }
                                 RA_sec_count++;
                             }
                             AAIL_ARI_sec_count++;
 
-                            tmpAAIL.ADJUDICATION_RESULTS_INFORMATION.REQUIRED_ACTION.Add(RAtmp);
+                            tmpAAIL.ADJUDICATION_RESULTS_INFORMATION.REQUIRED_ACTION.Add(requiredAction);
                         }
                         AAIL_sec_count++;
                     }
@@ -568,14 +568,14 @@ namespace EClaimsLib
                 // REQUIRED_ACTION_NEGATION_INDICATOR.
                 while (telusApi.hasNextSection("REQUIRED_ACTION"))
                 {
-                    Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                    Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                     if (ec_sec_count > 1)
                     {
                         WriteMultipleSectionsLog("REQUIRED_ACTION");
                     }
-                    RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                    RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                    RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                    requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                    requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                    requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                     int RA_sec_count = 0;
                     while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                     {
@@ -583,8 +583,8 @@ namespace EClaimsLib
                         {
                             WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                         }
-                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                         RA_sec_count++;
                     }
                     RA_sec_count = 0;
@@ -594,7 +594,7 @@ namespace EClaimsLib
                         {
                             WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                         }
-                        RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                        requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                         RA_sec_count++;
                     }
                     RA_sec_count = 0;
@@ -611,15 +611,15 @@ namespace EClaimsLib
                             {
                                 WriteMultipleSectionsLog("FORM_TYPE");
                             }
-                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                             RA_sec_sec_count++;
                         }
                         RA_sec_count++;
                     }
                     ec_sec_count++;
 
-                    LineItem.ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.REQUIRED_ACTION.Add(RAtmp);
+                    LineItem.ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.REQUIRED_ACTION.Add(requiredAction);
                 }
                 ec_sec_count = 0;
                 while (telusApi.hasNextSection("SUBMITTED_INVOICE_ELEMENT_REFERENCE"))
@@ -684,15 +684,15 @@ namespace EClaimsLib
                         int AAIL_ARR_sec_count = 0;
                         while (telusApi.hasNextSection("REQUIRED_ACTION"))
                         {
-                            Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                            Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                             if (AAIL_ARR_sec_count > 1)
                             {
                                 WriteMultipleSectionsLog("REQUIRED_ACTION");
                             }
-                            RAtmp.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
-                            RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                            RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                            RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                            requiredAction.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
+                            requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                            requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                            requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                             int RA_sec_count = 0;
                             while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                             {
@@ -700,8 +700,8 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                                 }
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -711,7 +711,7 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                                 }
-                                RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                                requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -728,15 +728,15 @@ namespace EClaimsLib
                                     {
                                         WriteMultipleSectionsLog("FORM_TYPE");
                                     }
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                                     RA_sec_sec_count++;
                                 }
                                 RA_sec_count++;
                             }
                             AAIL_ARR_sec_count++;
 
-                            tmpAAIL.ADJUDICATION_RESULT_REASON.REQUIRED_ACTION.Add(RAtmp);
+                            tmpAAIL.ADJUDICATION_RESULT_REASON.REQUIRED_ACTION.Add(requiredAction);
                         }
                         AAIL_sec_count++;
                     }
@@ -754,15 +754,15 @@ namespace EClaimsLib
                         int AAIL_ARI_sec_count = 0;
                         while (telusApi.hasNextSection("REQUIRED_ACTION"))
                         {
-                            Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                            Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                             if (AAIL_ARI_sec_count > 1)
                             {
                                 WriteMultipleSectionsLog("REQUIRED_ACTION");
                             }
-                            RAtmp.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
-                            RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                            RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                            RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                            requiredAction.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
+                            requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                            requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                            requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                             int RA_sec_count = 0;
                             while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                             {
@@ -770,8 +770,8 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                                 }
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -781,7 +781,7 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                                 }
-                                RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                                requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -798,15 +798,15 @@ namespace EClaimsLib
                                     {
                                         WriteMultipleSectionsLog("FORM_TYPE");
                                     }
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                                     RA_sec_sec_count++;
                                 }
                                 RA_sec_count++;
                             }
                             AAIL_ARI_sec_count++;
 
-                            tmpAAIL.ADJUDICATION_RESULTS_INFORMATION.REQUIRED_ACTION.Add(RAtmp);
+                            tmpAAIL.ADJUDICATION_RESULTS_INFORMATION.REQUIRED_ACTION.Add(requiredAction);
                         }
                         AAIL_sec_count++;
                     }
@@ -883,14 +883,14 @@ namespace EClaimsLib
                         AI_CII_AIEL_FN_sec_count = 0;
                         while (telusApi.hasNextSection("REQUIRED_ACTION"))
                         {
-                            Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                            Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                             if (AI_CII_AIEL_FN_sec_count > 1)
                             {
                                 WriteMultipleSectionsLog("REQUIRED_ACTION");
                             }
-                            RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                            RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                            RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                            requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                            requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                            requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                             int RA_sec_count = 0;
                             while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                             {
@@ -898,8 +898,8 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                                 }
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -909,7 +909,7 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                                 }
-                                RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                                requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -926,15 +926,15 @@ namespace EClaimsLib
                                     {
                                         WriteMultipleSectionsLog("FORM_TYPE");
                                     }
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                                     RA_sec_sec_count++;
                                 }
                                 RA_sec_count++;
                             }
                             AI_CII_AIEL_FN_sec_count++;
 
-                            tmpCIE.ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.REQUIRED_ACTION.Add(RAtmp);
+                            tmpCIE.ADJUDICATED_INVOICE_ELEMENT_LINE_ITEM.REQUIRED_ACTION.Add(requiredAction);
                         }
                         AI_CII_AIEL_FN_sec_count = 0;
                         while (telusApi.hasNextSection("SUBMITTED_INVOICE_ELEMENT_REFERENCE"))
@@ -997,15 +997,15 @@ namespace EClaimsLib
                                 int AAIL_ARR_sec_count = 0;
                                 while (telusApi.hasNextSection("REQUIRED_ACTION"))
                                 {
-                                    Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                                    Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                                     if (AAIL_ARR_sec_count > 1)
                                     {
                                         WriteMultipleSectionsLog("REQUIRED_ACTION");
                                     }
-                                    RAtmp.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
-                                    RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                                    RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                                    RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                                    requiredAction.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
+                                    requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                                    requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                                    requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                                     int RA_sec_count = 0;
                                     while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                                     {
@@ -1013,8 +1013,8 @@ namespace EClaimsLib
                                         {
                                             WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                                         }
-                                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                                         RA_sec_count++;
                                     }
                                     RA_sec_count = 0;
@@ -1024,7 +1024,7 @@ namespace EClaimsLib
                                         {
                                             WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                                         }
-                                        RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                                        requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                                         RA_sec_count++;
                                     }
                                     RA_sec_count = 0;
@@ -1041,15 +1041,15 @@ namespace EClaimsLib
                                             {
                                                 WriteMultipleSectionsLog("FORM_TYPE");
                                             }
-                                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                                             RA_sec_sec_count++;
                                         }
                                         RA_sec_count++;
                                     }
                                     AAIL_ARR_sec_count++;
 
-                                    tmpAAIL.ADJUDICATION_RESULT_REASON.REQUIRED_ACTION.Add(RAtmp);
+                                    tmpAAIL.ADJUDICATION_RESULT_REASON.REQUIRED_ACTION.Add(requiredAction);
                                 }
                                 AAIL_sec_count++;
                             }
@@ -1067,15 +1067,15 @@ namespace EClaimsLib
                                 int AAIL_ARI_sec_count = 0;
                                 while (telusApi.hasNextSection("REQUIRED_ACTION"))
                                 {
-                                    Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                                    Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                                     if (AAIL_ARI_sec_count > 1)
                                     {
                                         WriteMultipleSectionsLog("REQUIRED_ACTION");
                                     }
-                                    RAtmp.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
-                                    RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                                    RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                                    RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                                    requiredAction.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
+                                    requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                                    requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                                    requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                                     int RA_sec_count = 0;
                                     while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                                     {
@@ -1083,8 +1083,8 @@ namespace EClaimsLib
                                         {
                                             WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                                         }
-                                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                                         RA_sec_count++;
                                     }
                                     RA_sec_count = 0;
@@ -1094,7 +1094,7 @@ namespace EClaimsLib
                                         {
                                             WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                                         }
-                                        RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                                        requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                                         RA_sec_count++;
                                     }
                                     RA_sec_count = 0;
@@ -1111,15 +1111,15 @@ namespace EClaimsLib
                                             {
                                                 WriteMultipleSectionsLog("FORM_TYPE");
                                             }
-                                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                                             RA_sec_sec_count++;
                                         }
                                         RA_sec_count++;
                                     }
                                     AAIL_ARI_sec_count++;
 
-                                    tmpAAIL.ADJUDICATION_RESULTS_INFORMATION.REQUIRED_ACTION.Add(RAtmp);
+                                    tmpAAIL.ADJUDICATION_RESULTS_INFORMATION.REQUIRED_ACTION.Add(requiredAction);
                                 }
                                 AAIL_sec_count++;
                             }
@@ -1140,14 +1140,14 @@ namespace EClaimsLib
                 // read above.
                 while (telusApi.hasNextSection("REQUIRED_ACTION"))
                 {
-                    Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                    Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                     if (AI_CII_sec_count > 1)
                     {
                         WriteMultipleSectionsLog("REQUIRED_ACTION");
                     }
-                    RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                    RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                    RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                    requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                    requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                    requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                     int RA_sec_count = 0;
                     while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                     {
@@ -1155,8 +1155,8 @@ namespace EClaimsLib
                         {
                             WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                         }
-                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                        RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                        requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                         RA_sec_count++;
                     }
                     RA_sec_count = 0;
@@ -1166,7 +1166,7 @@ namespace EClaimsLib
                         {
                             WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                         }
-                        RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                        requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                         RA_sec_count++;
                     }
                     RA_sec_count = 0;
@@ -1183,15 +1183,15 @@ namespace EClaimsLib
                             {
                                 WriteMultipleSectionsLog("FORM_TYPE");
                             }
-                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                            RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                            requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                             RA_sec_sec_count++;
                         }
                         RA_sec_count++;
                     }
                     AI_CII_sec_count++;
 
-                    LineItem.ADJUDICATED_INVOICE.REQUIRED_ACTION.Add(RAtmp);
+                    LineItem.ADJUDICATED_INVOICE.REQUIRED_ACTION.Add(requiredAction);
                 }
                 AI_CII_sec_count = 0;
                 while (telusApi.hasNextSection("SUBMITTED_INVOICE_ELEMENT_REFERENCE"))
@@ -1256,15 +1256,15 @@ namespace EClaimsLib
                         int AAIL_ARR_sec_count = 0;
                         while (telusApi.hasNextSection("REQUIRED_ACTION"))
                         {
-                            Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                            Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                             if (AAIL_ARR_sec_count > 1)
                             {
                                 WriteMultipleSectionsLog("REQUIRED_ACTION");
                             }
-                            RAtmp.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
-                            RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                            RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                            RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                            requiredAction.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
+                            requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                            requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                            requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                             int RA_sec_count = 0;
                             while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                             {
@@ -1272,8 +1272,8 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                                 }
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -1283,7 +1283,7 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                                 }
-                                RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                                requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -1300,15 +1300,15 @@ namespace EClaimsLib
                                     {
                                         WriteMultipleSectionsLog("FORM_TYPE");
                                     }
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                                     RA_sec_sec_count++;
                                 }
                                 RA_sec_count++;
                             }
                             AAIL_ARR_sec_count++;
 
-                            tmpAAIL.ADJUDICATION_RESULT_REASON.REQUIRED_ACTION.Add(RAtmp);
+                            tmpAAIL.ADJUDICATION_RESULT_REASON.REQUIRED_ACTION.Add(requiredAction);
                         }
                         AAIL_sec_count++;
                     }
@@ -1326,15 +1326,15 @@ namespace EClaimsLib
                         int AAIL_ARI_sec_count = 0;
                         while (telusApi.hasNextSection("REQUIRED_ACTION"))
                         {
-                            Model.REQUIRED_ACTION RAtmp = new Model.REQUIRED_ACTION();
+                            Model.REQUIRED_ACTION requiredAction = new Model.REQUIRED_ACTION();
                             if (AAIL_ARI_sec_count > 1)
                             {
                                 WriteMultipleSectionsLog("REQUIRED_ACTION");
                             }
-                            RAtmp.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
-                            RAtmp.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
-                            RAtmp.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
-                            RAtmp.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
+                            requiredAction.REQUIRED_ACTION_NEGATION_INDICATOR = telusApi.getValue("REQUIRED_ACTION_NEGATION_INDICATOR");
+                            requiredAction.REQUIRED_ACTION_CODE_CD = telusApi.getValue("REQUIRED_ACTION_CODE_CD");
+                            requiredAction.REQUIRED_ACTION_CODE_CD_SYS = telusApi.getValue("REQUIRED_ACTION_CODE_CD_SYS");
+                            requiredAction.REQUIRED_ACTION_CODE_ORIG = telusApi.getValue("REQUIRED_ACTION_CODE_ORIG");
                             int RA_sec_count = 0;
                             while (telusApi.hasNextSection("REQUIRED_ACTION_IDENTIFIER"))
                             {
@@ -1342,8 +1342,8 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_IDENTIFIER");
                                 }
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
-                                RAtmp.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_ROOT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_ROOT");
+                                requiredAction.REQUIRED_ACTION_IDENTIFIER.REQUIRED_ACTION_IDENTIFIER_EXT = telusApi.getValue("REQUIRED_ACTION_IDENTIFIER_EXT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -1353,7 +1353,7 @@ namespace EClaimsLib
                                 {
                                     WriteMultipleSectionsLog("REQUIRED_ACTION_DESCRIPTION");
                                 }
-                                RAtmp.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
+                                requiredAction.REQUIRED_ACTION_DESCRIPTION.REQUIRED_ACTION_DESCRIPTION_CONTENT = telusApi.getValue("REQUIRED_ACTION_DESCRIPTION_CONTENT");
                                 RA_sec_count++;
                             }
                             RA_sec_count = 0;
@@ -1370,15 +1370,15 @@ namespace EClaimsLib
                                     {
                                         WriteMultipleSectionsLog("FORM_TYPE");
                                     }
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
-                                    RAtmp.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_VALUE = telusApi.getValue("FORM_CODE_VALUE");
+                                    requiredAction.TO_BE_SPECIFIED_ON.FORM_TYPE.FORM_CODE_CD_SYS = telusApi.getValue("FORM_CODE_CD_SYS");
                                     RA_sec_sec_count++;
                                 }
                                 RA_sec_count++;
                             }
                             AAIL_ARI_sec_count++;
 
-                            tmpAAIL.ADJUDICATION_RESULTS_INFORMATION.REQUIRED_ACTION.Add(RAtmp);
+                            tmpAAIL.ADJUDICATION_RESULTS_INFORMATION.REQUIRED_ACTION.Add(requiredAction);
                         }
                         AAIL_sec_count++;
                     }
