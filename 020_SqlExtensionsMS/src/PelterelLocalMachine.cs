@@ -158,8 +158,8 @@ namespace SqlExtensions.MS
                     string command = $@"select name from sys.objects where name = '{BusinessCenterTableName}' and type = 'U'";
                     using (SqlCommand sqlCommand = new SqlCommand(command, connection))
                     {
-                        string obj1 = sqlCommand.ExecuteScalar() as string;
-                        if (string.IsNullOrEmpty(obj1))
+                        string tableName = sqlCommand.ExecuteScalar() as string;
+                        if (string.IsNullOrEmpty(tableName))
                             continue;
                     }
                     command = $@"select WebID from {BusinessCenterTableName}";
@@ -167,8 +167,8 @@ namespace SqlExtensions.MS
                     {
                         // Only the first row's WebID is taken; a missing row or a non-string value
                         // gives a null entry in the result.
-                        string str = sqlCommand.ExecuteScalar() as string;
-                        res.Add(dbPres, str);
+                        string webId = sqlCommand.ExecuteScalar() as string;
+                        res.Add(dbPres, webId);
                     }
                 }
             }
