@@ -125,7 +125,7 @@ namespace DaltaVel.ViewModels
                                 // stands.
                                 if (attachment.FileContent != null && !attachment.FileContent.Any())
                                 {
-                                    FileDocument file = new FileDocument(DbContext as UniversalCPR, FileTypeEnum.Broadcast, CurrentBroadcast.ID, attachment.FileName);
+                                    FileDocument file = new FileDocument(DbContext, FileTypeEnum.Broadcast, CurrentBroadcast.ID, attachment.FileName);
 
                                     fileAttachment.Content = file.FileHandler.FileLoad(out var errorMessage);
 
@@ -224,7 +224,7 @@ namespace DaltaVel.ViewModels
                 // The broadcast is reloaded from this context so the edits below are tracked by it
                 // rather than applied to a detached object.
                 broadcast =
-                    ((UniversalCPR)DbContext).EM_Broadcast.FirstOrDefault(dd => dd.ID == CurrentBroadcast.ID);
+                    DbContext.EM_Broadcast.FirstOrDefault(dd => dd.ID == CurrentBroadcast.ID);
             }
 
             if (broadcast == null)
@@ -238,7 +238,7 @@ namespace DaltaVel.ViewModels
                     Description = HeaderTitle,
                 };
 
-                ((UniversalCPR)DbContext).EM_Broadcast.Add(broadcast);
+                DbContext.EM_Broadcast.Add(broadcast);
                 // A new broadcast is saved at once so it gets its ID, which the recipient and file
                 // rows below need.
                 DbContext.SaveChanges(ModificationListener, ModifyCommand);
@@ -308,9 +308,9 @@ namespace DaltaVel.ViewModels
 
             // Existing recipient rows are deleted before the current list is re-added, so the
             // stored set always equals the on-screen set with no duplicates.
-            foreach (var r in ((UniversalCPR)DbContext).EM_BroadcastRecipients.Where(dd=>dd.BroadcastID == CurrentBroadcast.ID).ToList())
+            foreach (var r in DbContext.EM_BroadcastRecipients.Where(dd=>dd.BroadcastID == CurrentBroadcast.ID).ToList())
             {
-                ((UniversalCPR)DbContext).EM_BroadcastRecipients.Remove(r);
+                DbContext.EM_BroadcastRecipients.Remove(r);
                 DbContext.SaveChanges();
             }
             
@@ -329,20 +329,20 @@ namespace DaltaVel.ViewModels
 
             // Stored files no longer matched by an on-screen attachment are removed. A match is by
             // ID, so a re-added file with the same name gets a new row from the loop below.
-            foreach (EM_BroadcastFiles file in ((UniversalCPR)DbContext).EM_BroadcastFiles.Where(dd => dd.BroadcastID == CurrentBroadcast.ID).ToArray().Where(t => !Attachments.Any(a => a.Id == t.ID)).ToList())
+            foreach (EM_BroadcastFiles file in DbContext.EM_BroadcastFiles.Where(dd => dd.BroadcastID == CurrentBroadcast.ID).ToArray().Where(t => !Attachments.Any(a => a.Id == t.ID)).ToList())
             {
                 // An empty, non-null FileContent marks a file kept in file storage rather than in
                 // the database, so the stored copy is deleted too; a failed delete is reported and
                 // the row is still removed.
                 if (file.FileContent != null && file.FileContent.Length == 0)
                 {
-                    FileDocument fileDoc = new FileDocument(DbContext as UniversalCPR, FileTypeEnum.Broadcast, CurrentBroadcast.ID, file.FileName);
+                    FileDocument fileDoc = new FileDocument(DbContext, FileTypeEnum.Broadcast, CurrentBroadcast.ID, file.FileName);
 
                     if (!fileDoc.FileHandler.FileDelete(out var errorMessage))
                         CommonData.ErrorMessage($"Failed on delete file {fileDoc.SvnPathTemplate}: {errorMessage}", "Error");
                 }
 
-                ((UniversalCPR)DbContext).EM_BroadcastFiles.Remove(file);
+                DbContext.EM_BroadcastFiles.Remove(file);
                 DbContext.SaveChanges();
             }
 
@@ -357,7 +357,7 @@ namespace DaltaVel.ViewModels
                 broadcast.EM_BroadcastFiles.Add(fileA);
                 DbContext.SaveChanges();
 
-                FileDocument fileD = new FileDocument(DbContext as UniversalCPR, FileTypeEnum.Broadcast, CurrentBroadcast.ID, fileA.FileName);
+                FileDocument fileD = new FileDocument(DbContext, FileTypeEnum.Broadcast, CurrentBroadcast.ID, fileA.FileName);
 
                 // If storage fails, the bytes are kept in the row itself, so the attachment
                 // survives and later loads read it from the database instead of storage.

@@ -35,7 +35,7 @@ namespace DaltaVel.ViewModels
 
             if (String.IsNullOrEmpty(BroadcastsViewModel.NotificationObjectId))
             {
-                var db = ((Veldenia.Models.UniversalCPR)DbContext).GetDatabaseName();
+                var db = DbContext.GetDatabaseName();
                 BroadcastsViewModel.NotificationObjectId = "Broadcasts-" + db;
             }
             Refresh(this.SearchObject);
@@ -95,7 +95,7 @@ namespace DaltaVel.ViewModels
                     // Each group is read in full, newest LastRunDate first, and only then cut to
                     // ten in memory, so Take(10) keeps the ten most recently run broadcasts of
                     // that kind.
-                    var listBroadcast = ((Veldenia.Models.UniversalCPR)DbContext).EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule == null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Draft).OrderByDescending(i => i.LastRunDate).ToList();
+                    var listBroadcast = DbContext.EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule == null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Draft).OrderByDescending(i => i.LastRunDate).ToList();
 
                     if (dbContext.Disposing)
                         return;
@@ -106,7 +106,7 @@ namespace DaltaVel.ViewModels
                     if (dbContext.Disposing)
                         return;
                     // Scheduled Broadcasts: non-paused non-processed scheduled broadcasts
-                    var listScheduledBroadcast = ((Veldenia.Models.UniversalCPR)DbContext).EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule != null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Schedule).OrderByDescending(i => i.LastRunDate).ToList();
+                    var listScheduledBroadcast = DbContext.EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule != null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Schedule).OrderByDescending(i => i.LastRunDate).ToList();
                     if (dbContext.Disposing)
                         return;
                     // The ten newest scheduled broadcasts are picked first; the later ordering and
@@ -122,7 +122,7 @@ namespace DaltaVel.ViewModels
                     /// Completed broadcasts 
                     if (dbContext.Disposing)
                         return;
-                    var listCompleted = ((Veldenia.Models.UniversalCPR)DbContext).EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Status == 4).OrderByDescending(i => i.LastRunDate).ToList();
+                    var listCompleted = DbContext.EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Status == 4).OrderByDescending(i => i.LastRunDate).ToList();
                     if (dbContext.Disposing)
                         return;
                     // Items are built after ToList, so EM_BroadcastRecipients and the
@@ -135,7 +135,7 @@ namespace DaltaVel.ViewModels
                                     Broadcast = item,
                                     IsBad = item.EM_BroadcastRecipients.Any(r => r.IsSuccess == false),
                                     Errors = item.EM_BroadcastRecipients.Where(r => r.IsSuccess == false)
-                                                    .Select(r => ((Veldenia.Models.UniversalCPR)DbContext).EM_EmailQueue.FirstOrDefault(m => m.RefID == item.ID && m.ClientID == r.PatientID && m.RefObject == "Broadcast")?.ProcessingError)
+                                                    .Select(r => DbContext.EM_EmailQueue.FirstOrDefault(m => m.RefID == item.ID && m.ClientID == r.PatientID && m.RefObject == "Broadcast")?.ProcessingError)
                                                     .Where(s => !string.IsNullOrEmpty(s))
                                                     .ToArray()
                                                     .Aggregate("", (string current, string elem) => current + (current == "" ? "" : Environment.NewLine) + elem)
@@ -146,7 +146,7 @@ namespace DaltaVel.ViewModels
                         return;
                     // Statuses 2 and 3 are shown together as processing; status 4 is the completed
                     // group above, so a broadcast appears in only one of those two groups.
-                    var listInProgressProcessing = ((Veldenia.Models.UniversalCPR)DbContext).EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && ((x.Status == 2) || (x.Status == 3))).OrderByDescending(i => i.LastRunDate).ToList();
+                    var listInProgressProcessing = DbContext.EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && ((x.Status == 2) || (x.Status == 3))).OrderByDescending(i => i.LastRunDate).ToList();
                     if (dbContext.Disposing)
                         return;
                     var itemsArrayProcessing = listInProgressProcessing.Take(10).Select(item =>
@@ -156,7 +156,7 @@ namespace DaltaVel.ViewModels
                                     Broadcast = item,
                                     IsBad = item.EM_BroadcastRecipients.Any(r => r.IsSuccess == false),
                                     Errors = item.EM_BroadcastRecipients.Where(r => r.IsSuccess == false)
-                                                    .Select(r => ((Veldenia.Models.UniversalCPR)DbContext).EM_EmailQueue.FirstOrDefault(m => m.RefID == item.ID && m.ClientID == r.PatientID && m.RefObject == "Broadcast")?.ProcessingError)
+                                                    .Select(r => DbContext.EM_EmailQueue.FirstOrDefault(m => m.RefID == item.ID && m.ClientID == r.PatientID && m.RefObject == "Broadcast")?.ProcessingError)
                                                     .Where(s => !string.IsNullOrEmpty(s))
                                                     .ToArray()
                                                     .Aggregate("", (string current, string elem) => current + (current == "" ? "" : Environment.NewLine) + elem)

@@ -68,7 +68,7 @@ public class MailServerHttpApiViewModel : AbstractSettingsViewModel
         Exception exception = null;
         // If no settings row exists, an empty entity is used, so every field loads as an empty
         // string.
-        var settings = ((UniversalCPR)DbContext).EM_Settings.FirstOrDefault() ?? new EM_Settings();
+        var settings = DbContext.EM_Settings.FirstOrDefault() ?? new EM_Settings();
 
         var task = new Task(() =>
         {
@@ -153,7 +153,7 @@ public class MailServerHttpApiViewModel : AbstractSettingsViewModel
 
     private async void SaveSettings(bool isReset = false)
     {
-        var dbSettings = ((UniversalCPR)DbContext).EM_Settings.FirstOrDefault() ?? ((UniversalCPR)DbContext).EM_Settings.Add(new EM_Settings());
+        var dbSettings = DbContext.EM_Settings.FirstOrDefault() ?? DbContext.EM_Settings.Add(new EM_Settings());
         if (dbSettings != null)
         {
             dbSettings.ApiKey = ApiKey?.Trim() ?? string.Empty;

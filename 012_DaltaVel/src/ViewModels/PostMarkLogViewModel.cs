@@ -161,7 +161,7 @@ namespace DaltaVel.ViewModels
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, "LoadingTemplate");
             Refresh(SearchObject);
 
-            string databaseName = ((UniversalCPR)DbContext).GetDatabaseName();
+            string databaseName = DbContext.GetDatabaseName();
             if (string.IsNullOrWhiteSpace(NotificationObjectId))
             {
                 // Example: app id "X" and database "Db1" give "X-PostMarkLog-Db1".

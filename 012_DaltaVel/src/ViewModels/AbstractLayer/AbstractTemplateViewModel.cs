@@ -230,7 +230,7 @@ namespace DaltaVel.ViewModels.AbstractLayer
 
             // Only the first EM_Settings row is read. With no row, the static sender fields are
             // left unchanged.
-            EM_Settings emSettings = ((UniversalCPR)DbContext).EM_Settings.FirstOrDefault();
+            EM_Settings emSettings = DbContext.EM_Settings.FirstOrDefault();
             if (emSettings is null)
                 return;
 
@@ -266,7 +266,7 @@ namespace DaltaVel.ViewModels.AbstractLayer
             {
                 // CheckMailServerSettings returns 1 when valid and 0 when not configured; any
                 // other value is reported as invalid settings.
-                int validate = EmailQueueHelper.CheckMailServerSettings((UniversalCPR)DbContext);
+                int validate = EmailQueueHelper.CheckMailServerSettings(DbContext);
                 if (validate != 1)
                 {
                     string message = validate == 0 ? $"The Mail Server settings are not configured!{Environment.NewLine}The email cannot be send." : $"The Mail Server settings are not valid!{Environment.NewLine}The email cannot be send.";
@@ -278,7 +278,7 @@ namespace DaltaVel.ViewModels.AbstractLayer
             }
             else
             {
-                if (!EmailQueueHelper.CheckSmsServerSettings((UniversalCPR)DbContext))
+                if (!EmailQueueHelper.CheckSmsServerSettings(DbContext))
                 {
                     CommonData.ErrorMessage($"The SMS Server settings are not configured!{Environment.NewLine}The SMS cannot be send.", "Send test");
 
@@ -498,7 +498,7 @@ namespace DaltaVel.ViewModels.AbstractLayer
 
             // Only templates with CanDelete set are offered, sorted by Description.
             SelectTemplateDialog dialog = new SelectTemplateDialog(
-                ((UniversalCPR)DbContext).EM_Template.OrderBy(body => body.Description).ToList().Where(template => template.CanDelete).ToList(),
+                DbContext.EM_Template.OrderBy(body => body.Description).ToList().Where(template => template.CanDelete).ToList(),
                 CurrentDeliveryType) { Owner = OwnerWindow };
 
             if (dialog.ShowDialog() != true)
@@ -534,7 +534,7 @@ namespace DaltaVel.ViewModels.AbstractLayer
                         // store, so it is loaded from there by template ID and file name.
                         if (fileAttachment.Content != null && fileAttachment.Content.Length == 0)
                         {
-                            BroadcastServiceLib.FileWork.FileDocument fileDocument = new BroadcastServiceLib.FileWork.FileDocument((UniversalCPR)DbContext, BroadcastServiceLib.FileWork.FileTypeEnum.Templates, dialog.Result.TemplateID, file.FileName);
+                            BroadcastServiceLib.FileWork.FileDocument fileDocument = new BroadcastServiceLib.FileWork.FileDocument(DbContext, BroadcastServiceLib.FileWork.FileTypeEnum.Templates, dialog.Result.TemplateID, file.FileName);
                             fileAttachment.Content = fileDocument.FileHandler.FileLoad(out string error);
 
                             if (fileAttachment.Content == null && !string.IsNullOrEmpty(error))
