@@ -122,7 +122,7 @@ namespace DaltaVel.ViewModels
                     /// Completed broadcasts 
                     if (dbContext.Disposing)
                         return;
-                    var listCompleted = DbContext.EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Status == 4).OrderByDescending(i => i.LastRunDate).ToList();
+                    var listCompleted = DbContext.EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Done).OrderByDescending(i => i.LastRunDate).ToList();
                     if (dbContext.Disposing)
                         return;
                     // Items are built after ToList, so EM_BroadcastRecipients and the
@@ -146,7 +146,7 @@ namespace DaltaVel.ViewModels
                         return;
                     // Statuses 2 and 3 are shown together as processing; status 4 is the completed
                     // group above, so a broadcast appears in only one of those two groups.
-                    var listInProgressProcessing = DbContext.EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && ((x.Status == 2) || (x.Status == 3))).OrderByDescending(i => i.LastRunDate).ToList();
+                    var listInProgressProcessing = DbContext.EM_Broadcast.Where(x => x.InvoiceID == 0 && x.ReportId == null && ((x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Pending) || (x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Processing))).OrderByDescending(i => i.LastRunDate).ToList();
                     if (dbContext.Disposing)
                         return;
                     var itemsArrayProcessing = listInProgressProcessing.Take(10).Select(item =>

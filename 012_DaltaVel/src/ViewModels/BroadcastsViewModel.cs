@@ -138,18 +138,18 @@ namespace DaltaVel.ViewModels
 						case BroadcastViewState.Draft:
 							// ToList loads every broadcast and the filter runs in memory. Rows
 							// with an invoice or report id are left out of every stage.
-							models.AddRange(DbContext.EM_Broadcast.ToList().Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule == null && x.Status == 0).OrderByDescending(i => i.LastRunDate));
+							models.AddRange(DbContext.EM_Broadcast.ToList().Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule == null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Draft).OrderByDescending(i => i.LastRunDate));
 							if (db.Disposing) return;
 							break;
 						case BroadcastViewState.Scheduled:
-							models.AddRange(DbContext.EM_Broadcast.ToList().Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule != null && x.Status == 1));
+							models.AddRange(DbContext.EM_Broadcast.ToList().Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Schedule != null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Schedule));
 							if (db.Disposing) return;
 							// Scheduled rows are sorted with ScheduledComparer rather than by last
 							// run date.
 							models.Sort(new ScheduledComparer());
 							break;
 						case BroadcastViewState.Completed:
-							models.AddRange(DbContext.EM_Broadcast.ToList().Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Status == 4).OrderByDescending(item => item.LastRunDate));
+							models.AddRange(DbContext.EM_Broadcast.ToList().Where(x => x.InvoiceID == 0 && x.ReportId == null && x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Done).OrderByDescending(item => item.LastRunDate));
 							if (db.Disposing) return;
 							foreach (var broadcast in models)
 							{
@@ -169,7 +169,7 @@ namespace DaltaVel.ViewModels
 							}
 							break;
 						case BroadcastViewState.Processing:
-							models.AddRange(DbContext.EM_Broadcast.ToList().Where(x => x.InvoiceID == 0 && x.ReportId == null && (x.Status == 2 || x.Status == 3)).OrderByDescending(item => item.LastRunDate));
+							models.AddRange(DbContext.EM_Broadcast.ToList().Where(x => x.InvoiceID == 0 && x.ReportId == null && (x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Pending || x.Status == (int)BroadcastServiceLib.Model.BroadcastStatus.Processing)).OrderByDescending(item => item.LastRunDate));
 							if (db.Disposing) return;
 							foreach (var broadcast in models)
 							{
