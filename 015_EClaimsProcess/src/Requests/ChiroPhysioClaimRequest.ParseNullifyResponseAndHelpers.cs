@@ -374,7 +374,7 @@ namespace EClaimsProcess.Requests
         /// </summary>
         /// <param name="ex"></param>
         /// <returns></returns>
-        private static string InworkException(Exception ex)
+        private static string GetExceptionMessage(Exception ex)
         {
             var result = ex.Message;
             // For validation failures, each property error is added on its own line after the main

@@ -63,7 +63,7 @@ namespace EClaimsProcess.Requests
             }
             catch (Exception e)
             {
-                string error = InworkException(e);
+                string error = GetExceptionMessage(e);
                 command.ExceptionMessage = error;
                 Log.Error($"NullifyRestoreResponseChiroPhysio (InvoiceId={command.InvoiceId}, step {step}): {error}");
                 SaveToLog(command, "Invoice", "Error", string.Empty, "Restore nullify response error: " + error);
@@ -109,7 +109,7 @@ namespace EClaimsProcess.Requests
             }
             catch (Exception e)
             {
-                string error = InworkException(e);
+                string error = GetExceptionMessage(e);
                 command.ExceptionMessage = error;
                 Log.Error($"PredeterminationRestoreResponseChiroPhysio (InvoiceId={command.InvoiceId}, step {step}): {error}");
                 SaveToLog(command, "Pred", "Error", string.Empty, "Restore Pred response error: " + error);

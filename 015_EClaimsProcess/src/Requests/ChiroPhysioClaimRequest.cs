@@ -263,7 +263,7 @@ namespace EClaimsProcess.Requests
                 // Failures are kept, not rethrown, so each caller can route them into its own
                 // result and post-processing.
                 LastException = ex;
-                var exceptionMessage = InworkException(ex);
+                var exceptionMessage = GetExceptionMessage(ex);
                 Log.Error($"ChiroPhysioClaimRequest copnstructor (step {step}): {exceptionMessage}");
             }
         }
@@ -362,7 +362,7 @@ namespace EClaimsProcess.Requests
             }
             catch (Exception ex)
             {
-                var exceptionMessage = InworkException(ex);
+                var exceptionMessage = GetExceptionMessage(ex);
                 Log.Error(exceptionMessage);
             }
         }
@@ -424,7 +424,7 @@ namespace EClaimsProcess.Requests
             }
             catch (Exception ex)
             {
-                var exceptionMessage = InworkException(ex);
+                var exceptionMessage = GetExceptionMessage(ex);
                 command.ExceptionMessage = exceptionMessage;
 
                 Log.Error($"RequestChiroPhysio (InvoiceId={command.InvoiceId}, step {step}): {exceptionMessage}");
@@ -488,7 +488,7 @@ namespace EClaimsProcess.Requests
             }
             catch (Exception ex)
             {
-                var exceptionMessage = InworkException(ex);
+                var exceptionMessage = GetExceptionMessage(ex);
                 command.ExceptionMessage = exceptionMessage;
 
                 Log.Error($"NullifyRequestChiroPhysio (InvoiceId={command.InvoiceId}, step {step}): {exceptionMessage}");
@@ -548,7 +548,7 @@ namespace EClaimsProcess.Requests
             }
             catch (Exception ex)
             {
-                var exceptionMessage = InworkException(ex);
+                var exceptionMessage = GetExceptionMessage(ex);
                 command.ExceptionMessage = exceptionMessage;
 
                 Log.Error($"PredeterminationRequestChiroPhysio (InvoiceId={command.InvoiceId}, step {step}): {exceptionMessage}");
@@ -609,7 +609,7 @@ namespace EClaimsProcess.Requests
             }
             catch (Exception ex)
             {
-                var exceptionMessage = InworkException(ex);
+                var exceptionMessage = GetExceptionMessage(ex);
                 command.ExceptionMessage = exceptionMessage;
 
                 Log.Error($"RestoreResponseChiroPhysio (InvoiceId={command.InvoiceId}, step {step}): {exceptionMessage}");
