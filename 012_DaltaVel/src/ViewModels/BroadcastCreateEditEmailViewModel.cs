@@ -352,20 +352,20 @@ namespace DaltaVel.ViewModels
             foreach (FileAttachment file in Attachments.Where(a => a.Id < 0).ToList())
             {
                 string filename = PdfHelper.GetFileName(file.FileName);
-                var fileA = new EM_BroadcastFiles() {BroadcastID = CurrentBroadcast.ID, FileName = filename, FileContent = new byte[0]};
+                var broadcastFile = new EM_BroadcastFiles() {BroadcastID = CurrentBroadcast.ID, FileName = filename, FileContent = new byte[0]};
 
-                broadcast.EM_BroadcastFiles.Add(fileA);
+                broadcast.EM_BroadcastFiles.Add(broadcastFile);
                 DbContext.SaveChanges();
 
-                FileDocument fileD = new FileDocument(DbContext, FileTypeEnum.Broadcast, CurrentBroadcast.ID, fileA.FileName);
+                FileDocument fileDocument = new FileDocument(DbContext, FileTypeEnum.Broadcast, CurrentBroadcast.ID, broadcastFile.FileName);
 
                 // If storage fails, the bytes are kept in the row itself, so the attachment
                 // survives and later loads read it from the database instead of storage.
-                if (!fileD.FileHandler.FileSave(file.Content, true, out var errorMessage))
+                if (!fileDocument.FileHandler.FileSave(file.Content, true, out var errorMessage))
                 {
-                    CommonData.ErrorMessage($"Failed on save file {fileD.SvnPathTemplate}: {errorMessage}", "Error");
+                    CommonData.ErrorMessage($"Failed on save file {fileDocument.SvnPathTemplate}: {errorMessage}", "Error");
 
-                    fileA.FileContent = file.Content;
+                    broadcastFile.FileContent = file.Content;
                 }
             }
 
