@@ -72,97 +72,97 @@ namespace EClaimsLib
         /// </summary>
         protected virtual void PayeeIdentification(_Api telusApi)
         {
-            var _ = TD as RequestData;
+            var requestData = TD as RequestData;
 
-            telusApi.addSection(_.PAYEE_IDENTIFICATION__Section);
+            telusApi.addSection(requestData.PAYEE_IDENTIFICATION__Section);
 
             // Sections must be closed in the reverse order they were opened; every addSection
             // below has a matching endSection on the same path.
-            if (_.RELATIONSHIP_CODE == "PROV" || _.RELATIONSHIP_CODE == "POLHOLD") // Payee: Provider or Policy Holder
+            if (requestData.RELATIONSHIP_CODE == "PROV" || requestData.RELATIONSHIP_CODE == "POLHOLD") // Payee: Provider or Policy Holder
             {
-                telusApi.addSection(_.PAYEE_PERSON__Section);
-                telusApi.setValue("PAYEE_NAME_USE", _.PAYEE_NAME_USE);
-                telusApi.setValue("PAYEE_NAME_FAMILY", _.PAYEE_NAME_FAMILY);
-                telusApi.setValue("PAYEE_NAME_PREFIX", _.PAYEE_NAME_PREFIX);
-                telusApi.setValue("RELATIONSHIP_CODE", _.RELATIONSHIP_CODE);
+                telusApi.addSection(requestData.PAYEE_PERSON__Section);
+                telusApi.setValue("PAYEE_NAME_USE", requestData.PAYEE_NAME_USE);
+                telusApi.setValue("PAYEE_NAME_FAMILY", requestData.PAYEE_NAME_FAMILY);
+                telusApi.setValue("PAYEE_NAME_PREFIX", requestData.PAYEE_NAME_PREFIX);
+                telusApi.setValue("RELATIONSHIP_CODE", requestData.RELATIONSHIP_CODE);
 
-                telusApi.addSection(_.PAYEE_NAME_GIVEN__Section);
-                telusApi.setValue("PAYEE_NAME_GIVEN_VALUE", _.PAYEE_NAME_GIVEN_VALUE);
-                telusApi.setValue("PAYEE_NAME_GIVEN_QUALIFIER", _.PAYEE_NAME_GIVEN_QUALIFIER);
-                telusApi.endSection(_.PAYEE_NAME_GIVEN__Section);
+                telusApi.addSection(requestData.PAYEE_NAME_GIVEN__Section);
+                telusApi.setValue("PAYEE_NAME_GIVEN_VALUE", requestData.PAYEE_NAME_GIVEN_VALUE);
+                telusApi.setValue("PAYEE_NAME_GIVEN_QUALIFIER", requestData.PAYEE_NAME_GIVEN_QUALIFIER);
+                telusApi.endSection(requestData.PAYEE_NAME_GIVEN__Section);
 
                 // The whole address section is omitted when the street is null or empty, even if
                 // city or postal code are filled.
-                if (!string.IsNullOrEmpty(_.PAYEE_ADDRESS_STREET))
+                if (!string.IsNullOrEmpty(requestData.PAYEE_ADDRESS_STREET))
                 {
-                    telusApi.addSection(_.PAYEE_ADDRESS__Section);
-                    telusApi.setValue("PAYEE_ADDRESS_USE", _.PAYEE_ADDRESS_USE);
-                    telusApi.setValue("PAYEE_ADDRESS_STREET", _.PAYEE_ADDRESS_STREET);
-                    telusApi.setValue("PAYEE_ADDRESS_CITY", _.PAYEE_ADDRESS_CITY);
-                    telusApi.setValue("PAYEE_ADDRESS_POSTAL_CODE", _.PAYEE_ADDRESS_POSTAL_CODE);
-                    telusApi.setValue("PAYEE_ADDRESS_STATE", _.PAYEE_ADDRESS_STATE);
-                    telusApi.setValue("PAYEE_ADDRESS_STATE_CD", _.PAYEE_ADDRESS_STATE_CD);
-                    telusApi.setValue("PAYEE_ADDRESS_COUNTRY", _.PAYEE_ADDRESS_COUNTRY);
-                    telusApi.setValue("PAYEE_ADDRESS_COUNTRY_CD", _.PAYEE_ADDRESS_COUNTRY_CD);
-                    telusApi.endSection(_.PAYEE_ADDRESS__Section);
+                    telusApi.addSection(requestData.PAYEE_ADDRESS__Section);
+                    telusApi.setValue("PAYEE_ADDRESS_USE", requestData.PAYEE_ADDRESS_USE);
+                    telusApi.setValue("PAYEE_ADDRESS_STREET", requestData.PAYEE_ADDRESS_STREET);
+                    telusApi.setValue("PAYEE_ADDRESS_CITY", requestData.PAYEE_ADDRESS_CITY);
+                    telusApi.setValue("PAYEE_ADDRESS_POSTAL_CODE", requestData.PAYEE_ADDRESS_POSTAL_CODE);
+                    telusApi.setValue("PAYEE_ADDRESS_STATE", requestData.PAYEE_ADDRESS_STATE);
+                    telusApi.setValue("PAYEE_ADDRESS_STATE_CD", requestData.PAYEE_ADDRESS_STATE_CD);
+                    telusApi.setValue("PAYEE_ADDRESS_COUNTRY", requestData.PAYEE_ADDRESS_COUNTRY);
+                    telusApi.setValue("PAYEE_ADDRESS_COUNTRY_CD", requestData.PAYEE_ADDRESS_COUNTRY_CD);
+                    telusApi.endSection(requestData.PAYEE_ADDRESS__Section);
                 }
 
-                telusApi.endSection(_.PAYEE_PERSON__Section);
+                telusApi.endSection(requestData.PAYEE_PERSON__Section);
             }
 
-            switch (_.RELATIONSHIP_CODE)
+            switch (requestData.RELATIONSHIP_CODE)
             {
                 // A provider is identified twice, as two separate identifier sections: once by
                 // provider id and once by licensing body and licence number.
                 case "PROV":
-                    telusApi.addSection(_.PAYEE_IDENTIFIER__Section);
+                    telusApi.addSection(requestData.PAYEE_IDENTIFIER__Section);
                     SetValue(telusApi, "PAYEE_IDENTIFIER_ROOT__Provider");
                     SetValue(telusApi, "PAYEE_IDENTIFIER_EXT__Provider");
-                    telusApi.endSection(_.PAYEE_IDENTIFIER__Section);
-                    telusApi.addSection(_.PAYEE_IDENTIFIER__Section);
+                    telusApi.endSection(requestData.PAYEE_IDENTIFIER__Section);
+                    telusApi.addSection(requestData.PAYEE_IDENTIFIER__Section);
                     SetValue(telusApi, "PAYEE_IDENTIFIER_ROOT__Provider_LicensingBody");
                     SetValue(telusApi, "PAYEE_IDENTIFIER_EXT__LicenseNumber");
-                    telusApi.endSection(_.PAYEE_IDENTIFIER__Section);
+                    telusApi.endSection(requestData.PAYEE_IDENTIFIER__Section);
                     break;
                 case "POLHOLD":
-                    telusApi.addSection(_.PAYEE_IDENTIFIER__Section);
+                    telusApi.addSection(requestData.PAYEE_IDENTIFIER__Section);
                     SetValue(telusApi, "PAYEE_IDENTIFIER_ROOT__PolicyHolder");
                     // Built from the first insurer's policy number, so it matches
                     // POLICY_HOLDER_IDENTIFIER_EXT in the primary policy section.
-                    telusApi.setValue("PAYEE_IDENTIFIER_EXT", _.POLICY_ID_EXT + "." + PolicyHolderCertificateId);
-                    telusApi.endSection(_.PAYEE_IDENTIFIER__Section);
+                    telusApi.setValue("PAYEE_IDENTIFIER_EXT", requestData.POLICY_ID_EXT + "." + PolicyHolderCertificateId);
+                    telusApi.endSection(requestData.PAYEE_IDENTIFIER__Section);
                     break;
                 case "PROVORG":
-                    telusApi.addSection(_.PAYEE_IDENTIFIER__Section);
+                    telusApi.addSection(requestData.PAYEE_IDENTIFIER__Section);
                     SetValue(telusApi, "PAYEE_IDENTIFIER_ROOT__Organization");
                     SetValue(telusApi, "PAYEE_IDENTIFIER_EXT__Organization");
-                    telusApi.endSection(_.PAYEE_IDENTIFIER__Section);
+                    telusApi.endSection(requestData.PAYEE_IDENTIFIER__Section);
                     break;
             }
 
             // The organization block is written after its identifier, which differs from the
             // person case where the identifier follows the person block.
-            if (_.RELATIONSHIP_CODE == "PROVORG")  // Payee: Provider Organization
+            if (requestData.RELATIONSHIP_CODE == "PROVORG")  // Payee: Provider Organization
             {
-                telusApi.addSection(_.PAYEE_ORGANIZATION__Section);
-                telusApi.setValue("PAYEE_ORGANIZATION_NAME_CONTENT", _.PAYEE_ORGANIZATION_NAME_CONTENT);
+                telusApi.addSection(requestData.PAYEE_ORGANIZATION__Section);
+                telusApi.setValue("PAYEE_ORGANIZATION_NAME_CONTENT", requestData.PAYEE_ORGANIZATION_NAME_CONTENT);
                 SetValue(telusApi, "RELATIONSHIP_CODE");
 
-                telusApi.addSection(_.PAYEE_ORGANIZATION_ADDRESS__Section);
-                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_USE", _.PAYEE_ORGANIZATION_ADDRESS_USE);
-                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_STREET", _.PAYEE_ORGANIZATION_ADDRESS_STREET);
-                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_CITY", _.PAYEE_ORGANIZATION_ADDRESS_CITY);
-                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_POSTAL_CODE", _.PAYEE_ORGANIZATION_ADDRESS_POSTAL_CODE);
-                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_STATE", _.PAYEE_ORGANIZATION_ADDRESS_STATE);
-                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_STATE_CD", _.PAYEE_ORGANIZATION_ADDRESS_STATE_CD);
-                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_COUNTRY", _.PAYEE_ORGANIZATION_ADDRESS_COUNTRY);
-                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_COUNTRY_CD", _.PAYEE_ORGANIZATION_ADDRESS_COUNTRY_CD);
-                telusApi.endSection(_.PAYEE_ORGANIZATION_ADDRESS__Section);
+                telusApi.addSection(requestData.PAYEE_ORGANIZATION_ADDRESS__Section);
+                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_USE", requestData.PAYEE_ORGANIZATION_ADDRESS_USE);
+                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_STREET", requestData.PAYEE_ORGANIZATION_ADDRESS_STREET);
+                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_CITY", requestData.PAYEE_ORGANIZATION_ADDRESS_CITY);
+                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_POSTAL_CODE", requestData.PAYEE_ORGANIZATION_ADDRESS_POSTAL_CODE);
+                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_STATE", requestData.PAYEE_ORGANIZATION_ADDRESS_STATE);
+                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_STATE_CD", requestData.PAYEE_ORGANIZATION_ADDRESS_STATE_CD);
+                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_COUNTRY", requestData.PAYEE_ORGANIZATION_ADDRESS_COUNTRY);
+                telusApi.setValue("PAYEE_ORGANIZATION_ADDRESS_COUNTRY_CD", requestData.PAYEE_ORGANIZATION_ADDRESS_COUNTRY_CD);
+                telusApi.endSection(requestData.PAYEE_ORGANIZATION_ADDRESS__Section);
 
-                telusApi.endSection(_.PAYEE_ORGANIZATION__Section);
+                telusApi.endSection(requestData.PAYEE_ORGANIZATION__Section);
             }
 
-            telusApi.endSection(_.PAYEE_IDENTIFICATION__Section);
+            telusApi.endSection(requestData.PAYEE_IDENTIFICATION__Section);
         }
 
         /// <summary>
@@ -172,249 +172,249 @@ namespace EClaimsLib
         /// </summary>
         protected virtual void PaymentRequestFor(_Api telusApi)
         {
-            var _ = TD as RequestData;
+            var requestData = TD as RequestData;
 
-            telusApi.addSection(_.PAYMENT_REQUEST_FOR__Section);
-            telusApi.addSection(_.INVOICE_ELEMENT_GROUP__Section);
+            telusApi.addSection(requestData.PAYMENT_REQUEST_FOR__Section);
+            telusApi.addSection(requestData.INVOICE_ELEMENT_GROUP__Section);
 
-            telusApi.setValue("INVOICE_GROUPING_IDENTIFIERS_ROOT", _.INVOICE_GROUPING_IDENTIFIERS_ROOT);
-            telusApi.setValue("INVOICE_GROUPING_IDENTIFIERS_EXT", _.INVOICE_GROUPING_IDENTIFIERS_EXT);
-            telusApi.setValue("INVOICE_TYPE_CD", _.INVOICE_TYPE_CD);
-            telusApi.setValue("INVOICE_TYPE_CD_SYS", _.INVOICE_TYPE_CD_SYS);
-            telusApi.setValue("INVOICE_SUBTOTAL_VALUE", _.INVOICE_SUBTOTAL_VALUE);
+            telusApi.setValue("INVOICE_GROUPING_IDENTIFIERS_ROOT", requestData.INVOICE_GROUPING_IDENTIFIERS_ROOT);
+            telusApi.setValue("INVOICE_GROUPING_IDENTIFIERS_EXT", requestData.INVOICE_GROUPING_IDENTIFIERS_EXT);
+            telusApi.setValue("INVOICE_TYPE_CD", requestData.INVOICE_TYPE_CD);
+            telusApi.setValue("INVOICE_TYPE_CD_SYS", requestData.INVOICE_TYPE_CD_SYS);
+            telusApi.setValue("INVOICE_SUBTOTAL_VALUE", requestData.INVOICE_SUBTOTAL_VALUE);
 
             // The predecessor cross reference is sent only when its root is present; an extension
             // without a root is dropped.
-            if (!string.IsNullOrEmpty(_.CROSS_REFERENCE_IDENTIFIER_ROOT))
+            if (!string.IsNullOrEmpty(requestData.CROSS_REFERENCE_IDENTIFIER_ROOT))
             {
-                telusApi.addSection(_.PREDECESSOR_CROSS_REFERENCE__Section);
-                telusApi.setValue("CROSS_REFERENCE_IDENTIFIER_ROOT", _.CROSS_REFERENCE_IDENTIFIER_ROOT);
-                telusApi.setValue("CROSS_REFERENCE_IDENTIFIER_EXT", _.CROSS_REFERENCE_IDENTIFIER_EXT);
-                telusApi.endSection(_.PREDECESSOR_CROSS_REFERENCE__Section);
+                telusApi.addSection(requestData.PREDECESSOR_CROSS_REFERENCE__Section);
+                telusApi.setValue("CROSS_REFERENCE_IDENTIFIER_ROOT", requestData.CROSS_REFERENCE_IDENTIFIER_ROOT);
+                telusApi.setValue("CROSS_REFERENCE_IDENTIFIER_EXT", requestData.CROSS_REFERENCE_IDENTIFIER_EXT);
+                telusApi.endSection(requestData.PREDECESSOR_CROSS_REFERENCE__Section);
             }
 
-            telusApi.addSection(_.POLICY__Section);
-            telusApi.setValue("POLICY_ID_ROOT", _.POLICY_ID_ROOT);
-            telusApi.setValue("POLICY_ID_EXT", _.POLICY_ID_EXT);
+            telusApi.addSection(requestData.POLICY__Section);
+            telusApi.setValue("POLICY_ID_ROOT", requestData.POLICY_ID_ROOT);
+            telusApi.setValue("POLICY_ID_EXT", requestData.POLICY_ID_EXT);
 
 
             // If either part of the covered party identifier is missing, a null flavor is sent
             // instead of a partial identifier.
-            if (string.IsNullOrEmpty(_.COVERED_PARTY_IDENTIFIER_ROOT) ||
-                string.IsNullOrEmpty(_.COVERED_PARTY_IDENTIFIER_EXT))
+            if (string.IsNullOrEmpty(requestData.COVERED_PARTY_IDENTIFIER_ROOT) ||
+                string.IsNullOrEmpty(requestData.COVERED_PARTY_IDENTIFIER_EXT))
             {
                 telusApi.setValue("COVERED_PARTY_IDENTIFIER_NULL_FLAVOR",
-                    _.COVERED_PARTY_IDENTIFIER_NULL_FLAVOR);
+                    requestData.COVERED_PARTY_IDENTIFIER_NULL_FLAVOR);
             }
             else
             {
                 telusApi.setValue("COVERED_PARTY_IDENTIFIER_ROOT",
-                    _.COVERED_PARTY_IDENTIFIER_ROOT);
+                    requestData.COVERED_PARTY_IDENTIFIER_ROOT);
                 telusApi.setValue("COVERED_PARTY_IDENTIFIER_EXT",
-                    _.COVERED_PARTY_IDENTIFIER_EXT);
+                    requestData.COVERED_PARTY_IDENTIFIER_EXT);
             }
 
 
-            telusApi.setValue("RELATIONSHIP_TO_POLICY_HOLDER_CD", _.RELATIONSHIP_TO_POLICY_HOLDER_CD);
-            telusApi.setValue("RELATIONSHIP_TO_POLICY_HOLDER_CD_SYS", _.RELATIONSHIP_TO_POLICY_HOLDER_CD_SYS);
-            telusApi.setValue("PERSON_NAME_USE", _.PERSON_NAME_USE);
-            telusApi.setValue("PERSON_NAME_FAMILY", _.PERSON_NAME_FAMILY);
-            telusApi.setValue("PERSON_NAME_PREFIX", _.PERSON_NAME_PREFIX);
+            telusApi.setValue("RELATIONSHIP_TO_POLICY_HOLDER_CD", requestData.RELATIONSHIP_TO_POLICY_HOLDER_CD);
+            telusApi.setValue("RELATIONSHIP_TO_POLICY_HOLDER_CD_SYS", requestData.RELATIONSHIP_TO_POLICY_HOLDER_CD_SYS);
+            telusApi.setValue("PERSON_NAME_USE", requestData.PERSON_NAME_USE);
+            telusApi.setValue("PERSON_NAME_FAMILY", requestData.PERSON_NAME_FAMILY);
+            telusApi.setValue("PERSON_NAME_PREFIX", requestData.PERSON_NAME_PREFIX);
 
-            telusApi.addSection(_.POLICY_TYPE__Section);
-            telusApi.setValue("POLICY_TYPE_CD", _.POLICY_TYPE_CD);
-            telusApi.setValue("POLICY_TYPE_CD_SYS", _.POLICY_TYPE_CD_SYS);
-            telusApi.endSection(_.POLICY_TYPE__Section);
+            telusApi.addSection(requestData.POLICY_TYPE__Section);
+            telusApi.setValue("POLICY_TYPE_CD", requestData.POLICY_TYPE_CD);
+            telusApi.setValue("POLICY_TYPE_CD_SYS", requestData.POLICY_TYPE_CD_SYS);
+            telusApi.endSection(requestData.POLICY_TYPE__Section);
 
-            telusApi.addSection(_.PERSON_NAME_GIVEN__Section);
-            telusApi.setValue("PERSON_NAME_GIVEN_VALUE", _.PERSON_NAME_GIVEN_VALUE);
-            telusApi.setValue("PERSON_NAME_GIVEN_QUALIFIER", _.PERSON_NAME_GIVEN_QUALIFIER);
-            telusApi.endSection(_.PERSON_NAME_GIVEN__Section);
+            telusApi.addSection(requestData.PERSON_NAME_GIVEN__Section);
+            telusApi.setValue("PERSON_NAME_GIVEN_VALUE", requestData.PERSON_NAME_GIVEN_VALUE);
+            telusApi.setValue("PERSON_NAME_GIVEN_QUALIFIER", requestData.PERSON_NAME_GIVEN_QUALIFIER);
+            telusApi.endSection(requestData.PERSON_NAME_GIVEN__Section);
 
-            telusApi.addSection(_.PERSON_GENDER__Section);
-            telusApi.setValue("PERSON_GENDER_CD", _.PERSON_GENDER_CD);
-            telusApi.setValue("PERSON_GENDER_CD_SYS", _.PERSON_GENDER_CD_SYS);
-            telusApi.endSection(_.PERSON_GENDER__Section);
+            telusApi.addSection(requestData.PERSON_GENDER__Section);
+            telusApi.setValue("PERSON_GENDER_CD", requestData.PERSON_GENDER_CD);
+            telusApi.setValue("PERSON_GENDER_CD_SYS", requestData.PERSON_GENDER_CD_SYS);
+            telusApi.endSection(requestData.PERSON_GENDER__Section);
 
-            telusApi.addSection(_.PERSON_DATE_OF_BIRTH__Section);
-            telusApi.setValue("PERSON_DATE_OF_BIRTH_VALUE", _.PERSON_DATE_OF_BIRTH_VALUE);
-            telusApi.endSection(_.PERSON_DATE_OF_BIRTH__Section);
+            telusApi.addSection(requestData.PERSON_DATE_OF_BIRTH__Section);
+            telusApi.setValue("PERSON_DATE_OF_BIRTH_VALUE", requestData.PERSON_DATE_OF_BIRTH_VALUE);
+            telusApi.endSection(requestData.PERSON_DATE_OF_BIRTH__Section);
 
             // The personal relationship section is sent only when the patient is a family
             // dependent of the policy holder.
-            if (_.RELATIONSHIP_TO_POLICY_HOLDER_CD == _.RELATIONSHIP_TO_POLICY_HOLDER_CD__FamilyDependent)
+            if (requestData.RELATIONSHIP_TO_POLICY_HOLDER_CD == requestData.RELATIONSHIP_TO_POLICY_HOLDER_CD__FamilyDependent)
             {
-                telusApi.addSection(_.PERSONAL_RELATIONSHIP__Section);
-                telusApi.setValue("PERSONAL_RELATIONSHIP_TYPE_CD", _.PERSONAL_RELATIONSHIP_TYPE_CD);
-                telusApi.setValue("PERSONAL_RELATIONSHIP_TYPE_CD_SYS", _.PERSONAL_RELATIONSHIP_TYPE_CD_SYS);
-                telusApi.endSection(_.PERSONAL_RELATIONSHIP__Section);
+                telusApi.addSection(requestData.PERSONAL_RELATIONSHIP__Section);
+                telusApi.setValue("PERSONAL_RELATIONSHIP_TYPE_CD", requestData.PERSONAL_RELATIONSHIP_TYPE_CD);
+                telusApi.setValue("PERSONAL_RELATIONSHIP_TYPE_CD_SYS", requestData.PERSONAL_RELATIONSHIP_TYPE_CD_SYS);
+                telusApi.endSection(requestData.PERSONAL_RELATIONSHIP__Section);
             }
 
-            telusApi.addSection(_.POLICY_HOLDER_IDENTIFICATION__Section);
+            telusApi.addSection(requestData.POLICY_HOLDER_IDENTIFICATION__Section);
 
-            telusApi.addSection(_.POLICY_HOLDER_IDENTIFIER__Section);
-            telusApi.setValue("POLICY_HOLDER_IDENTIFIER_ROOT", _.POLICY_HOLDER_IDENTIFIER_ROOT);
+            telusApi.addSection(requestData.POLICY_HOLDER_IDENTIFIER__Section);
+            telusApi.setValue("POLICY_HOLDER_IDENTIFIER_ROOT", requestData.POLICY_HOLDER_IDENTIFIER_ROOT);
             telusApi.setValue("POLICY_HOLDER_IDENTIFIER_EXT",
-               _.POLICY_ID_EXT + "." + PolicyHolderCertificateId);
-            telusApi.endSection(_.POLICY_HOLDER_IDENTIFIER__Section);
+               requestData.POLICY_ID_EXT + "." + PolicyHolderCertificateId);
+            telusApi.endSection(requestData.POLICY_HOLDER_IDENTIFIER__Section);
 
-            telusApi.addSection(_.POLICY_HOLDER_PERSON__Section);
+            telusApi.addSection(requestData.POLICY_HOLDER_PERSON__Section);
             telusApi.setValue("POLICY_HOLDER_NAME_USE",
-                _.POLICY_HOLDER_NAME_USE);
+                requestData.POLICY_HOLDER_NAME_USE);
             telusApi.setValue("POLICY_HOLDER_NAME_FAMILY",
-                _.POLICY_HOLDER_NAME_FAMILY);
+                requestData.POLICY_HOLDER_NAME_FAMILY);
             telusApi.setValue("POLICY_HOLDER_NAME_PREFIX",
-                _.POLICY_HOLDER_NAME_PREFIX);
+                requestData.POLICY_HOLDER_NAME_PREFIX);
 
-            telusApi.addSection(_.POLICY_HOLDER_NAME_GIVEN__Section);
+            telusApi.addSection(requestData.POLICY_HOLDER_NAME_GIVEN__Section);
             telusApi.setValue("POLICY_HOLDER_NAME_GIVEN_VALUE",
-                _.POLICY_HOLDER_NAME_GIVEN_VALUE);
+                requestData.POLICY_HOLDER_NAME_GIVEN_VALUE);
             telusApi.setValue("POLICY_HOLDER_NAME_GIVEN_QUALIFIER",
-                _.POLICY_HOLDER_NAME_GIVEN_QUALIFIER);
-            telusApi.endSection(_.POLICY_HOLDER_NAME_GIVEN__Section);
+                requestData.POLICY_HOLDER_NAME_GIVEN_QUALIFIER);
+            telusApi.endSection(requestData.POLICY_HOLDER_NAME_GIVEN__Section);
 
 
             // The policy holder birth date section is omitted entirely when the value is null or
             // empty.
-            if (!string.IsNullOrEmpty(_.POLICY_HOLDER_BIRTH_DATE_VALUE))
+            if (!string.IsNullOrEmpty(requestData.POLICY_HOLDER_BIRTH_DATE_VALUE))
             {
-                telusApi.addSection(_.POLICY_HOLDER_BIRTH_DATE__Section);
+                telusApi.addSection(requestData.POLICY_HOLDER_BIRTH_DATE__Section);
                 telusApi.setValue("POLICY_HOLDER_BIRTH_DATE_VALUE",
-                    _.POLICY_HOLDER_BIRTH_DATE_VALUE);
-                telusApi.endSection(_.POLICY_HOLDER_BIRTH_DATE__Section);
+                    requestData.POLICY_HOLDER_BIRTH_DATE_VALUE);
+                telusApi.endSection(requestData.POLICY_HOLDER_BIRTH_DATE__Section);
             }
 
-            telusApi.endSection(_.POLICY_HOLDER_PERSON__Section);
-            telusApi.endSection(_.POLICY_HOLDER_IDENTIFICATION__Section);
+            telusApi.endSection(requestData.POLICY_HOLDER_PERSON__Section);
+            telusApi.endSection(requestData.POLICY_HOLDER_IDENTIFICATION__Section);
 
-            telusApi.addSection(_.CARRIER_IDENTIFICATION__Section);
-            telusApi.setValue("CARRIER_ID_ROOT", _.CARRIER_ID_ROOT);
-            telusApi.setValue("CARRIER_ID_EXT", _.CARRIER_ID_EXT);
-            telusApi.setValue("CARRIER_NAME_VALUE", _.CARRIER_NAME_VALUE);
-            telusApi.endSection(_.CARRIER_IDENTIFICATION__Section);
+            telusApi.addSection(requestData.CARRIER_IDENTIFICATION__Section);
+            telusApi.setValue("CARRIER_ID_ROOT", requestData.CARRIER_ID_ROOT);
+            telusApi.setValue("CARRIER_ID_EXT", requestData.CARRIER_ID_EXT);
+            telusApi.setValue("CARRIER_NAME_VALUE", requestData.CARRIER_NAME_VALUE);
+            telusApi.endSection(requestData.CARRIER_IDENTIFICATION__Section);
 
-            if (!string.IsNullOrEmpty(_.INCIDENT_TYPE_CD))
+            if (!string.IsNullOrEmpty(requestData.INCIDENT_TYPE_CD))
             {
-                telusApi.addSection(_.INCIDENT_INFORMATION__Section);
+                telusApi.addSection(requestData.INCIDENT_INFORMATION__Section);
                 telusApi.setValue("INCIDENT_TYPE_CD",
-                    _.INCIDENT_TYPE_CD);
+                    requestData.INCIDENT_TYPE_CD);
                 telusApi.setValue("INCIDENT_TYPE_CD_SYS",
-                    _.INCIDENT_TYPE_CD_SYS);
+                    requestData.INCIDENT_TYPE_CD_SYS);
                 telusApi.setValue("INCIDENT_DATE_OR_TIME_VALUE",
-                    _.INCIDENT_DATE_OR_TIME_VALUE);
-                telusApi.endSection(_.INCIDENT_INFORMATION__Section);
+                    requestData.INCIDENT_DATE_OR_TIME_VALUE);
+                telusApi.endSection(requestData.INCIDENT_INFORMATION__Section);
             }
 
-            telusApi.endSection(_.POLICY__Section);
+            telusApi.endSection(requestData.POLICY__Section);
 
 
             // The second insurer gets a full second policy section. Patient name, gender, birth
             // date, incident and null flavor reuse the primary values; only policy, covered party,
             // relationship, holder and carrier fields take their second insurance counterparts.
-            if (_.IS_SECOND_INSURANCE_EXIST)
+            if (requestData.IS_SECOND_INSURANCE_EXIST)
             {
-                telusApi.addSection(_.POLICY__Section);
-                telusApi.setValue("POLICY_ID_ROOT", _.POLICY_ID_ROOT__SecondInsurance);
-                telusApi.setValue("POLICY_ID_EXT", _.POLICY_ID_EXT__SecondInsurance);
+                telusApi.addSection(requestData.POLICY__Section);
+                telusApi.setValue("POLICY_ID_ROOT", requestData.POLICY_ID_ROOT__SecondInsurance);
+                telusApi.setValue("POLICY_ID_EXT", requestData.POLICY_ID_EXT__SecondInsurance);
 
-                if (string.IsNullOrEmpty(_.COVERED_PARTY_IDENTIFIER_ROOT__SecondInsurance) ||
-                    string.IsNullOrEmpty(_.COVERED_PARTY_IDENTIFIER_EXT__SecondInsurance))
+                if (string.IsNullOrEmpty(requestData.COVERED_PARTY_IDENTIFIER_ROOT__SecondInsurance) ||
+                    string.IsNullOrEmpty(requestData.COVERED_PARTY_IDENTIFIER_EXT__SecondInsurance))
                 {
                     telusApi.setValue("COVERED_PARTY_IDENTIFIER_NULL_FLAVOR",
-                        _.COVERED_PARTY_IDENTIFIER_NULL_FLAVOR);
+                        requestData.COVERED_PARTY_IDENTIFIER_NULL_FLAVOR);
                 }
                 else
                 {
                     telusApi.setValue("COVERED_PARTY_IDENTIFIER_ROOT",
-                        _.COVERED_PARTY_IDENTIFIER_ROOT__SecondInsurance);
+                        requestData.COVERED_PARTY_IDENTIFIER_ROOT__SecondInsurance);
                     telusApi.setValue("COVERED_PARTY_IDENTIFIER_EXT",
-                        _.COVERED_PARTY_IDENTIFIER_EXT__SecondInsurance);
+                        requestData.COVERED_PARTY_IDENTIFIER_EXT__SecondInsurance);
                 }
 
-                telusApi.setValue("RELATIONSHIP_TO_POLICY_HOLDER_CD", _.RELATIONSHIP_TO_POLICY_HOLDER_CD__SecondInsurance);
-                telusApi.setValue("RELATIONSHIP_TO_POLICY_HOLDER_CD_SYS", _.RELATIONSHIP_TO_POLICY_HOLDER_CD_SYS);
-                telusApi.setValue("PERSON_NAME_USE", _.PERSON_NAME_USE);
-                telusApi.setValue("PERSON_NAME_FAMILY", _.PERSON_NAME_FAMILY);
-                telusApi.setValue("PERSON_NAME_PREFIX", _.PERSON_NAME_PREFIX);
+                telusApi.setValue("RELATIONSHIP_TO_POLICY_HOLDER_CD", requestData.RELATIONSHIP_TO_POLICY_HOLDER_CD__SecondInsurance);
+                telusApi.setValue("RELATIONSHIP_TO_POLICY_HOLDER_CD_SYS", requestData.RELATIONSHIP_TO_POLICY_HOLDER_CD_SYS);
+                telusApi.setValue("PERSON_NAME_USE", requestData.PERSON_NAME_USE);
+                telusApi.setValue("PERSON_NAME_FAMILY", requestData.PERSON_NAME_FAMILY);
+                telusApi.setValue("PERSON_NAME_PREFIX", requestData.PERSON_NAME_PREFIX);
 
-                telusApi.addSection(_.PERSON_NAME_GIVEN__Section);
-                telusApi.setValue("PERSON_NAME_GIVEN_VALUE", _.PERSON_NAME_GIVEN_VALUE);
-                telusApi.setValue("PERSON_NAME_GIVEN_QUALIFIER", _.PERSON_NAME_GIVEN_QUALIFIER);
-                telusApi.endSection(_.PERSON_NAME_GIVEN__Section);
+                telusApi.addSection(requestData.PERSON_NAME_GIVEN__Section);
+                telusApi.setValue("PERSON_NAME_GIVEN_VALUE", requestData.PERSON_NAME_GIVEN_VALUE);
+                telusApi.setValue("PERSON_NAME_GIVEN_QUALIFIER", requestData.PERSON_NAME_GIVEN_QUALIFIER);
+                telusApi.endSection(requestData.PERSON_NAME_GIVEN__Section);
 
-                telusApi.addSection(_.PERSON_GENDER__Section);
-                telusApi.setValue("PERSON_GENDER_CD", _.PERSON_GENDER_CD);
-                telusApi.setValue("PERSON_GENDER_CD_SYS", _.PERSON_GENDER_CD_SYS);
-                telusApi.endSection(_.PERSON_GENDER__Section);
+                telusApi.addSection(requestData.PERSON_GENDER__Section);
+                telusApi.setValue("PERSON_GENDER_CD", requestData.PERSON_GENDER_CD);
+                telusApi.setValue("PERSON_GENDER_CD_SYS", requestData.PERSON_GENDER_CD_SYS);
+                telusApi.endSection(requestData.PERSON_GENDER__Section);
 
-                telusApi.addSection(_.PERSON_DATE_OF_BIRTH__Section);
-                telusApi.setValue("PERSON_DATE_OF_BIRTH_VALUE", _.PERSON_DATE_OF_BIRTH_VALUE);
-                telusApi.endSection(_.PERSON_DATE_OF_BIRTH__Section);
+                telusApi.addSection(requestData.PERSON_DATE_OF_BIRTH__Section);
+                telusApi.setValue("PERSON_DATE_OF_BIRTH_VALUE", requestData.PERSON_DATE_OF_BIRTH_VALUE);
+                telusApi.endSection(requestData.PERSON_DATE_OF_BIRTH__Section);
 
-                if (_.RELATIONSHIP_TO_POLICY_HOLDER_CD__SecondInsurance == _.RELATIONSHIP_TO_POLICY_HOLDER_CD__FamilyDependent)
+                if (requestData.RELATIONSHIP_TO_POLICY_HOLDER_CD__SecondInsurance == requestData.RELATIONSHIP_TO_POLICY_HOLDER_CD__FamilyDependent)
                 {
-                    telusApi.addSection(_.PERSONAL_RELATIONSHIP__Section);
-                    telusApi.setValue("PERSONAL_RELATIONSHIP_TYPE_CD", _.PERSONAL_RELATIONSHIP_TYPE_CD__SecondInsurance);
-                    telusApi.setValue("PERSONAL_RELATIONSHIP_TYPE_CD_SYS", _.PERSONAL_RELATIONSHIP_TYPE_CD_SYS);
-                    telusApi.endSection(_.PERSONAL_RELATIONSHIP__Section);
+                    telusApi.addSection(requestData.PERSONAL_RELATIONSHIP__Section);
+                    telusApi.setValue("PERSONAL_RELATIONSHIP_TYPE_CD", requestData.PERSONAL_RELATIONSHIP_TYPE_CD__SecondInsurance);
+                    telusApi.setValue("PERSONAL_RELATIONSHIP_TYPE_CD_SYS", requestData.PERSONAL_RELATIONSHIP_TYPE_CD_SYS);
+                    telusApi.endSection(requestData.PERSONAL_RELATIONSHIP__Section);
                 }
 
-                telusApi.addSection(_.POLICY_HOLDER_IDENTIFICATION__Section);
+                telusApi.addSection(requestData.POLICY_HOLDER_IDENTIFICATION__Section);
 
-                telusApi.addSection(_.POLICY_HOLDER_IDENTIFIER__Section);
-                telusApi.setValue("POLICY_HOLDER_IDENTIFIER_ROOT", _.POLICY_HOLDER_IDENTIFIER_ROOT__SecondInsurance);
+                telusApi.addSection(requestData.POLICY_HOLDER_IDENTIFIER__Section);
+                telusApi.setValue("POLICY_HOLDER_IDENTIFIER_ROOT", requestData.POLICY_HOLDER_IDENTIFIER_ROOT__SecondInsurance);
                 telusApi.setValue("POLICY_HOLDER_IDENTIFIER_EXT",
-                   _.POLICY_ID_EXT__SecondInsurance + "." + PolicyHolderCertificateId__SecondInsurance);
-                telusApi.endSection(_.POLICY_HOLDER_IDENTIFIER__Section);
+                   requestData.POLICY_ID_EXT__SecondInsurance + "." + PolicyHolderCertificateId__SecondInsurance);
+                telusApi.endSection(requestData.POLICY_HOLDER_IDENTIFIER__Section);
 
-                telusApi.addSection(_.POLICY_HOLDER_PERSON__Section);
+                telusApi.addSection(requestData.POLICY_HOLDER_PERSON__Section);
                 telusApi.setValue("POLICY_HOLDER_NAME_USE",
-                    _.POLICY_HOLDER_NAME_USE);
+                    requestData.POLICY_HOLDER_NAME_USE);
                 telusApi.setValue("POLICY_HOLDER_NAME_FAMILY",
-                    _.POLICY_HOLDER_NAME_FAMILY__SecondInsurance);
+                    requestData.POLICY_HOLDER_NAME_FAMILY__SecondInsurance);
                 telusApi.setValue("POLICY_HOLDER_NAME_PREFIX",
-                    _.POLICY_HOLDER_NAME_PREFIX__SecondInsurance);
+                    requestData.POLICY_HOLDER_NAME_PREFIX__SecondInsurance);
 
-                telusApi.addSection(_.POLICY_HOLDER_NAME_GIVEN__Section);
+                telusApi.addSection(requestData.POLICY_HOLDER_NAME_GIVEN__Section);
                 telusApi.setValue("POLICY_HOLDER_NAME_GIVEN_VALUE",
-                    _.POLICY_HOLDER_NAME_GIVEN_VALUE__SecondInsurance);
+                    requestData.POLICY_HOLDER_NAME_GIVEN_VALUE__SecondInsurance);
                 // The given name qualifier reuses the primary holder's value, while the given name
                 // itself comes from the second insurance.
                 telusApi.setValue("POLICY_HOLDER_NAME_GIVEN_QUALIFIER",
-                    _.POLICY_HOLDER_NAME_GIVEN_QUALIFIER);
-                telusApi.endSection(_.POLICY_HOLDER_NAME_GIVEN__Section);
+                    requestData.POLICY_HOLDER_NAME_GIVEN_QUALIFIER);
+                telusApi.endSection(requestData.POLICY_HOLDER_NAME_GIVEN__Section);
 
 
-                if (!string.IsNullOrEmpty(_.POLICY_HOLDER_BIRTH_DATE_VALUE__SecondInsurance))
+                if (!string.IsNullOrEmpty(requestData.POLICY_HOLDER_BIRTH_DATE_VALUE__SecondInsurance))
                 {
-                    telusApi.addSection(_.POLICY_HOLDER_BIRTH_DATE__Section);
+                    telusApi.addSection(requestData.POLICY_HOLDER_BIRTH_DATE__Section);
                     telusApi.setValue("POLICY_HOLDER_BIRTH_DATE_VALUE",
-                        _.POLICY_HOLDER_BIRTH_DATE_VALUE__SecondInsurance);
-                    telusApi.endSection(_.POLICY_HOLDER_BIRTH_DATE__Section);
+                        requestData.POLICY_HOLDER_BIRTH_DATE_VALUE__SecondInsurance);
+                    telusApi.endSection(requestData.POLICY_HOLDER_BIRTH_DATE__Section);
                 }
 
-                telusApi.endSection(_.POLICY_HOLDER_PERSON__Section);
-                telusApi.endSection(_.POLICY_HOLDER_IDENTIFICATION__Section);
+                telusApi.endSection(requestData.POLICY_HOLDER_PERSON__Section);
+                telusApi.endSection(requestData.POLICY_HOLDER_IDENTIFICATION__Section);
 
-                telusApi.addSection(_.CARRIER_IDENTIFICATION__Section);
-                telusApi.setValue("CARRIER_ID_ROOT", _.CARRIER_ID_ROOT__SecondInsurance);
-                telusApi.setValue("CARRIER_ID_EXT", _.CARRIER_ID_EXT__SecondInsurance);
-                telusApi.setValue("CARRIER_NAME_VALUE", _.CARRIER_NAME_VALUE__SecondInsurance);
-                telusApi.endSection(_.CARRIER_IDENTIFICATION__Section);
+                telusApi.addSection(requestData.CARRIER_IDENTIFICATION__Section);
+                telusApi.setValue("CARRIER_ID_ROOT", requestData.CARRIER_ID_ROOT__SecondInsurance);
+                telusApi.setValue("CARRIER_ID_EXT", requestData.CARRIER_ID_EXT__SecondInsurance);
+                telusApi.setValue("CARRIER_NAME_VALUE", requestData.CARRIER_NAME_VALUE__SecondInsurance);
+                telusApi.endSection(requestData.CARRIER_IDENTIFICATION__Section);
 
-                if (!string.IsNullOrEmpty(_.INCIDENT_TYPE_CD))
+                if (!string.IsNullOrEmpty(requestData.INCIDENT_TYPE_CD))
                 {
-                    telusApi.addSection(_.INCIDENT_INFORMATION__Section);
+                    telusApi.addSection(requestData.INCIDENT_INFORMATION__Section);
                     telusApi.setValue("INCIDENT_TYPE_CD",
-                        _.INCIDENT_TYPE_CD);
+                        requestData.INCIDENT_TYPE_CD);
                     telusApi.setValue("INCIDENT_TYPE_CD_SYS",
-                        _.INCIDENT_TYPE_CD_SYS);
+                        requestData.INCIDENT_TYPE_CD_SYS);
                     telusApi.setValue("INCIDENT_DATE_OR_TIME_VALUE",
-                        _.INCIDENT_DATE_OR_TIME_VALUE);
-                    telusApi.endSection(_.INCIDENT_INFORMATION__Section);
+                        requestData.INCIDENT_DATE_OR_TIME_VALUE);
+                    telusApi.endSection(requestData.INCIDENT_INFORMATION__Section);
                 }
 
-                telusApi.endSection(_.POLICY__Section);
+                telusApi.endSection(requestData.POLICY__Section);
             }
 
             // The line counter is incremented but never passed on; each item is filled only with
@@ -427,17 +427,17 @@ namespace EClaimsLib
             }
 
             // Only a null code skips the override; an empty string still produces the section.
-            if (_.INVOICE_OVERRIDE_CODE_CD != null)
+            if (requestData.INVOICE_OVERRIDE_CODE_CD != null)
             {
-                telusApi.addSection(_.INVOICE_OVERRIDE__Section);
-                telusApi.setValue("INVOICE_OVERRIDE_CODE_CD", _.INVOICE_OVERRIDE_CODE_CD);
-                telusApi.setValue("INVOICE_OVERRIDE_CODE_CD_SYS", _.INVOICE_OVERRIDE_CODE_CD_SYS);
-                telusApi.endSection(_.INVOICE_OVERRIDE__Section);
+                telusApi.addSection(requestData.INVOICE_OVERRIDE__Section);
+                telusApi.setValue("INVOICE_OVERRIDE_CODE_CD", requestData.INVOICE_OVERRIDE_CODE_CD);
+                telusApi.setValue("INVOICE_OVERRIDE_CODE_CD_SYS", requestData.INVOICE_OVERRIDE_CODE_CD_SYS);
+                telusApi.endSection(requestData.INVOICE_OVERRIDE__Section);
             }
 
 
-            telusApi.endSection(_.INVOICE_ELEMENT_GROUP__Section);
-            telusApi.endSection(_.PAYMENT_REQUEST_FOR__Section);
+            telusApi.endSection(requestData.INVOICE_ELEMENT_GROUP__Section);
+            telusApi.endSection(requestData.PAYMENT_REQUEST_FOR__Section);
         }
     }
 }
