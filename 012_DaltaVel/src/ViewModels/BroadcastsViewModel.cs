@@ -245,8 +245,8 @@ namespace DaltaVel.ViewModels
 			if (!isCompleted)
 			{
 				// A non-null result means the lock was not taken, so no window opens.
-				var obj = Lock(locker, CommonData.CreateDocumentId("Broadcast", selectedBroadcast.ID.ToString()), true);
-				if (obj != null) return;
+				var lockError = Lock(locker, CommonData.CreateDocumentId("Broadcast", selectedBroadcast.ID.ToString()), true);
+				if (lockError != null) return;
 			}
 			SeparateWindow win = null;
 			switch (selectedBroadcast.EnumDeliveryType)
