@@ -69,10 +69,10 @@ namespace ZentaNex
 
     private void Application_Startup(object sender, StartupEventArgs e)
     {
-      List<string> list1 = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
-      list1.RemoveAt(0);
-      bool flag = (ConfigurationManager.AppSettings["HideSplashScreen"] ?? string.Empty).ToLower() != "true";
-      if (list1.Count > 1 & flag)
+      List<string> arguments = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
+      arguments.RemoveAt(0);
+      bool showSplashScreen = (ConfigurationManager.AppSettings["HideSplashScreen"] ?? string.Empty).ToLower() != "true";
+      if (arguments.Count > 1 & showSplashScreen)
       {
         this._startDialog = new StartDialog();
         ((Window) this._startDialog).Show();
@@ -88,11 +88,11 @@ namespace ZentaNex
       if (configSection == null)
         throw new Exception("The <ModuleSettings> section must be assigned in the config file");
       this._moduleConfigs = configSection.Modules.OfType<Module>().ToList<Module>();
-      List<string> list = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
-      list.RemoveAt(0);
-      if (list.Count == 3)
+      List<string> arguments = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
+      arguments.RemoveAt(0);
+      if (arguments.Count == 3)
       {
-        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault<DbDescription>((Func<DbDescription, bool>) (item => item.ServerName.ToLower() == list[2].ToLower()));
+        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault<DbDescription>((Func<DbDescription, bool>) (item => item.ServerName.ToLower() == arguments[2].ToLower()));
         if (CommonData.SelectedDbDescription == null)
         {
           this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
@@ -104,9 +104,9 @@ namespace ZentaNex
           return;
         }
       }
-      if (list.Count >= 4)
+      if (arguments.Count >= 4)
       {
-        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault<DbDescription>((Func<DbDescription, bool>) (item => item.ServerName.ToLower() == list[2].ToLower() && item.DatabaseName.ToLower() == list[3].ToLower()));
+        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault<DbDescription>((Func<DbDescription, bool>) (item => item.ServerName.ToLower() == arguments[2].ToLower() && item.DatabaseName.ToLower() == arguments[3].ToLower()));
         if (CommonData.SelectedDbDescription == null)
         {
           this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
@@ -118,9 +118,9 @@ namespace ZentaNex
           return;
         }
       }
-      if (list.Count >= 2)
+      if (arguments.Count >= 2)
       {
-        Exception exception = Client.Base.Resources.CommonData.SetUser(list[0], list[1], (IEnumerable<Module>) this._moduleConfigs, out bool badUserPassword);
+        Exception exception = Client.Base.Resources.CommonData.SetUser(arguments[0], arguments[1], (IEnumerable<Module>) this._moduleConfigs, out bool badUserPassword);
         if (exception != null)
         {
           this.Dispatcher.BeginInvoke((Delegate) new Action(() => CommonData.ErrorMessage(exception, 5)), Array.Empty<object>());
@@ -149,7 +149,7 @@ namespace ZentaNex
     private void StartApplication()
     {
       this.LoadModules();
-      List<Module> list = CommonData.AvailableModules.ToList<Module>();
+      List<Module> availableModules = CommonData.AvailableModules.ToList<Module>();
       this._startDialog?.Stop(Application.Current);
       this._startDialog = (StartDialog) null;
       if (!this._modules.Any<AbstractModule>())
@@ -158,10 +158,10 @@ namespace ZentaNex
       }
       else
       {
-        List<string> list1 = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
-        if (list1.Count <= 5)
+        List<string> arguments = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
+        if (arguments.Count <= 5)
         {
-          Module startModuleInfo = list.FirstOrDefault<Module>((Func<Module, bool>) (module => module.Name == CommonData.User.EdtDefaultModule)) ?? list.FirstOrDefault<Module>((Func<Module, bool>) (module => module.Name == "HCAI")) ?? list.FirstOrDefault<Module>();
+          Module startModuleInfo = availableModules.FirstOrDefault<Module>((Func<Module, bool>) (module => module.Name == CommonData.User.EdtDefaultModule)) ?? availableModules.FirstOrDefault<Module>((Func<Module, bool>) (module => module.Name == "HCAI")) ?? availableModules.FirstOrDefault<Module>();
           AbstractModule startModule = this._modules.FirstOrDefault<AbstractModule>((Func<AbstractModule, bool>) (module => module.Name == startModuleInfo?.Name)) ?? this._modules.FirstOrDefault<AbstractModule>();
           if (this.MultiWindowMode)
           {
@@ -178,8 +178,8 @@ namespace ZentaNex
         }
         else
         {
-          list1.RemoveRange(0, 5);
-          string methodName = list1[0];
+          arguments.RemoveRange(0, 5);
+          string methodName = arguments[0];
           MethodInfo methodInfo = this._modules.FirstOrDefault<AbstractModule>((Func<AbstractModule, bool>) (m =>
           {
             MemberInfo[] memberInfoArray = m.StartMethodsType.FindMembers(MemberTypes.Method, BindingFlags.Static | BindingFlags.Public, new MemberFilter(App.DelegateToSearchCriteria), (object) methodName);
@@ -193,12 +193,12 @@ namespace ZentaNex
           }
           else
           {
-            list1.RemoveAt(0);
-            List<object> objectList = new List<object>((IEnumerable<object>) list1);
-            objectList.Insert(0, (object) typeof (MainWindow));
+            arguments.RemoveAt(0);
+            List<object> methodArguments = new List<object>((IEnumerable<object>) arguments);
+            methodArguments.Insert(0, (object) typeof (MainWindow));
             try
             {
-              methodInfo.Invoke((object) null, objectList.ToArray());
+              methodInfo.Invoke((object) null, methodArguments.ToArray());
             }
             catch (TargetInvocationException ex)
             {
