@@ -35,7 +35,7 @@ namespace ZentaNex
 
     public bool MultiWindowMode { get; } = (ConfigurationManager.AppSettings[nameof (MultiWindowMode)] ?? string.Empty).ToLower() != "false";
 
-    private readonly IEnumerable<AbstractModule> _modules = (IEnumerable<AbstractModule>) new List<AbstractModule>();
+    private readonly IEnumerable<AbstractModule> _modules = new List<AbstractModule>();
 
     public App()
     {
@@ -56,29 +56,29 @@ namespace ZentaNex
     public void StartModule(AbstractModule module)
     {
       Application.Current.ShutdownMode = ShutdownMode.OnLastWindowClose;
-      ModuleWindow moduleWindow = Application.Current.Windows.OfType<ModuleWindow>().FirstOrDefault<ModuleWindow>((Func<ModuleWindow, bool>) (item => (object) item.ViewModel?.Module == (object) module));
+      ModuleWindow moduleWindow = Application.Current.Windows.OfType<ModuleWindow>().FirstOrDefault(item => (object) item.ViewModel?.Module == (object) module);
       if (moduleWindow == null)
       {
         moduleWindow = new ModuleWindow();
         moduleWindow.ViewModel = new ModuleViewModel(moduleWindow, module);
-        ((Window) moduleWindow).Show();
+        moduleWindow.Show();
       }
       else
-        ((Window) moduleWindow).Activate();
+        moduleWindow.Activate();
     }
 
     private void Application_Startup(object sender, StartupEventArgs e)
     {
-      List<string> arguments = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
+      List<string> arguments = Environment.GetCommandLineArgs().ToList();
       arguments.RemoveAt(0);
       bool showSplashScreen = (ConfigurationManager.AppSettings["HideSplashScreen"] ?? string.Empty).ToLower() != "true";
       if (arguments.Count > 1 & showSplashScreen)
       {
         this._startDialog = new StartDialog();
-        ((Window) this._startDialog).Show();
+        this._startDialog.Show();
       }
-      Task task = new Task(new Action(this.LoginAndStart));
-      task.ContinueWith((Action<Task>) (t => this.Dispatcher.BeginInvoke((Delegate) new Action(() => { throw t.Exception; }), Array.Empty<object>())), TaskContinuationOptions.OnlyOnFaulted);
+      Task task = new Task(this.LoginAndStart);
+      task.ContinueWith((Action<Task>) (t => this.Dispatcher.BeginInvoke(new Action(() => { throw t.Exception; }))), TaskContinuationOptions.OnlyOnFaulted);
       task.Start();
     }
 
@@ -87,82 +87,82 @@ namespace ZentaNex
       ModuleSection configSection = ConfigurationManager.GetSection("ModuleSettings") as ModuleSection;
       if (configSection == null)
         throw new Exception("The <ModuleSettings> section must be assigned in the config file");
-      this._moduleConfigs = configSection.Modules.OfType<Module>().ToList<Module>();
-      List<string> arguments = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
+      this._moduleConfigs = configSection.Modules.OfType<Module>().ToList();
+      List<string> arguments = Environment.GetCommandLineArgs().ToList();
       arguments.RemoveAt(0);
       if (arguments.Count == 3)
       {
-        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault<DbDescription>((Func<DbDescription, bool>) (item => item.ServerName.ToLower() == arguments[2].ToLower()));
+        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault(item => item.ServerName.ToLower() == arguments[2].ToLower());
         if (CommonData.SelectedDbDescription == null)
         {
-          this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+          this.Dispatcher.BeginInvoke(new Action(() =>
           {
             CommonData.ErrorMessage("The ServerName specified as args[2] is not valid", "Command parameters Error");
             Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
             Application.Current.Shutdown();
-          }), Array.Empty<object>());
+          }));
           return;
         }
       }
       if (arguments.Count >= 4)
       {
-        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault<DbDescription>((Func<DbDescription, bool>) (item => item.ServerName.ToLower() == arguments[2].ToLower() && item.DatabaseName.ToLower() == arguments[3].ToLower()));
+        CommonData.SelectedDbDescription = CommonData.DbDescriptions.FirstOrDefault(item => item.ServerName.ToLower() == arguments[2].ToLower() && item.DatabaseName.ToLower() == arguments[3].ToLower());
         if (CommonData.SelectedDbDescription == null)
         {
-          this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+          this.Dispatcher.BeginInvoke(new Action(() =>
           {
             CommonData.ErrorMessage("The ServerName or DatabaseName specified as args[2] or args[3] is not valid", "Command parameters Error");
             Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
             Application.Current.Shutdown();
-          }), Array.Empty<object>());
+          }));
           return;
         }
       }
       if (arguments.Count >= 2)
       {
-        Exception exception = Client.Base.Resources.CommonData.SetUser(arguments[0], arguments[1], (IEnumerable<Module>) this._moduleConfigs, out bool badUserPassword);
+        Exception exception = Client.Base.Resources.CommonData.SetUser(arguments[0], arguments[1], this._moduleConfigs, out bool badUserPassword);
         if (exception != null)
         {
-          this.Dispatcher.BeginInvoke((Delegate) new Action(() => CommonData.ErrorMessage(exception, 5)), Array.Empty<object>());
+          this.Dispatcher.BeginInvoke(new Action(() => CommonData.ErrorMessage(exception, 5)));
         }
         else if (CommonData.User == null)
         {
-          this.Dispatcher.BeginInvoke((Delegate) new Action(() => CommonData.ErrorMessage(badUserPassword ? "Invalid user name or password!" : "You don't have permission to access " + CommonData.AppId + ".", "Access denied")), Array.Empty<object>());
+          this.Dispatcher.BeginInvoke(new Action(() => CommonData.ErrorMessage(badUserPassword ? "Invalid user name or password!" : "You don't have permission to access " + CommonData.AppId + ".", "Access denied")));
         }
       }
       if (CommonData.User != null)
-        this.Dispatcher.BeginInvoke((Delegate) new Action(this.StartApplication), Array.Empty<object>());
+        this.Dispatcher.BeginInvoke(new Action(this.StartApplication));
       else
-        this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+        this.Dispatcher.BeginInvoke(new Action(() =>
         {
           this._startDialog?.Stop(Application.Current);
-          this._startDialog = (StartDialog) null;
+          this._startDialog = null;
           Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
-          new LoginDialog(CommonData.AppId, (IEnumerable<Module>) this._moduleConfigs).ShowDialog();
+          new LoginDialog(CommonData.AppId, this._moduleConfigs).ShowDialog();
           if (CommonData.User == null)
             Application.Current.Shutdown();
           else
             this.StartApplication();
-        }), Array.Empty<object>());
+        }));
     }
 
     private void StartApplication()
     {
       this.LoadModules();
-      List<Module> availableModules = CommonData.AvailableModules.ToList<Module>();
+      List<Module> availableModules = CommonData.AvailableModules.ToList();
       this._startDialog?.Stop(Application.Current);
-      this._startDialog = (StartDialog) null;
-      if (!this._modules.Any<AbstractModule>())
+      this._startDialog = null;
+      if (!this._modules.Any())
       {
         this.Shutdown();
       }
       else
       {
-        List<string> arguments = ((IEnumerable<string>) Environment.GetCommandLineArgs()).ToList<string>();
+        List<string> arguments = Environment.GetCommandLineArgs().ToList();
         if (arguments.Count <= 5)
         {
-          Module startModuleInfo = availableModules.FirstOrDefault<Module>((Func<Module, bool>) (module => module.Name == CommonData.User.EdtDefaultModule)) ?? availableModules.FirstOrDefault<Module>((Func<Module, bool>) (module => module.Name == "HCAI")) ?? availableModules.FirstOrDefault<Module>();
-          AbstractModule startModule = this._modules.FirstOrDefault<AbstractModule>((Func<AbstractModule, bool>) (module => module.Name == startModuleInfo?.Name)) ?? this._modules.FirstOrDefault<AbstractModule>();
+          Module startModuleInfo = availableModules.FirstOrDefault(module => module.Name == CommonData.User.EdtDefaultModule) ?? availableModules.FirstOrDefault(module => module.Name == "HCAI") ?? availableModules.FirstOrDefault();
+          AbstractModule startModule = this._modules.FirstOrDefault(module => module.Name == startModuleInfo?.Name) ?? this._modules.FirstOrDefault();
           if (this.MultiWindowMode)
           {
             this.StartModule(CommonData.IsUserManagementRequired(startModule?.Name) ? this.SettingsModule : startModule);
@@ -172,7 +172,7 @@ namespace ZentaNex
             Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
             MainWindow mainWindow = new MainWindow();
             mainWindow.ViewModel = new MainViewModel(mainWindow) { SelectedModule = startModule };
-            Application.Current.MainWindow = (Window) mainWindow;
+            Application.Current.MainWindow = mainWindow;
             Application.Current.MainWindow.Show();
           }
         }
@@ -180,12 +180,12 @@ namespace ZentaNex
         {
           arguments.RemoveRange(0, 5);
           string methodName = arguments[0];
-          MethodInfo methodInfo = this._modules.FirstOrDefault<AbstractModule>((Func<AbstractModule, bool>) (m =>
+          MethodInfo methodInfo = this._modules.FirstOrDefault(m =>
           {
-            MemberInfo[] memberInfoArray = m.StartMethodsType.FindMembers(MemberTypes.Method, BindingFlags.Static | BindingFlags.Public, new MemberFilter(App.DelegateToSearchCriteria), (object) methodName);
+            MemberInfo[] memberInfoArray = m.StartMethodsType.FindMembers(MemberTypes.Method, BindingFlags.Static | BindingFlags.Public, new MemberFilter(App.DelegateToSearchCriteria), methodName);
             return memberInfoArray != null && memberInfoArray.Length != 0;
-          }))?.StartMethodsType.GetMethod(methodName, BindingFlags.Static | BindingFlags.Public);
-          if (methodInfo == (MethodInfo) null)
+          })?.StartMethodsType.GetMethod(methodName, BindingFlags.Static | BindingFlags.Public);
+          if (methodInfo == null)
           {
             CommonData.ErrorMessage("The method \"" + methodName + "\" specified as args[5] is not implemented", "Command parameters Error");
             Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
@@ -194,15 +194,15 @@ namespace ZentaNex
           else
           {
             arguments.RemoveAt(0);
-            List<object> methodArguments = new List<object>((IEnumerable<object>) arguments);
-            methodArguments.Insert(0, (object) typeof (MainWindow));
+            List<object> methodArguments = new List<object>(arguments);
+            methodArguments.Insert(0, typeof (MainWindow));
             try
             {
-              methodInfo.Invoke((object) null, methodArguments.ToArray());
+              methodInfo.Invoke(null, methodArguments.ToArray());
             }
             catch (TargetInvocationException ex)
             {
-              CommonData.ErrorMessage(new Exception("The special start method \"" + methodName + "\" throw exception:", (Exception) ex), "The start application error", 8);
+              CommonData.ErrorMessage(new Exception("The special start method \"" + methodName + "\" throw exception:", ex), "The start application error", 8);
               Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
               Application.Current.Shutdown();
             }
@@ -221,7 +221,7 @@ namespace ZentaNex
     {
       this.SettingsModule = new GlobalSettings.Module("Settings");
       this.SettingsModule.SetDescription("Module settings");
-      ((List<AbstractModule>) (object) AbstractModule.Instances).Remove((AbstractModule) this.SettingsModule);
+      ((List<AbstractModule>) (object) AbstractModule.Instances).Remove(this.SettingsModule);
       List<AbstractModule> modules = (List<AbstractModule>) this._modules;
       foreach (Module availableModule in CommonData.AvailableModules)
       {
