@@ -13,7 +13,7 @@ namespace ZentaNex
 {
   public class MainWindow : Window, IMainViewModelContainer, IValidationGroupContainer, IComponentConnector
   {
-    public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel", typeof (AbstractMainViewModel), typeof (MainWindow), (PropertyMetadata) null);
+    public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel", typeof (AbstractMainViewModel), typeof (MainWindow), null);
     private bool _contentLoaded;
 
     public string ValidationGroup => "MainWindowValidationGroup";
@@ -22,12 +22,12 @@ namespace ZentaNex
 
     public static void WaitBegin() => Application.Current.Dispatcher.Invoke((Action) (() => Mouse.OverrideCursor = Cursors.Wait));
 
-    public static void WaitEnd() => Application.Current.Dispatcher.Invoke((Action) (() => Mouse.OverrideCursor = (Cursor) null));
+    public static void WaitEnd() => Application.Current.Dispatcher.Invoke((Action) (() => Mouse.OverrideCursor = null));
 
     public AbstractMainViewModel ViewModel
     {
       get => (AbstractMainViewModel) this.GetValue(MainWindow.ViewModelProperty);
-      set => this.SetValue(MainWindow.ViewModelProperty, (object) value);
+      set => this.SetValue(MainWindow.ViewModelProperty, value);
     }
 
     [DebuggerNonUserCode]
