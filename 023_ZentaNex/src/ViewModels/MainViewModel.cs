@@ -112,17 +112,17 @@ namespace ZentaNex.ViewModels
         public static readonly DependencyProperty CurrentViewModelProperty =
             DependencyProperty.Register("CurrentViewModel", typeof(AbstractViewModel), typeof(MainViewModel), new PropertyMetadata((d, e) =>
             {
-                if (!(d is MainViewModel command)) return;
+                if (!(d is MainViewModel viewModel)) return;
 
                 AbstractViewModel newValue = e.NewValue as AbstractViewModel;
 
                 if (newValue is TableOfContentsViewModel tocVm)
-                    BindingOperations.SetBinding(command, MainViewModel.StateProperty, new Binding("State") { Source = tocVm, Converter = new TableOfContentsViewModelStateToMainViewModelStateConverter() });
+                    BindingOperations.SetBinding(viewModel, MainViewModel.StateProperty, new Binding("State") { Source = tocVm, Converter = new TableOfContentsViewModelStateToMainViewModelStateConverter() });
                 // The binding target here is the inner CurrentViewModel's State, so the state
                 // follows whichever view these wrappers show; other view model types leave the
                 // previous State binding in place.
                 if (newValue is HyperlinkMenuViewModel || newValue is GlobalSettingsWrapperViewModel)
-                    BindingOperations.SetBinding(command, MainViewModel.StateProperty, new Binding("CurrentViewModel.State") { Source = newValue, Converter = new TableOfContentsViewModelStateToMainViewModelStateConverter() });
+                    BindingOperations.SetBinding(viewModel, MainViewModel.StateProperty, new Binding("CurrentViewModel.State") { Source = newValue, Converter = new TableOfContentsViewModelStateToMainViewModelStateConverter() });
             }));
         #endregion
 
