@@ -18,7 +18,7 @@ namespace eClaim.ViewModels.EClaimSettings
         public static readonly DependencyProperty ProviderTypesProperty = DependencyProperty.Register("ProviderTypes", typeof(ObservableCollection<StaffType>), typeof(EclaimsProviderTypesViewModel), null);
         public static readonly DependencyProperty SelectedProviderTypeProperty = DependencyProperty.Register("SelectedProviderType", typeof(StaffType), typeof(EclaimsProviderTypesViewModel), null);
         public static readonly DependencyProperty SystemCodeListProperty = DependencyProperty.Register("SystemCodeList", typeof(IEnumerable<EClaimsSystemCode>), typeof(EclaimsProviderTypesViewModel), null);
-        public static readonly DependencyProperty LicLicensingBodyListListProperty = DependencyProperty.Register("LicensingBodyList", typeof(IEnumerable<EClaimsLicensingBody>), typeof(EclaimsProviderTypesViewModel), null);
+        public static readonly DependencyProperty LicensingBodyListProperty = DependencyProperty.Register("LicensingBodyList", typeof(IEnumerable<EClaimsLicensingBody>), typeof(EclaimsProviderTypesViewModel), null);
         public static readonly DependencyProperty UoProviderTypeListProperty = DependencyProperty.Register("UoProviderTypeList", typeof(IEnumerable<StaffType>), typeof(EclaimsProviderTypesViewModel), null);
         public static readonly DependencyProperty SelectedUoProviderTypeProperty = DependencyProperty.Register("SelectedUoProviderType", typeof(StaffType), typeof(EclaimsProviderTypesViewModel), null);
 
@@ -59,8 +59,8 @@ namespace eClaim.ViewModels.EClaimSettings
 
         public IEnumerable<EClaimsLicensingBody> LicensingBodyList
         {
-            get { return (IEnumerable<EClaimsLicensingBody>)GetValue(LicLicensingBodyListListProperty); }
-            set { SetValue(LicLicensingBodyListListProperty, value); }
+            get { return (IEnumerable<EClaimsLicensingBody>)GetValue(LicensingBodyListProperty); }
+            set { SetValue(LicensingBodyListProperty, value); }
         }
 
         public IEnumerable<StaffType> UoProviderTypeList
