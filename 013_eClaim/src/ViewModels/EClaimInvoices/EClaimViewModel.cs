@@ -777,7 +777,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                     // A charge that already exists in the database is updated in place with the
                     // provider, date, rate, tax and service code from the edited copy. Charges not
                     // yet in the database are inserted and saved immediately.
-                    if (((UniversalCPR)this.DbContext).ClientCaseCharges.FirstOrDefault(p => p.ChargeID == item.ChargeID) is ClientCaseCharge browseExistingItem)
+                    if (this.DbContext.ClientCaseCharges.FirstOrDefault(p => p.ChargeID == item.ChargeID) is ClientCaseCharge browseExistingItem)
                     {
                         browseExistingItem.ItemProviderID = provider.resource_id;
                         browseExistingItem.ItemProviderEHCCode = provider.StaffType.EHCCode;
@@ -828,7 +828,7 @@ namespace eClaim.ViewModels.EClaimInvoices
 
             // The list is reloaded from the database with this invoice's charges. Item lines and
             // totals are then built only from what is actually persisted.
-            this.ClientCaseCharges = new ObservableCollection<ClientCaseCharge>(((UniversalCPR)this.DbContext).ClientCaseCharges.Where(p => p.InvoiceID == invoice.InvoiceID));
+            this.ClientCaseCharges = new ObservableCollection<ClientCaseCharge>(this.DbContext.ClientCaseCharges.Where(p => p.InvoiceID == invoice.InvoiceID));
 
             itemOrder = 0;
             double taxesAmount = 0;
@@ -842,7 +842,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                     // Each RecordID is the current database maximum plus the item order, or the item
                     // order when the table is empty. The new details are only added to the invoice and are not saved
                     // inside this loop. That means Max reads the same value on every pass.
-                    var itemId = !((UniversalCPR)this.DbContext).InvoiceItemDetails.Any() ? itemOrder : ((UniversalCPR)this.DbContext).InvoiceItemDetails.Max(c => c.RecordID) + itemOrder;
+                    var itemId = !this.DbContext.InvoiceItemDetails.Any() ? itemOrder : this.DbContext.InvoiceItemDetails.Max(c => c.RecordID) + itemOrder;
                     var newItem = this.GetInvoiceItem(item, itemOrder, itemId);
                     invoice.InvoiceItemDetails.Add(newItem);
 
