@@ -416,10 +416,10 @@ namespace eClaim.ViewModels.EClaimInvoices
                 // void of the same claim sends the same id.
                 if (string.IsNullOrEmpty(Invoice.EHCInvoice.EClaimsEHCInvoice.NullifyMessageId))
                 {
-                    var userWSIB = DbContext.EClaimsEHCInvoices.Find(Invoice.InvoiceID);
-                    if (userWSIB != null)
+                    var ehcInvoice = DbContext.EClaimsEHCInvoices.Find(Invoice.InvoiceID);
+                    if (ehcInvoice != null)
                     {
-                        userWSIB.NullifyMessageId = Guid.NewGuid().ToString().ToUpper();
+                        ehcInvoice.NullifyMessageId = Guid.NewGuid().ToString().ToUpper();
                         DbContext.SaveChanges();
                     }
                 }
