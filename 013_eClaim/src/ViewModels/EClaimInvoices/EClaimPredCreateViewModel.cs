@@ -275,7 +275,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             var providers = context.eClaimsProviderRegistrations.Where(provider => provider.IsAvailable).ToList();
 
             if (context.Disposing) return;
-            var cpr = context.Business_Center.FirstOrDefault(company => !string.IsNullOrEmpty(company.eClaimsOIN));
+            var businessCenter = context.Business_Center.FirstOrDefault(company => !string.IsNullOrEmpty(company.eClaimsOIN));
             if (context.Disposing) return;
             // Activities and products are listed only if they are active and have a fee above
             // zero. Activities come first, then products, each sorted by ItemId.
@@ -303,7 +303,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             // collections the view binds to. BeginInvoke queues the call and does not wait, so
             // this worker method ends before GetPatient runs.
             Dispatcher.BeginInvoke(new Action<IEnumerable<ClientCaseEHCCoverage>, Referral, Client_Case, IEnumerable<Third_Party>, IEnumerable<eClaimsProviderRegistration>, Business_Center, IEnumerable<IActivityOrProduct>, IEnumerable<ServiceCode>>(GetCompleteData), policies,
-                refProvider, clientCase, insurancies, providers, cpr, items, serviceCodes);
+                refProvider, clientCase, insurancies, providers, businessCenter, items, serviceCodes);
         }
         /// <summary>
         /// Order matters here. RegisteredInsuranceList, AllInsuranceList, PayeeList and a fresh
