@@ -432,9 +432,9 @@ namespace eClaim.ViewModels.EClaimInvoices
             // Base units in hours are shown in minutes, rounded half to even. For example 1.25 h
             // gives 75 min, 0.5125 h gives 30.75 and then 31 min, and 0.375 h gives 22.5 and then
             // 22 min. Units that are not "hr" get no suffix.
-            var diff = Math.Round((predItem.ItemBaseUnit ?? 0) * 60, MidpointRounding.ToEven);
+            var minutes = Math.Round((predItem.ItemBaseUnit ?? 0) * 60, MidpointRounding.ToEven);
             string unit = predItem.ItemMeasure == "hr"
-                ? $"{(int) diff} min"
+                ? $"{(int) minutes} min"
                 : string.Empty;
 
             return !string.IsNullOrEmpty(unit) ? itemServiceCode + " - " + unit : itemServiceCode;
@@ -453,9 +453,9 @@ namespace eClaim.ViewModels.EClaimInvoices
                 itemServiceCode = invoiceItem.ItemServiceCode;
             }
 
-            var diff = Math.Round((invoiceItem.ItemBaseUnit ?? 0) * 60, MidpointRounding.ToEven);
+            var minutes = Math.Round((invoiceItem.ItemBaseUnit ?? 0) * 60, MidpointRounding.ToEven);
             string unit = invoiceItem.ItemMeasure == "hr"
-                ? $"{(int) diff} min"
+                ? $"{(int) minutes} min"
                 : string.Empty;
 
             return !string.IsNullOrEmpty(unit) ? itemServiceCode + " - " + unit : itemServiceCode;
@@ -483,9 +483,9 @@ namespace eClaim.ViewModels.EClaimInvoices
                 // description.
                 var item = _invoice.InvoiceItemDetails.FirstOrDefault(i => $"{i.ItemOrder}" == responseItem.ItemOrder);
                 if (item == null) return string.Empty;
-                var diff = Math.Round((item.ItemBaseUnit ?? 0) * 60, MidpointRounding.ToEven);
+                var minutes = Math.Round((item.ItemBaseUnit ?? 0) * 60, MidpointRounding.ToEven);
                 var unit = item.ItemMeasure == "hr" 
-                    ? $"{(int)diff} min" 
+                    ? $"{(int)minutes} min" 
                     : string.Empty;
                 
                 return !string.IsNullOrEmpty(unit) ? itemServiceCode + " - " + unit : itemServiceCode;
