@@ -124,12 +124,12 @@ namespace eClaim
                 isInheritedeClaimDataIntoAdr = (CommonData.User.UserName == "sa" || CommonData.User.UserName == "admin") && (!isBusinessCenterWithValidEclaimsOrgname && !isEclaimsProviderRegistrationsExist || !isEclaimsServicecodeExist);
             }
 
-            var CurrentSystemCommand = ServiceCommandModel.SystemCommands.FirstOrDefault(item => (EClaimCommandsModel.SystemOparations)item.Label == EClaimCommandsModel.SystemOparations.Settings);
+            var settingsCommand = ServiceCommandModel.SystemCommands.FirstOrDefault(item => (EClaimCommandsModel.SystemOparations)item.Label == EClaimCommandsModel.SystemOparations.Settings);
             // Returning here leaves CurrentCommand unset, so the Adjudicated list is not opened
             // when settings are forced.
-            if (isInheritedeClaimDataIntoAdr == true && CurrentSystemCommand != null)
+            if (isInheritedeClaimDataIntoAdr == true && settingsCommand != null)
             {
-                ServiceCommandModel.CurrentSystemCommand = CurrentSystemCommand;
+                ServiceCommandModel.CurrentSystemCommand = settingsCommand;
                 return;
             }
 
