@@ -78,8 +78,8 @@ namespace eClaim.ViewModels.EClaimInvoices
                 CommonData.ErrorMessage(lockError);
                 return;
             }
-            var w = new EditMemoDialog(item) { Owner = ownerWindow };
-            w.ShowDialog();
+            var dialog = new EditMemoDialog(item) { Owner = ownerWindow };
+            dialog.ShowDialog();
             // Runs only after the modal dialog closes, so the lock is held for the whole edit.
             locker.Unlock();
         }
