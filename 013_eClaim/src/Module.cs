@@ -107,7 +107,7 @@ namespace eClaim
         {
             base.Initialize(tableOfContentViewModelManager);
 
-            bool isInheritedeClaimDataIntoAdr = false;
+            bool showSettingsFirst = false;
 
             using (UniversalCPRContext dbContext = new UniversalCPRContext())
             {
@@ -121,13 +121,13 @@ namespace eClaim
                 // eClaims service codes are missing, or when there is neither a business center
                 // organization name nor a provider registration. && binds tighter than ||, so
                 // missing service codes alone are enough.
-                isInheritedeClaimDataIntoAdr = (CommonData.User.UserName == "sa" || CommonData.User.UserName == "admin") && (!isBusinessCenterWithValidEclaimsOrgname && !isEclaimsProviderRegistrationsExist || !isEclaimsServicecodeExist);
+                showSettingsFirst = (CommonData.User.UserName == "sa" || CommonData.User.UserName == "admin") && (!isBusinessCenterWithValidEclaimsOrgname && !isEclaimsProviderRegistrationsExist || !isEclaimsServicecodeExist);
             }
 
             var settingsCommand = ServiceCommandModel.SystemCommands.FirstOrDefault(item => (EClaimCommandsModel.SystemOparations)item.Label == EClaimCommandsModel.SystemOparations.Settings);
             // Returning here leaves CurrentCommand unset, so the Adjudicated list is not opened
             // when settings are forced.
-            if (isInheritedeClaimDataIntoAdr == true && settingsCommand != null)
+            if (showSettingsFirst == true && settingsCommand != null)
             {
                 ServiceCommandModel.CurrentSystemCommand = settingsCommand;
                 return;
