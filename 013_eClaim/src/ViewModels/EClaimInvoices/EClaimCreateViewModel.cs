@@ -248,13 +248,13 @@ namespace eClaim.ViewModels.EClaimInvoices
 
                 // No referral is loaded, so GetPatient always receives null here; referral names
                 // come from the first policy instead.
-                Referral referal = null;
+                Referral referral = null;
 
                 // Everything that sets bound collections and properties is marshalled to the
                 // dispatcher thread, because WPF bindings must be changed on the UI thread.
                 // GetPatient runs last here, so the insurance lists, ClientCase and
                 // SelectedFirstInsurancePolicyInfo it reads are already set.
-                Dispatcher.BeginInvoke(new Action<IEnumerable<ClientCaseEHCCoverage>, Referral, Client_Case, IEnumerable<Third_Party>, IEnumerable<eClaimsProviderRegistration>, Business_Center, IEnumerable<IActivityOrProduct>, IEnumerable<ServiceCode>>((insPoliciesArg, refProviderArg, clCaseArg, insuranceCompaniesAgr, providersArg, businessCenterArg, itemsArg, serviceCodesArg) =>
+                Dispatcher.BeginInvoke(new Action<IEnumerable<ClientCaseEHCCoverage>, Referral, Client_Case, IEnumerable<Third_Party>, IEnumerable<eClaimsProviderRegistration>, Business_Center, IEnumerable<IActivityOrProduct>, IEnumerable<ServiceCode>>((insPoliciesArg, referralArg, clCaseArg, insuranceCompaniesAgr, providersArg, businessCenterArg, itemsArg, serviceCodesArg) =>
                 {
                     ServiceCodes = new ObservableCollection<ServiceCode>(serviceCodesArg);
                     // Registered insurers must be eClaims-available, of an accepted type and have
@@ -281,8 +281,8 @@ namespace eClaim.ViewModels.EClaimInvoices
                     HeaderTitle = "New Claim for " + ClientCase?.Client.ClientName;
                     RefreshUnbilledChargesInformation();
                     RefreshBilledChargesInformation();
-                    GetPatient(insPoliciesArg, refProviderArg);
-                }), insPolicies, referal, clCase, insuranceCompanies, providers, businessCenter, items, serviceCodes);
+                    GetPatient(insPoliciesArg, referralArg);
+                }), insPolicies, referral, clCase, insuranceCompanies, providers, businessCenter, items, serviceCodes);
             });
 
             task.Start();

@@ -262,7 +262,7 @@ namespace eClaim.ViewModels.EClaimInvoices
                 }
             }
             if (context.Disposing) return;
-            var insurancies = context.Third_Party.ToList();
+            var insuranceCompanies = context.Third_Party.ToList();
 
             if (context.Disposing) return;
             var clientCase = context.Client_Case.Find(CaseId);
@@ -287,7 +287,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             items.AddRange(activities.OrderBy(activity => activity.ItemId));
             items.AddRange(products.OrderBy(product => product.ItemId));
 
-            Referral refProvider = null;
+            Referral referral = null;
 
             if (context.Disposing) return;
             // The next number is the highest ReportID across all PaperWorks rows plus one. If the
@@ -303,14 +303,14 @@ namespace eClaim.ViewModels.EClaimInvoices
             // collections the view binds to. BeginInvoke queues the call and does not wait, so
             // this worker method ends before GetPatient runs.
             Dispatcher.BeginInvoke(new Action<IEnumerable<ClientCaseEHCCoverage>, Referral, Client_Case, IEnumerable<Third_Party>, IEnumerable<eClaimsProviderRegistration>, Business_Center, IEnumerable<IActivityOrProduct>, IEnumerable<ServiceCode>>(GetCompleteData), policies,
-                refProvider, clientCase, insurancies, providers, businessCenter, items, serviceCodes);
+                referral, clientCase, insuranceCompanies, providers, businessCenter, items, serviceCodes);
         }
         /// <summary>
         /// Order matters here. RegisteredInsuranceList, AllInsuranceList, PayeeList and a fresh
         /// SelectedFirstInsurancePolicyInfo must exist before GetPatient runs, because GetPatient
         /// reads the lists, adds to PayeeList and fills the policy info in place.
         /// </summary>
-        private void GetCompleteData(IEnumerable<ClientCaseEHCCoverage> insPoliciesArg, Referral refProviderArg, Client_Case clCaseArg, IEnumerable<Third_Party> insuranceCompaniesAgr, IEnumerable<eClaimsProviderRegistration> providersArg, Business_Center businessCenterArg, IEnumerable<IActivityOrProduct> itemsArg, IEnumerable<ServiceCode> serviceCodesArg)
+        private void GetCompleteData(IEnumerable<ClientCaseEHCCoverage> insPoliciesArg, Referral referralArg, Client_Case clCaseArg, IEnumerable<Third_Party> insuranceCompaniesAgr, IEnumerable<eClaimsProviderRegistration> providersArg, Business_Center businessCenterArg, IEnumerable<IActivityOrProduct> itemsArg, IEnumerable<ServiceCode> serviceCodesArg)
         {
             ServiceCodes = new ObservableCollection<ServiceCode>(serviceCodesArg);
             RegisteredInsuranceList = new ObservableCollection<InsuranceCompany>(GetInsuranceCompanies(insuranceCompaniesAgr.Where(item => item.eClaimsIsAvailable && InsuranceTypes.Contains(item.Type)), true));
@@ -328,7 +328,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             SelectedProvider = null;
             HeaderTitle = $"New Predetermination for {ClientCase?.Client.ClientName}";
             RefreshPredItemsInformation();
-            GetPatient(insPoliciesArg, refProviderArg);
+            GetPatient(insPoliciesArg, referralArg);
         }
     }
 }
