@@ -56,7 +56,7 @@ namespace ZentaNex
     public void StartModule(AbstractModule module)
     {
       Application.Current.ShutdownMode = ShutdownMode.OnLastWindowClose;
-      ModuleWindow moduleWindow = Application.Current.Windows.OfType<ModuleWindow>().FirstOrDefault(item => (object) item.ViewModel?.Module == (object) module);
+      ModuleWindow moduleWindow = Application.Current.Windows.OfType<ModuleWindow>().FirstOrDefault(item => item.ViewModel?.Module == module);
       if (moduleWindow == null)
       {
         moduleWindow = new ModuleWindow();
@@ -221,13 +221,13 @@ namespace ZentaNex
     {
       this.SettingsModule = new GlobalSettings.Module("Settings");
       this.SettingsModule.SetDescription("Module settings");
-      ((List<AbstractModule>) (object) AbstractModule.Instances).Remove(this.SettingsModule);
+      ((List<AbstractModule>) AbstractModule.Instances).Remove(this.SettingsModule);
       List<AbstractModule> modules = (List<AbstractModule>) this._modules;
       foreach (Module availableModule in CommonData.AvailableModules)
       {
         try
         {
-          AbstractModule instance = Activator.CreateInstance(Assembly.LoadFrom(availableModule.Assembly).GetType(availableModule.Type), (object) availableModule.Name) as AbstractModule;
+          AbstractModule instance = Activator.CreateInstance(Assembly.LoadFrom(availableModule.Assembly).GetType(availableModule.Type), availableModule.Name) as AbstractModule;
           instance?.SetDescription(availableModule.Description);
           modules.Add(instance);
         }

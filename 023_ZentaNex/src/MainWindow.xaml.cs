@@ -37,7 +37,7 @@ namespace ZentaNex
       if (this._contentLoaded)
         return;
       this._contentLoaded = true;
-      Application.LoadComponent((object) this, new Uri("/Universal eClaims;component/mainwindow.xaml", UriKind.Relative));
+      Application.LoadComponent(this, new Uri("/Universal eClaims;component/mainwindow.xaml", UriKind.Relative));
     }
 
     [DebuggerNonUserCode]
