@@ -499,14 +499,13 @@ namespace eClaim.ViewModels.EClaimInvoices
         private void SetSelectedProp()
         {           
             // An unknown stored location falls back to the default location entry.
-            EClaimsConstant providerPractitioner = ServiceRenderedLocations.FirstOrDefault(item => item.Value == Invoice.EHCInvoice.EClaimsEHCInvoice.ServiceRenderedLocation) ?? ServiceRenderedLocations.FirstOrDefault(Items => Items.Value == DedaultServiceRenderedLocation);
-            SelectedServiceRenderedLocation = providerPractitioner;
+            SelectedServiceRenderedLocation = ServiceRenderedLocations.FirstOrDefault(item => item.Value == Invoice.EHCInvoice.EClaimsEHCInvoice.ServiceRenderedLocation) ?? ServiceRenderedLocations.FirstOrDefault(Items => Items.Value == DedaultServiceRenderedLocation);
             IsTermsAndConditionsAccepted = Invoice.EHCInvoice.EClaimsEHCInvoice.IsTermsAndConditionsAccepted;
-            StringBuilder add = new StringBuilder();
-            add.AppendLine(Invoice.EHCInvoice.EClaimsEHCInvoice.PayeeStreet ?? "");
-            add.AppendLine(Invoice.EHCInvoice.EClaimsEHCInvoice.PayeeCity + ", " + Invoice.EHCInvoice.EClaimsEHCInvoice.PayeePostal + " " + Invoice.EHCInvoice.EClaimsEHCInvoice.PayeeCountry);
+            StringBuilder address = new StringBuilder();
+            address.AppendLine(Invoice.EHCInvoice.EClaimsEHCInvoice.PayeeStreet ?? "");
+            address.AppendLine(Invoice.EHCInvoice.EClaimsEHCInvoice.PayeeCity + ", " + Invoice.EHCInvoice.EClaimsEHCInvoice.PayeePostal + " " + Invoice.EHCInvoice.EClaimsEHCInvoice.PayeeCountry);
             PayeeName = Invoice.EHCInvoice.EClaimsEHCInvoice.PayeeFistName + " " + Invoice.EHCInvoice.EClaimsEHCInvoice.PayeeLastName;
-            PayeeAddress = add.ToString();
+            PayeeAddress = address.ToString();
 
             // The primary insurer object is always replaced, even when it is left empty. The
             // secondary one is replaced only when a second insurer name exists, so otherwise it
