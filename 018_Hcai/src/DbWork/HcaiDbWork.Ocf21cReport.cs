@@ -87,7 +87,7 @@ namespace Hcai.DbWork
             var items = DbContext.InvoiceItemDetails.Where(d => d.InvoiceID == ocfItem.OCFID).ToList().OrderBy(d => d.FirstDateOfService).ThenBy(d => d.ItemServiceCode.Replace(".", "")).ToList();
             foreach (var itemDetail in items)
             {
-                if ((int?)itemDetail.ItemVCForShow == 1)
+                if (itemDetail.ItemVCForShow == 1)
                 {
                     Hcai.Report.Model.Ocf21c.MigDescription mig = new Hcai.Report.Model.Ocf21c.MigDescription();
                     mig.FirstServiceDate = itemDetail.FirstDateOfService ?? DateTime.MinValue;
@@ -101,7 +101,7 @@ namespace Hcai.DbWork
                     mig.AdjusterResponce = GetAdjusterReason(itemDetail.aAdjusterReasonCode, itemDetail.aAdjusterReasonCodeDesc, itemDetail.aAdjusterReasonOtherCodeDesc);
                     result.Migs.Add(mig);
                 }
-                else if ((int?)itemDetail.ItemVCForShow == 2)
+                else if (itemDetail.ItemVCForShow == 2)
                 {
                     Hcai.Report.Model.Ocf21c.MigDescription mig = new Hcai.Report.Model.Ocf21c.MigDescription
                     {
@@ -117,7 +117,7 @@ namespace Hcai.DbWork
                     mig.AdjusterResponce = GetAdjusterReason(itemDetail.aAdjusterReasonCode, itemDetail.aAdjusterReasonCodeDesc, itemDetail.aAdjusterReasonOtherCodeDesc);
                     result.Migs.Add(mig);
                 }
-                else if ((int?)itemDetail.ItemVCForShow == 0)
+                else if (itemDetail.ItemVCForShow == 0)
                 {
                     Hcai.Report.Model.Common.ServiceDescription service = new Hcai.Report.Model.Common.ServiceDescription
                     {
@@ -169,14 +169,14 @@ namespace Hcai.DbWork
             // Plan amounts are counted as proposed only when the refusal flag is 1. The matching
             // debits below are always accumulated, so without a refusal each total ends up as
             // minus its debits.
-            bool refusalGranted = (int?)mva.IsAmountRefused == 1;
+            bool refusalGranted = mva.IsAmountRefused == 1;
             double debitOther2 = 0.0;
             double debitOther1 = 0.0;
             // Health-plan offsets are read only when the government plan flag (qOHIP) or the
             // extended-care flag (qEHC) is set. Otherwise all six accumulators stay 0.
-            if ((int?)mva.qEHC == 1 || (int?)mva.qOHIP == 1)
+            if (mva.qEHC == 1 || mva.qOHIP == 1)
             {
-                if ((int?)mva.qOHIP == 1)
+                if (mva.qOHIP == 1)
                 {
                     if (refusalGranted)
                     {
@@ -224,7 +224,7 @@ namespace Hcai.DbWork
 
                 // The extended-care flag drives both EHC1 and EHC2 amounts. EHC2 has no flag of
                 // its own.
-                if ((int?)mva.qEHC == 1)
+                if (mva.qEHC == 1)
                 {
                     if (refusalGranted)
                     {
