@@ -205,7 +205,7 @@ namespace Hcai.DbWork
             if (form1 == null) return null;
             var session = DbContext.PaperWorks.FirstOrDefault(p=>p.ReportID== ocfItem.OCFID);
             bool isAssessment = (ocfItem.OCFStatus == (int)HcaiStatus.FinalAssessment || ocfItem.OCFStatus == (int)HcaiStatus.FinalAssessmentVoid);
-            var vm = new ReportForm1
+            var report = new ReportForm1
             {
                 DocId = ocfItem.OCFID,
                 OcfType = ocfItem.OCFType,
@@ -258,84 +258,84 @@ namespace Hcai.DbWork
                 }
                 info.SubtotalProposed = info.ServiceParts.Sum(p=>p.ProposedTotalMinutesPerWeek);
                 info.SubtotalApproved = info.ServiceParts.Sum(p => p.ApprovedTotalMinutesPerWeek);
-                vm.ServicesParts.Add(info);
+                report.ServicesParts.Add(info);
             }
 
             // Parts 1 to 3 are always added to Parts, even when the form has no rows for them, so
             // the report always shows three lines.
-            var pi1 = vm.ServicesParts.FirstOrDefault(p => p.PartNumber == 1);
+            var part1 = report.ServicesParts.FirstOrDefault(p => p.PartNumber == 1);
             // Proposed monthly hours are weekly minutes over 60, rounded, times 4.3 weeks per
             // month; for example 600 minutes a week gives 10 hours and 43 monthly hours.
             // RoundTo(5) is applied before the multiply and RoundTo(4) after it.
-            var m = ((pi1?.SubtotalProposed ?? 0) / 60.0).RoundTo(5) * 4.3;
-            vm.Parts.Add(new PartInfo
+            var monthHours1 = ((part1?.SubtotalProposed ?? 0) / 60.0).RoundTo(5) * 4.3;
+            report.Parts.Add(new PartInfo
             {
                 PartName = "Part1",
-                ProposedTotalMonthHours = m.RoundTo(4),
+                ProposedTotalMonthHours = monthHours1.RoundTo(4),
                 ProposedHourlyRate = form1.Part1HourlyRate ?? 0,
-                ProposedMonthlyCareBenefit = ((pi1?.SubtotalProposed ?? 0) / 60.0 * 4.3 * (form1.Part1HourlyRate ?? 0)).RoundTo(2),
+                ProposedMonthlyCareBenefit = ((part1?.SubtotalProposed ?? 0) / 60.0 * 4.3 * (form1.Part1HourlyRate ?? 0)).RoundTo(2),
                 ApprovedTotalMonthHours = form1.Part4_AR_Approved_Part_MonthlyHours1 ?? 0,
                 ApprovedHourlyRate = form1.Part4_AR_Approved_Part_HourlyRate1 ?? 0,
                 ApprovedMonthlyCareBenefit = form1.Part4_AR_Approved_Part_Benefit1 ?? 0,
                 AdjusterReason = GetAdjusterReason(form1.Part4_AR_Approved_Part_ReasonCode1, form1.Part4_AR_Approved_Part_ReasonDescription1, string.Empty)
             });
 
-            var pi2 = vm.ServicesParts.FirstOrDefault(p => p.PartNumber == 2);
-            var m2 = ((pi2?.SubtotalProposed ?? 0) / 60.0).RoundTo(5) * 4.3;
-            vm.Parts.Add(new PartInfo
+            var part2 = report.ServicesParts.FirstOrDefault(p => p.PartNumber == 2);
+            var monthHours2 = ((part2?.SubtotalProposed ?? 0) / 60.0).RoundTo(5) * 4.3;
+            report.Parts.Add(new PartInfo
             {
                 PartName = "Part2",
-                ProposedTotalMonthHours = m2.RoundTo(4),
+                ProposedTotalMonthHours = monthHours2.RoundTo(4),
                 ProposedHourlyRate = form1.Part2HourlyRate ?? 0,
-                ProposedMonthlyCareBenefit = ((pi2?.SubtotalProposed ?? 0) / 60.0 * 4.3 * (form1.Part2HourlyRate ?? 0)).RoundTo(2),
+                ProposedMonthlyCareBenefit = ((part2?.SubtotalProposed ?? 0) / 60.0 * 4.3 * (form1.Part2HourlyRate ?? 0)).RoundTo(2),
                 ApprovedTotalMonthHours = form1.Part4_AR_Approved_Part_MonthlyHours2 ?? 0,
                 ApprovedHourlyRate = form1.Part4_AR_Approved_Part_HourlyRate2 ?? 0,
                 ApprovedMonthlyCareBenefit = form1.Part4_AR_Approved_Part_Benefit2 ?? 0,
                 AdjusterReason = GetAdjusterReason(form1.Part4_AR_Approved_Part_ReasonCode2, form1.Part4_AR_Approved_Part_ReasonDescription2, string.Empty)
             });
 
-            var pi3 = vm.ServicesParts.FirstOrDefault(p => p.PartNumber == 3);
-            var m3 = ((pi3?.SubtotalProposed ?? 0) / 60.0).RoundTo(5) * 4.3;
-            vm.Parts.Add(new PartInfo
+            var part3 = report.ServicesParts.FirstOrDefault(p => p.PartNumber == 3);
+            var monthHours3 = ((part3?.SubtotalProposed ?? 0) / 60.0).RoundTo(5) * 4.3;
+            report.Parts.Add(new PartInfo
             {
                 PartName = "Part3",
-                ProposedTotalMonthHours = m3.RoundTo(4),
+                ProposedTotalMonthHours = monthHours3.RoundTo(4),
                 ProposedHourlyRate = form1.Part3HourlyRate ?? 0,
-                ProposedMonthlyCareBenefit = ((pi3?.SubtotalProposed ?? 0) / 60.0 * 4.3 * (form1.Part3HourlyRate ?? 0)).RoundTo(2),
+                ProposedMonthlyCareBenefit = ((part3?.SubtotalProposed ?? 0) / 60.0 * 4.3 * (form1.Part3HourlyRate ?? 0)).RoundTo(2),
                 ApprovedTotalMonthHours = form1.Part4_AR_Approved_Part_MonthlyHours3 ?? 0,
                 ApprovedHourlyRate = form1.Part4_AR_Approved_Part_HourlyRate3 ?? 0,
                 ApprovedMonthlyCareBenefit = form1.Part4_AR_Approved_Part_Benefit3 ?? 0,
                 AdjusterReason = GetAdjusterReason(form1.Part4_AR_Approved_Part_ReasonCode3, form1.Part4_AR_Approved_Part_ReasonDescription3, string.Empty)
             });
 
-            vm.TotalProposedMonthlyCareBenefit = vm.Parts.Sum(p => p.ProposedMonthlyCareBenefit);
-            vm.TotalApprovedMonthlyCareBenefit = vm.Parts.Sum(p => p.ApprovedMonthlyCareBenefit);
+            report.TotalProposedMonthlyCareBenefit = report.Parts.Sum(p => p.ProposedMonthlyCareBenefit);
+            report.TotalApprovedMonthlyCareBenefit = report.Parts.Sum(p => p.ApprovedMonthlyCareBenefit);
 
             // The approved costs benefit is reported only for FinalAssessment or
             // FinalAssessmentVoid status; any other status shows zero even when the form holds a
             // value.
-            vm.TotalCostsApprovedBenefit = isAssessment ? form1.AR_Costs_Approved_Benefit ?? 0 : 0;
-            vm.CostsApprovedReasonCode = form1.AR_Costs_Approved_ReasonCode;
-            vm.CostsApprovedReasonDescription = form1.AR_Costs_Approved_ReasonDescription;
+            report.TotalCostsApprovedBenefit = isAssessment ? form1.AR_Costs_Approved_Benefit ?? 0 : 0;
+            report.CostsApprovedReasonCode = form1.AR_Costs_Approved_ReasonCode;
+            report.CostsApprovedReasonDescription = form1.AR_Costs_Approved_ReasonDescription;
 
-            vm.TotalProposed = vm.TotalProposedMonthlyCareBenefit;
+            report.TotalProposed = report.TotalProposedMonthlyCareBenefit;
             // Approved totals follow the same rule: zero unless the form is in a final assessment
             // status, while the per-part approved figures above are still filled from the form.
-            vm.TotalApproved = isAssessment ? vm.TotalApprovedMonthlyCareBenefit : 0;
+            report.TotalApproved = isAssessment ? report.TotalApprovedMonthlyCareBenefit : 0;
 
-            vm.Part1Services = pi1?.ServiceParts ?? new List<ServicePart>();
-            vm.Subtotal1Proposed = pi1?.SubtotalProposed ?? 0;
-            vm.Subtotal1Approved = pi1?.SubtotalApproved ?? 0;
+            report.Part1Services = part1?.ServiceParts ?? new List<ServicePart>();
+            report.Subtotal1Proposed = part1?.SubtotalProposed ?? 0;
+            report.Subtotal1Approved = part1?.SubtotalApproved ?? 0;
 
-            vm.Part2Services = pi2?.ServiceParts ?? new List<ServicePart>();
-            vm.Subtotal2Proposed = pi2?.SubtotalProposed ?? 0;
-            vm.Subtotal2Approved = pi2?.SubtotalApproved ?? 0;
+            report.Part2Services = part2?.ServiceParts ?? new List<ServicePart>();
+            report.Subtotal2Proposed = part2?.SubtotalProposed ?? 0;
+            report.Subtotal2Approved = part2?.SubtotalApproved ?? 0;
 
-            vm.Part3Services = pi3?.ServiceParts ?? new List<ServicePart>();
-            vm.Subtotal3Proposed = pi3?.SubtotalProposed ?? 0;
-            vm.Subtotal3Approved = pi3?.SubtotalApproved ?? 0;
+            report.Part3Services = part3?.ServiceParts ?? new List<ServicePart>();
+            report.Subtotal3Proposed = part3?.SubtotalProposed ?? 0;
+            report.Subtotal3Approved = part3?.SubtotalApproved ?? 0;
 
-            return vm;
+            return report;
         }
     }
 }
