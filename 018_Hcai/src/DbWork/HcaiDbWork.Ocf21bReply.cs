@@ -79,45 +79,45 @@ namespace Hcai.DbWork
                 miMaster.InvoiceSentDate = reply.Submission_Date.Date ;
             }
             miMva.HCAIDocumentNumber = reply.HCAI_Document_Number;        
-            miMva.MOHTotalApprovedLineCost = totalApproved ? (double?)(double) reply.OtherInsuranceAmountsOCF21B.MOH.LineCost : 0;
+            miMva.MOHTotalApprovedLineCost = totalApproved ? (double) reply.OtherInsuranceAmountsOCF21B.MOH.LineCost : 0;
             miMva.MOHTotalApprovedReasonCode = reply.OtherInsuranceAmountsOCF21B.MOH.Reason.ReasonCode;
             miMva.MOHTotalApprovedReasonCodeDesc = reply.OtherInsuranceAmountsOCF21B.MOH.Reason.ReasonCodeDesc;
             miMva.MOHTotalApprovedReasonCodeDescOther = reply.OtherInsuranceAmountsOCF21B.MOH.Reason.OtherReasonCodeDesc;
-            miMva.EHC1TotalApprovedLineCost = totalApproved ? (double?)(double) reply.OtherInsuranceAmountsOCF21B.Insurer1.LineCost : 0;
+            miMva.EHC1TotalApprovedLineCost = totalApproved ? (double) reply.OtherInsuranceAmountsOCF21B.Insurer1.LineCost : 0;
             miMva.EHC1TotalApprovedReasonCode = reply.OtherInsuranceAmountsOCF21B.Insurer1.Reason.ReasonCode;
             miMva.EHC1TotalApprovedReasonCodeDesc = reply.OtherInsuranceAmountsOCF21B.Insurer1.Reason.ReasonCodeDesc;
             miMva.EHC1TotalApprovedReasonCodeDescOther = reply.OtherInsuranceAmountsOCF21B.Insurer1.Reason.OtherReasonCodeDesc;
-            miMva.EHC2TotalApprovedLineCost = totalApproved ? (double?)(double) reply.OtherInsuranceAmountsOCF21B.Insurer2.LineCost : 0;
+            miMva.EHC2TotalApprovedLineCost = totalApproved ? (double) reply.OtherInsuranceAmountsOCF21B.Insurer2.LineCost : 0;
             miMva.EHC2TotalApprovedReasonCode = reply.OtherInsuranceAmountsOCF21B.Insurer2.Reason.ReasonCode;
             miMva.EHC2TotalApprovedReasonCodeDesc = reply.OtherInsuranceAmountsOCF21B.Insurer2.Reason.ReasonCodeDesc;
             miMva.EHC2TotalApprovedReasonCodeDescOther = reply.OtherInsuranceAmountsOCF21B.Insurer2.Reason.OtherReasonCodeDesc;
-            miMva.MOHTotalApprovedLineCost_Debit = totalApproved ? (double?)(double) reply.OtherInsuranceAmountsOCF21B.MOHDebits.LineCost : 0;
+            miMva.MOHTotalApprovedLineCost_Debit = totalApproved ? (double) reply.OtherInsuranceAmountsOCF21B.MOHDebits.LineCost : 0;
             miMva.MOHTotalApprovedReasonCode_Debit = reply.OtherInsuranceAmountsOCF21B.MOHDebits.Reason.ReasonCode;
             miMva.MOHTotalApprovedReasonCodeDesc_Debit = reply.OtherInsuranceAmountsOCF21B.MOHDebits.Reason.ReasonCodeDesc;
             miMva.MOHTotalApprovedReasonCodeDescOther_Debit = reply.OtherInsuranceAmountsOCF21B.MOHDebits.Reason.OtherReasonCodeDesc;
-            miMva.EHC1TotalApprovedLineCost_Debit = totalApproved ? (double?)(double) reply.OtherInsuranceAmountsOCF21B.Insurer1Debits.LineCost : 0;
+            miMva.EHC1TotalApprovedLineCost_Debit = totalApproved ? (double) reply.OtherInsuranceAmountsOCF21B.Insurer1Debits.LineCost : 0;
             miMva.EHC1TotalApprovedReasonCode_Debit = reply.OtherInsuranceAmountsOCF21B.Insurer1Debits.Reason.ReasonCode;
             miMva.EHC1TotalApprovedReasonCodeDesc_Debit = reply.OtherInsuranceAmountsOCF21B.Insurer1Debits.Reason.ReasonCodeDesc;
             miMva.EHC1TotalApprovedReasonCodeDescOther_Debit = reply.OtherInsuranceAmountsOCF21B.Insurer1Debits.Reason.OtherReasonCodeDesc;
-            miMva.EHC2TotalApprovedLineCost_Debit = totalApproved ? (double?)(double) reply.OtherInsuranceAmountsOCF21B.Insurer2Debits.LineCost : 0;
+            miMva.EHC2TotalApprovedLineCost_Debit = totalApproved ? (double) reply.OtherInsuranceAmountsOCF21B.Insurer2Debits.LineCost : 0;
             miMva.EHC2TotalApprovedReasonCode_Debit = reply.OtherInsuranceAmountsOCF21B.Insurer2Debits.Reason.ReasonCode;
             miMva.EHC2TotalApprovedReasonCodeDesc_Debit = reply.OtherInsuranceAmountsOCF21B.Insurer2Debits.Reason.ReasonCodeDesc;
             miMva.EHC2TotalApprovedReasonCodeDescOther_Debit = reply.OtherInsuranceAmountsOCF21B.Insurer2Debits.Reason.OtherReasonCodeDesc;
-            miMva.InsurerTotalMOHApproved = totalApproved ? (double?)(double) reply.InsurerTotalsOCF21B.MOH_Approved : 0;
-            miMva.InsurerTotalEHC12Approved = totalApproved ? (double?)(double) reply.InsurerTotalsOCF21B.OtherInsurers_Approved : 0;
-            miMva.AutoInsurerTotalApproved = totalApproved ? (double?)(double) reply.InsurerTotalsOCF21B.AutoInsurerTotal_Approved : 0;
-            miMva.GSTApprovedLineCost = totalApproved ? (double?)(double) reply.InsurerTotalsOCF21B.GST.LineCost : 0;
+            miMva.InsurerTotalMOHApproved = totalApproved ? (double) reply.InsurerTotalsOCF21B.MOH_Approved : 0;
+            miMva.InsurerTotalEHC12Approved = totalApproved ? (double) reply.InsurerTotalsOCF21B.OtherInsurers_Approved : 0;
+            miMva.AutoInsurerTotalApproved = totalApproved ? (double) reply.InsurerTotalsOCF21B.AutoInsurerTotal_Approved : 0;
+            miMva.GSTApprovedLineCost = totalApproved ? (double) reply.InsurerTotalsOCF21B.GST.LineCost : 0;
             miMva.GSTApprovedReasonCode = reply.InsurerTotalsOCF21B.GST.Reason.ReasonCode;
             miMva.GSTApprovedReasonCodeDesc = reply.InsurerTotalsOCF21B.GST.Reason.ReasonCodeDesc;
             miMva.GSTApprovedReasonCodeDescOther = reply.InsurerTotalsOCF21B.GST.Reason.OtherReasonCodeDesc;
-            miMva.PSTApprovedLineCost = totalApproved ? (double?)(double) reply.InsurerTotalsOCF21B.PST.LineCost : 0;
+            miMva.PSTApprovedLineCost = totalApproved ? (double) reply.InsurerTotalsOCF21B.PST.LineCost : 0;
             miMva.PSTApprovedReasonCode = reply.InsurerTotalsOCF21B.PST.Reason.ReasonCode;
             miMva.PSTApprovedReasonCodeDesc = reply.InsurerTotalsOCF21B.PST.Reason.ReasonCodeDesc;
             miMva.PSTApprovedReasonCodeDescOther = reply.InsurerTotalsOCF21B.PST.Reason.OtherReasonCodeDesc;
-            miMva.SubtotalGSApproved = totalApproved ? (double?)(double) reply.InsurerTotalsOCF21B.SubTotal_Approved : 0;
-            miMva.TotalInteresedApproved = totalApproved ? (double?)(double) reply.InsurerTotalsOCF21B.Interest.LineCost : 0;
+            miMva.SubtotalGSApproved = totalApproved ? (double) reply.InsurerTotalsOCF21B.SubTotal_Approved : 0;
+            miMva.TotalInteresedApproved = totalApproved ? (double) reply.InsurerTotalsOCF21B.Interest.LineCost : 0;
             // This field is always stored as 0 on a reply, whatever the reply holds.
-            miMva.SubTotalOtherGS = (double?)(double) 0;
+            miMva.SubTotalOtherGS = 0;
             miMva.AReimbursable_AdjusterResponseExplanation = reply.OCF21B_ReimbursableGoodsAndServices_AdjusterResponseExplanation;
             miMva.AOtherInsuranceAmounts_AdjusterResponseExplanation =
                 reply.OtherInsuranceAmountsOCF21B.AdjusterResponseExplanation;
@@ -147,11 +147,11 @@ namespace Hcai.DbWork
                                  (t.PMSGSKey ?? t.ItemOrder) == orderKey);
                     if (originalItem != null)
                     {
-                        originalItem.aItemRate = totalApproved ? (double?)(double) detail.LineCost : 0;
+                        originalItem.aItemRate = totalApproved ? (double) detail.LineCost : 0;
                         // The approved quantity is taken from the submitted quantity on the
                         // invoice, not from the reply. It is 0 when the reply is not approved.
                         originalItem.aItemQty = totalApproved ? originalItem.ItemQty : 0;
-                        originalItem.aItemAmount = totalApproved ?  (double?)(double) detail.LineCost : 0;
+                        originalItem.aItemAmount = totalApproved ?  (double) detail.LineCost : 0;
                         // The GST and PST flags are stored as 1 or 0 instead of amounts. Unlike
                         // the money fields, they are not zeroed when the reply is not approved.
                         originalItem.aGST =  (double?) (detail.GST==FlagEnum.Y? 1:0);
@@ -302,32 +302,32 @@ namespace Hcai.DbWork
             miMva.EHC2TotalApprovedReasonCode = string.Empty;
             miMva.EHC2TotalApprovedReasonCodeDesc = string.Empty;
             miMva.EHC2TotalApprovedReasonCodeDescOther = string.Empty;
-            miMva.MOHTotalApprovedLineCost_Debit = (double?)(double) 0;
+            miMva.MOHTotalApprovedLineCost_Debit = 0;
             miMva.MOHTotalApprovedReasonCode_Debit = string.Empty;
             miMva.MOHTotalApprovedReasonCodeDesc_Debit = string.Empty;
             miMva.MOHTotalApprovedReasonCodeDescOther_Debit = string.Empty;
-            miMva.EHC1TotalApprovedLineCost_Debit = (double?)(double) 0;
+            miMva.EHC1TotalApprovedLineCost_Debit = 0;
             miMva.EHC1TotalApprovedReasonCode_Debit = string.Empty;
             miMva.EHC1TotalApprovedReasonCodeDesc_Debit = string.Empty;
             miMva.EHC1TotalApprovedReasonCodeDescOther_Debit = string.Empty;
-            miMva.EHC2TotalApprovedLineCost_Debit = (double?)(double) 0;
+            miMva.EHC2TotalApprovedLineCost_Debit = 0;
             miMva.EHC2TotalApprovedReasonCode_Debit = string.Empty;
             miMva.EHC2TotalApprovedReasonCodeDesc_Debit = string.Empty;
             miMva.EHC2TotalApprovedReasonCodeDescOther_Debit = string.Empty;
-            miMva.InsurerTotalMOHApproved = (double?)(double) 0;
-            miMva.InsurerTotalEHC12Approved = (double?)(double) 0;
-            miMva.AutoInsurerTotalApproved = (double?)(double) 0;
-            miMva.GSTApprovedLineCost = (double?)(double) 0;
+            miMva.InsurerTotalMOHApproved = 0;
+            miMva.InsurerTotalEHC12Approved = 0;
+            miMva.AutoInsurerTotalApproved = 0;
+            miMva.GSTApprovedLineCost = 0;
             miMva.GSTApprovedReasonCode = string.Empty;
             miMva.GSTApprovedReasonCodeDesc = string.Empty;
             miMva.GSTApprovedReasonCodeDescOther = string.Empty;
-            miMva.PSTApprovedLineCost = (double?)(double) 0;
+            miMva.PSTApprovedLineCost = 0;
             miMva.PSTApprovedReasonCode = string.Empty;
             miMva.PSTApprovedReasonCodeDesc = string.Empty;
             miMva.PSTApprovedReasonCodeDescOther = string.Empty;
-            miMva.SubtotalGSApproved = (double?)(double) 0;
-            miMva.TotalInteresedApproved = (double?)(double) 0;
-            miMva.SubTotalOtherGS = (double?)(double) 0;
+            miMva.SubtotalGSApproved = 0;
+            miMva.TotalInteresedApproved = 0;
+            miMva.SubTotalOtherGS = 0;
             miMva.AReimbursable_AdjusterResponseExplanation = string.Empty;
             miMva.AOtherInsuranceAmounts_AdjusterResponseExplanation = string.Empty;
             miMva.AClaimFormReceived = string.Empty;
@@ -339,13 +339,13 @@ namespace Hcai.DbWork
 
             foreach (InvoiceItemDetail detail in miMaster.InvoiceItemDetails)
             {
-                detail.aItemRate = (double?)(double) 0;
+                detail.aItemRate = 0;
                 // Unlike UpdateOcf21BReply, the GST and PST flags are zeroed here as well, and the
                 // quantity is 0 instead of the submitted quantity.
                 detail.aItemQty = 0;
-                detail.aItemAmount = (double?)(double) 0;
-                detail.aGST = (double?)(double) 0;
-                detail.aPST = (double?)(double) 0;
+                detail.aItemAmount = 0;
+                detail.aGST = 0;
+                detail.aPST = 0;
                 detail.aAdjusterReasonCode = string.Empty;
                 detail.aAdjusterReasonCodeDesc = string.Empty;
                 detail.aAdjusterReasonOtherCodeDesc = string.Empty;

@@ -84,7 +84,7 @@ namespace Hcai.DbWork
             // The OCF21C totals are read through the OCF21b totals type. This cast throws if the
             // reply carries a different totals object.
             invoice.ApprovedAmt =
-                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
+                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
             // if attachment not sent right now, need resend later
             if (invoice.InvoiceSentDate == null)
             {
@@ -95,7 +95,7 @@ namespace Hcai.DbWork
 
             mva.HCAIDocumentNumber = reply.HCAI_Document_Number;
             mva.MOHTotalApprovedLineCost =
-                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.MOH.LineCost : 0;
+                submissionAccepted ? (double) reply.OtherInsuranceAmountsOCF21C.MOH.LineCost : 0;
             mva.MOHTotalApprovedReasonCode =
                 reply.OtherInsuranceAmountsOCF21C.MOH.Reason.ReasonCode;
             mva.MOHTotalApprovedReasonCodeDesc =
@@ -103,7 +103,7 @@ namespace Hcai.DbWork
             mva.MOHTotalApprovedReasonCodeDescOther =
                 reply.OtherInsuranceAmountsOCF21C.MOH.Reason.OtherReasonCodeDesc;
             mva.EHC1TotalApprovedLineCost =
-                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.Insurer1.LineCost : 0;
+                submissionAccepted ? (double) reply.OtherInsuranceAmountsOCF21C.Insurer1.LineCost : 0;
             mva.EHC1TotalApprovedReasonCode =
                 reply.OtherInsuranceAmountsOCF21C.Insurer1.Reason.ReasonCode;
             mva.EHC1TotalApprovedReasonCodeDesc =
@@ -111,7 +111,7 @@ namespace Hcai.DbWork
             mva.EHC1TotalApprovedReasonCodeDescOther =
                 reply.OtherInsuranceAmountsOCF21C.Insurer1.Reason.OtherReasonCodeDesc;
             mva.EHC2TotalApprovedLineCost =
-                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.Insurer2.LineCost : 0;
+                submissionAccepted ? (double) reply.OtherInsuranceAmountsOCF21C.Insurer2.LineCost : 0;
             mva.EHC2TotalApprovedReasonCode =
                 reply.OtherInsuranceAmountsOCF21C.Insurer2.Reason.ReasonCode;
             mva.EHC2TotalApprovedReasonCodeDesc =
@@ -120,7 +120,7 @@ namespace Hcai.DbWork
                 reply.OtherInsuranceAmountsOCF21C.Insurer2.Reason.OtherReasonCodeDesc;
 
             mva.MOHTotalApprovedLineCost_Debit =
-                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.MOHDebits.LineCost : 0;
+                submissionAccepted ? (double) reply.OtherInsuranceAmountsOCF21C.MOHDebits.LineCost : 0;
             mva.MOHTotalApprovedReasonCode_Debit =
                 reply.OtherInsuranceAmountsOCF21C.MOHDebits.Reason.ReasonCode;
             mva.MOHTotalApprovedReasonCodeDesc_Debit =
@@ -128,7 +128,7 @@ namespace Hcai.DbWork
             mva.MOHTotalApprovedReasonCodeDescOther_Debit =
                 reply.OtherInsuranceAmountsOCF21C.MOHDebits.Reason.OtherReasonCodeDesc;
             mva.EHC1TotalApprovedLineCost_Debit =
-                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.Insurer1Debits.LineCost : 0;
+                submissionAccepted ? (double) reply.OtherInsuranceAmountsOCF21C.Insurer1Debits.LineCost : 0;
             mva.EHC1TotalApprovedReasonCode_Debit =
                 reply.OtherInsuranceAmountsOCF21C.Insurer1Debits.Reason.ReasonCode;
             mva.EHC1TotalApprovedReasonCodeDesc_Debit =
@@ -136,7 +136,7 @@ namespace Hcai.DbWork
             mva.EHC1TotalApprovedReasonCodeDescOther_Debit =
                 reply.OtherInsuranceAmountsOCF21C.Insurer1Debits.Reason.OtherReasonCodeDesc;
             mva.EHC2TotalApprovedLineCost_Debit =
-                submissionAccepted ? (double?)(double) reply.OtherInsuranceAmountsOCF21C.Insurer2Debits.LineCost : 0;
+                submissionAccepted ? (double) reply.OtherInsuranceAmountsOCF21C.Insurer2Debits.LineCost : 0;
             mva.EHC2TotalApprovedReasonCode_Debit =
                 reply.OtherInsuranceAmountsOCF21C.Insurer2Debits.Reason.ReasonCode;
             mva.EHC2TotalApprovedReasonCodeDesc_Debit =
@@ -145,29 +145,29 @@ namespace Hcai.DbWork
                 reply.OtherInsuranceAmountsOCF21C.Insurer2Debits.Reason.OtherReasonCodeDesc;
 
             mva.InsurerTotalMOHApproved =
-                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).MOH_Approved : 0;
+                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).MOH_Approved : 0;
             mva.InsurerTotalEHC12Approved =
-                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).OtherInsurers_Approved : 0;
+                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).OtherInsurers_Approved : 0;
             mva.AutoInsurerTotalApproved =
-                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
+                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
             mva.GSTApprovedLineCost =
-                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.LineCost : 0;
+                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.LineCost : 0;
             mva.GSTApprovedReasonCode = ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.Reason.ReasonCode;
             mva.GSTApprovedReasonCodeDesc =
                 ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.Reason.ReasonCodeDesc;
             mva.GSTApprovedReasonCodeDescOther =
                 ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.Reason.OtherReasonCodeDesc;
             mva.PSTApprovedLineCost =
-                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.LineCost : 0;
+                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.LineCost : 0;
             mva.PSTApprovedReasonCode = ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.Reason.ReasonCode;
             mva.PSTApprovedReasonCodeDesc =
                 ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.Reason.ReasonCodeDesc;
             mva.PSTApprovedReasonCodeDescOther =
                 ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.Reason.OtherReasonCodeDesc;
             mva.SubtotalGSApproved =
-                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).SubTotal_Approved : 0;
+                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).SubTotal_Approved : 0;
             mva.TotalInteresedApproved =
-                submissionAccepted ? (double?)(double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).Interest.LineCost : 0;
+                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).Interest.LineCost : 0;
             // This is always 0 on a reply; ResetOcf21CAdj sets it back to null.
             mva.SubTotalOtherGS = 0;
             mva.AReimbursable_AdjusterResponseExplanation =
@@ -211,9 +211,9 @@ namespace Hcai.DbWork
                     // The approved rate and the amount both take the line cost, and the quantity
                     // is copied from the billed quantity. On a rejected reply all three become 0
                     // while the reason codes are still stored.
-                    detail.aItemRate = submissionAccepted ? (double?)(double) r.LineCost : 0;
+                    detail.aItemRate = submissionAccepted ? (double) r.LineCost : 0;
                     detail.aItemQty = submissionAccepted ? detail.ItemQty : 0;
-                    detail.aItemAmount = submissionAccepted ? (double?)(double) r.LineCost : 0;
+                    detail.aItemAmount = submissionAccepted ? (double) r.LineCost : 0;
                     detail.aGST = 0;
                     detail.aPST = 0;
                     detail.aAdjusterReasonCode = r.Reason.ReasonCode;
@@ -242,9 +242,9 @@ namespace Hcai.DbWork
                             (t.PMSGSKey ?? t.ItemOrder) == key && t.ItemVCForShow == 0);
                 if (detail != null)
                 {
-                    detail.aItemRate = submissionAccepted ? (double?)(double) r.LineCost : 0;
+                    detail.aItemRate = submissionAccepted ? (double) r.LineCost : 0;
                     detail.aItemQty = submissionAccepted ? detail.ItemQty : 0;
-                    detail.aItemAmount = submissionAccepted ? (double?)(double) r.LineCost : 0;
+                    detail.aItemAmount = submissionAccepted ? (double) r.LineCost : 0;
                     detail.aGST = 0;
                     detail.aPST = 0;
                     detail.aAdjusterReasonCode = r.Reason.ReasonCode;
