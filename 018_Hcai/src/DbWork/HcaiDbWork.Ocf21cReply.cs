@@ -84,7 +84,7 @@ namespace Hcai.DbWork
             // The OCF21C totals are read through the OCF21b totals type. This cast throws if the
             // reply carries a different totals object.
             invoice.ApprovedAmt =
-                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
+                submissionAccepted ? (double)reply.InsurerTotalsOCF21C.AutoInsurerTotal_Approved : 0;
             // if attachment not sent right now, need resend later
             if (invoice.InvoiceSentDate == null)
             {
@@ -145,29 +145,29 @@ namespace Hcai.DbWork
                 reply.OtherInsuranceAmountsOCF21C.Insurer2Debits.Reason.OtherReasonCodeDesc;
 
             mva.InsurerTotalMOHApproved =
-                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).MOH_Approved : 0;
+                submissionAccepted ? (double)reply.InsurerTotalsOCF21C.MOH_Approved : 0;
             mva.InsurerTotalEHC12Approved =
-                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).OtherInsurers_Approved : 0;
+                submissionAccepted ? (double)reply.InsurerTotalsOCF21C.OtherInsurers_Approved : 0;
             mva.AutoInsurerTotalApproved =
-                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).AutoInsurerTotal_Approved : 0;
+                submissionAccepted ? (double)reply.InsurerTotalsOCF21C.AutoInsurerTotal_Approved : 0;
             mva.GSTApprovedLineCost =
-                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.LineCost : 0;
-            mva.GSTApprovedReasonCode = ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.Reason.ReasonCode;
+                submissionAccepted ? (double)reply.InsurerTotalsOCF21C.GST.LineCost : 0;
+            mva.GSTApprovedReasonCode = reply.InsurerTotalsOCF21C.GST.Reason.ReasonCode;
             mva.GSTApprovedReasonCodeDesc =
-                ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.Reason.ReasonCodeDesc;
+                reply.InsurerTotalsOCF21C.GST.Reason.ReasonCodeDesc;
             mva.GSTApprovedReasonCodeDescOther =
-                ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).GST.Reason.OtherReasonCodeDesc;
+                reply.InsurerTotalsOCF21C.GST.Reason.OtherReasonCodeDesc;
             mva.PSTApprovedLineCost =
-                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.LineCost : 0;
-            mva.PSTApprovedReasonCode = ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.Reason.ReasonCode;
+                submissionAccepted ? (double)reply.InsurerTotalsOCF21C.PST.LineCost : 0;
+            mva.PSTApprovedReasonCode = reply.InsurerTotalsOCF21C.PST.Reason.ReasonCode;
             mva.PSTApprovedReasonCodeDesc =
-                ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.Reason.ReasonCodeDesc;
+                reply.InsurerTotalsOCF21C.PST.Reason.ReasonCodeDesc;
             mva.PSTApprovedReasonCodeDescOther =
-                ((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).PST.Reason.OtherReasonCodeDesc;
+                reply.InsurerTotalsOCF21C.PST.Reason.OtherReasonCodeDesc;
             mva.SubtotalGSApproved =
-                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).SubTotal_Approved : 0;
+                submissionAccepted ? (double)reply.InsurerTotalsOCF21C.SubTotal_Approved : 0;
             mva.TotalInteresedApproved =
-                submissionAccepted ? (double)((InsurerTotalsOCF21b)reply.InsurerTotalsOCF21C).Interest.LineCost : 0;
+                submissionAccepted ? (double)reply.InsurerTotalsOCF21C.Interest.LineCost : 0;
             // This is always 0 on a reply; ResetOcf21CAdj sets it back to null.
             mva.SubTotalOtherGS = 0;
             mva.AReimbursable_AdjusterResponseExplanation =
