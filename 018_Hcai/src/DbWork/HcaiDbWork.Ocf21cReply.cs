@@ -81,8 +81,6 @@ namespace Hcai.DbWork
             invoice.InvoiceReplyDate = datReply;
             invoice.RepliedAs = s;
 
-            // The OCF21C totals are read through the OCF21b totals type. This cast throws if the
-            // reply carries a different totals object.
             invoice.ApprovedAmt =
                 submissionAccepted ? (double)reply.InsurerTotalsOCF21C.AutoInsurerTotal_Approved : 0;
             // if attachment not sent right now, need resend later
