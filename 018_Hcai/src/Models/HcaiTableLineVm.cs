@@ -47,36 +47,36 @@ namespace Hcai.Models
                 NotifyPropertyChanged();
                 // Every selection change rescans all rows to recompute the bulk-action flags, so
                 // selecting n rows one by one scans the list n times.
-                var total2 = this._vm.Invoices.Count();
-                var total = this._vm.Invoices.Count(d => d.IsSelected);
+                var rowCount = this._vm.Invoices.Count();
+                var selectedCount = this._vm.Invoices.Count(d => d.IsSelected);
 
-                this._vm.IsSelectedInvoice = total > 0;
+                this._vm.IsSelectedInvoice = selectedCount > 0;
 
                 this._vm.IsSelectedSyncInvoice = this._vm.Invoices.Any(d => d.IsSelected && !d.LockStatus);
 
-                // Each flag is guarded by total > 0 because All() returns true on an empty
+                // Each flag is guarded by selectedCount > 0 because All() returns true on an empty
                 // selection, which would enable actions with nothing selected.
-                this._vm.IsSearchActiveAdjusts = total > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => !d.Archived && d.Status.GetQueue() == HcaiQueue.InvoicesToSubmit);
-                this._vm.IsSearchInActiveAdjusts = total > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => d.Archived && d.Status.GetQueue() == HcaiQueue.InvoicesToSubmit);
+                this._vm.IsSearchActiveAdjusts = selectedCount > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => !d.Archived && d.Status.GetQueue() == HcaiQueue.InvoicesToSubmit);
+                this._vm.IsSearchInActiveAdjusts = selectedCount > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => d.Archived && d.Status.GetQueue() == HcaiQueue.InvoicesToSubmit);
 
-                this._vm.IsSearchOnlyReady2Submit = total > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => (d.Archived == false && d.Status.GetQueue() == HcaiQueue.InvoicesToSend));
-                this._vm.IsSearchSyncReady = total > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => (d.Archived == false && (d.Status.GetQueue() == HcaiQueue.PendingInvoices || d.Status.GetQueue() == HcaiQueue.InvoicesToSubmit)));
-                this._vm.IsSearchOverwriteReplyReady = total > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => d.Archived == false && d.Status.GetQueue() == HcaiQueue.InvoicesToSubmit);
+                this._vm.IsSearchOnlyReady2Submit = selectedCount > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => (d.Archived == false && d.Status.GetQueue() == HcaiQueue.InvoicesToSend));
+                this._vm.IsSearchSyncReady = selectedCount > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => (d.Archived == false && (d.Status.GetQueue() == HcaiQueue.PendingInvoices || d.Status.GetQueue() == HcaiQueue.InvoicesToSubmit)));
+                this._vm.IsSearchOverwriteReplyReady = selectedCount > 0 && this._vm.Invoices.Where(d => d.IsSelected).All(d => d.Archived == false && d.Status.GetQueue() == HcaiQueue.InvoicesToSubmit);
 
                 // IsSelectedAll is tri-state: false when there are no rows or none are selected,
                 // true when all are selected, and null (indeterminate) otherwise. With 3 rows and
                 // 2 selected it becomes null.
-                if (total2 <= 0)
+                if (rowCount <= 0)
                 {
                     this._vm.IsSelectedAll = false;
                     return;
                 }
-                if (total == 0)
+                if (selectedCount == 0)
                 {
                     this._vm.IsSelectedAll = false;
                     return;
                 }
-                if (total2 == total)
+                if (rowCount == selectedCount)
                 {
                     this._vm.IsSelectedAll = true;
                     return;
