@@ -61,8 +61,6 @@ namespace Hcai.DbWork
                 PlanNo = $"{ocfItem.OCFType}-{ocfItem.PlanNo}"
             };
 
-            var doc = result;
-
             // ** Read all providers
             for (char ltr = 'A'; ltr <= 'F'; ltr++)
             {
@@ -71,7 +69,7 @@ namespace Hcai.DbWork
                 var provider = GetProviderByLetterOcf18(ocf, ltr.ToString());
                 if (!string.IsNullOrEmpty(provider?.FullName))
                 {
-                    doc.RefProviders.Add(provider);
+                    result.RefProviders.Add(provider);
                 }
             }
 
@@ -128,21 +126,21 @@ namespace Hcai.DbWork
                 // billed than approved.
                 desc.ApprovedRemQty = Math.Round(desc.ApprovedQty - usedQty, 2, MidpointRounding.AwayFromZero);
 
-                doc.ServiceDescriptions.Add(desc);
+                result.ServiceDescriptions.Add(desc);
             }
 
             // ** Fill totals
-            if (doc.ServiceDescriptions.Any())
+            if (result.ServiceDescriptions.Any())
             {
                 // Subtotals are set only when the plan has lines; otherwise they keep the model's
                 // defaults.
-                doc.SubtotalProposedQty = doc.ServiceDescriptions.Sum(s => s.ProposedQty);
-                doc.SubtotalProposedRemQty = doc.ServiceDescriptions.Sum(s => s.ProposedRemQty);
-                doc.SubtotalProposedAmount = doc.ServiceDescriptions.Sum(s => s.ProposedAmount);
+                result.SubtotalProposedQty = result.ServiceDescriptions.Sum(s => s.ProposedQty);
+                result.SubtotalProposedRemQty = result.ServiceDescriptions.Sum(s => s.ProposedRemQty);
+                result.SubtotalProposedAmount = result.ServiceDescriptions.Sum(s => s.ProposedAmount);
 
-                doc.SubtotalApprovedQty = isApproved ? doc.ServiceDescriptions.Sum(s => s.ApprovedQty) : 0;
-                doc.SubtotalApprovedRemQty = isApproved ? doc.ServiceDescriptions.Sum(s => s.ApprovedRemQty) : 0d;
-                doc.SubtotalApprovedAmount = isApproved ? doc.ServiceDescriptions.Sum(s => s.ApprovedAmount) : 0d;
+                result.SubtotalApprovedQty = isApproved ? result.ServiceDescriptions.Sum(s => s.ApprovedQty) : 0;
+                result.SubtotalApprovedRemQty = isApproved ? result.ServiceDescriptions.Sum(s => s.ApprovedRemQty) : 0d;
+                result.SubtotalApprovedAmount = isApproved ? result.ServiceDescriptions.Sum(s => s.ApprovedAmount) : 0d;
             }
 
 
