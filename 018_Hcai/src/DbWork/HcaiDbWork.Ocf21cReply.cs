@@ -49,19 +49,19 @@ namespace Hcai.DbWork
             // The reply status is matched case-insensitively. "approved" and "responded" both
             // count as Approved, "partially approved" keeps its own label, and any other value,
             // including an unexpected one, is treated as Not Approved.
-            string s;
+            string replyStatus;
             if (reply.Document_Status.ToLower() == "approved" ||
                 reply.Document_Status.ToLower() == "responded")
             {
-                s = "Approved";
+                replyStatus = "Approved";
             }
             else if (reply.Document_Status.ToLower() == "partially approved")
             {
-                s = "Partially Approved";
+                replyStatus = "Partially Approved";
             }
             else
             {
-                s = "Not Approved";
+                replyStatus = "Not Approved";
                 // A Not Approved reply zeroes every approved amount below, but the reason codes
                 // and descriptions are still copied, so the adjuster's explanation is kept for a
                 // rejection.
@@ -79,7 +79,7 @@ namespace Hcai.DbWork
             // present.
             invoice.InvoiceStatus = 1;
             invoice.InvoiceReplyDate = datReply;
-            invoice.RepliedAs = s;
+            invoice.RepliedAs = replyStatus;
 
             invoice.ApprovedAmt =
                 submissionAccepted ? (double)reply.InsurerTotalsOCF21C.AutoInsurerTotal_Approved : 0;
