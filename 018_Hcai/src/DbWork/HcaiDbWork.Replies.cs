@@ -272,20 +272,20 @@ namespace Hcai.DbWork
             var pref = DbContext.Preferences.FirstOrDefault();
             if (pref != null)
             {
-                int nr = 0;
+                int workDays = 0;
                 switch (ocfType)
                 {
                     case DocumentType.OCF18:
-                        nr = pref.NROCF18;
+                        workDays = pref.NROCF18;
                         break;
                     case DocumentType.OCF21B:
-                        nr = pref.NROCF22;
+                        workDays = pref.NROCF22;
                         break;
                     case DocumentType.OCF21C:
-                        nr = pref.NROCF23;
+                        workDays = pref.NROCF23;
                         break;
                     case DocumentType.Form1:
-                        nr = pref.NRForm1;
+                        workDays = pref.NRForm1;
                         break;
                     default:
                         return DateTime.Now;
@@ -294,7 +294,7 @@ namespace Hcai.DbWork
                 // The number of working days comes from the first Preferences row, chosen by form
                 // type. OCF21B uses the NROCF22 setting and OCF21C uses NROCF23. Any other type,
                 // or having no preferences row, returns DateTime.Now instead of a due date.
-                return AddWorkDays(toDate, nr, true);
+                return AddWorkDays(toDate, workDays, true);
             }
 
             return DateTime.Now;
@@ -481,47 +481,47 @@ namespace Hcai.DbWork
             return rs;
         }
 
-        private DateTime AddWorkDays(DateTime d, int w, bool includeHolidays)
+        private DateTime AddWorkDays(DateTime startDate, int workDays, bool includeHolidays)
         {
             try
             {
                 if (includeHolidays)
                 {
-                    // This finds the calendar row whose WDay is w more than the WDay of the start
+                    // This finds the calendar row whose WDay is workDays more than the WDay of the start
                     // date, skipping rows marked 's' and holidays. MAX covers a date that has
                     // several rows. If no row matches, or the query throws, the plain weekday
                     // count below is used instead.
                     var row = ExecDataQuery("SELECT *" +
                                             " FROM CalendarTable CT" +
                                             " WHERE CT.WeekDay <> 's' AND CT.IsHoliday = 0" +
-                                            "   AND CT.WDay = ((SELECT MAX(CT2.WDay) FROM CalendarTable CT2 WHERE CT2.Date = '" + d.ToString("yyyy/MM/dd") + "') + " + w.ToString() + ")")
+                                            "   AND CT.WDay = ((SELECT MAX(CT2.WDay) FROM CalendarTable CT2 WHERE CT2.Date = '" + startDate.ToString("yyyy/MM/dd") + "') + " + workDays.ToString() + ")")
                                     .FirstOrDefault();
                     // A matching row with a null Date gives DateTime.Now, not a fallback
                     // calculation.
                     return row != null ? 
                         (Hcai.Utils.ServiceConvert.FixDbNull(row["Date"]) != null ? Hcai.Utils.ServiceConvert.GetDateTime(row["Date"]) : DateTime.Now) : 
-                        AddWorkDays(d, w, false);
+                        AddWorkDays(startDate, workDays, false);
 
                 }
 
-                var n = d;
+                var day = startDate;
 
                 // Only Saturdays and Sundays are skipped here. For example, Friday plus 2 gives
-                // Tuesday. The loop checks i != w, so a negative w never ends, and a w of 0
-                // returns d unchanged.
-                for (int i = 0; i != w;)
+                // Tuesday. The loop checks i != workDays, so a negative workDays never ends, and a workDays of 0
+                // returns startDate unchanged.
+                for (int i = 0; i != workDays;)
                 {
-                    n = n.AddDays(1);
-                    if (n.DayOfWeek != DayOfWeek.Sunday && n.DayOfWeek != DayOfWeek.Saturday)
+                    day = day.AddDays(1);
+                    if (day.DayOfWeek != DayOfWeek.Sunday && day.DayOfWeek != DayOfWeek.Saturday)
                     {
                         i++;
                     }
                 }
-                return n;
+                return day;
             }
             catch
             {
-                return AddWorkDays(d, w, false);
+                return AddWorkDays(startDate, workDays, false);
             }
         }
 
