@@ -45,12 +45,12 @@ namespace Hcai.DbWork
         // The reply time is formatted in 12-hour form with AM/PM. The same string feeds both the
         // due-date calculation and DueTime, so the two stay consistent. DueTime keeps only the
         // time of day, on the day DateTime.Parse picks for the date.
-        string t = adjReplyDate.ToString( "hh:mm:ss tt" );
-        var dueDate = GetOcfDueDate( DocumentType.OCF18, adjReplyDate, t );
+        string time = adjReplyDate.ToString( "hh:mm:ss tt" );
+        var dueDate = GetOcfDueDate( DocumentType.OCF18, adjReplyDate, time );
 
 
         paperWork.DueDate = dueDate.Date;
-        paperWork.DueTime = DateTime.Parse( t );
+        paperWork.DueTime = DateTime.Parse( time );
         paperWork.SentDate = adjReplyDate.Date;
       }
 
