@@ -209,7 +209,7 @@ namespace Hcai.Dialogs
                     var batchCommand = new BatchCommand<HcaiAdjusterResponseDocCommand>(commands, CommonData.User.UserName, CommonData.SelectedDbDescription.SqlConnectionString);
                     batchCommand = communicator.SendBatchToUniversalTransport(batchCommand,
                         CommonData.SelectedDbDescription.ServerMachineName,
-                        48655, 120000);
+                        AbstractProcessCommunicator.UniversalTransportHostPort, 120000);
                     // The results are applied through the dispatcher because dependency properties
                     // and the template can only be set on the UI thread.
                     Application.Current.Dispatcher.Invoke(() =>

@@ -219,7 +219,7 @@ namespace Hcai.Dialogs
 
                     batch = communicator.SendBatchToUniversalTransport(batch,
                         CommonData.SelectedDbDescription.ServerMachineName,
-                        48655, 1000 * 120);
+                        AbstractProcessCommunicator.UniversalTransportHostPort, 1000 * 120);
                     // set result
                     Application.Current.Dispatcher.Invoke(() =>
                     {

@@ -245,7 +245,7 @@ namespace Hcai.Dialogs
                 try
                 {
                     var batchCommand = new BatchCommand<HcaiOverwriteReplyDocCommand>(commands, Hcai.Resources.CommonData.User.UserName, Hcai.Resources.CommonData.SelectedDbDescription.SqlConnectionString, AbstractProcessCommand.Actions.HcaiOverwriteReply);
-                    batchCommand = communicator.SendBatchToUniversalTransport(batchCommand, Hcai.Resources.CommonData.SelectedDbDescription.ServerMachineName, 48655);
+                    batchCommand = communicator.SendBatchToUniversalTransport(batchCommand, Hcai.Resources.CommonData.SelectedDbDescription.ServerMachineName, AbstractProcessCommunicator.UniversalTransportHostPort);
                     // Results are applied through the dispatcher because the dependency properties
                     // and the dialog can only be touched on the UI thread.
                     Application.Current.Dispatcher.Invoke(() =>

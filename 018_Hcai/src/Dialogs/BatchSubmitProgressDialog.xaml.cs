@@ -251,7 +251,7 @@ namespace Hcai.Dialogs
                         CommonData.SelectedDbDescription.SqlConnectionString,
                         UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.Submit);
                     var batchExec = communicator.SendBatchToUniversalTransport(batch,
-                        CommonData.SelectedDbDescription.ServerMachineName, 48655, 120000);
+                        CommonData.SelectedDbDescription.ServerMachineName, UniversalInfrastructure.AbstractLayer.AbstractProcessCommunicator.UniversalTransportHostPort, 120000);
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         var cmds = batchExec.Commands;

@@ -328,7 +328,7 @@ namespace Hcai.Dialogs
                 {
                     var batchCommand = new BatchCommand<HcaiSyncDocCommand>(syncCommands, CommonData.User.UserName, CommonData.SelectedDbDescription.SqlConnectionString);
                     // The timeout is given in milliseconds.
-                    batchCommand = communicator.SendBatchToUniversalTransport(batchCommand, CommonData.SelectedDbDescription.ServerMachineName, 48655, 120 * 1000); // 120 seconds
+                    batchCommand = communicator.SendBatchToUniversalTransport(batchCommand, CommonData.SelectedDbDescription.ServerMachineName, AbstractProcessCommunicator.UniversalTransportHostPort, 120 * 1000); // 120 seconds
 
                     Action processCompletedBatchCommand = () =>
                     {
