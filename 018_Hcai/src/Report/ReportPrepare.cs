@@ -282,17 +282,17 @@ namespace Hcai.Report
                 reply.Claimant = new PersonModel();
             }
             reply.NameOfAdjusterOnPDF = data.AdjusterName;
-            var p1Sp = data.ServicesParts.FirstOrDefault(p => p.PartNumber == 1);
-            var p2Sp = data.ServicesParts.FirstOrDefault(p => p.PartNumber == 2);
-            var p3Sp = data.ServicesParts.FirstOrDefault(p => p.PartNumber == 3);
+            var servicePart1 = data.ServicesParts.FirstOrDefault(p => p.PartNumber == 1);
+            var servicePart2 = data.ServicesParts.FirstOrDefault(p => p.PartNumber == 2);
+            var servicePart3 = data.ServicesParts.FirstOrDefault(p => p.PartNumber == 3);
 
-            var p1 = data.Parts.FirstOrDefault(p => p.PartName == "Part1");
-            var p2 = data.Parts.FirstOrDefault(p => p.PartName == "Part2");
-            var p3 = data.Parts.FirstOrDefault(p => p.PartName == "Part3");
+            var part1 = data.Parts.FirstOrDefault(p => p.PartName == "Part1");
+            var part2 = data.Parts.FirstOrDefault(p => p.PartName == "Part2");
+            var part3 = data.Parts.FirstOrDefault(p => p.PartName == "Part3");
 
-            InworkServicePartInfo(p1Sp, p1, ref reply);
-            InworkServicePartInfo(p2Sp, p2, ref reply);
-            InworkServicePartInfo(p3Sp, p3, ref reply);
+            InworkServicePartInfo(servicePart1, part1, ref reply);
+            InworkServicePartInfo(servicePart2, part2, ref reply);
+            InworkServicePartInfo(servicePart3, part3, ref reply);
 
             // The calculated and the stated benefit both take the same sum of the three part
             // benefits, rounded to cents.
