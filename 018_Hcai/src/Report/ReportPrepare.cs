@@ -290,9 +290,9 @@ namespace Hcai.Report
             var part2 = data.Parts.FirstOrDefault(p => p.PartName == "Part2");
             var part3 = data.Parts.FirstOrDefault(p => p.PartName == "Part3");
 
-            InworkServicePartInfo(servicePart1, part1, ref reply);
-            InworkServicePartInfo(servicePart2, part2, ref reply);
-            InworkServicePartInfo(servicePart3, part3, ref reply);
+            AddServicePartToReply(servicePart1, part1, ref reply);
+            AddServicePartToReply(servicePart2, part2, ref reply);
+            AddServicePartToReply(servicePart3, part3, ref reply);
 
             // The calculated and the stated benefit both take the same sum of the three part
             // benefits, rounded to cents.
@@ -310,7 +310,7 @@ namespace Hcai.Report
         /// Part3 order. A missing part gets a line with zero hours, rate and benefit, which keeps
         /// the benefit total at line 270 correct.
         /// </summary>
-        private static void InworkServicePartInfo(ServicePartInfo part, PartInfo partInfo, ref ArForm1 reply)
+        private static void AddServicePartToReply(ServicePartInfo part, PartInfo partInfo, ref ArForm1 reply)
         {
             var line = new AdjusterResponseForm1ApprovedCostLineItem();
             if (part != null && part.ServiceParts.Any())
