@@ -317,28 +317,28 @@ namespace Hcai.Report
             {
                 foreach (ServicePart sp in part.ServiceParts)
                 {
-                    AdjusterResponseForm1AcsLineItem aline =
+                    AdjusterResponseForm1AcsLineItem acsLine =
                         new AdjusterResponseForm1AcsLineItem();
                     // The line is added to the reply before its fields are filled. Each service
                     // item produces one ACS line, in source order.
-                    reply.Form1AcsLineItem.Add(aline);
+                    reply.Form1AcsLineItem.Add(acsLine);
                     // The line-item key and the ACS item id both take the same ACSItemID value.
-                    aline.AttendantCareServices_Item_PMSLineItemKey = sp.ACSItemID;
-                    aline.AttendantCareServices_Item_ACSItemID = sp.ACSItemID;
-                    aline.AttendantCareServices_Item_Approved_Minutes =
+                    acsLine.AttendantCareServices_Item_PMSLineItemKey = sp.ACSItemID;
+                    acsLine.AttendantCareServices_Item_ACSItemID = sp.ACSItemID;
+                    acsLine.AttendantCareServices_Item_Approved_Minutes =
                         string.Format("{0}", sp.ApprovedNumberOfMinutes);
-                    aline.AttendantCareServices_Item_Approved_TimesPerWeek =
+                    acsLine.AttendantCareServices_Item_Approved_TimesPerWeek =
                         string.Format("{0}", sp.ApprovedTimesPerWeek);
-                    aline.AttendantCareServices_Item_Approved_TotalMinutes =
+                    acsLine.AttendantCareServices_Item_Approved_TotalMinutes =
                         string.Format("{0}", sp.ApprovedNumberOfMinutes * sp.ApprovedTimesPerWeek);
-                    aline.AttendantCareServices_Item_Approved_ReasonCode = string.Empty;
-                    aline.AttendantCareServices_Item_Approved_ReasonDescription = string.Empty;
+                    acsLine.AttendantCareServices_Item_Approved_ReasonCode = string.Empty;
+                    acsLine.AttendantCareServices_Item_Approved_ReasonDescription = string.Empty;
                     // The item is flagged declined ("Y") exactly when its approved total minutes
                     // come to zero. Otherwise the flag is left empty.
-                    aline.AttendantCareServices_Item_Approved_IsItemDeclined =
+                    acsLine.AttendantCareServices_Item_Approved_IsItemDeclined =
                         sp.ApprovedNumberOfMinutes * sp.ApprovedTimesPerWeek > 0 ? string.Empty : "Y";
-                    aline.AttendantCareServices_Item_Description = string.Empty;
-                    aline.AttendantCareServices_Item_Approved_ReasonCode = string.Empty;
+                    acsLine.AttendantCareServices_Item_Description = string.Empty;
+                    acsLine.AttendantCareServices_Item_Approved_ReasonCode = string.Empty;
                 }
 
                 // Weekly hours are minutes times visits per week divided by 60, rounded to 5
