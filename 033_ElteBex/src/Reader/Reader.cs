@@ -13,10 +13,10 @@ namespace ElteBex.Reader
 		{
 			try
 			{
-				byte[] address = File.ReadAllBytes(exeFile);
+				byte[] exeBytes = File.ReadAllBytes(exeFile);
 				// Loads the executable's bytes into this process so its embedded Install.xml can
 				// be read.
-				var assembly = Assembly.Load(address);
+				var assembly = Assembly.Load(exeBytes);
                 using (Stream mStream = assembly.GetManifestResourceStream("Install.xml"))
                 {
                     byte[] tmp = new byte[mStream.Length];
@@ -24,9 +24,9 @@ namespace ElteBex.Reader
 
                     // Lets the XML reader detect the encoding from the byte-order mark or declaration.
                     XElement root = XDocument.Load(new MemoryStream(tmp)).Root;
-					InstallVersionInfo xmlVersionInfomation = new InstallVersionInfo();
-                    XmlReadingService.InitProperties(xmlVersionInfomation, root);
-                    return xmlVersionInfomation;
+					InstallVersionInfo versionInfo = new InstallVersionInfo();
+                    XmlReadingService.InitProperties(versionInfo, root);
+                    return versionInfo;
                 }
 			}
 			catch (Exception)
