@@ -18,7 +18,7 @@ namespace ElteBex.Api.DbWork
         /// </summary>
         public static void CreateUser(string user, string pass, string srvName, DatabaseInfo database, Add2Log cbAdd2Log = null)
         {
-            var oconn = string.IsNullOrEmpty(user) ? 
+            var masterConnectionString = string.IsNullOrEmpty(user) ? 
                 "SERVER=" + srvName + ";Database=Master;Integrated Security=SSPI" :
                 "SERVER=" + srvName + ";Database=Master;User ID=" + user + ";Password=" + pass;
 
@@ -28,7 +28,7 @@ namespace ElteBex.Api.DbWork
             // Ownership of schemas owned by the existing uouser database user moves to dbo first,
             // because DROP USER fails while that user owns a schema. The database is then handed
             // to the uouser login only if that login is not already mapped to a user in it.
-            var acomm = 
+            var sqlScript = 
                                 @" IF NOT EXISTS (SELECT * FROM sys.server_principals WHERE name = N'uouser')
         CREATE LOGIN [uouser] WITH PASSWORD=N'<password>', DEFAULT_DATABASE=[master], DEFAULT_LANGUAGE=[us_english], CHECK_EXPIRATION=OFF, CHECK_POLICY=OFF
 
@@ -86,14 +86,14 @@ namespace ElteBex.Api.DbWork
     IF NOT EXISTS (SELECT T1.principal_id FROM sys.database_principals T1 join sys.server_principals T2 on T2.sid = T1.sid WHERE T2.name = N'uouser')
        ALTER AUTHORIZATION ON DATABASE::[" + dbName + @"] TO [uouser];";
 
-            using (var con = new SqlConnection(oconn))
+            using (var con = new SqlConnection(masterConnectionString))
             {
                 try
                 {
                     con.Open();
                     using (var sqlcom = con.CreateCommand())
                     {
-                        sqlcom.CommandText = acomm;
+                        sqlcom.CommandText = sqlScript;
                         sqlcom.CommandTimeout = 300;
                         sqlcom.ExecuteNonQuery();
                     }
@@ -114,25 +114,25 @@ namespace ElteBex.Api.DbWork
             // Every occurrence of the database name in the connection string is replaced, not only
             // the Database value. A name that also appears in the server name or login changes
             // those parts as well.
-            string oconn = databaseInfo.ConnectionString.Replace(databaseInfo.DbName ?? "", "Master");
+            string masterConnectionString = databaseInfo.ConnectionString.Replace(databaseInfo.DbName ?? "", "Master");
 
             // https://www.mssqltips.com/sqlservertip/1864/how-to-restore-sql-server-database-when-there-are-active-connections/
 
             var dbName = (databaseInfo.DbName ?? "").Replace("]", "]]");
 
-            var acomm = @"ALTER DATABASE [" + dbName + @"] 
+            var sqlScript = @"ALTER DATABASE [" + dbName + @"] 
                 SET OFFLINE WITH ROLLBACK IMMEDIATE
                 ALTER DATABASE [" + dbName + @"]
                 SET ONLINE";
 
-            using (var con = new SqlConnection(oconn))
+            using (var con = new SqlConnection(masterConnectionString))
             {
                 try
                 {
                     con.Open();
                     using (var sqlcom = con.CreateCommand())
                     {
-                        sqlcom.CommandText = acomm;
+                        sqlcom.CommandText = sqlScript;
                         sqlcom.CommandTimeout = 300;
                         sqlcom.ExecuteNonQuery();
                     }
@@ -154,16 +154,16 @@ namespace ElteBex.Api.DbWork
         {
             var dbList = new List<DatabaseInfo>();
 
-            var jsoCnString = string.IsNullOrEmpty(user) ? string.Format("Server={0};Database=Master;Integrated Security=SSPI", serverName) : 
+            var masterConnectionString = string.IsNullOrEmpty(user) ? string.Format("Server={0};Database=Master;Integrated Security=SSPI", serverName) : 
                 string.Format("Server={0};Database=Master;User ID={1};Password={2}", serverName, user, pass);
 
-            using (var jsoConn = new SqlConnection(jsoCnString))
+            using (var masterConnection = new SqlConnection(masterConnectionString))
             {
-                jsoConn.Open();
+                masterConnection.Open();
 
-                var sqlv = jsoConn.CreateCommand();
-                sqlv.CommandText = "SELECT SERVERPROPERTY('productversion')";
-                var sv = Version.Parse((string)sqlv.ExecuteScalar());
+                var versionCommand = masterConnection.CreateCommand();
+                versionCommand.CommandText = "SELECT SERVERPROPERTY('productversion')";
+                var sqlVersion = Version.Parse((string)versionCommand.ExecuteScalar());
 
                 // Only the primary filegroup files are counted (data_space_id 1), and the size is
                 // converted from 8 KB pages to MB. For example, 25600 pages gives 200 MB. With
@@ -174,7 +174,7 @@ namespace ElteBex.Api.DbWork
                           where (d.name like '" + (allLike ? "Universal" : "UniversalCPR") + @"%')
                             and isnull(mf.data_space_id,1)=1";
 
-                var command = jsoConn.CreateCommand();
+                var command = masterConnection.CreateCommand();
                 command.CommandText = comm;
                 command.CommandTimeout = 60;
                 var dataTable = new DataTable("DBS");
@@ -183,37 +183,37 @@ namespace ElteBex.Api.DbWork
                     d.Fill(dataTable);
                     foreach (var row in dataTable.Rows.OfType<DataRow>())
                     {
-                        var nd = new DatabaseInfo
+                        var dbInfo = new DatabaseInfo
                                         {
                                             DbName = row["dbname"].ToString(),
                                             Description = row["logicalname"].ToString(),
                                             DbSize = int.Parse(row["SizeMB"].ToString()),
                                             ServerName = serverName,
-                                            SqlVersion = sv
+                                            SqlVersion = sqlVersion
                                         };
 
-                        nd.ConnectionString = string.Format("Server={0};Database={1};User ID=uouser;Password=<password>", serverName, nd.DbName);
+                        dbInfo.ConnectionString = string.Format("Server={0};Database={1};User ID=uouser;Password=<password>", serverName, dbInfo.DbName);
 
                         // A zero size is looked up again inside the database itself through the
                         // uouser login. If that fails, it is only logged and the size stays 0.
-                        if (nd.DbSize == 0)
+                        if (dbInfo.DbSize == 0)
                         {
                             // необходимо подсчитать фактический размер БД потому, что нулевой выдалась
-                            using (var con = new SqlConnection(nd.ConnectionString))
+                            using (var con = new SqlConnection(dbInfo.ConnectionString))
                             {
                                 try
                                 {
                                     con.Open();
-                                    var co = con.CreateCommand();
-                                    co.CommandText = "select name, isnull((size*8)/1024, 0) as SizeMB from sys.database_files where type=0";
-                                    var dtf = new DataTable("DbInfo");
-                                    var da = new SqlDataAdapter(co);
-                                    da.Fill(dtf);
-                                    var drf = dtf.Rows.OfType<DataRow>().FirstOrDefault();
-                                    if (drf != null)
+                                    var filesCommand = con.CreateCommand();
+                                    filesCommand.CommandText = "select name, isnull((size*8)/1024, 0) as SizeMB from sys.database_files where type=0";
+                                    var filesTable = new DataTable("DbInfo");
+                                    var da = new SqlDataAdapter(filesCommand);
+                                    da.Fill(filesTable);
+                                    var fileRow = filesTable.Rows.OfType<DataRow>().FirstOrDefault();
+                                    if (fileRow != null)
                                     {
-                                        nd.DbSize = int.Parse(drf["SizeMB"].ToString());
-                                        nd.Description = drf["name"].ToString();
+                                        dbInfo.DbSize = int.Parse(fileRow["SizeMB"].ToString());
+                                        dbInfo.Description = fileRow["name"].ToString();
                                     }
                                 }
                                 catch (Exception ex)
@@ -222,7 +222,7 @@ namespace ElteBex.Api.DbWork
                                 }
                             }
                         }
-                        dbList.Add(nd);
+                        dbList.Add(dbInfo);
                     }
                 }
             }
