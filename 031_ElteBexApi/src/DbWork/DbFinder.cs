@@ -84,8 +84,8 @@ namespace ElteBex.Api.DbWork
         /// </summary>
         private static List<DatabaseInfo> GetAllUoDatabases(bool withUserSet, bool allLike, Add2Log cbAdd2Log)
         {  // шукаємо на тих серверах, які запущено
-            var nsrvs = GetServerList().Where(s => UpdateUtils.IsStartedSqlServer(UpdateUtils.GetSqlServerInstanceName(s.Name), cbAdd2Log)).ToArray();
-            return GetAllUoDatabases(nsrvs, withUserSet, allLike, cbAdd2Log);
+            var startedServers = GetServerList().Where(s => UpdateUtils.IsStartedSqlServer(UpdateUtils.GetSqlServerInstanceName(s.Name), cbAdd2Log)).ToArray();
+            return GetAllUoDatabases(startedServers, withUserSet, allLike, cbAdd2Log);
         }
 
         public static List<DatabaseInfo> GetAllUoDatabases(ServerInfo[] srvList, bool withUserSet, bool allLike, Add2Log cbAdd2Log = null)
@@ -100,12 +100,12 @@ namespace ElteBex.Api.DbWork
                 {
                     try
                     {
-                        var sdbList = Common.GetDbList(server.Name, am.Login, am.Password, allLike, cbAdd2Log);
-                        if (sdbList.Any())
+                        var serverDbList = Common.GetDbList(server.Name, am.Login, am.Password, allLike, cbAdd2Log);
+                        if (serverDbList.Any())
                         {
                             if (withUserSet)
                             {
-                                foreach (var d in sdbList)
+                                foreach (var d in serverDbList)
                                 {
                                     // Runs with whichever login just listed the databases.
                                     // CreateUser logs its own errors and does not throw, so a
@@ -113,9 +113,9 @@ namespace ElteBex.Api.DbWork
                                     Common.CreateUser(am.Login, am.Password, server.Name, d, cbAdd2Log);
                                 }
                             }
-                            dbList.AddRange(sdbList);
+                            dbList.AddRange(serverDbList);
                             if (cbAdd2Log != null)
-                                cbAdd2Log("serverName=" + server.Name + " dbList: " + string.Join("; ", sdbList.Select(d => d.DbName)), false);
+                                cbAdd2Log("serverName=" + server.Name + " dbList: " + string.Join("; ", serverDbList.Select(d => d.DbName)), false);
                         }
                     }
                     catch (Exception ex)
@@ -187,14 +187,14 @@ namespace ElteBex.Api.DbWork
                 var sendBuffer = new byte[1] { 0x02 };
                 IPEndPoint receiver = new IPEndPoint(IPAddress.Broadcast, 1434);
                 socket.SendTo(sendBuffer, receiver);
-                int nob = 0;
-                var recieveBuffer = new byte[0x2000];
+                int receivedBytes = 0;
+                var receiveBuffer = new byte[0x2000];
                 do
                 {
-                    nob = socket.Receive(recieveBuffer);
+                    receivedBytes = socket.Receive(receiveBuffer);
                     // The reply payload starts at byte 3, and its length is the little-endian
                     // Int16 held in bytes 1 and 2.
-                    string response = Encoding.ASCII.GetString(recieveBuffer, 3, BitConverter.ToInt16(recieveBuffer, 1));
+                    string response = Encoding.ASCII.GetString(receiveBuffer, 3, BitConverter.ToInt16(receiveBuffer, 1));
                     var si = new ServerInfo();
                     string serverName = "";
                     string instanceName = "";
@@ -246,7 +246,7 @@ namespace ElteBex.Api.DbWork
                     // The first reply is given 3000 ms. Later replies get only 300 ms, so a quiet
                     // network ends the loop quickly through the timeout exception.
                     socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 300);
-                } while (nob != 0);
+                } while (receivedBytes != 0);
             }
             catch (Exception)
             {
@@ -265,8 +265,8 @@ namespace ElteBex.Api.DbWork
             var machineName = Environment.MachineName;
             // The registry view follows the OS bitness, so a 32-bit process on 64-bit Windows
             // still reads the 64-bit instance list.
-            var rv = (Environment.Is64BitOperatingSystem) ? RegistryView.Registry64 : RegistryView.Registry32;
-            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, rv))
+            var registryView = (Environment.Is64BitOperatingSystem) ? RegistryView.Registry64 : RegistryView.Registry32;
+            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
             {
                 // goes through the classic instances list
                 RegistryKey instan = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false);
