@@ -112,12 +112,12 @@ namespace ElteBex.Work.Utils
             {
                 // The query is lazy but runs over the array already copied, so removing entries
                 // does not disturb the enumeration.
-                var findedPorts = currPorts.Where(p => p.Port == port);
-                if (!findedPorts.Any()) return false;
+                var foundPorts = currPorts.Where(p => p.Port == port);
+                if (!foundPorts.Any()) return false;
                 var currents = _icfMgr.LocalPolicy.CurrentProfile;
-                foreach (var findedPort in findedPorts)
+                foreach (var foundPort in foundPorts)
                 {
-                    currents.GloballyOpenPorts.Remove(findedPort.Port, findedPort.Protocol);
+                    currents.GloballyOpenPorts.Remove(foundPort.Port, foundPort.Protocol);
                 }
                 return true;
             }
@@ -197,8 +197,8 @@ namespace ElteBex.Work.Utils
             try
             {
 
-                var fined = list.Any(p => string.Equals(fileName, p, StringComparison.OrdinalIgnoreCase));
-                if (!fined) return false;
+                var found = list.Any(p => string.Equals(fileName, p, StringComparison.OrdinalIgnoreCase));
+                if (!found) return false;
 
                 _icfMgr.LocalPolicy.CurrentProfile.AuthorizedApplications.Remove(fileName);
                 return true;
