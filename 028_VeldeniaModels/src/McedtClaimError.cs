@@ -54,8 +54,8 @@ namespace Veldenia.Models
         public List<CodeInfo> GetErrors(UniversalCPR dbContext)
         {
             var codes = new List<CodeInfo>();
-            var erroCodes = new[] { ErrorCode1, ErrorCode2, ErrorCode3, ErrorCode4, ErrorCode5 };
-            foreach (var errorCode in erroCodes)
+            var errorCodes = new[] { ErrorCode1, ErrorCode2, ErrorCode3, ErrorCode4, ErrorCode5 };
+            foreach (var errorCode in errorCodes)
             {
                 AddClaimErrorCode(codes, errorCode, dbContext);
             }//foreach 

@@ -576,8 +576,8 @@ namespace Veldenia.Models
             }
             var machine = Environment.MachineName;
 
-            const int maxMachineNameLenth = 4;
-            var postmarkServerName = "uo-" + name.SafetySubstring(64 - machine.Length - maxMachineNameLenth) + " " + machine;
+            const int maxMachineNameLength = 4;
+            var postmarkServerName = "uo-" + name.SafetySubstring(64 - machine.Length - maxMachineNameLength) + " " + machine;
             return postmarkServerName;
         }
 
@@ -619,8 +619,8 @@ namespace Veldenia.Models
             if (!string.IsNullOrEmpty(businessCenter.WebID))
             {
                 //adding WebID at the end of the stream name: 'my name: 771e4441'
-                const int maxIdLenth = 8;
-                var id = businessCenter.WebID.SafetySubstring(maxIdLenth);
+                const int maxIdLength = 8;
+                var id = businessCenter.WebID.SafetySubstring(maxIdLength);
                 var idLength = id.Length;
                 // Two characters are reserved for ": ". Example: an 8-character id leaves 90
                 // characters for the name.
