@@ -28,10 +28,10 @@ namespace UniversalService
                 }
                 Console.WriteLine("Press any key to exit");
                 Console.ReadKey();
-                var onstopmethod = t.GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic);
+                var onStopMethod = t.GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic);
                 foreach (var service in servicesToRun)
                 {
-                    onstopmethod.Invoke(service, null);
+                    onStopMethod.Invoke(service, null);
                 }
             }
             else
