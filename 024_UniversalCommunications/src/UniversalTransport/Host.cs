@@ -145,8 +145,8 @@ namespace UniversalCommunications.UniversalTransport
             if (this.isListening) return;
             this.isListening = true;
 
-            var r = this.PortsBusyCheck ? this.StartAsyncTcpListenerWithPortsBusyCheck() : this.StartAsyncTcpListener();
-            r.ContinueWith(
+            var listenerTask = this.PortsBusyCheck ? this.StartAsyncTcpListenerWithPortsBusyCheck() : this.StartAsyncTcpListener();
+            listenerTask.ContinueWith(
                 t =>
                 {
                     var e = t.Exception;
