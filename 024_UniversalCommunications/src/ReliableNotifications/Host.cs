@@ -78,7 +78,7 @@ namespace UniversalCommunications.ReliableNotifications
         /// </summary>
         public void Start()
         {
-            var a = this.StartTcpListener();
+            _ = this.StartTcpListener();
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace UniversalCommunications.ReliableNotifications
         /// </summary>
         public void Stop()
         {
-            var task = this.StopTcpListener();
+            _ = this.StopTcpListener();
             this.ResetHandlers();
         }
 
@@ -154,7 +154,7 @@ namespace UniversalCommunications.ReliableNotifications
                     
                     // Restart after the check interval
                     System.Threading.Thread.Sleep(Math.Max(this.CheckInterval, 0));
-                    var r = this.StartTcpListener();
+                    _ = this.StartTcpListener();
                 }
             });
 

@@ -268,7 +268,7 @@ namespace UniversalCommunications.ReliableNotifications
                     {
                         // Restart happens only while not disposed, so an intentional shutdown ends
                         // the retries.
-                        var startAsync = StartTcpListener(); // # пытаемся остановиться и начать заново только при положительном значении флага, что ничего еще не остановлено намеренно.
+                        _ = StartTcpListener(); // # пытаемся остановиться и начать заново только при положительном значении флага, что ничего еще не остановлено намеренно.
                     }
                 }
             });

@@ -58,7 +58,7 @@ namespace UniversalInfrastructure.Communication
 			};
 			FileTransferHost = new FileTransfer.Host { Log = new NLogWrapper() };
 			FileTransferCommunicator = FileTransferHost;
-			var setPelterelServer = SetPelterelServer();
+			_ = SetPelterelServer();
 			SetServiceId();
 		}
 
