@@ -150,19 +150,19 @@ namespace UniversalInfrastructure.ConfigurationManagment
         {
             if (!File.Exists(_pathConfig))
             {
-                var path = Path.GetDirectoryName(_pathConfig);
+                var directory = Path.GetDirectoryName(_pathConfig);
 
-                if (!Directory.Exists(path))
+                if (!Directory.Exists(directory))
                 {
-                    Directory.CreateDirectory(path);
+                    Directory.CreateDirectory(directory);
                 }
 
                 var xdoc = new XDocument(new XDeclaration("1.0", "utf-8", "yes"));
-                var appSettings = new XElement("configuration");
+                var configuration = new XElement("configuration");
 
-                xdoc.Add(appSettings);
+                xdoc.Add(configuration);
                 var keyValues = new XElement("appSettings");
-                appSettings.Add(keyValues);
+                configuration.Add(keyValues);
 
                 // Find all properties which has CofigurationPropertyAttribute
                 var thisType = this.GetType();
@@ -189,8 +189,8 @@ namespace UniversalInfrastructure.ConfigurationManagment
                     }
                 }
 
-                var path1 = xdoc.Declaration?.ToString() + "\r\n" + xdoc;
-                File.WriteAllText(_pathConfig, path1);
+                var text = xdoc.Declaration?.ToString() + "\r\n" + xdoc;
+                File.WriteAllText(_pathConfig, text);
             }
             else
             {   // if file exist - then add all defined keys from code.
@@ -216,7 +216,7 @@ namespace UniversalInfrastructure.ConfigurationManagment
                 }
 
                 //Chek is any new properties defined
-                var isXmlFileModifyed = false;
+                var isXmlFileModified = false;
                 var values = settings.ElementsByLocalName("add").ToArray();
                 var thisType = GetType();
                 var properties = thisType.GetProperties();
@@ -246,14 +246,14 @@ namespace UniversalInfrastructure.ConfigurationManagment
                             propValue = defaultAttribute.Value.ToString();
                         }
                         settings.Add(new XElement("add", new XAttribute("key", propName), new XAttribute("value", propValue)));
-                        isXmlFileModifyed = true;
+                        isXmlFileModified = true;
                     }
                 }
 
-                if (!isXmlFileModifyed) return;
+                if (!isXmlFileModified) return;
 
-                var path = xml.Declaration?.ToString() + "\r\n" + xml;
-                File.WriteAllText(_pathConfig, path);
+                var text = xml.Declaration?.ToString() + "\r\n" + xml;
+                File.WriteAllText(_pathConfig, text);
             }
 
         }
