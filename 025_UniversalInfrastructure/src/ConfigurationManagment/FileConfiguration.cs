@@ -38,8 +38,8 @@ namespace UniversalInfrastructure.ConfigurationManagment
                     if (_configuration == null || _needReRead)
                     {
                         _needReRead = false;
-                        var campaignMap = new ExeConfigurationFileMap { ExeConfigFilename = _configLocation };
-                        _configuration = ConfigurationManager.OpenMappedExeConfiguration(campaignMap, ConfigurationUserLevel.None);
+                        var fileMap = new ExeConfigurationFileMap { ExeConfigFilename = _configLocation };
+                        _configuration = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
 
                         if (Watcher == null)
                         {
