@@ -698,8 +698,8 @@ namespace ElteBex.Api.Utils
 
         public static string GetSqlServerInstanceName(string serverName)
         {
-            var ss = serverName.Split(new[] { "\\" }, StringSplitOptions.RemoveEmptyEntries);
-            return ss.Length == 0 ? serverName : ss[ss.Length - 1];
+            var parts = serverName.Split(new[] { "\\" }, StringSplitOptions.RemoveEmptyEntries);
+            return parts.Length == 0 ? serverName : parts[parts.Length - 1];
         }
 
         // =====================================================================
