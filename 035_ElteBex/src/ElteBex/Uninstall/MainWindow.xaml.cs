@@ -123,10 +123,10 @@ namespace ElteBex.Uninstall
 		{
 			// Begin restarts the spinner each time the box becomes visible; Remove stops it so the
 			// animation does not keep running while hidden.
-			var vis = (bool)e.NewValue;
+			var isVisible = (bool)e.NewValue;
 			var storyboard = Resources["WaitStoryboard"] as Storyboard;
 			if (storyboard == null) return;
-			if (vis)
+			if (isVisible)
 				storyboard.Begin();
 			else
 				storyboard.Remove();
@@ -231,12 +231,12 @@ namespace ElteBex.Uninstall
 			// dispatcher.
 			ThreadManager.ExecuteInDispatcherThread(() =>
 			{
-				var mess = $"{DateTime.Now:s}: {message}";
+				var stampedMessage = $"{DateTime.Now:s}: {message}";
 				if (!string.IsNullOrEmpty(VmMain.Log))
 					VmMain.Log += Environment.NewLine;
 				else
 					VmMain.Log = string.Empty;
-				VmMain.Log += mess;
+				VmMain.Log += stampedMessage;
 				// Without alsoDetail the message goes only to the on-screen log, which is wiped at
 				// the next step, and never reaches the saved file.
 				if (!alsoDetail) return;
@@ -244,7 +244,7 @@ namespace ElteBex.Uninstall
 					VmMain.DetailLog += Environment.NewLine;
 				else
 					VmMain.DetailLog = string.Empty;
-				VmMain.DetailLog += mess;
+				VmMain.DetailLog += stampedMessage;
 			});
 		}
 	#endregion
