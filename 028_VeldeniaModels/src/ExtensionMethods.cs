@@ -153,7 +153,7 @@ namespace Veldenia.Models
         /// </summary>
         public static string ExtendedEfMessage(this Exception ex)
         {
-            var sb = string.Empty;
+            var text = string.Empty;
             while (ex != null)
             {
                 if (ex is DbEntityValidationException validationException && (validationException.EntityValidationErrors?.Any() ?? false))
@@ -163,21 +163,21 @@ namespace Veldenia.Models
                     {
                         // This is a substring test on the text built so far, so a message that
                         // appears inside earlier text is also skipped.
-                        if (sb.Contains(error.ErrorMessage)) continue;
-                        if (!string.IsNullOrEmpty(sb))
-                            sb += Environment.NewLine;
-                        sb += error.ErrorMessage;
+                        if (text.Contains(error.ErrorMessage)) continue;
+                        if (!string.IsNullOrEmpty(text))
+                            text += Environment.NewLine;
+                        text += error.ErrorMessage;
                     }
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(sb))
-                        sb += Environment.NewLine;
-                    sb += ex.Message;
+                    if (!string.IsNullOrEmpty(text))
+                        text += Environment.NewLine;
+                    text += ex.Message;
                 }
                 ex = ex.InnerException;
             }
-            return sb;
+            return text;
         }
         #endregion
     }
