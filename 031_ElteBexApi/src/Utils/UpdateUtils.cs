@@ -400,7 +400,7 @@ namespace ElteBex.Api.Utils
                 var sysDrive = Path.GetPathRoot(Environment.SystemDirectory);
                 var drive = sysDrive.TrimEnd(Path.DirectorySeparatorChar);
 
-                var di = string.Empty;
+                var diskInfo = string.Empty;
                 var query = "ASSOCIATORS OF {Win32_LogicalDisk.DeviceID='" + drive + "'} WHERE ResultClass=Win32_DiskPartition";
 
                 using (var searcher = new ManagementObjectSearcher(query))
@@ -418,7 +418,7 @@ namespace ElteBex.Api.Utils
                             {
                                 var sysDeviceId = pBase["Index"]?.ToString() ?? "0";
 
-                                di = $"type={DiskMediaType(sysDeviceId, (string)pBase["MediaType"])}, " +
+                                diskInfo = $"type={DiskMediaType(sysDeviceId, (string)pBase["MediaType"])}, " +
                                      $"model={pBase["Model"]}, " +
                                      $"interface={pBase["InterfaceType"]}," +
                                      $" free={GetTotalFreeSpace(sysDrive)} MByte";
@@ -430,7 +430,7 @@ namespace ElteBex.Api.Utils
                     }
                 }
 
-                return di;
+                return diskInfo;
             }
             catch
             {
