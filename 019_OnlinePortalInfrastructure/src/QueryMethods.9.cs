@@ -1,6 +1,0 @@
-namespace OnlinePortalInfrastructure
-{
-	public partial class QueryMethods
-	{
-	}
-}
