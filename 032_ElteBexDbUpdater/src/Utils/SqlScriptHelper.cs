@@ -62,8 +62,8 @@ namespace ElteBex.DbUpdater.Utils
         {
             try // пробуем загрузить ресурс
             {
-                var asmNow = asm ?? typeof(SqlScriptHelper).Assembly;
-                using (var stream = asmNow.GetManifestResourceStream(resName))
+                var assembly = asm ?? typeof(SqlScriptHelper).Assembly;
+                using (var stream = assembly.GetManifestResourceStream(resName))
                 {
                     // The null stream is turned into an exception so the catch block reports it as
                     // null, meaning not found.
@@ -85,16 +85,15 @@ namespace ElteBex.DbUpdater.Utils
         private static string[] ParseText2Scripts(string textSql)
         {
             // The split is on the word GO at the start of a line in any letter case; "GOTO" does not split.
-            var scrLst = Regex.Split(textSql, @"\nGO\b", RegexOptions.IgnoreCase);
+            var batches = Regex.Split(textSql, @"\nGO\b", RegexOptions.IgnoreCase);
             var result = new List<string>();
-            foreach (var sr in scrLst)
+            foreach (var batch in batches)
             {
                 // Blank lines and lines that begin with "--" are dropped, but comments that follow
                 // code on the same line are kept.
-                var sLst = sr.Replace("\r\n", "\n").Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries).Where(l => !string.IsNullOrEmpty(l) && !l.IsNotSigned()).ToArray();
-                if (!sLst.Any()) continue;
-                var sss = string.Join(Environment.NewLine, sLst);
-                result.Add(sss);
+                var lines = batch.Replace("\r\n", "\n").Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries).Where(l => !string.IsNullOrEmpty(l) && !l.IsBlankOrComment()).ToArray();
+                if (!lines.Any()) continue;
+                result.Add(string.Join(Environment.NewLine, lines));
             }
             return result.ToArray();
         }
@@ -102,7 +101,7 @@ namespace ElteBex.DbUpdater.Utils
         /// <summary>
         /// True for lines that are blank, whitespace only, or start with a "--" comment.
         /// </summary>
-        private static bool IsNotSigned(this string s)
+        private static bool IsBlankOrComment(this string s)
         {
             return string.IsNullOrEmpty(s) || s.Trim().Length == 0 || s.Trim().StartsWith("--");
         }
