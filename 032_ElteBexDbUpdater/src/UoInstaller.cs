@@ -58,11 +58,11 @@ namespace ElteBex.DbUpdater
             // that server.
             foreach (var sGroup in dbList.GroupBy(d => d.ServerName).ToArray())
             {
-                var sc = new ServerConnection(sGroup.Key) { LoginSecure = false, Login = "dbservice", Password = "<DB_PASSWORD>" };
+                var serverConnection = new ServerConnection(sGroup.Key) { LoginSecure = false, Login = "dbservice", Password = "<DB_PASSWORD>" };
                 // The timeout is in seconds, so 1800 allows 30 minutes for a large backup before
                 // SMO gives up.
-                sc.StatementTimeout = 1800;    // в секундах
-                var server = new Server(sc);
+                serverConnection.StatementTimeout = 1800;    // в секундах
+                var server = new Server(serverConnection);
 
                 foreach (var database in sGroup.ToArray())
                 {
@@ -133,13 +133,13 @@ namespace ElteBex.DbUpdater
                     RestoreOnErrors(dbList, errors);
                     return false;
                 }
-                var vmDb = new DbWorker(dbInfo, _cbAdd2Log);
-                if (vmDb.OpenSqlConnection())
+                var dbWorker = new DbWorker(dbInfo, _cbAdd2Log);
+                if (dbWorker.OpenSqlConnection())
                 {
                     // InWork is set only once a connection is open, which tells RestoreOnErrors
                     // that this database may have been changed and must be restored.
                     dbInfo.InWork = true;
-                    if (!vmDb.RunUpdate(_currentVersion, _mainScript.ReleaseDate, sqlFiles, errors, dataPath))
+                    if (!dbWorker.RunUpdate(_currentVersion, _mainScript.ReleaseDate, sqlFiles, errors, dataPath))
                     {
                         result = false;
                     }
@@ -150,7 +150,7 @@ namespace ElteBex.DbUpdater
                 }
                 // Dispose is reached on both success and failure because RunUpdate reports failure
                 // through its return value.
-                vmDb.Dispose();
+                dbWorker.Dispose();
                 _cbIncreaseProgress?.Invoke(1);
                 // The first failing database stops the run, and every database with a backup is
                 // then rolled back, not just the failing one.
@@ -191,9 +191,9 @@ namespace ElteBex.DbUpdater
                     }
 
                     // Создаем подключение
-                    var sc = new ServerConnection(d.ServerName) { LoginSecure = false, Login = "dbservice", Password = "<DB_PASSWORD>" };
-                    sc.StatementTimeout = 1800;    // в секундах
-                    var server = new Server(sc);
+                    var serverConnection = new ServerConnection(d.ServerName) { LoginSecure = false, Login = "dbservice", Password = "<DB_PASSWORD>" };
+                    serverConnection.StatementTimeout = 1800;    // в секундах
+                    var server = new Server(serverConnection);
 
                     // Создаем задание на восстановление БД.
                     var restore = new Restore()
@@ -206,8 +206,7 @@ namespace ElteBex.DbUpdater
 
                     // Устанавливаем источник - файл резервной копии
                     restore.Devices.Clear();
-                    var bdi = new BackupDeviceItem(d.BackupFileName, DeviceType.File);
-                    restore.Devices.Add(bdi);
+                    restore.Devices.Add(new BackupDeviceItem(d.BackupFileName, DeviceType.File));
                     // ReplaceDatabase overwrites the existing database, and NoRecovery false
                     // leaves it online after the restore.
                     restore.ReplaceDatabase = true;
