@@ -35,11 +35,10 @@ namespace ElteBex.DbUpdater.Ohip
         {
             // Each fee has 11 digits with 4 implied decimals, for example "00000123400" becomes
             // 0000012.3400, which is 12.34.
-            var tmp = src.Insert(7, ".");
+            var decimalText = src.Insert(7, ".");
             try
             {
-                var result = double.Parse(tmp.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
-                return result;
+                return double.Parse(decimalText.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
