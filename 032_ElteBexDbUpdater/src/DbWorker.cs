@@ -180,7 +180,7 @@ namespace ElteBex.DbUpdater
             {
                 da.FillSchema(target, SchemaType.Source);
             }
-            if (!Service.DataTableEquels(data, target))
+            if (!Service.DataTableEquals(data, target))
             {
                 // Columns are matched by name; a required column the file lacks gets its type's default
                 var columns = table.Columns;

@@ -55,12 +55,12 @@ namespace ElteBex.DbUpdater.Tests
 
             var data = XmlHelper.Xml2DataTable("Codes", sw.ToString());
             Assert.Equal("one", data.Rows[0]["Name"]);
-            Assert.True(Service.DataTableEquels(data, db));
+            Assert.True(Service.DataTableEquals(data, db));
 
             db.Columns["Name"].MaxLength = 10;   // the file's values may not fit
-            Assert.False(Service.DataTableEquels(data, db));
+            Assert.False(Service.DataTableEquals(data, db));
             db.Columns.Add("Extra", typeof(Guid));
-            Assert.False(Service.DataTableEquels(data, db));
+            Assert.False(Service.DataTableEquals(data, db));
         }
     }
 }

@@ -6,7 +6,7 @@ namespace ElteBex.DbUpdater.Utils
 {
     public static class Service
     {
-        public static bool DataTableEquels(DataTable t1, DataTable t2)
+        public static bool DataTableEquals(DataTable t1, DataTable t2)
         {
             // Columns are compared by position, so the same columns in a different order count as
             // unequal.
