@@ -183,11 +183,11 @@ namespace Exercises.Uo.Resources
             // the user may open eBroadcast on its mail settings, and nothing is queued.
             if (emSettingsCheckResult != (int)EMSettingsCheckResult.SettingsCorrect)
             {
-                var EBcommand = '"' + UoPath + @"DaltaVel\eBroadcast.exe" + '"';
+                var eBroadcastCommand = '"' + UoPath + @"DaltaVel\eBroadcast.exe" + '"';
 
                 // The login, password, server and database name go to eBroadcast on its command
                 // line, each quoted by QuoteArgument. The two trailing words are passed unquoted.
-                var EBparameters = " " + QuoteArgument(Client.Base.Resources.CommonData.UserLogin) + " " + QuoteArgument(Client.Base.Resources.CommonData.UserPassword) + " " +
+                var eBroadcastArguments = " " + QuoteArgument(Client.Base.Resources.CommonData.UserLogin) + " " + QuoteArgument(Client.Base.Resources.CommonData.UserPassword) + " " +
                                             QuoteArgument(Client.Base.Resources.CommonData.SelectedDbDescription.ServerName) + " " +
                                             QuoteArgument(Client.Base.Resources.CommonData.SelectedDbDescription.DatabaseName) + " " + "ShowMailSettings" + " " + "Email";
                 var runEBroadcast = false;
@@ -204,7 +204,7 @@ namespace Exercises.Uo.Resources
                 }
 
                 if (runEBroadcast)
-                    new System.Diagnostics.Process { StartInfo = { FileName = EBcommand, Arguments = EBparameters } }.Start();
+                    new System.Diagnostics.Process { StartInfo = { FileName = eBroadcastCommand, Arguments = eBroadcastArguments } }.Start();
                 return;
             }
 
@@ -225,26 +225,26 @@ namespace Exercises.Uo.Resources
             // string.GetHashCode is not stable across processes or runtimes, so the key is only
             // reliable for matching entries queued by the same runtime. The date part makes it
             // change once per calendar day.
-            var unigueKey = ("Exercises_" + currentDate.ToString("yyyy-MM-dd")).GetHashCode().ToString(CultureInfo.InvariantCulture);
+            var uniqueKey = ("Exercises_" + currentDate.ToString("yyyy-MM-dd")).GetHashCode().ToString(CultureInfo.InvariantCulture);
             var dt = currentDate.Date;
             // At most one trial request per day is queued. A second submit on the same day
             // rewrites the existing entry and clears its processed state, so it gets sent again
             // and no duplicate is added.
-            var emQueue = dbContext.EM_EmailQueue.FirstOrDefault(m => m.DeliveryType == "Email" && m.UniqueKey == unigueKey && m.Created >= dt);
-            if (emQueue != null)
+            var queuedEmail = dbContext.EM_EmailQueue.FirstOrDefault(m => m.DeliveryType == "Email" && m.UniqueKey == uniqueKey && m.Created >= dt);
+            if (queuedEmail != null)
             {
-                emQueue.Created = currentDate;
-                emQueue.ProcessedOn = null;
-                emQueue.ProcessingError = null;
-                emQueue.EmailBody = body;
+                queuedEmail.Created = currentDate;
+                queuedEmail.ProcessedOn = null;
+                queuedEmail.ProcessingError = null;
+                queuedEmail.EmailBody = body;
             }
             else
             {
                 var emailTo = ConfigurationManager.AppSettings["TrialRequestSendTo"];
-                dbContext.AddToEmailQueueSimple(emailTo, DeliveryType.Email, body, "Free Trial Request from " + exrcSettings.trialClinicName, unigueKey, AppId);
+                dbContext.AddToEmailQueueSimple(emailTo, DeliveryType.Email, body, "Free Trial Request from " + exrcSettings.trialClinicName, uniqueKey, AppId);
             }
             // trialIsSended is cleared so the request counts as pending again after this submit.
-            exrcSettings.trialUniqueKey = unigueKey;
+            exrcSettings.trialUniqueKey = uniqueKey;
             exrcSettings.trialDateSubmit = currentDate;
             exrcSettings.trialIsSended = null;
             dbContext.SaveChanges();
@@ -298,15 +298,15 @@ namespace Exercises.Uo.Resources
                 }
             }
 
-            var entiti = connData.entity;
-            var clm_Id = connData.clm_id;
-            if (string.IsNullOrEmpty(entiti) || string.IsNullOrEmpty(clm_Id))
+            var entityId = connData.entity;
+            var clmId = connData.clm_id;
+            if (string.IsNullOrEmpty(entityId) || string.IsNullOrEmpty(clmId))
             {
                 if (!silent)
                     ErrorMessage("No Physiotec entity_id/clm_Id!", "Error");
                 return null;
             }
-            return new PhysiotecSettings { EntityId = entiti, ClmId = clm_Id, PhysiotecApiType = connData.physiotecApiType };
+            return new PhysiotecSettings { EntityId = entityId, ClmId = clmId, PhysiotecApiType = connData.physiotecApiType };
         }
 
         /// <summary>
