@@ -350,8 +350,8 @@ namespace Exercises.Uo.ViewModels
                     file.Password = "<server-password>";
                     // The stored file's server path is the database name followed by the program's
                     // SvnPath.
-                    var forend = Path.Combine(DbContext.GetDatabaseName(), program.ExternalFile.SvnPath);
-                    file.RemoveFile_server(forend);
+                    var serverFilePath = Path.Combine(DbContext.GetDatabaseName(), program.ExternalFile.SvnPath);
+                    file.RemoveFile_server(serverFilePath);
 
                     // The program's link is cleared before its ExternalFile row is removed, so
                     // SaveChanges deletes the file record and the program together. The
