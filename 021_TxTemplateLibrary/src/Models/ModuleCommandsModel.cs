@@ -25,7 +25,7 @@ namespace TxTemplateLibrary.Models
         public ModuleCommandsModel(MainViewModel mainViewModel)
         {
             _mainViewModel = mainViewModel;
-            RefreshCommand.Executed += (sender, e) => { var x = Refresh(); };
+            RefreshCommand.Executed += (sender, e) => { _ = Refresh(); };
             // Runs the first load straight from the constructor, so labels appear without user
             // action.
             RefreshCommand.Execute(null);

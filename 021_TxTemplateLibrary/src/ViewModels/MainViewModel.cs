@@ -85,7 +85,7 @@ namespace TxTemplateLibrary.ViewModels
         /// <summary>Reloads the label commands with their template counts.</summary>
         public void RefreshDocumentCounter()
         {
-            var x = ServiceCommand?.Refresh();
+            _ = ServiceCommand?.Refresh();
         }
 
         public override void Dispose()

@@ -59,7 +59,7 @@ namespace TxTemplateLibrary.ViewModels
             DownloadCommand.IsEnabled = CommonData.DownloadTemplateEnabled;
 
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
-            var x = Refresh();
+            _ = Refresh();
         }
 
         public NamedModelCommand RefreshCommand { get; } = new NamedModelCommand { Name = "Refresh" };
@@ -121,7 +121,7 @@ namespace TxTemplateLibrary.ViewModels
 
         public void RefreshLists()
         {
-            var x = Refresh();
+            _ = Refresh();
         }
 
         protected override async Task<Exception> OnRefresh(object search)

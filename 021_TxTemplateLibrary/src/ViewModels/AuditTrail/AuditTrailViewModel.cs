@@ -62,7 +62,7 @@ namespace TxTemplateLibrary.ViewModels.AuditTrail
             ModificationListener.ModificationFound += ModificationListener_ModificationFound;
             // The task is discarded; errors come back as the returned Exception, not as a throw
             // here.
-            var x = Refresh(SearchObject);
+            _ = Refresh(SearchObject);
         }
         public override void Dispose()
         {
@@ -81,7 +81,7 @@ namespace TxTemplateLibrary.ViewModels.AuditTrail
         public void RefreshLists()
         {
             RefreshDocumentCounter();
-            var x = Refresh(SearchObject);
+            _ = Refresh(SearchObject);
         }
 
         private void RefreshDocumentCounter()
@@ -92,7 +92,7 @@ namespace TxTemplateLibrary.ViewModels.AuditTrail
 
         private void RefreshCommand_Executed(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            var x = Refresh(SearchObject);
+            _ = Refresh(SearchObject);
         }
 
         protected override async Task<Exception> OnRefresh(object search)
