@@ -107,7 +107,7 @@ namespace TxTemplateLibrary.ViewModels.AuditTrail
             var pageSize = PageListSize;
             var task = new Task(() =>
             {
-                var cancellationToken = DbContext;
+                var dbContext = DbContext;
                 try
                 {
                     var tmpLogItems = ClientService.GetAuditLogs(out var errorMessage);
@@ -128,7 +128,7 @@ namespace TxTemplateLibrary.ViewModels.AuditTrail
 
                     // If the context is being disposed while the load ran, the result is dropped
                     // instead of written to a closing view.
-                    if (cancellationToken.Disposing)
+                    if (dbContext.Disposing)
                         return;
 
                     Dispatcher.BeginInvoke(new Action<ServiceReference.TxLibrary.AuditModel[]>(logItems =>
