@@ -102,13 +102,12 @@ namespace TxTemplateLibrary.FileWork.Presets
                             return false;
                         }
 
-                        var rootDir = "C:\\Program Files\\Pelterel\\Universal CPR\\SVN_TEMP\\";
                         var fileStorage = new FileStorage()
                         {
-                            RootDir = Path.Combine(rootDir, _document.ServerName, _document.Login),
+                            RootDir = Path.Combine(TxDocument.SvnRootDir, _document.ServerName, _document.Login),
                             Server = _document.ServerName,
                             Login = _document.Login,
-                            Port = "35357",
+                            Port = TxDocument.SvnPort,
                             Password = "<password>"
                         };
 
