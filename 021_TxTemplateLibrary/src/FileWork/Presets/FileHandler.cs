@@ -113,7 +113,7 @@ namespace TxTemplateLibrary.FileWork.Presets
 
                         // The add result is kept and checked only after the local folder is
                         // removed, so cleanup happens on success and failure.
-                        var stAdd = fileStorage.AddFile(_document.SvnPathTemplate);
+                        var isAdded = fileStorage.AddFile(_document.SvnPathTemplate);
 
                         var directoryPresetId = _document.FullSvnPathPresetId;
                         if (Directory.Exists(directoryPresetId))
@@ -124,7 +124,7 @@ namespace TxTemplateLibrary.FileWork.Presets
                             Directory.Delete(directoryPresetId, true);
                         }
 
-                        if (!stAdd)
+                        if (!isAdded)
                         {
                             _document.TemplateProperties.TxPresetId = 0;
                             transaction.Rollback();
