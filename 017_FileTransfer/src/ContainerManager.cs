@@ -172,8 +172,8 @@ namespace FileTransfer
 
             lock (_containerLocker)
             {
-                var recyler = GetRecycler();
-                return recyler.List(fileName, relativePath, null);
+                var recycler = GetRecycler();
+                return recycler.List(fileName, relativePath, null);
             }
         }
 
@@ -310,8 +310,8 @@ namespace FileTransfer
 
             lock (_containerLocker)
             {
-                var recyler = GetRecycler();
-                return recyler.Get(fileName, relativePath, null);
+                var recycler = GetRecycler();
+                return recycler.Get(fileName, relativePath, null);
             }
         }
 
@@ -413,8 +413,8 @@ namespace FileTransfer
                             }
                         }
 
-                        var eTender = fileNameParameters.Item3;
-                        return Tuple.Create(fileName, eTender, number);
+                        var directoryExtension = fileNameParameters.Item3;
+                        return Tuple.Create(fileName, directoryExtension, number);
 
                     })
                     .Where(validItem => validItem.Item1 == deletedFilesParameterGroup.Key.Item3 && validItem.Item2 == deletedFilesParameterGroup.Key.Item4)

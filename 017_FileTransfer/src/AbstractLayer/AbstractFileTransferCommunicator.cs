@@ -272,11 +272,11 @@ namespace FileTransfer.AbstractLayer
             fileUnit.Put(fileUnits);
 
             var splitedPath = SplitRelativePath(relativePath);
-            var splitedContaner = splitedPath.Item2.Split('.');
+            var containerNameParts = splitedPath.Item2.Split('.');
             // Builds <root>\<prefix dir>\<container name without extension> as the target.
             var rootDir = string.Format("{0}{1}{2}{3}{4}", destinationRootPath.TrimEnd(Path.DirectorySeparatorChar),
                 Path.DirectorySeparatorChar, splitedPath.Item1.TrimEnd(Path.DirectorySeparatorChar),
-                Path.DirectorySeparatorChar, splitedContaner[0]);
+                Path.DirectorySeparatorChar, containerNameParts[0]);
 
             // With withoutRepositoryPath, the files are restored directly under the destination
             // root, and the repository and container directories are left out.
