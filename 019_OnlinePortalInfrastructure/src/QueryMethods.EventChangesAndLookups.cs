@@ -414,12 +414,12 @@ namespace OnlinePortalInfrastructure
 
             apptCol = 0;
             DateTime dt = start.Date;
-            var rcs = dbContext.Resource_Schedule
+            var resourceNames = dbContext.Resource_Schedule
                 .Where(sr => sr.sch_date.Value == dt).ToArray()
                 .Select(sr => sr.Resource.resource_name).Distinct().OrderBy(r => r).ToArray();
-            for (int i = 0; i < rcs.Length; i++)
+            for (int i = 0; i < resourceNames.Length; i++)
             {
-                if (rcs[i] == resourceName)
+                if (resourceNames[i] == resourceName)
                 {
                     apptCol = i + 1;
                     break;

@@ -270,8 +270,8 @@ namespace OnlinePortalInfrastructure
                     // The original lFrom and lTo are passed on, not the aligned dtStart. This
                     // means the past-time clamp and the alignment above only decide which
                     // providers are queried.
-                    var ava = AvailableProviderSlots(cpr, lFrom, lTo, UnixConvert.ToMinuteTimeSpan(duration), resource.Id);
-                    foreach (var slot in ava)
+                    var providerSlots = AvailableProviderSlots(cpr, lFrom, lTo, UnixConvert.ToMinuteTimeSpan(duration), resource.Id);
+                    foreach (var slot in providerSlots)
                     {
                         // Equal slots from different providers are merged into one entry, and each
                         // provider is added to its calendar list. Entries keep the order in which
@@ -410,8 +410,8 @@ namespace OnlinePortalInfrastructure
 
                 foreach (var resource in cpr.Resources.Where(r => resources.Contains(r.resource_id)).ToArray())
                 {
-                    var ava = AvailableProviderSlots(cpr, lFrom, lTo, UnixConvert.ToMinuteTimeSpan(duration), resource.Id);
-                    foreach (var slot in ava)
+                    var providerSlots = AvailableProviderSlots(cpr, lFrom, lTo, UnixConvert.ToMinuteTimeSpan(duration), resource.Id);
+                    foreach (var slot in providerSlots)
                     {
                         var sameSlot = result.TimeSlots.FirstOrDefault(r => r.Equels(slot));
                         if (sameSlot == null)

@@ -26,8 +26,8 @@ namespace OnlinePortalInfrastructure
             var from = DateTime.Now;
             var duration = TimeSpan.FromSeconds(0);
 
-            var b = dbContext.Business_Center.First();
-            var minTimeInterval = b.MinTimeInterval;
+            var businessCenter = dbContext.Business_Center.First();
+            var minTimeInterval = businessCenter.MinTimeInterval;
 
             var resource = dbContext.Resources
                 .First(r => r.Id == calendarId);
@@ -77,7 +77,7 @@ namespace OnlinePortalInfrastructure
             var dtEnd = allRange.dtEnd;
 
             // Проверка выходы в рабочие дни
-            var wd = dbContext.Resource_Schedule
+            var scheduleRows = dbContext.Resource_Schedule
                 .Where(rs => rs.Resource.Id == calendarId &&
                              rs.shift_start_time != null &&
                              rs.shift_end_time != null &&
@@ -89,7 +89,7 @@ namespace OnlinePortalInfrastructure
                 )
                 .ToList();
             // Проверка выходов на работу
-            var scheduleDays = wd.Where(rs => rs.scheduled_to_work)
+            var scheduleDays = scheduleRows.Where(rs => rs.scheduled_to_work)
                 .OrderBy(rs => rs.sch_date)
                 .ToArray();
 

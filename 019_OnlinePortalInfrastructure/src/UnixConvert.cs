@@ -67,12 +67,12 @@ namespace OnlinePortalInfrastructure
 
         public static string FromHexColor(this string color)
         {
-            var clUpper = color?.Replace("#", "") ?? string.Empty;
+            var hexColor = color?.Replace("#", "") ?? string.Empty;
             // Returns the decimal form of 0xff0000, matching the default in ToHexColor.
-            if (String.IsNullOrEmpty(clUpper))
+            if (String.IsNullOrEmpty(hexColor))
                 return "16711680";
 
-            var result = $"{int.Parse(clUpper, System.Globalization.NumberStyles.HexNumber)}";
+            var result = $"{int.Parse(hexColor, System.Globalization.NumberStyles.HexNumber)}";
             return result;
         }
     }
