@@ -28,8 +28,7 @@ namespace OnlinePortalInfrastructure
             var epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             var diff = TimeSpan.FromMilliseconds(unixDateTime);
             // Returns local time, so ToUnixDateTime of the result restores the same milliseconds.
-            var result = epoch.Add(diff).ToLocalTime();
-            return result;
+            return epoch.Add(diff).ToLocalTime();
         }
 
         public static long ToUnixTimeSpan(this TimeSpan timeSpan)
@@ -61,8 +60,7 @@ namespace OnlinePortalInfrastructure
             // Empty input falls back to 0xff0000; input must be a decimal integer or int.Parse
             // throws. Example: "255" becomes "#0000FF".
             var iColor = !string.IsNullOrEmpty(color) ? int.Parse(color) : 0xff0000;
-            var result = "#" + string.Format("{0:X}", iColor).PadLeft(6, '0');
-            return result;
+            return "#" + string.Format("{0:X}", iColor).PadLeft(6, '0');
         }
 
         public static string FromHexColor(this string color)
@@ -72,8 +70,7 @@ namespace OnlinePortalInfrastructure
             if (String.IsNullOrEmpty(hexColor))
                 return "16711680";
 
-            var result = $"{int.Parse(hexColor, System.Globalization.NumberStyles.HexNumber)}";
-            return result;
+            return $"{int.Parse(hexColor, System.Globalization.NumberStyles.HexNumber)}";
         }
     }
 }
