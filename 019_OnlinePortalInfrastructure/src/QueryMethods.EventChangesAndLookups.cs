@@ -189,7 +189,7 @@ namespace OnlinePortalInfrastructure
 
                 try
                 {
-                    double duration = (double)(end.TimeOfDay - start.TimeOfDay).TotalMinutes / interval.TotalMinutes;
+                    double duration = (end.TimeOfDay - start.TimeOfDay).TotalMinutes / interval.TotalMinutes;
                     string msg4Server = _dbName + "--Appointment_Book_frm->anxDailySchedule->edit->"
                                         + res.resource_id +
                                         "->"

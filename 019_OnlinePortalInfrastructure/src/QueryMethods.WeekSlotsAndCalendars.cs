@@ -219,7 +219,7 @@ namespace OnlinePortalInfrastructure
 					CalendarName = sb.Resource?.resource_name ?? string.Empty,
 					Location = "Canada",
 					Scale = "GREGORIAN",
-					EventId = (int)sb.book_id,
+					EventId = sb.book_id,
 					Color = !string.IsNullOrEmpty(sb.app_color) ? UnixConvert.ToHexColor(sb.app_color) : "",
 					Status = sb.status ?? 0,
 					Description = sb.app_note,
