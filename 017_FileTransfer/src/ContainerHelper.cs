@@ -19,7 +19,7 @@ namespace FileTransfer {
 			var safeFileName = Path.ChangeExtension(fileName, ContainerSafeExtension);
 			if (!File.Exists(fileName)) {
 				int retryCount = 0;
-				while (!File.Exists(fileName) && (File.Exists(safeFileName) || File.Exists(backFileName)) && retryCount < 20) {
+				while (!File.Exists(fileName) && (File.Exists(safeFileName) || File.Exists(backFileName)) && retryCount < FileService.MaxAttemptOnOpen) {
 					retryCount++;
 					if (File.Exists(safeFileName) || File.Exists(backFileName)) {
 						Thread.Sleep(500);
@@ -29,12 +29,12 @@ namespace FileTransfer {
 				if (File.Exists(safeFileName) || File.Exists(backFileName)) {
 					if (File.Exists(safeFileName) && !File.Exists(backFileName)) {
 						var safeModified = new FileInfo(safeFileName).LastWriteTime;
-						if ((DateTime.Now - safeModified).TotalMinutes > 5) {
+						if ((DateTime.Now - safeModified).TotalMinutes > FileService.MinMinutes) {
 							FileService.FileMove(safeFileName, fileName, logger, false);
 						}
 					} else if (!File.Exists(safeFileName) && File.Exists(backFileName)) {
 						var backModified = new FileInfo(backFileName).LastWriteTime;
-						if ((DateTime.Now - backModified).TotalMinutes > 5) {
+						if ((DateTime.Now - backModified).TotalMinutes > FileService.MinMinutes) {
 							FileService.FileMove(backFileName, fileName, logger, false);
 						}
 					}
@@ -51,7 +51,7 @@ namespace FileTransfer {
 			var isRcl = ext == ".recycler";
 			var isUnitEb = ext == ".unit" && fileName.ToLower().Contains("ebroadcast");
 			try {
-				FileService.CheckFileNotLocked(fileName, 20);
+				FileService.CheckFileNotLocked(fileName, FileService.MaxAttemptOnOpen);
 
 				logger?.Trace("LoadUnitFromFile " + fileName);
 				var data = File.ReadAllBytes(fileName);
@@ -92,13 +92,13 @@ namespace FileTransfer {
 					Host.CheckFreeSpace(fileName, unitSize + 512);
 
 					if (File.Exists(fileName)) {
-						FileService.CheckFileNotLocked(fileName, 5);
+						FileService.CheckFileNotLocked(fileName, FileService.MaxAttemptOnSave);
 					}
 
 					var binaryFormatter = new BinaryFormatter();
 					if (useSafeFile) {
 						logger?.Trace("  CheckFileNotLocked(" + fileName + ")");
-						FileService.CheckFileNotLocked(safeFileName, 5);
+						FileService.CheckFileNotLocked(safeFileName, FileService.MaxAttemptOnSave);
 						try {
 							logger?.Trace("  Serialize to " + safeFileName);
 							using (var safeFile = new FileStream(safeFileName, FileMode.Create)) {
@@ -134,7 +134,7 @@ namespace FileTransfer {
 							FileService.DeleteFile(safeFileName, logger, "SAFE-file (move SAFE to UNIT failed)", true);
 							if (File.Exists(backFileName)) {
 								logger?.Info("File " + fileName + " restoring from BACK on failed.");
-								FileService.CheckFileNotLocked(fileName, 5);
+								FileService.CheckFileNotLocked(fileName, FileService.MaxAttemptOnSave);
 								FileService.FileMove(backFileName, fileName, logger, false);
 							}
 							throw;
@@ -167,7 +167,7 @@ namespace FileTransfer {
 							if (File.Exists(backFileName)) {
 								try {
 									logger?.Info("!!! File '" + Path.GetFileName(fileName) + "' restoring from BACK !!!");
-									FileService.CheckFileNotLocked(fileName, 5);
+									FileService.CheckFileNotLocked(fileName, FileService.MaxAttemptOnSave);
 									FileService.FileMove(backFileName, fileName, logger, false);
 								} catch (Exception e2) {
 									throw new Exception("Error on restoring " + Path.GetFileName(fileName) + " (from BACK): " +

@@ -234,7 +234,7 @@ namespace FileTransfer.Recycle
 
                 try
                 {
-                    FileService.CheckFileNotLocked(RecycleWrapperFileName, 5);
+                    FileService.CheckFileNotLocked(RecycleWrapperFileName, FileService.MaxAttemptOnSave);
                     XmlWritingService.SaveXml2File(root, RecycleWrapperFileName);
                 }
                 catch (Exception exp)

@@ -306,7 +306,7 @@ namespace FileTransfer.Units
 
                 try
                 {
-                    FileService.CheckFileNotLocked(ContainerWrapperFileName, 5);
+                    FileService.CheckFileNotLocked(ContainerWrapperFileName, FileService.MaxAttemptOnSave);
                     XmlWritingService.SaveXml2File(root, ContainerWrapperFileName);
                 }
                 catch (Exception exc)
@@ -326,7 +326,7 @@ namespace FileTransfer.Units
                 _containerUnits.Clear();
                 try
                 {
-                    FileService.CheckFileNotLocked(ContainerWrapperFileName, 20);
+                    FileService.CheckFileNotLocked(ContainerWrapperFileName, FileService.MaxAttemptOnOpen);
                     var document = XmlReadingService.LoadFromFile(ContainerWrapperFileName);
                     foreach (var entityElement in XmlHelper.ElementsByLocalName(document, xmlFileNode))
                     {
