@@ -115,7 +115,7 @@ namespace Exercises.Uo.Resources
         /// the settings screen on the trial request. Any other message is shown, unless it is
         /// "Unknown program id" in silent mode.
         /// </summary>
-        private static void InworkPhException(UniversalCPR dbContext, string exceptionMessage, string messageHeader, bool silent)
+        private static void HandlePhysiotecError(UniversalCPR dbContext, string exceptionMessage, string messageHeader, bool silent)
         {
             if (string.IsNullOrEmpty(exceptionMessage)) return;
             if (exceptionMessage.StartsWith("Unauthorized access"))
@@ -174,7 +174,7 @@ namespace Exercises.Uo.Resources
             return "\"" + escaped + "\"";
         }
 
-        public static void SendTrailRequest(UniversalCPR dbContext)
+        public static void SendTrialRequest(UniversalCPR dbContext)
         {
             var currentDate = DateTime.Now;
             var exrcSettings = dbContext.EXRC_Settings.First();
@@ -344,7 +344,7 @@ namespace Exercises.Uo.Resources
                     {
                         MainWindow.WaitEnd();
                         // After a thrown exception, the same exceptionMessage is also passed to
-                        // InworkPhException below, so a second error box can appear.
+                        // HandlePhysiotecError below, so a second error box can appear.
                         ErrorMessage(exceptionMessage, "Error");
                     }));
                 }
@@ -354,14 +354,14 @@ namespace Exercises.Uo.Resources
 
             const string messageHeader = "Physiotec access";
             // A channel error takes priority over an exception message: only the channel error is
-            // shown, and InworkPhException is not run.
+            // shown, and HandlePhysiotecError is not run.
             if (command?.ChannelError != null)
             {
                 command.ChannelError = AbstractCommunicator.ErrorConvert(command.ChannelError);
                 PromptMessage(command.ChannelError.Message ?? string.Empty, messageHeader);
             }
             else
-                InworkPhException(dbContext, exceptionMessage, messageHeader, silent);
+                HandlePhysiotecError(dbContext, exceptionMessage, messageHeader, silent);
             return returns;
         }
 
@@ -410,7 +410,7 @@ namespace Exercises.Uo.Resources
                 PromptMessage(command.ChannelError.Message ?? string.Empty, messageHeader);
             }
             else
-                InworkPhException(dbContext, exceptionMessage, messageHeader, silent);
+                HandlePhysiotecError(dbContext, exceptionMessage, messageHeader, silent);
             return returns?.IsSuccess ?? false;
         }
 

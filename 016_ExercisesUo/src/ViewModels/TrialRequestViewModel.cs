@@ -113,7 +113,7 @@ namespace Exercises.Uo.ViewModels
         {
            // The fields are saved before sending, so the request is built from the stored values.
            DbContext.SaveChanges();
-            CommonData.SendTrailRequest(DbContext);
+            CommonData.SendTrialRequest(DbContext);
             State = ViewModelState.idle;
             ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
 
