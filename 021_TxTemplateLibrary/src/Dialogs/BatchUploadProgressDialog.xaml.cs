@@ -37,7 +37,7 @@ namespace TxTemplateLibrary.Dialogs
             // docs must not be null; its length becomes the progress bar maximum.
             MaximumValue = _docs.Length;
 
-            PreviewSummaryCommand.Executed += PreviewSummaryCommnd_Executed;
+            PreviewSummaryCommand.Executed += PreviewSummaryCommand_Executed;
 
             LabelsCommand.Executed += LabelsCommandOnExecuted;
         }
@@ -296,7 +296,7 @@ namespace TxTemplateLibrary.Dialogs
             set { SetValue(ErrorMessageProperty, value); }
         }
 
-        private void PreviewSummaryCommnd_Executed(object? sender, DoWorkEventArgs e)
+        private void PreviewSummaryCommand_Executed(object? sender, DoWorkEventArgs e)
         {
             CommonData.ErrorMessage(ErrorMessage, "Uploading errors and wornings");
         }
