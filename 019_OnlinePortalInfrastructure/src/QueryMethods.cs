@@ -68,9 +68,9 @@ namespace OnlinePortalInfrastructure
 
             foreach (var db in listDbName)
             {
-                using (var cnt = UniversalCPR.Open(_serverName, db))
+                using (var dbContext = UniversalCPR.Open(_serverName, db))
                 {
-                    var businessCenter = cnt.Business_Center.FirstOrDefault();
+                    var businessCenter = dbContext.Business_Center.FirstOrDefault();
 
                     // A database with no Business_Center row, or one whose first row has a null or
                     // empty WebID, is skipped rather than failing the whole scan.
@@ -93,31 +93,31 @@ namespace OnlinePortalInfrastructure
         }
         public ResultWrapper<Calendar[]> GetAllCalendars()
         {
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
-                return new ResultWrapper<Calendar[]> {Result = AllCalendars(cnt)};
+                return new ResultWrapper<Calendar[]> {Result = AllCalendars(dbContext)};
             }
         }
 
         public ResultWrapper<Calendar[]> GetCalendars()
         {
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
-                return new ResultWrapper<Calendar[]> {Result = Calendars(cnt)};
+                return new ResultWrapper<Calendar[]> {Result = Calendars(dbContext)};
             }
         }
 
         public ResultWrapper<CalendarWithActivities[]> GetCalendarsByIds(int[] ids)
         {
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
                 // Получить минимальный интервал из настроек клиники
-                var bc = cnt.Business_Center.First();
+                var bc = dbContext.Business_Center.First();
                 var timeInterval = bc.MinTimeInterval;
                 // Получить календари с активностями
                 CalendarWithActivities[] calendars = ids == null
                     ? Array.Empty<CalendarWithActivities>()
-                    : cnt.Resources
+                    : dbContext.Resources
                         .Where(c => ids.Any(id => id == c.Id))
                         .ToArray()
                         .Select(r =>
@@ -157,15 +157,15 @@ namespace OnlinePortalInfrastructure
         
         public ResultWrapper<EventsCalendar> GetEventCalendar(int calendarId)
         {
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
                 // Получить минимальный интервал из настроек клиники
-                var bc = cnt.Business_Center.First();
+                var bc = dbContext.Business_Center.First();
                 var timeInterval = bc.MinTimeInterval;
 
                 // Calendar is expected to return null for a missing resource; the null check below
                 // guards before resource.resource_id is read.
-                var resource = GetResource(cnt, calendarId);
+                var resource = GetResource(dbContext, calendarId);
                 var calendar = Calendar(resource, timeInterval);
                 
                 var wrapper = new ResultWrapper<EventsCalendar>();
@@ -177,7 +177,7 @@ namespace OnlinePortalInfrastructure
                     return wrapper;
                 }
 
-                var events = GetCalendarEvents(cnt, resource.resource_id);
+                var events = GetCalendarEvents(dbContext, resource.resource_id);
 
                 var eventCalendar = new EventsCalendar
                 {
@@ -208,18 +208,18 @@ namespace OnlinePortalInfrastructure
             DateTime dtFrom = UnixConvert.FromUnixDateTime(from);
             DateTime dtTo = UnixConvert.FromUnixDateTime(to);
 
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
-                var events = GetCalendarEvents(cnt,ids, dtFrom, dtTo);
+                var events = GetCalendarEvents(dbContext,ids, dtFrom, dtTo);
 
                 // Получить минимальный интервал из настроек клиники
-                var bc = cnt.Business_Center.First();
+                var bc = dbContext.Business_Center.First();
                 var timeInterval = bc.MinTimeInterval;
                 // Unknown ids are left out of the result with no message, unlike GetEventCalendar,
                 // which returns 404. A null ids array fails here.
                 foreach (var calendarId in ids)
                 {
-                    var resource = GetResource(cnt, calendarId);
+                    var resource = GetResource(dbContext, calendarId);
 
                     var calendar = Calendar(resource, timeInterval);
                     if (calendar != null)
@@ -250,9 +250,9 @@ namespace OnlinePortalInfrastructure
 
         public ResultWrapper<Event[]> GetEventsByCalendarsIdsWithSearch(GetEventsByCalendarsIdsWithSearchParameter searchParams)
         {
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
-                var events = GetCalendarEvents(cnt, searchParams.CalendarIds, searchParams.SearchParam);
+                var events = GetCalendarEvents(dbContext, searchParams.CalendarIds, searchParams.SearchParam);
                 var wrapper = new ResultWrapper<Event[]> {Result = events};
 
                 return wrapper;
@@ -261,11 +261,11 @@ namespace OnlinePortalInfrastructure
 
         public ResultWrapper<Event> GetEvent(int calendarId, int eventId)
         {
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
                 // Requiring a client_id limits the match to booked appointments; the 404 message
                 // says "or" because a wrong calendar and a wrong event look the same.
-                var schedule = cnt.Schedule_Book.FirstOrDefault(s =>
+                var schedule = dbContext.Schedule_Book.FirstOrDefault(s =>
                     s.book_id == eventId && s.Resource != null && s.Resource.Id == calendarId &&
                     s.client_id != null);
                 if (schedule is null)
@@ -278,7 +278,7 @@ namespace OnlinePortalInfrastructure
                 }
 
                 // Получить минимальный интервал из настроек клиники
-                var bc = cnt.Business_Center.First();
+                var bc = dbContext.Business_Center.First();
                 var timeInterval = bc.MinTimeInterval;
                 var ev = FillEvent(schedule, timeInterval);
                 return new ResultWrapper<Event> {Result = ev};
@@ -297,12 +297,12 @@ namespace OnlinePortalInfrastructure
                 };
             }
 
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
-                var bc = cnt.Business_Center.First();
+                var bc = dbContext.Business_Center.First();
                 // Only appointments dated on or after DateEventCheck are returned. The client_id
                 // null test is repeated in memory after the database query.
-                var events = cnt.Schedule_Book
+                var events = dbContext.Schedule_Book
                     .Where(s => patientIds.Any(c => c == s.client_id) && s.app_date >= DateEventCheck)
                     .ToList()
                     .Where(s => s.client_id != null)
@@ -321,12 +321,12 @@ namespace OnlinePortalInfrastructure
 
             var searchSlot = new TimeSlot(dtFrom, dtTo);
 
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
-                var bc = cnt.Business_Center.First();
+                var bc = dbContext.Business_Center.First();
                 // Only the patient filter runs in the database; the time test needs TimeSlot and
                 // so runs after ToList() on all of the patient's appointments.
-                var events = cnt.Schedule_Book.Where(s =>
+                var events = dbContext.Schedule_Book.Where(s =>
                                 s.client_id == patientId)
                     .ToList()
                     .Where(s => s.client_id != null && s.app_date != null && s.app_start_time != null &&
@@ -350,12 +350,12 @@ namespace OnlinePortalInfrastructure
 
             var searchSlot = new TimeSlot(dtFrom, dtTo);
 
-            using (var cnt = UniversalCPR.Open(_serverName, _dbName))
+            using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
-                var bc = cnt.Business_Center.First();
+                var bc = dbContext.Business_Center.First();
                 // Same as GetPatientEventsForPeriod, with the calendar also filtered in the
                 // database.
-                var events = cnt.Schedule_Book.Where(s =>
+                var events = dbContext.Schedule_Book.Where(s =>
                                 s.Resource != null && s.client_id == patientId && s.Resource.Id == calendarId)
                     .ToList()
                     .Where(s => s.client_id != null && s.app_date != null && s.app_start_time != null &&
