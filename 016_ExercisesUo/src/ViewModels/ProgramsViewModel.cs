@@ -233,8 +233,8 @@ namespace Exercises.Uo.ViewModels
 
                     if (DbContext.Disposing) return;
 
-                    var dt = queryable ?? DbContext.EXRC_Program;
-                    queryable = dt.OrderByDescending(body => body.last_mod_date);
+                    var programs = queryable ?? DbContext.EXRC_Program;
+                    queryable = programs.OrderByDescending(body => body.last_mod_date);
 
                     if (DbContext.Disposing) return;
 
