@@ -515,13 +515,13 @@ namespace Exercises.Uo.ViewModels
             var userId = SelectedUser.EXRCUserId;
             // Decides between adding a new remote account and modifying one that already exists
             // under this id.
-            var p = CommonData.PhysioTecUsers.FirstOrDefault(u => u.Id == userId);
+            var remoteUser = CommonData.PhysioTecUsers.FirstOrDefault(u => u.Id == userId);
             var lastName = SelectedUser.EXRCUserLastName;
             var firstName = SelectedUser.EXRCUserFirstName;
             var email = SelectedUser.EXRCUserEmail;
             var language = CommonData.Language2Locale(SelectedUser.EXRCUserLanguage);
 
-            if (p == null)
+            if (remoteUser == null)
             {
                 var command = new ExerciseAddUserCommand(connData.EntityId, connData.ClmId, connData.PhysiotecApiType, CommonData.User.UserName, CommonData.SelectedDbDescription.ConnectionString, UniversalInfrastructure.AbstractLayer.AbstractProcessCommand.Actions.none)
                 {
