@@ -14,7 +14,7 @@ namespace OnlinePortalInfrastructure
         /// Returns the free slots of one calendar between lFrom and lTo (Unix times), each of the
         /// requested length; an empty array when the range is already past.
         /// </summary>
-        private static TimeSlot[] AvailableProviderSlots(UniversalCPR dbContext, long lFrom, long lTo, long lDuration, int calendarId, bool isProvider = false, bool searchMode = false, int? excludeEvenId = null)
+        private static TimeSlot[] AvailableProviderSlots(UniversalCPR dbContext, long lFrom, long lTo, long lDuration, int calendarId, bool isProvider = false, bool searchMode = false, int? excludeEventId = null)
         {
             var result = new List<TimeSlot>();
             var dtFrom = lFrom.FromUnixDateTime();
@@ -84,7 +84,7 @@ namespace OnlinePortalInfrastructure
                              && sb.app_date != null
                              && sb.app_start_time != null
                              && sb.app_end_time != null
-                             && (excludeEvenId == null || sb.book_id != excludeEvenId)).ToList()
+                             && (excludeEventId == null || sb.book_id != excludeEventId)).ToList()
                 .Select(sb => new TimeSlot
                                  {
                                      dtStart = sb.app_date.Value.Add(sb.app_start_time.Value.TimeOfDay),

@@ -34,7 +34,7 @@ namespace OnlinePortalInfrastructure
         }
         /// <summary>
         /// A slot counts as free only if it reappears among the slots computed for the whole
-        /// business day of the given date. evenId leaves that event out, so an event being moved
+        /// business day of the given date. eventId leaves that event out, so an event being moved
         /// does not block its own slot.
         /// </summary>
         private bool CheckNotBusy4Slot(
@@ -42,7 +42,7 @@ namespace OnlinePortalInfrastructure
             int calendarId,
             DateTime date,
             TimeSlot slot,
-            int evenId,
+            int eventId,
             bool isProvider)
         {
             var businessCenter = dbContext.Business_Center.First();
@@ -60,11 +60,11 @@ namespace OnlinePortalInfrastructure
 
             var slots =
                 GetAvailableProviderSlotsByProvider(
-                    lFrom, lTo, lDuration, calendarId, isProvider, true, evenId);
+                    lFrom, lTo, lDuration, calendarId, isProvider, true, eventId);
             return slots.TimeSlots.Any(s=> s.Equels(slot));
         }
         private AvailableSlotByProvider GetAvailableProviderSlotsByProvider(
-            long lFrom, long lTo, long lDuration, int calendarId, bool isProvider, bool searchMode, int? excludeEvenId = null)
+            long lFrom, long lTo, long lDuration, int calendarId, bool isProvider, bool searchMode, int? excludeEventId = null)
         {
             using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
@@ -84,7 +84,7 @@ namespace OnlinePortalInfrastructure
                         MinDuration = minDuration,
                         Activities = GetActivities(calendarId).Result
                     },
-                    TimeSlots = AvailableProviderSlots(dbContext, lFrom, lTo, lDuration, calendarId, isProvider, searchMode, excludeEvenId)
+                    TimeSlots = AvailableProviderSlots(dbContext, lFrom, lTo, lDuration, calendarId, isProvider, searchMode, excludeEventId)
                 };
 
                 return providerSlotInfo;
