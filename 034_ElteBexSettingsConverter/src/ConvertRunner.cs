@@ -64,7 +64,7 @@ namespace ElteBex.SettingsConverter
 			if (!File.Exists(CommonConfiguration.ScheduleConfigFilename))
 			{
 				var scheduleTable = schedulerConfigurationDs.Tables["Schedule"];
-				var bkps = new List<BackupSchedule>();
+				var schedules = new List<BackupSchedule>();
 				foreach (DataRow row in scheduleTable.Rows)
 				{
 					var backup = new BackupSchedule
@@ -92,10 +92,10 @@ namespace ElteBex.SettingsConverter
 					// Rows without both an instance name and a database name are dropped rather
 					// than saved, so a server name with no separator part yields no schedule.
 					if (!string.IsNullOrEmpty(backup.InstanceName) && !string.IsNullOrEmpty(backup.DbName))
-						bkps.Add(backup);
+						schedules.Add(backup);
 				}
 
-				var exc = BackupSchedule.SaveSchedules(bkps.ToArray());
+				var exc = BackupSchedule.SaveSchedules(schedules.ToArray());
 				if (exc != null)
 				{
 					_errors.Add(exc.Message);
@@ -109,12 +109,12 @@ namespace ElteBex.SettingsConverter
 			// Convert notification settings
 			if (!File.Exists(CommonConfiguration.NotificationConfigFilename))
 			{
-				var notiTable = schedulerConfigurationDs.Tables["NotificationSettings"];
+				var notificationTable = schedulerConfigurationDs.Tables["NotificationSettings"];
 				// Only the first notification row is converted; an empty table leaves the
 				// notification file unwritten.
-				if (notiTable.Rows?.Count > 0)
+				if (notificationTable.Rows?.Count > 0)
 				{
-					var row = notiTable.Rows[0];
+					var row = notificationTable.Rows[0];
 					var exc = BackupNotification.SaveNotification(new BackupNotification
 					{
 						FromName = row["FromName"] as string,
