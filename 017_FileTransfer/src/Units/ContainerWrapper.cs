@@ -849,11 +849,9 @@ namespace FileTransfer.Units
                 // 99 MB of files can still take a file under 1 MB. With a required part, First
                 // throws when no part has that name, so the caller must pass a part that is
                 // already listed.
-                var containerFilesGrouped = string.IsNullOrEmpty(requiredUnitFileName)
+                var grouped = string.IsNullOrEmpty(requiredUnitFileName)
                     ? UnitFilesGroupedByParts.FirstOrDefault(u => u.Sum(f => f.FileSize) + fileUnit.Content.Length < maxContainerPartSize)
                     : UnitFilesGroupedByParts.First(u => u.Key == Path.GetFileName(requiredUnitFileName));
-
-                var grouped = containerFilesGrouped;
 
                 string containerFileName = grouped != null ? grouped.Key : GetFreeUnitFileName();
                 if (grouped != null)
