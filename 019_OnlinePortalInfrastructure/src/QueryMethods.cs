@@ -253,9 +253,7 @@ namespace OnlinePortalInfrastructure
             using (var dbContext = UniversalCPR.Open(_serverName, _dbName))
             {
                 var events = GetCalendarEvents(dbContext, searchParams.CalendarIds, searchParams.SearchParam);
-                var wrapper = new ResultWrapper<Event[]> {Result = events};
-
-                return wrapper;
+                return new ResultWrapper<Event[]> {Result = events};
             }
         }
 

@@ -510,9 +510,7 @@ namespace Exercises.Uo.Resources
             {
                 DbName = dbContext.GetDatabaseName()
             };
-            var result = await PhysioTecPUT(dbContext, connData, "Refresh programs", command);
-
-            return result;
+            return await PhysioTecPUT(dbContext, connData, "Refresh programs", command);
         }
 
         #endregion Private Common Functions
