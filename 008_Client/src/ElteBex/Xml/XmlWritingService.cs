@@ -19,7 +19,7 @@ namespace ElteBex.Xml
         {
             // create directory
             var directory = Path.GetDirectoryName(fileName);
-            if (!Directory.Exists(directory))
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
             }
