@@ -251,7 +251,7 @@ namespace BroadcastServiceLib.POCO
 
                 if (!toEmails.Any())
                 {
-                    var msg = "SendViaMailGump: recipient emails empty or not valid: " + recipientEmail;
+                    var msg = "SendViaMailgun: recipient emails empty or not valid: " + recipientEmail;
                     BroadcastServiceAgent.Log?.Info(msg);
                     return new SendResult() { Error = msg };
                 }
