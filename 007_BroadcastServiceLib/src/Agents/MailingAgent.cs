@@ -305,19 +305,7 @@ namespace BroadcastServiceLib.Agents
                         }
                         // A non-zero result means the appointment check has already removed or
                         // closed the entry. It counts as handled, so progress is still reported.
-                        int appRemains;
-                        try
-                        {
-                            appRemains = AppointmentCheck(dbContext, entry, locEntry);
-                        }
-                        catch (Exception ex)
-                        {
-                            locEntry.ProcessingError = ex.Message;
-                            locEntry.ProcessedOn = DateTime.Now;
-                            dbContext.SaveChanges();
-                            tryCount++;
-                            continue;
-                        }
+                        int appRemains = CheckAppointmentOrStampError(dbContext, entry, locEntry);
                         tryCount += appRemains;
                         if (appRemains > 0) continue;
 
@@ -573,19 +561,7 @@ namespace BroadcastServiceLib.Agents
                             }
                         }
 
-                        int appRemains;
-                        try
-                        {
-                            appRemains = AppointmentCheck(dbContext, entry, locEntry);
-                        }
-                        catch (Exception ex)
-                        {
-                            locEntry.ProcessingError = ex.Message;
-                            locEntry.ProcessedOn = DateTime.Now;
-                            dbContext.SaveChanges();
-                            skippedCount++;
-                            continue;
-                        }
+                        int appRemains = CheckAppointmentOrStampError(dbContext, entry, locEntry);
                         skippedCount += appRemains;
                         if (appRemains > 0) continue;
 
@@ -665,6 +641,25 @@ namespace BroadcastServiceLib.Agents
             }
 
             return sentCount;
+        }
+
+        /// <summary>
+        /// AppointmentCheck, where an entry whose appointment data can't be read (e.g. a missing
+        /// app_date) is stamped with the error and counts as closed, so the other entries still go out.
+        /// </summary>
+        private static int CheckAppointmentOrStampError(UniversalCPR dbContext, EM_EmailQueue entry, EM_EmailQueue locEntry)
+        {
+            try
+            {
+                return AppointmentCheck(dbContext, entry, locEntry);
+            }
+            catch (Exception ex)
+            {
+                locEntry.ProcessingError = ex.Message;
+                locEntry.ProcessedOn = DateTime.Now;
+                dbContext.SaveChanges();
+                return 1;
+            }
         }
 
         /// <summary>
