@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
@@ -17,8 +18,8 @@ namespace DaltaVel.Converters
     public class RecipientsToDisplayTextConverter : IValueConverter
     {
         /// <summary>
-        /// Holds the collection from the last Convert; ConvertBack edits that instance in place, so
-        /// Convert must run first or it fails on null.
+        /// Holds the collection from the last Convert; ConvertBack edits that instance in place, or
+        /// a new one when Convert was given none.
         /// </summary>
         private ICollection<Recipient> recipients;
 
@@ -34,6 +35,7 @@ namespace DaltaVel.Converters
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var text = value as string;
+            recipients = recipients ?? new ObservableCollection<Recipient>();
             if (string.IsNullOrEmpty(text))
             {
                 recipients.Clear();
