@@ -289,13 +289,13 @@ namespace DaltaVel.ViewModels
             broadcast.EmailSubjectPlainText = Subject ?? String.Empty;
 
             MailAddress address = !String.IsNullOrWhiteSpace(UserSettingsEmail) && UserSettingsEmail.Contains("@") ?  new MailAddress(UserSettingsEmail) : null;
-            // An address already stored on the broadcast wins; otherwise the edited From value,
+            // The edited From value wins; otherwise an address already stored on the broadcast,
             // then the user settings email (only if it contains "@", so MailAddress can parse it),
             // else empty.
-            broadcast.EmailFrom = !String.IsNullOrEmpty(CurrentBroadcast.EmailFrom) 
-                                    ? CurrentBroadcast.EmailFrom 
-                                    : !String.IsNullOrEmpty(FromEmail) 
-                                        ? FromEmail 
+            broadcast.EmailFrom = !String.IsNullOrEmpty(FromEmail) 
+                                    ? FromEmail 
+                                    : !String.IsNullOrEmpty(CurrentBroadcast.EmailFrom) 
+                                        ? CurrentBroadcast.EmailFrom 
                                         : address != null 
                                             ? !String.IsNullOrEmpty(address.Address) 
                                                 ? address.Address 
