@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Client.Base;
+using Client.Base.Models;
 using Client.Base.ViewModels.AbstractLayer;
 using DaltaVel.Resources;
 using System.Data;
@@ -227,13 +228,16 @@ namespace DaltaVel.ViewModels
 
         private void PopulateUoUsers()
         {
+            // This runs on a worker thread while the view model's own context may be in use on
+            // the UI thread (save, remove, refresh), so the queries use a context of their own.
+            using var dbContext = new UniversalCPRContext();
             // Candidates for enabling are accounts with no role and status 1, sorted by name.
             // Revoked accounts meet this again, so they reappear here.
-            var activeUsers = DbContext.Users.Where(user => user.EM_UserRole == null &&  user.Status == 1).OrderBy(item => item.UserName).ToList();
+            var activeUsers = dbContext.Users.Where(user => user.EM_UserRole == null &&  user.Status == 1).OrderBy(item => item.UserName).ToList();
 
             // Roles are projected to anonymous Id/UserRole pairs, which is why Roles is typed as
             // IEnumerable<object>. The "sa" role is never offered.
-            var roleList = DbContext.EM_UserRole.Where(role => role.UserRole != "sa").Select(item => new {item.Id, item.UserRole}).ToList();
+            var roleList = dbContext.EM_UserRole.Where(role => role.UserRole != "sa").Select(item => new {item.Id, item.UserRole}).ToList();
             // Both collections are assigned on the UI thread, for the same reason as in OnRefresh.
             Dispatcher.BeginInvoke(new Action<IEnumerable<User>,IEnumerable<object>>((userList, uoRoleList) =>
             {
