@@ -229,8 +229,9 @@ namespace DaltaVel.ViewModels
         private void PopulateUoUsers()
         {
             // This runs on a worker thread while the view model's own context may be in use on
-            // the UI thread (save, remove, refresh), so the queries use a context of their own.
-            using var dbContext = new UniversalCPRContext();
+            // the UI thread (save, remove, refresh), so the queries use a context of their own. It
+            // is not disposed, so the listed users can still load their linked data.
+            var dbContext = new UniversalCPRContext();
             // Candidates for enabling are accounts with no role and status 1, sorted by name.
             // Revoked accounts meet this again, so they reappear here.
             var activeUsers = dbContext.Users.Where(user => user.EM_UserRole == null &&  user.Status == 1).OrderBy(item => item.UserName).ToList();
