@@ -218,6 +218,20 @@ namespace FileTransfer.Tests
         }
 
         [Fact]
+        public void RecyclePart_EmptiedByDeleteForever_IsNotReusedForTheNextDelete()
+        {
+            Put(TestFiles.P("Bin9", "Box", "a.txt"), "a");
+            Put(TestFiles.P("Bin9", "Box", "b.txt"), "b");
+            Call(() => _client.Delete(TestFiles.P("Bin9", "Box", "a.txt"), "bob"));
+            Assert.Equal(1, Call(() => _client.DeleteForever(TestFiles.P("Bin9", "Box", "a.txt"), "bob", null)).DeletingCount);
+
+            Call(() => _client.Delete(TestFiles.P("Bin9", "Box", "b.txt"), "bob"));
+            var destination = TestFiles.NewFolder();
+            Assert.Single(Call(() => _client.RecyclerGet(TestFiles.P("Bin9", "Box", "b.txt"), destination, false)).DeletedFiles);
+            Assert.Equal("b", File.ReadAllText(TestFiles.P(destination, "Bin9", "Box", "b.txt")));
+        }
+
+        [Fact]
         public void ContainerAbovePartLimit_IsSplitIntoPartsWithIndex()
         {
             var source = TestFiles.NewFolder();

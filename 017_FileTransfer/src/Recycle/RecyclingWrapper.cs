@@ -531,10 +531,10 @@ namespace FileTransfer.Recycle
                     var newFileName = $"{RecycleRootName}_{fileIndex++}{".precycler"}";
                     string newFilePath = System.IO.Path.Combine(RecyclePathName, newFileName);
 
-                    // A name is taken when either the index does not use it or no file with that
+                    // A name is taken only when the index does not use it and no file with that
                     // name exists on disk.
                     if (!_recycleFiles.Any(f => f.ContainerRecycleFileName.Equals(newFileName,
-                            StringComparison.InvariantCultureIgnoreCase)) ||
+                            StringComparison.InvariantCultureIgnoreCase)) &&
                         !System.IO.File.Exists(newFilePath))
                     {
                         fileName = newFilePath;
