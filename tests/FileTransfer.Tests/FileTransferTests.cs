@@ -315,6 +315,23 @@ namespace FileTransfer.Tests
         }
 
         [Fact]
+        public void RecyclerDeleteForever_TakesOutTheIndexEntryOfItsContainerAndTime()
+        {
+            var bin = new Recycle.RecyclingWrapper(TestFiles.P(TestFiles.NewFolder(), "S.recycler"), null);
+            var time = new DateTime(2024, 1, 2, 3, 4, 5);
+            DeletedFileWrapper Deleted(string box, string path, DateTime at) => new DeletedFileWrapper(box, new FileUnit(path, new byte[] { 1 }), "bob", at);
+            bin.Put(new[] { Deleted("Box1.unit", "a.txt", time), Deleted("Box2.unit", "a.txt", time),
+                Deleted("Box1.unit", "c.txt", time), Deleted("Box1.unit", "c.txt", time.AddSeconds(1)) });
+
+            Assert.Equal(1, bin.Delete("Box2.unit", "a.txt", null));
+            Assert.Empty(bin.List("Box2.unit", null, null));
+            Assert.Single(bin.List("Box1.unit", "a.txt", null));
+
+            Assert.Equal(1, bin.Delete("Box1.unit", "c.txt", new[] { time.AddSeconds(1) }));
+            Assert.Equal(time, bin.List("Box1.unit", "c.txt", null).Single().DeletedTime);
+        }
+
+        [Fact]
         public void RenamedSingleContainer_KeepsLaterChangesUnderItsNewName()
         {
             var folder = TestFiles.NewFolder();

@@ -262,9 +262,9 @@ namespace FileTransfer.Recycle
 
 
         /// <summary>
-        /// Each match may switch the open part, which saves the one before it. The index entry is
-        /// found by relative path alone, ignoring case, so the first entry with that path is
-        /// removed even if it belongs to another container.
+        /// Each match may switch the open part, which saves the one before it. The index entry
+        /// removed is the one of the match's container, relative path (ignoring case) and delete
+        /// time.
         /// </summary>
         public int Delete(string containerFileName, string relativePath, DateTime[] deleteTimes)
         {
@@ -285,6 +285,9 @@ namespace FileTransfer.Recycle
                         if (deletedFile != null)
                         {
                             RecyclingFileUnit recyclingFileUnit = _recycleFiles.FirstOrDefault(f =>
+                                f.ContainerSourceFileName.Equals(deletedUnit.ContainerSourceFileName,
+                                    StringComparison.InvariantCultureIgnoreCase) &&
+                                f.DeletedTime == deletedUnit.DeletedTime &&
                                 f.FileUnit.RelativePath.Equals(deletedUnit.FileUnit.RelativePath,
                                     StringComparison.InvariantCultureIgnoreCase));
                             if (recyclingFileUnit != null)
