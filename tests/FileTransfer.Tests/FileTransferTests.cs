@@ -232,6 +232,20 @@ namespace FileTransfer.Tests
         }
 
         [Fact]
+        public void Restore_TakesOutOnlyTheRestoredContainersBinEntry()
+        {
+            foreach (var box in new[] { "Box1", "Box2" })
+            {
+                Put(TestFiles.P("Bin24", box, "a.txt"), box);
+                Call(() => _client.Delete(TestFiles.P("Bin24", box, "a.txt"), "bob"));
+            }
+
+            Assert.Null(Call(() => _client.Restore(TestFiles.P("Bin24", "Box2", "a.txt"), "bob", null)).Error);
+            Assert.Empty(Call(() => _client.RecyclerList(TestFiles.P("Bin24", "Box2"))).DeletedFiles);
+            Assert.Single(Call(() => _client.RecyclerList(TestFiles.P("Bin24", "Box1"))).DeletedFiles);
+        }
+
+        [Fact]
         public void ContainerAbovePartLimit_IsSplitIntoPartsWithIndex()
         {
             var source = TestFiles.NewFolder();

@@ -310,7 +310,7 @@ namespace FileTransfer.Recycle
 
         /// <summary>
         /// Same rules as the filter-based Delete, but entries come from wrappers returned by List
-        /// or Get.
+        /// or Get, and the index entry is matched by container and relative path.
         /// </summary>
         public int Delete(DeletedFileWrapper[] files)
         {
@@ -330,6 +330,8 @@ namespace FileTransfer.Recycle
                         if (deletedFile != null)
                         {
                             RecyclingFileUnit recyclingFileUnit = _recycleFiles.FirstOrDefault(f =>
+                                f.ContainerSourceFileName.Equals(deletedUnit.ContainerFileName,
+                                    StringComparison.InvariantCultureIgnoreCase) &&
                                 f.FileUnit.RelativePath.Equals(deletedUnit.FileUnit.RelativePath,
                                     StringComparison.InvariantCultureIgnoreCase));
                             if (recyclingFileUnit != null)
