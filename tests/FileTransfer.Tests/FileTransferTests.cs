@@ -346,6 +346,24 @@ namespace FileTransfer.Tests
         }
 
         [Fact]
+        public void LegacyRecycleFile_ThatCannotBeSplit_IsKeptAndTheErrorReported()
+        {
+            var folder = TestFiles.NewFolder();
+            var legacyFile = TestFiles.P(folder, "S.recycler");
+            var legacy = new RecyclingContainer();
+            legacy.Put(new[] { "a.txt", "b.txt" }.Select(path => new DeletedFileWrapper("Box.unit", new FileUnit(path, new byte[] { 1 }), "bob", DateTime.Now)).ToArray());
+            Assert.Null(RecyclingContainer.Save(legacy, legacyFile, null));
+            // A folder in the way of the first part file makes writing that part fail.
+            var blocker = Directory.CreateDirectory(TestFiles.P(folder, "S_0.precycler"));
+
+            Assert.ThrowsAny<Exception>(() => new Recycle.RecyclingWrapper(legacyFile, null));
+            Assert.True(File.Exists(legacyFile));
+
+            blocker.Delete();
+            Assert.Equal(2, new Recycle.RecyclingWrapper(legacyFile, null).List(null, null, null).Length);
+        }
+
+        [Fact]
         public void RenamedSingleContainer_KeepsLaterChangesUnderItsNewName()
         {
             var folder = TestFiles.NewFolder();

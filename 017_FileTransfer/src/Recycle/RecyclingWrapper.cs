@@ -138,16 +138,15 @@ namespace FileTransfer.Recycle
         }
 
         /// <summary>
-        /// Order matters: the contents are read into memory, then the legacy file is deleted, then
-        /// the entries are written back through Put as parts. If the free-space check or Put
-        /// throws, the error is swallowed and whatever was put so far is saved; entries not yet put
-        /// are lost with the deleted file.
+        /// Order matters: the contents are read into memory, then written back through Put as
+        /// parts and the index is saved, and only then is the legacy file deleted. If the
+        /// free-space check or Put throws, the error goes to the caller and the legacy file stays,
+        /// so the next read splits it again.
         /// </summary>
         private void Separate()
         {
             var filesUnits = WorkRecycleContainer.DeletedFiles.OrderBy(f => f.FileUnit.RelativePath).ToList();
 
-            FileService.DeleteFile(RecycleFileName, _logger);
             WorkRecycleContainer = null;
             WorkRecycleFileName = string.Empty;
             Modified = true;
@@ -155,15 +154,12 @@ namespace FileTransfer.Recycle
             // Allows 256 bytes of overhead per file plus 1024 overall, e.g. two files of 1000
             // bytes give 3536.
             var estimatedSize = filesUnits.Sum(f => (long)f.FileUnit.Content.Length + 256) + 1024;
-            try
-            {
-                Host.CheckFreeSpace(RecycleFileName, estimatedSize);
-                Put(filesUnits.ToArray());
-            }
-            catch { }
+            Host.CheckFreeSpace(RecycleFileName, estimatedSize);
+            Put(filesUnits.ToArray());
 
             Modified = true;
             Save();
+            FileService.DeleteFile(RecycleFileName, _logger);
             // Reading again now finds the new index and loads it through LoadXml.
             Read();
         }
