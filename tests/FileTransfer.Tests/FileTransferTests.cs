@@ -218,6 +218,34 @@ namespace FileTransfer.Tests
         }
 
         [Fact]
+        public void RecyclePart_EmptiedByDeleteForever_IsNotReusedForTheNextDelete()
+        {
+            Put(TestFiles.P("Bin9", "Box", "a.txt"), "a");
+            Put(TestFiles.P("Bin9", "Box", "b.txt"), "b");
+            Call(() => _client.Delete(TestFiles.P("Bin9", "Box", "a.txt"), "bob"));
+            Assert.Equal(1, Call(() => _client.DeleteForever(TestFiles.P("Bin9", "Box", "a.txt"), "bob", null)).DeletingCount);
+
+            Call(() => _client.Delete(TestFiles.P("Bin9", "Box", "b.txt"), "bob"));
+            var destination = TestFiles.NewFolder();
+            Assert.Single(Call(() => _client.RecyclerGet(TestFiles.P("Bin9", "Box", "b.txt"), destination, false)).DeletedFiles);
+            Assert.Equal("b", File.ReadAllText(TestFiles.P(destination, "Bin9", "Box", "b.txt")));
+        }
+
+        [Fact]
+        public void Restore_TakesOutOnlyTheRestoredContainersBinEntry()
+        {
+            foreach (var box in new[] { "Box1", "Box2" })
+            {
+                Put(TestFiles.P("Bin24", box, "a.txt"), box);
+                Call(() => _client.Delete(TestFiles.P("Bin24", box, "a.txt"), "bob"));
+            }
+
+            Assert.Null(Call(() => _client.Restore(TestFiles.P("Bin24", "Box2", "a.txt"), "bob", null)).Error);
+            Assert.Empty(Call(() => _client.RecyclerList(TestFiles.P("Bin24", "Box2"))).DeletedFiles);
+            Assert.Single(Call(() => _client.RecyclerList(TestFiles.P("Bin24", "Box1"))).DeletedFiles);
+        }
+
+        [Fact]
         public void ContainerAbovePartLimit_IsSplitIntoPartsWithIndex()
         {
             var source = TestFiles.NewFolder();
@@ -298,6 +326,41 @@ namespace FileTransfer.Tests
             Assert.Equal(3, AbstractFileTransferCommunicator.GetRedefinableDirectoryFileNumber(TestFiles.P("R", "doc"), TestFiles.P("R", "doc (3)")));
             Assert.Equal(0, AbstractFileTransferCommunicator.GetRedefinableDirectoryFileNumber(TestFiles.P("R", "doc"), TestFiles.P("R", "doc (x)")));
             Assert.Equal(0, AbstractFileTransferCommunicator.GetRedefinableDirectoryFileNumber(TestFiles.P("R", "doc"), TestFiles.P("R", "docs")));
+        }
+
+        [Fact]
+        public void RecyclerDeleteForever_TakesOutTheIndexEntryOfItsContainerAndTime()
+        {
+            var bin = new Recycle.RecyclingWrapper(TestFiles.P(TestFiles.NewFolder(), "S.recycler"), null);
+            var time = new DateTime(2024, 1, 2, 3, 4, 5);
+            DeletedFileWrapper Deleted(string box, string path, DateTime at) => new DeletedFileWrapper(box, new FileUnit(path, new byte[] { 1 }), "bob", at);
+            bin.Put(new[] { Deleted("Box1.unit", "a.txt", time), Deleted("Box2.unit", "a.txt", time),
+                Deleted("Box1.unit", "c.txt", time), Deleted("Box1.unit", "c.txt", time.AddSeconds(1)) });
+
+            Assert.Equal(1, bin.Delete("Box2.unit", "a.txt", null));
+            Assert.Empty(bin.List("Box2.unit", null, null));
+            Assert.Single(bin.List("Box1.unit", "a.txt", null));
+
+            Assert.Equal(1, bin.Delete("Box1.unit", "c.txt", new[] { time.AddSeconds(1) }));
+            Assert.Equal(time, bin.List("Box1.unit", "c.txt", null).Single().DeletedTime);
+        }
+
+        [Fact]
+        public void LegacyRecycleFile_ThatCannotBeSplit_IsKeptAndTheErrorReported()
+        {
+            var folder = TestFiles.NewFolder();
+            var legacyFile = TestFiles.P(folder, "S.recycler");
+            var legacy = new RecyclingContainer();
+            legacy.Put(new[] { "a.txt", "b.txt" }.Select(path => new DeletedFileWrapper("Box.unit", new FileUnit(path, new byte[] { 1 }), "bob", DateTime.Now)).ToArray());
+            Assert.Null(RecyclingContainer.Save(legacy, legacyFile, null));
+            // A folder in the way of the first part file makes writing that part fail.
+            var blocker = Directory.CreateDirectory(TestFiles.P(folder, "S_0.precycler"));
+
+            Assert.ThrowsAny<Exception>(() => new Recycle.RecyclingWrapper(legacyFile, null));
+            Assert.True(File.Exists(legacyFile));
+
+            blocker.Delete();
+            Assert.Equal(2, new Recycle.RecyclingWrapper(legacyFile, null).List(null, null, null).Length);
         }
 
         [Fact]

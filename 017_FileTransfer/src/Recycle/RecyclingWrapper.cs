@@ -138,16 +138,15 @@ namespace FileTransfer.Recycle
         }
 
         /// <summary>
-        /// Order matters: the contents are read into memory, then the legacy file is deleted, then
-        /// the entries are written back through Put as parts. If the free-space check or Put
-        /// throws, the error is swallowed and whatever was put so far is saved; entries not yet put
-        /// are lost with the deleted file.
+        /// Order matters: the contents are read into memory, then written back through Put as
+        /// parts and the index is saved, and only then is the legacy file deleted. If the
+        /// free-space check or Put throws, the error goes to the caller and the legacy file stays,
+        /// so the next read splits it again.
         /// </summary>
         private void Separate()
         {
             var filesUnits = WorkRecycleContainer.DeletedFiles.OrderBy(f => f.FileUnit.RelativePath).ToList();
 
-            FileService.DeleteFile(RecycleFileName, _logger);
             WorkRecycleContainer = null;
             WorkRecycleFileName = string.Empty;
             Modified = true;
@@ -155,15 +154,12 @@ namespace FileTransfer.Recycle
             // Allows 256 bytes of overhead per file plus 1024 overall, e.g. two files of 1000
             // bytes give 3536.
             var estimatedSize = filesUnits.Sum(f => (long)f.FileUnit.Content.Length + 256) + 1024;
-            try
-            {
-                Host.CheckFreeSpace(RecycleFileName, estimatedSize);
-                Put(filesUnits.ToArray());
-            }
-            catch { }
+            Host.CheckFreeSpace(RecycleFileName, estimatedSize);
+            Put(filesUnits.ToArray());
 
             Modified = true;
             Save();
+            FileService.DeleteFile(RecycleFileName, _logger);
             // Reading again now finds the new index and loads it through LoadXml.
             Read();
         }
@@ -262,9 +258,9 @@ namespace FileTransfer.Recycle
 
 
         /// <summary>
-        /// Each match may switch the open part, which saves the one before it. The index entry is
-        /// found by relative path alone, ignoring case, so the first entry with that path is
-        /// removed even if it belongs to another container.
+        /// Each match may switch the open part, which saves the one before it. The index entry
+        /// removed is the one of the match's container, relative path (ignoring case) and delete
+        /// time.
         /// </summary>
         public int Delete(string containerFileName, string relativePath, DateTime[] deleteTimes)
         {
@@ -285,6 +281,9 @@ namespace FileTransfer.Recycle
                         if (deletedFile != null)
                         {
                             RecyclingFileUnit recyclingFileUnit = _recycleFiles.FirstOrDefault(f =>
+                                f.ContainerSourceFileName.Equals(deletedUnit.ContainerSourceFileName,
+                                    StringComparison.InvariantCultureIgnoreCase) &&
+                                f.DeletedTime == deletedUnit.DeletedTime &&
                                 f.FileUnit.RelativePath.Equals(deletedUnit.FileUnit.RelativePath,
                                     StringComparison.InvariantCultureIgnoreCase));
                             if (recyclingFileUnit != null)
@@ -307,7 +306,7 @@ namespace FileTransfer.Recycle
 
         /// <summary>
         /// Same rules as the filter-based Delete, but entries come from wrappers returned by List
-        /// or Get.
+        /// or Get, and the index entry is matched by container and relative path.
         /// </summary>
         public int Delete(DeletedFileWrapper[] files)
         {
@@ -327,6 +326,8 @@ namespace FileTransfer.Recycle
                         if (deletedFile != null)
                         {
                             RecyclingFileUnit recyclingFileUnit = _recycleFiles.FirstOrDefault(f =>
+                                f.ContainerSourceFileName.Equals(deletedUnit.ContainerFileName,
+                                    StringComparison.InvariantCultureIgnoreCase) &&
                                 f.FileUnit.RelativePath.Equals(deletedUnit.FileUnit.RelativePath,
                                     StringComparison.InvariantCultureIgnoreCase));
                             if (recyclingFileUnit != null)
@@ -531,10 +532,10 @@ namespace FileTransfer.Recycle
                     var newFileName = $"{RecycleRootName}_{fileIndex++}{".precycler"}";
                     string newFilePath = System.IO.Path.Combine(RecyclePathName, newFileName);
 
-                    // A name is taken when either the index does not use it or no file with that
+                    // A name is taken only when the index does not use it and no file with that
                     // name exists on disk.
                     if (!_recycleFiles.Any(f => f.ContainerRecycleFileName.Equals(newFileName,
-                            StringComparison.InvariantCultureIgnoreCase)) ||
+                            StringComparison.InvariantCultureIgnoreCase)) &&
                         !System.IO.File.Exists(newFilePath))
                     {
                         fileName = newFilePath;
