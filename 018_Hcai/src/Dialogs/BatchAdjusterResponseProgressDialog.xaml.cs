@@ -260,7 +260,7 @@ namespace Hcai.Dialogs
                             }
                         }
                         ErrorMessage = sb.ToString().Trim();
-                        _isLoginFailed = batchCommand.Commands.Where(item=>item.IsResult && !item.IsResult).Any();
+                        _isLoginFailed = batchCommand.Commands.Where(item=>string.IsNullOrEmpty(item.ExceptionMessage) && !item.IsResult).Any();
                         // Retry is offered only for a channel or batch-level error, not for a
                         // login failure.
                         EnableRetry = !_isLoginFailed && _isChannelError;
