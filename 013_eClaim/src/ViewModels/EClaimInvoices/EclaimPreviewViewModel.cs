@@ -275,6 +275,7 @@ namespace eClaim.ViewModels.EClaimInvoices
             // Database reads run on a worker task, and every property assignment is marshalled
             // back through Dispatcher.BeginInvoke, because dependency properties may only be set
             // on the UI thread.
+            Exception exception = null;
             var task = new Task(() =>
             {
                 try
@@ -379,13 +380,14 @@ namespace eClaim.ViewModels.EClaimInvoices
                         ModelTemplate = ResourceHelper.GetViewModelTemplate(TemplatesResourceDictionary, ViewTemplate);
                     }), cl_case, invoice, charges);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    exception = e;
                 }
             });
             task.Start();
             await Task.WhenAny(task);
-            return task.Exception?.InnerException;
+            return exception;
         }
 
 
