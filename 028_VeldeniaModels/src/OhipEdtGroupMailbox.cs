@@ -72,14 +72,13 @@ namespace Veldenia.Models
 			get { return IsValid ?? false; }
 			set
 			{
-				if (IsValid == value) return;
+				if (IsValid == value && value) return;
 				IsValid = value;
-				// Every change of validity stamps the local time. Setting the same value returns
-				// early and leaves the stamp and counter alone.
+				// Every change of validity and every failure stamps the local time. Setting true
+				// again returns early and leaves the stamp and counter alone.
 				DateValidation = DateTime.Now;
 				// A success clears the counter. Each failure adds one starting from zero, so two
-				// failures in a row give 2. Because the value must change to get here, failures
-				// are counted only on a transition into false.
+				// failures in a row give 2.
 				AttemptCounter = value ? null : (short?)((AttemptCounter ?? 0) + 1);
 				RaisePropertyChanged(nameof(NotifyIsValid));
 				RaisePropertyChanged(nameof(AttemptCounter));

@@ -83,15 +83,15 @@ namespace Veldenia.Models
             get => IsValid ?? false;
             set
             {
-                if (IsValid == value)
+                if (IsValid == value && value)
                 {
                     return;
                 }
 
                 IsValid = value;
-                // Each change of validity records the time and updates the counter. A success
-                // clears the counter, and each failure adds one to it, starting from 1 when it was
-                // null.
+                // Each change of validity and each failure records the time and updates the
+                // counter. A success clears the counter, and each failure adds one to it, starting
+                // from 1 when it was null.
                 DateValidation = DateTime.Now;
 
                 if (value)

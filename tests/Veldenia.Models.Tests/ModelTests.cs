@@ -78,6 +78,20 @@ namespace Veldenia.Models.Tests
         }
 
         [Fact]
+        public void RepeatedFailedValidationsAreCounted()
+        {
+            var group = new OhipEdtGroupMailbox { NotifyIsValid = false };
+            group.NotifyIsValid = false;
+            var mailbox = new OhipEdtMailbox { NotifyIsValid = false };
+            mailbox.NotifyIsValid = false;
+            Assert.Equal((short?)2, group.AttemptCounter);
+            Assert.Equal((short?)2, mailbox.AttemptCounter);
+
+            group.NotifyIsValid = true;
+            Assert.Null(group.AttemptCounter);
+        }
+
+        [Fact]
         public void AppointmentOptionIsReadBackFromItsText()
         {
             var text = new CancelUserAppointmentOption { Value = 24, Type = "hours" }.ToString();
