@@ -29,5 +29,20 @@ namespace Client.Base.Tests
             var path = Path.Combine(Path.GetDirectoryName(typeof(DataGridColumnInfo).Assembly.Location), "datagrids.config");
             Assert.True(File.Exists(path));
         }
+
+        [Fact]
+        public void AnEmptyOrCutShortFileReadsAsNoLayoutAndIsWrittenAnew()
+        {
+            var path = Path.Combine(Path.GetDirectoryName(typeof(DataGridColumnInfo).Assembly.Location), "datagrids.config");
+            foreach (var text in new[] { "", "<root><ann><UsersViewModel>" })
+            {
+                File.WriteAllText(path, text);
+                var ann = new DataGridConfiguration("ann", "UsersViewModel", "Users");
+                Assert.Empty(ann.GetColumnInfos());
+
+                ann.SaveColumnInfos(new List<DataGridColumnInfo> { Column("Name", true, 0) });
+                Assert.Equal(new[] { "Name" }, new DataGridConfiguration("ann", "UsersViewModel", "Users").GetColumnInfos().Select(c => c.Name));
+            }
+        }
     }
 }

@@ -139,14 +139,22 @@ namespace Client.Base.Utils
 
         private XElement LoadDocument()
         {
-            // Without a file, an in-memory root with an empty user node is returned; nothing is
+            // Without a file, or with one that does not parse (empty or cut short by an
+            // interrupted save), an in-memory root with an empty user node is returned; nothing is
             // written until a save.
             if (!File.Exists(_pathConfig))
                 return new XElement("root", new XElement(_user));
             // The file is read fully into memory first, so it is not held open while the XML is
             // parsed.
-            using (var stream = new MemoryStream(File.ReadAllBytes(_pathConfig)))
-                return XDocument.Load(stream).Root;            
+            try
+            {
+                using (var stream = new MemoryStream(File.ReadAllBytes(_pathConfig)))
+                    return XDocument.Load(stream).Root;
+            }
+            catch (System.Xml.XmlException)
+            {
+                return new XElement("root", new XElement(_user));
+            }
         }
     }
 
