@@ -202,9 +202,9 @@ namespace BackupManagerApp.ViewModels
                     }));
 
                     var orderedDbs = server.Databases.OfType<Database>().Where(item => item.Name.StartsWith(CommonData.DefaultDataBaseName));
-                    // The query is deferred, so databases are enumerated on this worker thread by
-                    // Any() below, not on the UI thread.
-                    var companyNames = orderedDbs.Select(CommonData.GetDbLogicalName);
+                    // The query is run here by ToList(), so databases are enumerated on this worker
+                    // thread, not on the UI thread by Any() below.
+                    var companyNames = orderedDbs.Select(CommonData.GetDbLogicalName).ToList();
 
                     // The comparison is exact and case-sensitive, while the entered name was
                     // trimmed; an empty string clears the error.
