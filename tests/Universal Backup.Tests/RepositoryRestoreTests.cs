@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using BackupInfrastructure;
+using BackupInfrastructure.Models.Archive;
 using BackupManagerApp.Archivers;
 using BackupManagerApp.Models.Backups;
 using Ionic.Zip;
@@ -48,6 +50,35 @@ namespace BackupManagerApp.Tests
                 MakeZip(Path.Combine(day, "evil.zip"), "../evil.txt");
                 Assert.IsType<IOException>(new Zip(null).Extract(store, Path.Combine(day, "evil.zip"), null, null, null));
                 Assert.False(File.Exists(Path.Combine(root, "evil.txt")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void DiffFileOfTheBackupFolderIsFoundAndItsDeletionsApplied()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "ubackup-" + Guid.NewGuid().ToString("N"));
+            var day = Path.Combine(root, "Day1");
+            var store = Path.Combine(root, "store");
+            Directory.CreateDirectory(day);
+            try
+            {
+                File.WriteAllText(Path.Combine(day, "UniversalCPR.bak"), "");
+                MakeZip(Path.Combine(day, "Day1.zip"), "UniversalCPR/a.txt", "UniversalCPR/gone.txt");
+                MakeZip(Path.Combine(day, "Day1_part.zip"), "UniversalCPR/c.txt");
+                var diffs = new DiffFiles { BaseArchiveFileName = "Day1.zip" };
+                diffs.Deleted.Add(new DiffFileInfo { RelativePath = "UniversalCPR/gone.txt" });
+                diffs.SaveToFile(Path.Combine(day, BackupConstants.DiffFileName));
+
+                // as the extractor passes it on
+                var info = new BackupDirInfo(Path.Combine(day, "UniversalCPR.bak"));
+                Assert.Null(new Zip(null).Extract(store, info.FullFileArchivePathName, info.PartFileArchivePathName, DiffFiles.LoadFromFile(info.DiffFileArchivePathName), "UniversalCPR3"));
+
+                Assert.True(File.Exists(Path.Combine(store, "UniversalCPR3", "a.txt")));
+                Assert.False(File.Exists(Path.Combine(store, "UniversalCPR3", "gone.txt")));
             }
             finally
             {

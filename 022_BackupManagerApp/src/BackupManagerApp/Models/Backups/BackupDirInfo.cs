@@ -68,6 +68,7 @@ namespace BackupManagerApp.Models.Backups
 			}
 			FullFileArchivePathName = GetArchiveFilePath(SelectedDirectory);
 			PartFileArchivePathName = files.Where(f => f.FullName.EndsWith("_part.zip")).Select(f => f.FullName).FirstOrDefault();
+			DiffFileArchivePathName = files.Where(f => Path.GetFileName(f.FullName) == BackupConstants.DiffFileName).Select(f => f.FullName).FirstOrDefault();
 		}
 
 		/// <summary>
