@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -103,6 +104,24 @@ namespace BaseCommunications.Tests
 
             Assert.Equal("abc", AbstractCommunicator.ObjectFromByteArray(AbstractCommunicator.ObjectToByteArray("abc")));
             Assert.Null(AbstractCommunicator.ObjectFromByteArray(AbstractCommunicator.ObjectToByteArray(null)));
+        }
+
+        [Fact]
+        public void ChannelReadsTheTypesCommandsCarryAndRefusesOthers()
+        {
+            var carried = new object[]
+            {
+                new List<EchoCommand> { new EchoCommand { Text = "a", ChannelError = new AggregateException(new SocketException(10061), new IOException("io")) } },
+                new Dictionary<string, int> { ["a"] = 1 }, new FileSystemInfo[] { new FileInfo("a.txt") }, new Version(1, 2), new DateTime(2020, 1, 2)
+            };
+            foreach (var item in carried)
+                Assert.Equal(item.GetType(), AbstractCommunicator.ObjectFromByteArray(AbstractCommunicator.ObjectToByteArray(item)).GetType());
+
+            Assert.Throws<SerializationException>(() => AbstractCommunicator.ObjectFromByteArray(AbstractCommunicator.ObjectToByteArray(new Uri("http://localhost/"))));
+            var stream = new MemoryStream();
+            AbstractCommunicator.CommandToChannel(new EchoCommand { Text = "x", ChannelError = new Exception("e") { Data = { ["at"] = new Uri("http://localhost/") } } }, stream);
+            stream.Position = 0;
+            Assert.Throws<SerializationException>(() => AbstractCommunicator.CommandFromChannel<EchoCommand>(stream));
         }
     }
 }

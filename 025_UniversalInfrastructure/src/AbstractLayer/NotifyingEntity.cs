@@ -7,6 +7,7 @@ namespace UniversalInfrastructure.AbstractLayer
     [Serializable]
     public abstract class NotifyingEntity : INotifyPropertyChanged
     {
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         protected void RaisePropertyChanged(string propertyName)

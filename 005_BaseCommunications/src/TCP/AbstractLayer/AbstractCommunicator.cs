@@ -259,7 +259,7 @@ namespace BaseCommunications.TCP.AbstractLayer
 
         public static object ObjectFromChannel(Stream stream)
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new ChannelBinder() };
             return formatter.Deserialize(stream);
         }
 
@@ -272,7 +272,7 @@ namespace BaseCommunications.TCP.AbstractLayer
         public static T CommandFromChannel<T>(Stream stream)
             where T : AbstractCommand
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new ChannelBinder() };
             return formatter.Deserialize(stream) as T;
         }
 
@@ -336,7 +336,7 @@ namespace BaseCommunications.TCP.AbstractLayer
             if (data == null)
                 return null;
 
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new ChannelBinder() };
             using (MemoryStream stream = new MemoryStream(data))
             {
                 var obj = formatter.Deserialize(stream);
