@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using BaseCommunications.TCP.AbstractLayer;
 using UniversalCommunications.UniversalTransport;
 using UniversalInfrastructure.AbstractLayer;
@@ -92,6 +93,18 @@ namespace UniversalInfrastructure.Tests
             Assert.Equal(typeof(BatchCommand<PingCommand>), AbstractProcessCommunicator.GetCommandTypeFromDescriptor(PingDistributor.Batch));
             Assert.True(Communication.EClaimsProcess.Communicator.IsEclaimsDescriptor(typeof(BatchCommand<Communication.EClaimsProcess.RequestCommand>).FullName));
             Assert.False(Communication.EClaimsProcess.Communicator.IsEclaimsDescriptor(PingDistributor.Batch));
+        }
+
+        [Fact]
+        public void CommandBytesReadTheCommandAndRefuseTypesNoCommandCarries()
+        {
+            var ping = new PingCommand("ann", "cs") { ChannelError = new InvalidOperationException("busy") };
+            var back = AbstractProcessCommunicator.CommandFromByteArray<PingCommand>(AbstractProcessCommunicator.CommandToByteArray(ping));
+            Assert.Equal("ann", back.UserName);
+            Assert.Equal("busy", back.ChannelError.Message);
+
+            ping.ChannelError.Data["at"] = new Uri("http://localhost/");
+            Assert.Throws<SerializationException>(() => AbstractProcessCommunicator.CommandFromByteArray<PingCommand>(AbstractProcessCommunicator.CommandToByteArray(ping)));
         }
 
         [Fact]

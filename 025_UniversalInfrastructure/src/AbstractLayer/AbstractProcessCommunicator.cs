@@ -197,7 +197,7 @@ namespace UniversalInfrastructure.AbstractLayer
         /// </summary>
         protected static T CommandFromChannel<T>(Stream stream) where T : AbstractProcessCommand
         {
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new ChannelBinder() };
 
             return formatter.Deserialize(stream) as T;
         }
@@ -225,7 +225,7 @@ namespace UniversalInfrastructure.AbstractLayer
 
         public static T CommandFromByteArray<T>(byte[] data) where T : AbstractProcessCommand
         {
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new ChannelBinder() };
             var memory = new MemoryStream(data);
 
             return formatter.Deserialize(memory) as T;
