@@ -6,6 +6,7 @@ using BaseCommunications.TCP.AbstractLayer;
 using UniversalCommunications.UniversalTransport;
 using UniversalInfrastructure.AbstractLayer;
 using UniversalInfrastructure.Communication.EBroadcastProcess;
+using UniversalInfrastructure.Communication.OhipProcess.Enums;
 using Xunit;
 
 namespace UniversalInfrastructure.Tests
@@ -93,6 +94,15 @@ namespace UniversalInfrastructure.Tests
             Assert.Equal(typeof(BatchCommand<PingCommand>), AbstractProcessCommunicator.GetCommandTypeFromDescriptor(PingDistributor.Batch));
             Assert.True(Communication.EClaimsProcess.Communicator.IsEclaimsDescriptor(typeof(BatchCommand<Communication.EClaimsProcess.RequestCommand>).FullName));
             Assert.False(Communication.EClaimsProcess.Communicator.IsEclaimsDescriptor(PingDistributor.Batch));
+        }
+
+        [Fact]
+        public void DraftChargeStatusIsNamedAndListed()
+        {
+            Assert.Equal("Draft", OhipChargeStatusEnum.Draft.ToName());
+            Assert.Equal(new[] { "Draft", "Created" }, OhipChargeStatusHelper.CreatedGoodStatuses);
+            Assert.Contains("Draft", OhipChargeStatusHelper.CreatedReadyStatuses);
+            Assert.Contains("Draft", OhipChargeStatusHelper.CreatedWorkStatuses);
         }
 
         [Fact]

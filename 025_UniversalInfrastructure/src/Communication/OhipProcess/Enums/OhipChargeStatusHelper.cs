@@ -38,7 +38,7 @@ namespace UniversalInfrastructure.Communication.OhipProcess.Enums
             switch (status)
             {
                 case OhipChargeStatusEnum.Draft:
-                    return "0";
+                    return "Draft";
                 case OhipChargeStatusEnum.CreatedWithErrors:
                     return "Created with errors";
                 case OhipChargeStatusEnum.SubmissionFailed:
