@@ -189,12 +189,15 @@ namespace Veldenia.Models
                 }
                 var amount = value;
                 // A null quantity is treated as 1. A null value makes the division null and .Value
-                // throws; a quantity of 0 divides by zero and the decimal conversion throws.
+                // throws; a quantity of 0 keeps the rate, as no rate gives the total.
                 var qty = (ItemQty.HasValue ? ItemQty.Value : 1);
                 // Rate is back-derived to six decimals: amount 100 over qty 3 gives 33.333333. The
                 // back-derivation ignores tax, so on a taxed line Amount no longer equals the
                 // value written.
-                ItemRate = (double?)Math.Round((decimal)(amount / qty).Value, 6, MidpointRounding.AwayFromZero);
+                if (qty != 0)
+                {
+                    ItemRate = (double?)Math.Round((decimal)(amount / qty).Value, 6, MidpointRounding.AwayFromZero);
+                }
                 RaisePropertyChanged("NotifyItemRate");
                 RaisePropertyChanged("AmountNoTax");
                 RaisePropertyChanged("TaxGstAmount");
@@ -432,10 +435,13 @@ namespace Veldenia.Models
                     // is re-derived for the new quantity. This path rounds to even, unlike the
                     // Amount setter.
                     var amount = AmountNoTax;
-                    // A null quantity counts as 1; a quantity of 0 divides by zero and the decimal
-                    // conversion throws.
+                    // A null quantity counts as 1; a quantity of 0 keeps the rate, as no rate gives
+                    // the total.
                     var qty = (value.HasValue ? value.Value : 1);
-                    ItemRate = (double?)Math.Round((decimal)(amount / qty).Value, 6, MidpointRounding.ToEven);
+                    if (qty != 0)
+                    {
+                        ItemRate = (double?)Math.Round((decimal)(amount / qty).Value, 6, MidpointRounding.ToEven);
+                    }
                     ItemQty = value;
                     RaisePropertyChanged("NotifyItemRate");
                 }

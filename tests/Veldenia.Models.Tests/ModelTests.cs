@@ -75,6 +75,11 @@ namespace Veldenia.Models.Tests
             charge.NotifyItemQty = 2;
             Assert.Equal(50, charge.ItemRate);
             Assert.Equal(113, charge.Amount);
+
+            charge.NotifyItemQty = 0;
+            charge.Amount = 10;
+            Assert.Equal(50, charge.ItemRate);
+            Assert.Equal(0, charge.Amount);
         }
 
         [Fact]
